@@ -1,0 +1,11 @@
+using System;
+using ProtocolData;
+using UnityEngine;
+
+/// <summary>
+/// An equipment slot type with no fields of its own beyond EquipmentParameter.
+/// </summary>
+[Serializable]
+public class AccessoryParameter : EquipmentParameter
+{
+}

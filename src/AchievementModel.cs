@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+public class AchievementModel
+{
+	public int id;
+	public string key;
+}

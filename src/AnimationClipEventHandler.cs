@@ -1,0 +1,37 @@
+using UnityEngine;
+
+[RequireComponent(typeof(Animation))]
+public class AnimationClipEventHandler : MonoBehaviour
+{
+    public static string ON_ANIMATION_FINISHED = "OnAnimationFinished";
+
+    /// <summary>
+    /// AnimationClipの再生終了時に発生するイベント
+    /// </summary>
+    public event System.Action<Animation> AnimationFinished;
+
+
+    void Start()
+    {
+        AnimationEvent evt = new AnimationEvent();
+        // Adds an event at the end of the default clip, so the finish callback fires on every
+        // play.
+        evt.time = animation.clip.length;
+        evt.functionName = ON_ANIMATION_FINISHED;
+        // RequireReceiver logs an error if nothing handles the event. This component is the
+        // receiver, so it must stay on the same object.
+        evt.messageOptions = SendMessageOptions.RequireReceiver;
+
+        animation.clip.AddEvent(evt);
+    }
+
+    /// <summary>
+    /// AnimationEventHandlerをフックして呼び出されるメソッド
+    /// </summary>
+    void OnAnimationFinished()
+    {
+        if (AnimationFinished != null) {
+            AnimationFinished( animation );
+        }
+    }
+}

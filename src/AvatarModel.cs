@@ -1,0 +1,9 @@
+using System;
+
+[Serializable]
+public class AvatarModel
+{
+	public string face;
+
+	public int eye;
+}

@@ -1,0 +1,15 @@
+using UnityEngine;
+using System.Collections.Generic;
+using System.Linq;
+
+public class BladeSkillDatas : SkillDatas
+{
+	[SerializeField]
+	private List<BladeSkillData> m_Skills;
+
+	public override SkillData GetSkillData(ULT_LEVEL ultLevel)
+	{
+		// Returns null when no entry has this level.
+		return m_Skills.Where( c => c.SkillLevel == ultLevel).FirstOrDefault();
+	}
+}

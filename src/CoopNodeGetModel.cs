@@ -1,0 +1,7 @@
+/// <summary>
+/// Server reply holding the lobby for a co-op node.
+/// </summary>
+public class CoopNodeGetModel : BaseModel<CoopNodeGetModel>
+{
+	public UserLobby userLobby;
+}

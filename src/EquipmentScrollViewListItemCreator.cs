@@ -1,0 +1,11 @@
+using UnityEngine;
+
+using Master;
+using Message;
+
+/// <summary>
+/// Uses the base creator unchanged for equipment list items.
+/// </summary>
+public class EquipmentScrollViewListItemCreator : ScrollViewListItemCreatorBase<EquipmentModel> {
+
+}

@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+public class FollowModel : BaseModel<FollowModel>
+{
+	public string result;
+	public MyModel my;
+}

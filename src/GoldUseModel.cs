@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+public class GoldUseModel : BaseModel<GoldUseModel>
+{
+	public MyModel my;
+	public MyExtModel myext;
+}

@@ -1,0 +1,14 @@
+using System.Collections.Generic;
+
+[System.Serializable]
+public class GoogleAccountsModel
+{
+    public List<GoogleAccountModel> googleAccounts;
+    public string deviceId;
+}
+
+public class GoogleAccountModel
+{
+    public string name;
+    public string key;
+}

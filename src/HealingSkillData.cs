@@ -1,0 +1,10 @@
+using UnityEngine;
+
+[System.Serializable]
+public class HealingSkillData : SkillData
+{
+	/// <summary>
+	/// The amount healed, given as a percentage.
+	/// </summary>
+	public float HealingPercent;
+}

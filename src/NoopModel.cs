@@ -1,0 +1,6 @@
+/// <summary>
+/// 特に何も処理していないレスポンス用モデル
+/// </summary>
+public class NoopModel : BaseModel<NoopModel>
+{
+}

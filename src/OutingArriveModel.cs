@@ -1,0 +1,9 @@
+using System;
+using System.Collections.Generic;
+
+[Serializable]
+public class OutingArriveModel : BaseModel<OutingArriveModel>	// アイテム収拾
+{
+	public string monsterMessage;
+	public List<ItemModel> items;
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class PvPPositionModel : BaseWebSocketModel<PvPPositionModel>
+{
+	public Vector3	position;
+}

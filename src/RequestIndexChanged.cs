@@ -1,0 +1,4 @@
+/// <summary>
+/// Receives the request position as an int.
+/// </summary>
+public delegate void WWWRequestIndexChanged(int index);

@@ -1,0 +1,7 @@
+/// <summary>
+/// レスポンスモデル汎用クラス
+/// </summary>
+public class ResponseModel : BaseModel<ResponseModel>
+{
+	public MyExtModel myExt;
+}

@@ -1,0 +1,12 @@
+using System;
+
+/// <summary>
+/// Skill asset name and level.
+/// </summary>
+[Serializable]
+public class SkillDataModel
+{
+	public string asset;
+
+	public int level;
+}

@@ -1,0 +1,31 @@
+using UnityEngine;
+
+
+/// <summary>
+/// ソロでスリングスキルを発動した際のプレイヤーの状態
+/// </summary>
+public class SoloSlingSkillState : SlingSkillStateBase {
+	protected override bool IsExpired {
+		// Solo skills end when the skill time from converted skill points reaches zero or less.
+		get { return Owner.Status.SkillTime <= 0; }
+	}
+
+	/// <summary>
+	/// In solo play the timer always waits for the current pull to be released.
+	/// </summary>
+	protected override bool ContinueWhilePulling {
+		get { return true; }
+	}
+
+	protected override void TickTimer() {
+		Owner.Status.TickSkillTime();
+	}
+
+	/// <summary>
+	/// Always succeeds on the first attempt, so the timer's retry loop runs once.
+	/// </summary>
+	protected override bool TryFinish() {
+		Owner.Operator.ExecuteOperations(new PlayerSlingSkillEndOperation());
+		return true;
+	}
+}

@@ -1,0 +1,13 @@
+using UnityEngine;
+
+[ExecuteInEditMode]
+public class StageEditorSystems : MonoBehaviour
+{
+	void Awake()
+	{
+	}
+
+	void Update()
+	{
+	}
+}

@@ -1,0 +1,7 @@
+using System;
+
+/// <summary>
+/// Marks a state class whose state counts as stationary in IsStationary.
+/// </summary>
+public sealed class StationaryStateAttribute : Attribute {
+}

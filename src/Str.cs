@@ -1,0 +1,11 @@
+using System;
+
+public static class Str
+{		
+	public static string[] Parse(string origin, string prefix){
+		// Empty pieces are dropped, so consecutive separators yield no blank tokens.
+		string[] tokens = origin.Split(new string[] {prefix},StringSplitOptions.RemoveEmptyEntries);
+		return tokens;
+	}
+	
+}

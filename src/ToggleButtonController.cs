@@ -1,0 +1,11 @@
+using UnityEngine;
+
+/// <summary>
+/// Empty close callback target.
+/// </summary>
+public class ToggleButtonController : MonoBehaviour {
+
+	public void onCloseCompleted()
+	{
+	}
+}

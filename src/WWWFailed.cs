@@ -1,0 +1,4 @@
+/// <summary>
+/// Receives the failure text as a string.
+/// </summary>
+public delegate void WWWFailed(string errorMessage);

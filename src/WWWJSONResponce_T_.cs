@@ -1,0 +1,7 @@
+using System.Collections;
+using UnityEngine;
+
+/// <summary>
+/// T must be an ICollection with a public no-argument constructor.
+/// </summary>
+public delegate void WWWJSONResponce<T>(WWW www, T data) where T : ICollection, new();

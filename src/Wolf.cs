@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// No additions to CharacterBase.
+/// </summary>
+public class Wolf : CharacterBase {
+}
