@@ -3,8 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using LitJson;
-using SmartFoxClientAPI;
-using SmartFoxClientAPI.Data;
 
 public class APITool : MonoBehaviour
 {

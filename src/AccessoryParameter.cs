@@ -1,5 +1,4 @@
 using System;
-using ProtocolData;
 using UnityEngine;
 
 /// <summary>

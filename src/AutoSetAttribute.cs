@@ -13,6 +13,8 @@ public enum AutoSetSearchType
 	Children,
 	Hierarchy,
 	Singleton,
+	Parent,
+	SceneAll,
 }
 
 #endregion
@@ -27,6 +29,8 @@ public enum AutoSetSearchType
 [Conditional("UNITY_EDITOR")]
 public class AutoSetAttribute : PropertyAttribute
 {
+	public bool isRecursive;
+
 	#region <Public : Constructors>
 
 	public AutoSetAttribute()

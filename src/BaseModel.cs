@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Message;
-using MiniJSON;
 
 [Serializable]
 public class BaseModel<T>: IErrorResponseModel where T:BaseModel<T> {

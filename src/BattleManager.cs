@@ -363,9 +363,9 @@ public class BattleManager : Singleton<BattleManager>
     }
 
     public IEnumerable<CharacterBase> GetCharacters(
-		GetCharactersPlayerType playerType = GetCharactersPlayerType.NotGiven, 
-		GetCharactersTeamType teamType = GetCharactersTeamType.NotGiven, 
-		GetCharactersLifeState lifeState = GetCharactersLifeState.NotGiven
+		GetCharactersPlayerType playerType = GetCharactersPlayerType.Any, 
+		GetCharactersTeamType teamType = GetCharactersTeamType.Any, 
+		GetCharactersLifeState lifeState = GetCharactersLifeState.Any
 	)
     {
         // Filters are applied one after another and evaluated lazily, so the result reflects the

@@ -52,7 +52,7 @@ public class BodyModel
 		bool isMan = model.Contains ("m");
 		// moveEffect, modelVersion and skills are not carried into the equipment model.
 		EquipmentModel equipment = new EquipmentModel () {
-			position = (int)POSITION_TYPE.BODY,
+			position = (int)EQUIPMENT_TYPE.BODY,
 			id = id,
 			equipmentId = equipmentId,
 			name = name,

@@ -13,7 +13,7 @@ public struct BounceCurve : ICurve
 
     public float Bounciness;
 
-    public BounceCurve(Vector3 point1, Vector3 point2, float height, int bounceCount, float bounciness)
+    public BounceCurve(Vector3 point1, Vector3 point2, float height, int bounceCount = 1, float bounciness = 0f)
     {
         Point1 = point1;
         Point2 = point2;

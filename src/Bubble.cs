@@ -150,7 +150,7 @@ public class Bubble : StageGimmickBase
             attacker.Operator.ExecuteOperations( new Operation[]
               { new ToBePosionStatusOperation {
                     // Poison deals 14 percent damage per turn for 2 turns.
-                    type       = (byte)StatusChangeType.PERCENT_DAMAGE,
+                    type       = (byte)POISON_DAMAGE_TYPE.PERCENT,
                     damage     = POISON_PERCENT_DAMAGE,
                     turn_count = POISON_TURN_COUNT
                   }

@@ -100,7 +100,7 @@ public class ComboUI : MonoBehaviour
 		// is overridden here on the next LateUpdate.
 		if (Owner.ComboCounter.ComboCount <= 0
 			|| !Owner.gameObject.activeInHierarchy
-			|| Singleton<BattleManager>.I.CurrentCamera != BattleCamera.CameraType.NORMAL
+			|| Singleton<BattleManager>.I.CurrentCamera != BattleManager.CAMERA.BATTLE
 			|| Owner.Status.IsEatenByMonster) {
 			Hide();
 		} else {

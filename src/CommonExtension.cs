@@ -7,7 +7,7 @@ public static class CommonExtension
 	/// Deep copy through binary serialization, so item's type must be [Serializable]. A null item
 	/// returns default(T).
 	/// </summary>
-	public static T Clone<T>(this object item)
+	public static T Clone<T>(this T item)
 	{
 		if(item == null)
 		{
@@ -18,7 +18,6 @@ public static class CommonExtension
 		var stream = new MemoryStream();
 		formatter.Serialize(stream, item);
 		stream.Seek(0, SeekOrigin.Begin);
-		// The cast throws if T does not match the deserialized type.
 		var result = (T)formatter.Deserialize(stream); 
 		stream.Close();
 		return result;

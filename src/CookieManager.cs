@@ -70,7 +70,7 @@ public class CookieManager : Singleton<CookieManager>
 
     private string GetCookieDomain()
     {
-        if( Singleton<HTTP>.I.HttpHostType == HTTP.HOST_TYPE.HOST_TYPE_LOCAL )
+        if( Singleton<HTTP>.I.HttpHostType == HTTP_HOST.LOCAL )
         {
             return "localhost";
         }

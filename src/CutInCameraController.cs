@@ -26,6 +26,6 @@ public class CutInCameraController : MonoBehaviour
 
   void Awake()
   {
-    _animator = GetComponent<Animator>(true);
+    _animator = this.GetComponent<Animator>(true);
   }
 }

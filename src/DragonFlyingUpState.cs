@@ -89,8 +89,8 @@ public class DragonFlyingUpState : State<CharacterBase> {
 
 		var targets = StageObjectManager.I.NonReservePlayers.Alive();
 		foreach(var player in targets) {
-			// Every living player is launched upward by 5 for 2 s when take-off starts.
-			DirectDamageOperation attackOperation = Owner.CreateDamageOperation(player, upForce: 5.0f, upTime: 2.0f);
+			// Every living player is knocked back at speed 5 for 2 s, without damage, when take-off starts.
+			DirectDamageOperation attackOperation = Owner.CreateDirectDamageOperation(player, 0, knockBackSpeed: 5.0f, knockBackDuration: 2.0f);
 			player.Operator.ExecuteOperations(attackOperation);
 		}
 	}

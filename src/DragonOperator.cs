@@ -8,7 +8,7 @@ public class DragonTailAttackOperation : Operation {
 		// Targets are given to the state before the change, so they are in place on entry.
 		CharacterBase owner = ((CharacterOperator)opr).Owner;
 
-		var tailAttackState = owner.ComponentCache.GetComponent<DragonTailAttackState>(forceCreate: true);
+		var tailAttackState = owner.ComponentCache.GetComponent<DragonTailAttackState>(enforceExisting: true);
 		tailAttackState.Targets = this.Targets;
 
 		owner.State.Change(Logic_Character_State.STATE.DRAGON_TAIL_ATTACK);
@@ -22,7 +22,7 @@ public class DragonFireBallOperation : Operation {
 	{
 		CharacterBase owner = ((CharacterOperator)opr).Owner;
 
-		var flyingFireBallState = owner.ComponentCache.GetComponent<DragonFlyingFireBallState>(forceCreate: true);
+		var flyingFireBallState = owner.ComponentCache.GetComponent<DragonFlyingFireBallState>(enforceExisting: true);
 		flyingFireBallState.RandomSeed = RandomSeed;
 
 		owner.State.Change(Logic_Character_State.STATE.DRAGON_FLYING_FIRE_BALL);
@@ -38,10 +38,10 @@ public class DragonMeteorOperation : Operation {
 		CharacterBase owner = ((CharacterOperator)opr).Owner;
 
 		// The meteor attack first flies up; FlyingUpState then hands over to the meteor state.
-		var flyingUpState = owner.ComponentCache.GetComponent<DragonFlyingUpState>(forceCreate: true);
+		var flyingUpState = owner.ComponentCache.GetComponent<DragonFlyingUpState>(enforceExisting: true);
 		flyingUpState.NextState = Logic_Character_State.STATE.DRAGON_METEOR;
 
-		var meteorState = owner.ComponentCache.GetComponent<DragonMeteorState>(forceCreate: true);
+		var meteorState = owner.ComponentCache.GetComponent<DragonMeteorState>(enforceExisting: true);
 		meteorState.RandomSeed = RandomSeed;
 		meteorState.MeteorPositions = MeteorPositions;
 
@@ -58,7 +58,7 @@ public class DragonFlyingDownOperation : Operation {
 	{
 		CharacterBase owner = ((CharacterOperator)opr).Owner;
 
-		var flyingDownState = owner.ComponentCache.GetComponent<DragonFlyingDownState>(forceCreate: true);
+		var flyingDownState = owner.ComponentCache.GetComponent<DragonFlyingDownState>(enforceExisting: true);
 		flyingDownState.NextState = Logic_Character_State.STATE.WAIT;
 		flyingDownState.FinishTurn = true;
 

@@ -188,7 +188,7 @@ public class EffectCamera : MonoBehaviour {
     }
 
     private void ChangeEffectCameraOblique(OrientationManager.Orientation o) {
-        if (o == OrientationManager.Orientation.Horizontal) {
+        if (o == OrientationManager.Orientation.LANDSCAPE) {
             effectCamera.fieldOfView = 70;
             SetCameraObliqueness(0f, -0.69f);
         } else {

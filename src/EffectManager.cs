@@ -31,7 +31,7 @@ public class EffectManager : Singleton<EffectManager> {
         // Japanese gets its own parameter set; every other language uses the English one.
         var lang = Singleton<LocalCacheManager>.I.Language;
         switch (lang) {
-        case Language.ja:
+        case Language.JA:
             key = "Effects/EffectParameter_JA";
             break;
         default:

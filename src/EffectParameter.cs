@@ -1,6 +1,4 @@
 using UnityEngine;
-using ProtocolData;
-using Utility;
 
 /// <summary>
 /// A ScriptableObject that holds effect paths by name. The field names must match what the code

@@ -3,7 +3,6 @@ using System.Linq;
 using UnityEngine;
 using System;
 
-using ProtocolData;
 
 /// <summary>
 /// Ý¦ð¶¬µ½è£â·éNX

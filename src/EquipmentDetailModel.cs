@@ -1,9 +1,7 @@
 using UnityEngine;
 
-using Asset;
 using Message;
-using Master;
-using WeaponParameter;
+using static WeaponParameter;
 using System.Collections.Generic;
 
 /// <summary>

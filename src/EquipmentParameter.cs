@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Boomlagoon.JSON;
-using ProtocolData;
 using UnityEngine;
 
 /// <summary>

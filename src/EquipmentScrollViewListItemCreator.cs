@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using Master;
 using Message;
 
 /// <summary>

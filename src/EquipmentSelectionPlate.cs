@@ -2,8 +2,6 @@ using UnityEngine;
 using System;
 
 using Message;
-using Master;
-using WeaponParameter;
 
 
 /// <summary>

@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 
 using Message;
-using Master;
 
 /// <summary>
 /// One stat icon with a value, or a "min/max" pair split at the slash.

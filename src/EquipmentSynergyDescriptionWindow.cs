@@ -1,7 +1,6 @@
 using UnityEngine;
 
 using Message;
-using Master;
 
 /// <summary>
 /// Set-bonus legend showing weapon, head and body icons with one material.

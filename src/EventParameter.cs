@@ -1,4 +1,3 @@
-using ProtocolData;
 using UnityEngine;
 
 /// <summary>

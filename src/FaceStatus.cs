@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using Master;
 
 /// <summary>
 /// Header with name, level, money, crystal, experience and energy with refill countdown.

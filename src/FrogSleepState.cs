@@ -36,14 +36,14 @@ public class FrogSleepState : State<CharacterBase>, ICharacterStatusObserver, IC
         {
             // Weakness
             Owner.UI.EffectUIHelper.ShowWeaknessLabel(Owner);
-            Owner.Status.ShowDamageUI(_bubbleHP, useRedNumber: true);
+            Owner.Status.ShowDamageUI(_bubbleHP, critical: true);
             _bubbleHP = 0;
             // immediately, bubble is destroyed
             _remainingTurns = 1;
         }
         else
         {
-            Owner.Status.ShowDamageUI(damage);
+            Owner.Status.ShowDamageUI(damage, false);
             _bubbleHP -= damage;
         }
 
@@ -124,7 +124,7 @@ public class FrogSleepState : State<CharacterBase>, ICharacterStatusObserver, IC
         if (_bubble)
         {
             // Recover HP by the sleep attack power
-            Owner.Status.Recover(Mathf.RoundToInt(Owner.GetStats().AttackPowers.ElementAtOrDefault((int)Frog.ATTACK_NUMBERS.SLEEP)), effect: true);
+            Owner.Status.Recover(Mathf.RoundToInt(Owner.GetStats().AttackPowers.ElementAtOrDefault((int)Frog.ATTACK_NUMBERS.SLEEP)), showNumber: true);
             Owner.Effect.RecoverEffect();
         }
 
@@ -168,7 +168,7 @@ public class FrogSleepState : State<CharacterBase>, ICharacterStatusObserver, IC
             // start bubble
             _bubble = true;
             // Ring radius 6 centered on the frog, not fitted to the collider.
-            _bubbleHPRing = HPRing.Create(parent: Owner.CacheTrans, localPosition: Vector3.zero, radius: 6f, color: Color.green);
+            _bubbleHPRing = HPRing.Create(parent: Owner.CacheTrans, position: Vector3.zero, scale: 6f, color: Color.green);
             _bubbleHPRing.FitForCollider = false;
             Owner.Effect.BeginSleepingBubble();
             _bubbleHP = BubbleMaxHP;

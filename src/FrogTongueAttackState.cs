@@ -75,7 +75,7 @@ public class FrogTongueAttackState : State<CharacterBase>
                     },
                     new ToBePosionStatusOperation
                     {
-                        type = (int)POISON_TYPE.PERCENT,
+                        type = (int)POISON_DAMAGE_TYPE.PERCENT,
                         damage = POISON_PERCENT_DAMAGE,
                         turn_count = POISON_TURN_COUNT,
                     });

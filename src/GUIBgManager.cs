@@ -39,7 +39,7 @@ public class GUIBgManager : Singleton<GUIBgManager> {
 		ChangeBg(name, null);
 	}
 	
-	public void Transition(EX2D_GUIController from, EX2D_GUIController to, Action OnCompleteFadeOut, Action OnCompleteFadeIn,
+	public void Transition(EX2D_GUIController from, EX2D_GUIController to, Action OnCompleteFadeOut = null, Action OnCompleteFadeIn = null,
 		string bgName = null, bool zoom = false, bool req_my = true)
 	{
 		TransitionImpl(from, to, Foreground.color.a, 
@@ -98,7 +98,7 @@ public class GUIBgManager : Singleton<GUIBgManager> {
 		}),
 
 		"oncomplete", (Action<Color>)(color => {
-			if( Singleton<OrientationManager>.I.CurrentMode == OrientationManager.Mode.PORTRAIT ){
+			if( Singleton<OrientationManager>.I.CurrentMode == OrientationManager.Orientation.PORTRAIT ){
 				m_GUIBGCamera.orthographicSize = 400; // portrait
 			}else{
 				m_GUIBGCamera.orthographicSize = 225; // landscape

@@ -716,6 +716,20 @@ public class GUIManager : Singleton<GUIManager>
     }
 
     /// <summary>
+    /// 演出の生成器を取得する。GUIManagerのオブジェクトに無ければ付け足す。
+    /// </summary>
+    public static T GetSpawner<T>() where T : Component
+    {
+        GUIManager pInstance = GUIManager.GetInstance();
+        T spawner = pInstance.GetComponent<T>();
+        if (spawner == null)
+        {
+            spawner = pInstance.gameObject.AddComponent<T>();
+        }
+        return spawner;
+    }
+
+    /// <summary>
     /// The weapon type value indexes the controller array directly; the serialized arrays start
     /// with five slots.
     /// </summary>
@@ -755,7 +769,7 @@ public class GUIManager : Singleton<GUIManager>
     }
 
     /// <summary>接続中のディスプレイを表示</summary>
-    public void DispConnecting(bool show, bool withBgMaskCollider=false, LayerMaskDef colliderLayer = LayerMaskDef.Default)
+    public void DispConnecting(bool show = true, bool withBgMaskCollider=false, LayerMaskDef colliderLayer = LayerMaskDef.Default)
     {
         if (m_SlimeConnectingDisp == null)
         {
@@ -769,7 +783,7 @@ public class GUIManager : Singleton<GUIManager>
         }
         else
         {
-            m_SlimeConnectingDisp.EnableBgMaskCollider(false);
+            m_SlimeConnectingDisp.EnableBgMaskCollider(false, LayerMaskDef.GUIOverClip);
             m_SlimeConnectingDisp.Stop();
         }
     }

@@ -177,7 +177,7 @@ public class GachaController : MonoBehaviour {
 	}
 
 	public UIPlayer CreateUIPlayer() {
-		return (UnityEngine.Instantiate(GetCharacterPrefab()) as GameObject).GetComponent<UIPlayer>();
+		return (UnityEngine.Object.Instantiate(GetCharacterPrefab()) as GameObject).GetComponent<UIPlayer>();
 	}
 
 	[SerializeField]
@@ -354,8 +354,8 @@ public class GachaController : MonoBehaviour {
 		this.mannequin_model = result_model;
 
 		GENDER equipModelGender = (GENDER)equip.gender;
-		if ((equipModelGender == GENDER.ALL) || (equipModelGender == GENDER.ERROR)) {
-			equipModelGender = (result_model.IsMan() ? GENDER.MAN : GENDER.WOMAN);
+		if ((equipModelGender == GENDER.UNKNOWN) || (equipModelGender == GENDER.ERROR)) {
+			equipModelGender = (result_model.IsMan() ? GENDER.MAN : GENDER.FEMALE);
 		}
 		var command_list = new List<LoadCommand>();
 		command_list.Add(new LoadCommand(result_model.GetHeadModelPath(), result_model.head.modelVersion));
@@ -506,8 +506,8 @@ public class GachaController : MonoBehaviour {
 		while (rare_disp_effect_portrait && rare_disp_effect_landscape)
 		{
 			bool is_portrait = Singleton<OrientationManager>.I.CurrentMode == OrientationManager.Orientation.PORTRAIT;
-			rare_disp_effect_portrait.SetLayer(is_portrait ? LayerMaskDef.UI2D : LayerMaskDef.GUIModel);
-			rare_disp_effect_landscape.SetLayer(is_portrait ? LayerMaskDef.GUIModel : LayerMaskDef.UI2D);
+			rare_disp_effect_portrait.SetLayer(is_portrait ? LayerMaskDef.GUI : LayerMaskDef.GUIModel);
+			rare_disp_effect_landscape.SetLayer(is_portrait ? LayerMaskDef.GUIModel : LayerMaskDef.GUI);
 			yield return null;
 		}
 	}
@@ -663,6 +663,33 @@ public class GachaController : MonoBehaviour {
 			return null;
 		}
 		return cam.gameObject;
+	}
+
+	/// <summary>
+	/// 装備品ごとに、それを身に着けたキャラを台座に生成する。装備品と同じ順に返す。
+	/// </summary>
+	public GameObject[] SpawnGacha(Dictionary<string, ResourceHolder> holders, CharaModel chara, params EquipmentModel[] equips) {
+		GameObject[] spawn = new GameObject[equips.Length];
+		for (int i = 0; i < equips.Length; i++) {
+			string head_model = chara.GetHeadModelPath();
+			string body_model = chara.GetBodyModelPath();
+			string weapon_model = chara.weapon.model;
+			// The equipment's model takes the place of the part at its position, with "%s" as the
+			// avatar face, the path it was loaded under.
+			string equip_model = equips[i].model.Replace("%s", chara.avatar.face);
+			switch ((EQUIPMENT_TYPE)equips[i].position) {
+				case EQUIPMENT_TYPE.HEAD: head_model = equip_model; break;
+				case EQUIPMENT_TYPE.BODY: body_model = equip_model; break;
+				case EQUIPMENT_TYPE.WEAPON: weapon_model = equip_model; break;
+			}
+			UIPlayer player = this.CreateUIPlayer();
+			player.Init(holders[body_model].Resource, holders[head_model].Resource, holders[weapon_model].Resource,
+				WeaponParameter.GetWeaponTypeByName(weapon_model), LayerMaskDef.GUIModel, chara.IsMan());
+			player.CacheTrans.parent = GetStandLocator();
+			player.CacheTrans.ClearLocal();
+			spawn[i] = player.gameObject;
+		}
+		return spawn;
 	}
 
 	public void ReserveResource(Dictionary<string, ResourceHolder> res) {

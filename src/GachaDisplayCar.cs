@@ -93,14 +93,14 @@ public class GachaDisplayCar : MonoBehaviour
             UIAnimationHelper.PlayAnimationCoroutine(
                 cameraAnimation,
                 animName,
-                onPlayEnd: anim =>
+                onAnimationFinished: anim =>
                 {
                     // blend out時にanimationで移動してしまわないように、
                     // 子オブジェクトをdetachする
                     cameraAnimation.transform.parent = null;
                     cameraAnimation.transform.ClearLocal();
                 }, 
-                onPlayStart: anim =>
+                onAnimationStarting: anim =>
                 {
                     // 再生時にはもどす
                     cameraAnimation.transform.parent = this.transform;

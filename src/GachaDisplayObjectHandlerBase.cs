@@ -16,7 +16,7 @@ public class GachaDisplayObjectHandlerBase : MonoBehaviour
     /// With animation requested but the object inactive in the hierarchy, no coroutine starts and
     /// onFinished is never called.
     /// </summary>
-    public void StartOpen(Action onFinished, bool withAnimation)
+    public void StartOpen(Action onFinished, bool withAnimation = true)
     {
         gameObject.SetActive(true);
 

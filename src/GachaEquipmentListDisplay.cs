@@ -127,4 +127,24 @@ public partial class GachaEquipmentListDisplay : GachaDisplayObjectHandlerBase
         listItem.transform.localPosition = localPosition;
         listItem.transform.localScale = scale;
     }
+
+    /// <summary>
+    /// Items fill the stand steps in order, rowCount to a step, centred at intervalX apart at the
+    /// step's offsetY; items beyond the last step carry on along it.
+    /// </summary>
+    private void CalculateListItemTransform(int index, out Vector3 localPosition, out Vector3 scale)
+    {
+        var step = standStepDefaultDefinitions[standStepDefaultDefinitions.Count - 1];
+        foreach (var def in standStepDefaultDefinitions)
+        {
+            if (index < def.rowCount || def == step)
+            {
+                step = def;
+                break;
+            }
+            index -= def.rowCount;
+        }
+        localPosition = new Vector3((index - (step.rowCount - 1) * 0.5f) * step.intervalX, step.offsetY, 0f);
+        scale = Vector3.one * step.itemScale;
+    }
 }

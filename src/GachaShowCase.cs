@@ -134,7 +134,7 @@ public class GachaShowCase : MonoBehaviour
     /// <summary>
     /// Starts the open animation with display objects
     /// </summary>
-    public void StartOpen(Action onFinished, bool withAnimation)
+    public void StartOpen(Action onFinished, bool withAnimation = true)
     {
         displayObjectsRoot.gameObject.SetActive(true);
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System.Text;
-using PlayerPrefsExtended;
 
 public class GameString : Singleton<GameString>
 {

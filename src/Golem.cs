@@ -388,8 +388,8 @@ public class Golem : Monster , ICharacterStatusObserver , IAttackAttributeEffect
         float radius , minimumGap;
         var posIter = AIUtil.GridPoints(Singleton<Stage>.I, 
                                         radius = 3.0f,              // 行動可能範囲の半径
-                                        minimumGap = 0.8f, 
-                                        yPosition: 1.0f);
+                                        minimumGap = 0.8f)
+                                        .Select(pos => pos.YReplacedBy(1.0f));
         // Spots within the gap of the golem's own sphere are dropped; fewer than 8 may remain on a
         // small stage.
         posIter = posIter.Where( pos => !new Sphere(pos,minimumGap).Intersects(GetSphere()) ); // ごーれむの上には置かないよ

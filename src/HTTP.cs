@@ -304,7 +304,7 @@ public class HTTP : Singleton<HTTP>
 
 	private static string AssetBundleBasePath{
 		get{
-			if(Singleton<HTTP>.I.HttpHostType == HTTP_HOST.DEV|| Singleton<HTTP>.I.HttpHostType == HTTP_HOST.LOCALHOST){
+			if(Singleton<HTTP>.I.HttpHostType == HTTP_HOST.DEV|| Singleton<HTTP>.I.HttpHostType == HTTP_HOST.LOCAL){
 				return "http://" + Singleton<HTTP>.I.AssetHostName + Singleton<HTTP>.I.AssetPrefix + "/" + "dev" + "/" + Unity_Version;
 			}
 			return "http://" + Singleton<HTTP>.I.AssetHostName + Singleton<HTTP>.I.AssetPrefix + "/" + Unity_Version;

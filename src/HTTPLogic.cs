@@ -10,6 +10,13 @@ public enum ErrorCode : int {
     /// for quests and 18xxx for co-op.
     /// </summary>
     NON_ERROR = 0,
+    OK = NON_ERROR,
+    Ok = NON_ERROR,
+    SUCCESS = NON_ERROR,
+    NO_ERROR = NON_ERROR,
+    NONE = NON_ERROR,
+    ERR_NONE = NON_ERROR,
+    ERR_OK = NON_ERROR,
     ERR_UNKNOWN = 1001,	//!< 不明なエラーです。お問い合わせ下さい。
     ERR_MAINTENANCE = 1002,
     ERR_UPDATE_FORCE = 1003,//!< アップデートタイプが強制です。
@@ -308,6 +315,7 @@ public enum GENDER : int {
 	ERROR = -1,
 	UNKNOWN = 0,
 	MALE = 1,
+	MAN = MALE,
 	FEMALE = 2,
 	MAX = 3,
 }
@@ -319,6 +327,9 @@ public enum GENDER_FILTER_TYPE : int {
 	ALL,
 	MALE,
 	FEMALE,
+	NONE = ALL,
+	MAN = MALE,
+	WOMEN = FEMALE,
 }
 
 
@@ -765,6 +776,10 @@ public enum LayerMaskDef {
 	/// </summary>
 	EvolveEventBaseObj = 30,
 	EvolveEventEvolveObj= 31,
+	/// <summary>
+	/// Not a layer: a model given NONE stays on its layer (UIPlayer.PlayMotion).
+	/// </summary>
+	NONE = -1,
 }
 /// <summary>
 /// The list and one-item forms of a local cache callback.
@@ -783,15 +798,15 @@ public delegate string LogFormatter(LogRecord record);
 public static class LogLevel
 {
   /// <summary>
-  /// Higher is more severe. The gaps of 10 leave room for levels in between; notSet is 0, below
-  /// debug.
+  /// Higher is more severe. The gaps of 10 leave room for levels in between; NotSet is 0, below
+  /// Debug.
   /// </summary>
-  public const int notSet = 0;
-  public const int debug = 10;
-  public const int info = 20;
-  public const int warning = 30;
-  public const int error = 40;
-  public const int critical = 50;
+  public const int NotSet = 0;
+  public const int Debug = 10;
+  public const int Info = 20;
+  public const int Warning = 30;
+  public const int Error = 40;
+  public const int Critical = 50;
 }
 public delegate void LogoAnimationDestroyCallBack();
 public enum MAIN_STATUS_TYPE {
@@ -828,6 +843,7 @@ public enum MATERIAL_TYPE
     /// UNKNOWN is 0, WOOD to ORB run 1-7, and NO_MATERIAL is fixed at 99 apart from the range.
     /// </summary>
     UNKNOWN = 0,
+    NONE = UNKNOWN,
     WOOD,
     BONE,
     IRON,

@@ -3,7 +3,7 @@ using UnityEngine;
 public class IconMaterial : ToggleImage {
 	public void SetMaterialIconIndex(MATERIAL_TYPE type) {
         // These two types have no icon, so the image is hidden instead.
-        if(type==MATERIAL_TYPE.NOT_HAVE || type==MATERIAL_TYPE.NO_MATERIAL) {
+        if(type==MATERIAL_TYPE.UNKNOWN || type==MATERIAL_TYPE.NO_MATERIAL) {
             gameObject.SetActive(false);
         } else {
             gameObject.SetActive(true);

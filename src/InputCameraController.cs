@@ -37,7 +37,7 @@ public class InputCameraController : MonoBehaviour
 			return;
 
 		var alivePlayers = StageObjectManager.I.NonReservePlayers.Alive<Player>();
-		var aliveInputs = alivePlayers.Select(c => c.ComponentCache.GetComponent<Logic_Player_Input>(includeChildren:false)).Where(input => (bool)input);
+		var aliveInputs = alivePlayers.Select(c => c.ComponentCache.GetComponent<Logic_Player_Input>(enforceExisting:false)).Where(input => (bool)input);
 		// ドラッグ中は処理しない
 		if(aliveInputs.Any(input => (input.enabled && input.IsPulling)))
 			return;

@@ -186,7 +186,7 @@ public class LanceAttackState : WeaponAttackState
 					target.Operator.ExecuteOperations(damageOp);
 				} else if( enemy is StageGimmickBase ) {
 					StageGimmickBase target = (StageGimmickBase)enemy;
-					int final_damage = target.DamageWithAttack(this.Owner,damage, isOverBarrier:true);
+					int final_damage = target.DamageWithAttack(this.Owner,damage, dry_run:true);
 					var damageOp = target.CreateaDamageOperation(this.Owner, final_damage);
 					target.Operator.ExecuteOperations(damageOp);
 				}

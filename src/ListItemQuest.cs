@@ -55,9 +55,9 @@ public class ListItemQuest : MonoBehaviour {
 	/// <param name="additionalMessage">Additional message.</param>
 	public void SetData(Menu_Quest.Mode mode, QuestDataModel quest , string additionalMessage = "")
 	{
-		// MAIN, SPECIAL and MULTI fill the same texts. Any other mode hides the entry and skips
+		// NORMAL, SPECIAL and MULTI fill the same texts. Any other mode hides the entry and skips
 		// the rest of the setup.
-		if (mode == Menu_Quest.Mode.MAIN)
+		if (mode == Menu_Quest.Mode.NORMAL)
 		{
 			m_TextBattleCount.SetText(quest.phaseCount.ToString());
 			m_TextQuestName.SetText(quest.name) ;
@@ -146,7 +146,7 @@ public class ListItemQuest : MonoBehaviour {
 	{
 		if (GetComponent<ScaleOrientationHandler>() != null)
 		{
-			if (Singleton<OrientationManager>.I.CurrentMode == OrientationManager.Mode.Vertical)
+			if (Singleton<OrientationManager>.I.CurrentMode == OrientationManager.Orientation.PORTRAIT)
 			{
 				this.transform.localScale = GetComponent<ScaleOrientationHandler>().portraitLocalScale;
 			}

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using PlayerPrefsExtended;
 
 /// <summary>
 /// Holds per-session values plus one LocalCache per server API path. Each cache fills from the

@@ -16,7 +16,7 @@ public class LocalizeAnimationClip : MonoBehaviour {
 	{
 		// Japanese keeps the clips set up in the scene, and other languages get the localized
 		// clip.
-		if( Singleton<LocalizationManager>.I.GetSystemLanguage() == Language.JAPANESE ) return;
+		if( Singleton<LocalizationManager>.I.GetSystemLanguage() == Language.JA ) return;
 
         var anim = this.GetComponent<exSpriteAnimation>();
         anim.defaultAnimation = LocalizedAnimClip;

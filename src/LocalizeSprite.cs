@@ -68,7 +68,7 @@ public class LocalizeSprite : MonoBehaviour {
 				{
 					if( string.IsNullOrEmpty(m_CachedBaseName) ) m_CachedBaseName = material.mainTexture.name;
                     string suffix = string.Empty;
-					if(language != Language.JAPANESE)
+					if(language != Language.JA)
 					{
 						// Japanese uses no suffix; other languages add "_" and the lower-case enum
 						// name.

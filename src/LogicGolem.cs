@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using UnityEngine;
 
 using Message;
-using ArmadilloLog;
 using Object = UnityEngine.Object;
 
 //****************************************************
@@ -392,7 +391,7 @@ public class State_Golem_Damage : StateWithSession, ICharacterDamageState
         if (Owner.Status.HP <= 0)
         {
             Owner.CacheAnimator.SetBool(AnimatorHashes.GetHash("SmashStart"), false);
-            Owner.Operator.ExecuteOperations(new CharacterStateOperation() { State = STATE.DIE });
+            Owner.Operator.ExecuteOperations(new CharacterStateOperation() { State = Logic_Character_State.STATE.DIE });
         }
         // 倒れてなければ 1つ前の状態へ遷移
         else if (!Owner.CacheAnimator.GetBool(AnimatorHashes.GetHash("Down")))

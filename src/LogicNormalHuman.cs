@@ -5,8 +5,6 @@ using System.Linq;
 using UnityEngine;
 
 using Message;
-using ArmadilloSln;
-using ArmadilloLog;
 
 public class State_Human_Damage : State<CharacterBase>
 {
@@ -46,7 +44,7 @@ public class HumanAI : MonoBehaviour, ICharacterAI
 
         // ATTACK_HOLD is entered before the shot is fired.
         _owner.Operator.ExecuteOperations(
-            new CharacterStateOperation() { State = STATE.ATTACK_HOLD });
+            new CharacterStateOperation() { State = Logic_Character_State.STATE.ATTACK_HOLD });
 
         // Aims along the first path segment rather than straight at the target. The aim is rotated
         // by a random yaw in [-15, 15] degrees. This needs the path to hold at least two points.

@@ -2,7 +2,6 @@
 using System;
 using UnityEngine;
 
-using Sound;
 
 using Object = UnityEngine.Object;
 

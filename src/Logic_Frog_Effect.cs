@@ -43,7 +43,7 @@ public class Logic_Frog_Effect : Logic_Character_Effect
     public YieldInstruction BubbleBurst(Vector3 position)
     {
         // Waits the effect's full duration so callers can yield until the burst ends.
-        var effect = ActivateEffect(Parameter.Frog_BubbleBurst, position, stopWhenDuration: true);
+        var effect = ActivateEffect(Parameter.Frog_BubbleBurst, position, autodestruct: true);
         return new WaitForSeconds(effect.GetMaxDuration());
     }
 
@@ -82,7 +82,7 @@ public class Logic_Frog_Effect : Logic_Character_Effect
         DeactivateEffect(_sleepingBubble);
         _sleepingBubble = null;
 
-        ActivateEffect(Parameter.Frog_SleepingBubbleBurst, stopWhenDuration: true);
+        ActivateEffect(Parameter.Frog_SleepingBubbleBurst, autodestruct: true);
     }
 
     /// <summary>
@@ -90,7 +90,7 @@ public class Logic_Frog_Effect : Logic_Character_Effect
     /// </summary>
     public YieldInstruction WakeUp()
     {
-        var effect = ActivateEffect(Parameter.Frog_WakeUp_Moji, stopWhenDuration: true);
+        var effect = ActivateEffect(Parameter.Frog_WakeUp_Moji, autodestruct: true);
         return new WaitForSeconds(effect.GetMaxDuration());
     }
 

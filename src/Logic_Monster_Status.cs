@@ -2,7 +2,6 @@
 using UnityEngine;
 using System.Linq;
 
-using Coop;
 
 public class Logic_Monster_Status : Logic_Character_Status
 {

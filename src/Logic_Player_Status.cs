@@ -221,7 +221,7 @@ public class Logic_Player_Status : Logic_Character_Status, ITurnStartHandler
 
         // Human players with an id above PLAYER_ID_2nd are revived but left inactive, so they
         // count as reserve players.
-        if (Owner.PlayerType == PlayerType.HUMAN && Owner.Id > PlayerConstants.PLAYER_ID_2nd)
+        if (Owner.PlayerType == PLAYER_TYPE.FRIEND && Owner.Id > PlayerConstants.PLAYER_ID_2nd)
         {
             gameObject.SetActive(false);
         }

@@ -57,7 +57,7 @@ public class LoginManager : Singleton<LoginManager> {
         // バトル中の場合は表示しない
         if (Application.loadedLevelName == "Battle") {
             string message;
-            if (Singleton<DataTransferManager>.I.BattleType == DataTransferManager.BATTLE_TYPE.Coop) {
+            if (Singleton<DataTransferManager>.I.BattleType == DataTransferManager.BATTLE_TYPE.MULTI) {
                 message = GameString.GetString(Message.Common_msg.COOP_LINE_CAN_NOT_MOVE_LOBBY_IN_MULTI_BATTLE);
             } else {
                 message = GameString.GetString(Message.Common_msg.COOP_LINE_CAN_NOT_MOVE_LOBBY_IN_BATTLE);
@@ -288,8 +288,8 @@ public class LoginManager : Singleton<LoginManager> {
 
 				// 最初のパスワードダイアログの挙動を決める
 				Menu_ConfigPasswordDialog passwordDialogMenu = GUIManager.GetMenu<Menu_ConfigPasswordDialog>();
-				// Only safety "off" shows the password dialog at boot; any other value redirects.
-				passwordDialogMenu.BootMode = setting.safety.Equals("off") ? Menu_ConfigPasswordDialog.BOOT_MODE.DISPLAY_DIALOG : Menu_ConfigPasswordDialog.BOOT_MODE.REDIRECT;
+				// Safety "off" sets the password dialog up to turn it on; any other value, to turn it off.
+				passwordDialogMenu.BootMode = setting.safety.Equals("off") ? Menu_ConfigPasswordDialog.BOOT_MODE.TO_ON : Menu_ConfigPasswordDialog.BOOT_MODE.TO_OFF;
 
 				NetworkNative.createRegistrationId();
 

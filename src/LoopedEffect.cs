@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 
-using ProtocolData;
 
 /// <summary>
 /// [vÊð¶¬µÜ·.

@@ -19,6 +19,11 @@ public abstract class Lottery
   //  Public members
   //
 
+  public int ChooseIndex(params double[] percentChances)
+  {
+    return ChooseIndex((IEnumerable<double>)percentChances);
+  }
+
   public int ChooseIndex(IEnumerable<double> percentChances)
   {
     var number = GenerateRandomNumber();

@@ -193,7 +193,7 @@ public class Menu_ChatRoom : EX2D_GUIController
 
 				// The post reply uses the list model, but only its error code is checked; the list
 				// is fetched again after a successful post.
-				if(messageList.GetErrorCode() != ErrorCode.ERR_NOERROR)
+				if(messageList.GetErrorCode() != ErrorCode.NON_ERROR)
 				{
 					Dialog.ErrorDialog(messageList, (errorCode) => 
 						{

@@ -157,9 +157,9 @@ public class Menu_DisintMulti : EX2D_GUIController
                                 // Cache
                                 m_LoadSuccessCount++;
                                 m_ItemModels = items;
-                            }, false);
-                    }, false);
-            }, false);
+                            }, null, false);
+                    }, null, false);
+            }, null, false);
 
         // The base call runs straight after the first request is sent, not after the chain
         // completes.
@@ -788,7 +788,7 @@ public class Menu_DisintMulti : EX2D_GUIController
         string baseIds = string.Empty;
         bool hasRare = false;
         // Builds a comma-separated id string, for example ids 12, 40 and 7 give "12,40,7". It also
-        // records whether any piece is at or above MARGIN.RARE, which decides the confirmation
+        // records whether any piece is at or above RARITY_TYPE.SS, which decides the confirmation
         // wording.
         m_SelectedEquipList.ForEach((equip) =>
         {
@@ -798,7 +798,7 @@ public class Menu_DisintMulti : EX2D_GUIController
             }
 
             baseIds += equip.id.ToString();
-            if (equip.GetRarity() >= MARGIN.RARE)
+            if (equip.GetRarity() >= RARITY_TYPE.SS)
             {
                 hasRare = true;
             }
@@ -841,7 +841,7 @@ public class Menu_DisintMulti : EX2D_GUIController
                         ControllerEnabled = true;
 
                         // エラー時はここで処理を抜ける
-                        if (result.GetErrorCode() != ErrorCode.ERR_ZERO)
+                        if (result.GetErrorCode() != ErrorCode.NON_ERROR)
                         {
                             Dialog.ErrorDialog(result, (errorCode) =>
                             {

@@ -95,7 +95,7 @@ public class Menu_Effect : EX2D_GUIController
 
 	private void CloseMySelf()
 	{
-		GUIManager.Close<Menu_Effect> ();
+		GUIManager.Close<Menu_Effect> ("None");
 	}
 	//============================
 	#endregion

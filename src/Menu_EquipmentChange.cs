@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using LanroZo.Tutorial;
 
 /// <summary>
 ///  装備変更画面

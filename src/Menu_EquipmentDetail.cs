@@ -323,9 +323,9 @@ public class Menu_EquipmentDetail : EX2D_GUIController
                     {
                         switch (errorCode)
                         {
-                            case ErrorCode.ERR_TIMEOUT:
-                            case ErrorCode.ERR_TRANSTION_ERROR:
-                            case ErrorCode.ERR_CONNECT:
+                            case ErrorCode.ERR_API_REQUEST_CONNECTION_TIMEOUT:
+                            case ErrorCode.ERR_UNCONNECTED_ANDROID_EOF_EXCEPTION:
+                            case ErrorCode.ERR_UNCONNECTED:
                                 break;
 
                             case ErrorCode.ERR_UNKNOWN:

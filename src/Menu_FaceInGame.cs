@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using Message = GameString.Message;
 using System.Linq;
 using System;
 using System.Collections.Generic;
@@ -396,7 +395,7 @@ public class Menu_FaceInGame : EX2D_GUIController
                 StatusRingOrientationHandler handler;
                 // The owner's ring is scaled toward the position of the leftmost ring in
                 // landscape, or the ring with the highest Y in portrait.
-                if (OrientationManager.I.CurrentMode == OrientationManager.OrientationMode.Landscape)
+                if (OrientationManager.I.CurrentMode == OrientationManager.Orientation.LANDSCAPE)
                 {
                     handler = StatusRings.OrderBy(r => r.transform.position.x).FirstOrDefault().OrientationHandler;
                 }

@@ -254,7 +254,7 @@ public class Menu_Gacha : EX2D_GUIController
 		{
 			// Body models carry a "%s" placeholder that is filled per mannequin. Here only "m1"
 			// and "f1" are loaded for display.
-			if (equipment.position == POSITION.BODY)
+			if (equipment.position == (int)EQUIPMENT_TYPE.BODY)
 			{
 				// ボディの場合は女男を表示する
 				commandList.Add(new LoadCommand(equipment.model.Replace("%s","m1"), equipment.modelVersion));
@@ -871,7 +871,7 @@ public class Menu_Gacha : EX2D_GUIController
 			// 最初からキャッシュに入っているので、メモリ上から単純に取り出すだけにしたリソースデータも有る
 			var loadCommand = new List<LoadCommand>();
 			// Body items load all six "%s" variants, three "m" and three "f".
-			if (equipment.position == POSITION.BODY)
+			if (equipment.position == (int)EQUIPMENT_TYPE.BODY)
 			{
 				// ボディの場合は女男を表示する
 				loadCommand.Add(new LoadCommand(equipment.model.Replace("%s","m1"), equipment.modelVersion));
@@ -886,7 +886,7 @@ public class Menu_Gacha : EX2D_GUIController
 				loadCommand.Add(new LoadCommand(equipment.model, equipment.modelVersion));
 			}
 			// Arm items are shown without mannequin head and body models.
-			if (equipment.position != POSITION.ARM)
+			if (equipment.position != (int)EQUIPMENT_TYPE.WEAPON)
 			{
 				CharaModel male = CharaModel.GetMannequinModel(GENDER.MALE, m_CharaModel);
 				CharaModel female = CharaModel.GetMannequinModel(GENDER.FEMALE, m_CharaModel);

@@ -262,8 +262,6 @@ public class Menu_GouseiMain : EX2D_GUIController
             {
             }
              , "bg_party"
-            , scrollOutBgWithCamera: false
-            , overwriteRtt: true
         );
         // Cleared so a repeated back press cannot start a second transition.
         onEscape = null;
@@ -281,8 +279,6 @@ public class Menu_GouseiMain : EX2D_GUIController
             {
             }
              , "bg_party"
-            , scrollOutBgWithCamera: false
-            , overwriteRtt: true
         );
         onEscape = null;
     }
@@ -310,7 +306,7 @@ public class Menu_GouseiMain : EX2D_GUIController
         s_model = s_model.Clone();
         // When the chosen character cannot wear this gender's gear, use the first character who
         // can, or build a mannequin from the fallback models.
-        if (!s_model.TestGender(s_gender) && s_gender != GENDER.BOTH)
+        if (!s_model.TestGender(s_gender) && s_gender != GENDER.UNKNOWN)
         {
             int index_ = m_CharaModels.charas.FindIndex(c => c.TestGender(s_gender));
             if (index_ >= 0)
@@ -366,8 +362,8 @@ public class Menu_GouseiMain : EX2D_GUIController
 
         // ガシャ施設を生成する。
         var gachaController = Singleton<GUIBgManager>.I.GetGachaController();
-        var gachaCamera = Singleton<GUIBgManager>.I.GetGachaCamera();
-        var spawn = gachaController.SpawnGacha(holders);
+        var gachaCamera = gachaController.GetChildCamera();
+        var spawn = gachaController.SpawnGacha(holders, chara_model, m_BaseEquipment, m_EvolveModel.evolve);
         var evolveModels = new GameObject[MODEL_MAX_NUM];
         var evolveMaterials = new List<Material>();
         var targetWeapon_type = WeaponParameter.TYPE.NONE;
@@ -377,15 +373,8 @@ public class Menu_GouseiMain : EX2D_GUIController
         evolveModels[EVOLVE_MODEL_INDEX] = spawn[1];
 
         // アイテム・キャラクターのウェポンタイプにより
-        if (m_BaseEquipment.position == (int)EQUIPMENT_TYPE.WEAPON)
-        {
-            targetWeapon_type = CharaParameter.toParam(chara_model.mainWeapon.weaponType).weaponType;
-        }
-        else
-        {
-            var subWeaponModel = chara_model.GetSubWeapon();
-            targetWeapon_type = WeaponParameter.toParam(subWeaponModel.weaponType).weaponType;
-        }
+        // A character here carries one weapon, so its type counts for every equipment position.
+        targetWeapon_type = chara_model.weapon.ToWeaponParameter().GetWeaponType();
 
         // ウェポンタイプにより最終進化武器モデルを決める。
         switch (targetWeapon_type)
@@ -447,9 +436,9 @@ public class Menu_GouseiMain : EX2D_GUIController
                 uiPlayer_baseEquipment.PlayMotion(CharaMotionDefine.ActKeyName.attack01, LayerMaskDef.NONE, null, null,
                 delegate ()
                 {
-                    SetResultLevel(m_CompoModel.GetEndLevel(), m_CompoModel.compo.maxLevel);
-                    _nowValueText.text = m_CompoModel.GetStartParameterValue().ToString();
-                    _endValueText.text = m_CompoModel.GetEndParameterValue().ToString();
+                    SetResultLevel(m_EvolveModel.evolve.level, m_EvolveModel.evolve.maxLevel);
+                    _nowValueText.text = m_BaseEquipment.GetMainValue().ToString();
+                    _endValueText.text = m_EvolveModel.evolve.GetMainValue().ToString();
                     targetName.id = "loop" + loopValue.ToString("D2");
                 });
                 break;
@@ -457,9 +446,9 @@ public class Menu_GouseiMain : EX2D_GUIController
                 uiPlayer_baseEquipment.PlayMotion(CharaMotionDefine.ActKeyName.hurt01, LayerMaskDef.NONE, null, null,
                     delegate ()
                     {
-                        SetResultLevel(m_CompoModel.GetEndLevel(), m_CompoModel.compo.maxLevel);
-                        _nowValueText.text = m_CompoModel.GetStartParameterValue().ToString();
-                        _endValueText.text = m_CompoModel.GetEndParameterValue().ToString();
+                        SetResultLevel(m_EvolveModel.evolve.level, m_EvolveModel.evolve.maxLevel);
+                        _nowValueText.text = m_BaseEquipment.GetMainValue().ToString();
+                        _endValueText.text = m_EvolveModel.evolve.GetMainValue().ToString();
                         targetName.id = "loop" + loopValue.ToString("D2");
                     });
                 break;
@@ -467,9 +456,9 @@ public class Menu_GouseiMain : EX2D_GUIController
                 uiPlayer_baseEquipment.PlayMotion(CharaMotionDefine.ActKeyName.down01, LayerMaskDef.NONE, null, null,
                     delegate ()
                     {
-                        SetResultLevel(m_CompoModel.GetEndLevel(), m_CompoModel.compo.maxLevel);
-                        _nowValueText.text = m_CompoModel.GetStartParameterValue().ToString();
-                        _endValueText.text = m_CompoModel.GetEndParameterValue().ToString();
+                        SetResultLevel(m_EvolveModel.evolve.level, m_EvolveModel.evolve.maxLevel);
+                        _nowValueText.text = m_BaseEquipment.GetMainValue().ToString();
+                        _endValueText.text = m_EvolveModel.evolve.GetMainValue().ToString();
                         targetName.id = "loop" + loopValue.ToString("D2");
                     });
                 break;
@@ -523,14 +512,14 @@ public class Menu_GouseiMain : EX2D_GUIController
         float a = 0.0f;
 
         if (Singleton<Sounds>.I != null)
-            Singleton<Sounds>.I.PlayUISE(Singleton<Sounds>.I.UISEParameter.GouseiFashion);
+            Singleton<Sounds>.I.PlayUISE(Singleton<Sounds>.I.UISEParameter.GouseiEvolve);
 
         for (int i = 0; i < baseEquipmentRender_tmpMaterialList.Count; i++)
         {
             var baseEquipment_material = baseEquipmentRender_tmpMaterialList[i];
             var evolve_material = evolveRender_tmpMaterialList[i];
 
-            Singleton<Framework.Coroutine>.I.Start(
+            StartCoroutine(
                 Tweening.Do(
                     delegate ()
                     {
@@ -549,8 +538,8 @@ public class Menu_GouseiMain : EX2D_GUIController
         // Waits out the 0.75s fade before the success effect and hiding the base model.
         yield return new WaitForSeconds(time);
 
-        EvolvedSrcName.text = m_CompoModel.srcEvoEquip.equipName;
-        EvolvedDestName.text = m_CompoModel.evolve.equipName;
+        EvolvedSrcName.text = m_BaseEquipment.name;
+        EvolvedDestName.text = m_EvolveModel.evolve.name;
 
         var evolvedFX = uiPlayer_evolveEquipment.transform.FindChild("FX/shinka_successful").GetComponent<GFX8>();
         evolvedFX.Play(0, 0, 0);
@@ -562,6 +551,7 @@ public class Menu_GouseiMain : EX2D_GUIController
 
         isPlayingGouseiAnimation = false;
         isPlayingCameraAnimation = false;
+        onEscape = OnEscapeEvolve;
     }
     public void DispGouseiResult()
     {

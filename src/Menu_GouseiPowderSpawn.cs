@@ -1,5 +1,4 @@
 using UnityEngine;
-using Meldavex;
 
 public class Menu_GouseiPowderSpawn : EX2D_GUIController
 {

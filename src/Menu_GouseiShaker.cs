@@ -494,7 +494,7 @@ public class Menu_GouseiShaker : EX2D_GUIController {
 		{
 		// Only enhancement asks the server, sending the shake count; other modes transition
 		// straight to the result.
-		case GOUSEI_MODE.KYOKA:
+		case GOUSEI_MODE.POWERUP:
 			// 強化結果取得API呼び出し
 			GUIManager.GetMenu<Menu_Kyoka>().RequestEquipmentCompo(this.baseEquipmentModel, this.selectedItems, this.shakeCount, (CompoModel compo) => {
 				// 遷移処理
@@ -526,7 +526,7 @@ public class Menu_GouseiShaker : EX2D_GUIController {
         (
             from: this,
             to: gouseiMain,
-            duringAtFrom: () => {
+            OnCompleteFadeOut: () => {
                 // Menu_GouseiMainの朝顔Panelが非表示になる
                 GUIManager.CloseFooter();
                 gouseiMain.HideUI();
@@ -540,14 +540,12 @@ public class Menu_GouseiShaker : EX2D_GUIController {
                     UITutorialManager.I.Next();
                 }
             },
-            duringAtTo: () =>
+            OnCompleteFadeIn: () =>
             {
                 // Menu_GouseiResultのUI生成
                 gouseiMain.DispGouseiResult();
             },
-            resourcePath: GUIBgManager.GachaScene,
-            isWhiteBoardRemainOnEnd: false,
-            fadeOutPrevBG: true
+            bgName: GUIBgManager.GachaScene
         );
     }
 
@@ -566,14 +564,12 @@ public class Menu_GouseiShaker : EX2D_GUIController {
         (
             from: this,
             to: kyoka,
-            duringAtFrom: () =>
+            OnCompleteFadeOut: () =>
             {
                 this.menu_GouseiPowderSpawn.Close("None");
             },
-            duringAtTo: () => { },
-            resourcePath: "bg_party",
-            isWhiteBoardRemainOnEnd: false,
-            fadeOutPrevBG: true
+            OnCompleteFadeIn: () => { },
+            bgName: "bg_party"
         );
     }
 

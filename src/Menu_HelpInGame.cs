@@ -29,7 +29,7 @@ public class Menu_HelpInGame : EX2D_GUIController {
 				OnForward();
 				OnForward = null;
 			}
-		}, suppressTouching: true);
+		});
 	}
 
 	/// <summary>

@@ -320,7 +320,7 @@ public class Menu_ItemDetail : EX2D_GUIController
 		}
 
 		// UR and anything rarer asks for confirmation; lower rarities sell right away.
-		if (itemModel.GetRarity() >= Rarity.UR)
+		if (itemModel.GetRarity() >= RARITY_TYPE.SS)
 		{
 			// UR/SURなら確認ダイアログを出す。
 			var message = GameString.GetString(Message.Common_msg.MESSAGE_ITEM_SELL_RARE);

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Message;
-using MultiBattle;
 
 /// <summary>
 /// Lobby menu for a two-player cooperative battle. Each side has three candidate characters, picks

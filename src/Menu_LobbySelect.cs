@@ -5,7 +5,6 @@ using System.Text;
 
 using UnityEngine;
 
-using TcpiStructure;
 
 using Message;
 
@@ -186,7 +185,7 @@ public class Menu_LobbySelect : EX2D_GUIController
 				m_LoadSuccessCount++;
 
 				OpenMultiQuestView(result);
-			}, onFault:null, displayDialog:false);
+			});
 		}, null);
 	}
 	
@@ -861,7 +860,7 @@ public class Menu_LobbySelect : EX2D_GUIController
 				});
 				break;
 			}
-		}, displayDialog:false);
+		});
 	}
 
 	void CreateMultiQuestScrollView(List<QuestDataModel> quests, String dungeonName)
@@ -1043,7 +1042,7 @@ public class Menu_LobbySelect : EX2D_GUIController
 				});
 				break;
 			}
-			}, displayDialog:false);
+			});
 		}
 
 
@@ -1165,7 +1164,7 @@ public class Menu_LobbySelect : EX2D_GUIController
 						});
 						break;
 				}
-			}, displayDialog:false);
+			});
 	}
 
 
@@ -1290,7 +1289,7 @@ public class Menu_LobbySelect : EX2D_GUIController
 				});
 				break;
 			}
-		}, displayDialog:false);
+		});
 	}
 
 	public void LoadCoopBattleScene(UserLobby userLobby)

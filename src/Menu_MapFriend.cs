@@ -298,7 +298,7 @@ public class Menu_MapFriend : EX2D_GUIController
 					// The particle plays only for gems or for items of rarity FOUR or higher.
 					if (
 						m_CurrentReward.Type == RewardModel.TYPE.GEM ||
-						( m_CurrentReward.Type == RewardModel.TYPE.ITEM && m_CurrentReward.Item.Rarity >= Rarity.FOUR )
+						( m_CurrentReward.Type == RewardModel.TYPE.ITEM && m_CurrentReward.Item.Rarity >= RARITY_TYPE.S )
 						)
 					{
 						if (m_OpenParticle != null)

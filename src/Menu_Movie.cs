@@ -74,7 +74,7 @@ public class Menu_Movie : EX2D_GUIController
 			}
 		}
 
-		GUIManager.GetMenu<Menu_Opening>().OpenPanel(openAsClosed: false);
+		GUIManager.GetMenu<Menu_Opening>().OpenPanel();
 
 		this.ClosePanel();
 		// Rotation is unlocked only after the movie and panel swap, whether or not the movie

@@ -155,7 +155,7 @@ public class Menu_Opening : EX2D_GUIController
 		SceneSettingModel sceneSettingModel = Singleton<SceneManager>.I.SceneSettingModel;
         // A requested NextPanel skips the title entirely: buttons stay locked, this panel closes
         // and the target panel opens instead.
-        if (sceneSettingModel != null && sceneSettingModel.NextPanel != SCENE_PANEL_NAME.NONE)
+        if (sceneSettingModel != null && sceneSettingModel.NextPanel != SCENE_PANEL_NAME.NON)
 		{
 			m_IsButtonLocked = true;
 			Singleton<Sounds>.I.PrepareUIBGM();
@@ -192,7 +192,7 @@ public class Menu_Opening : EX2D_GUIController
 					// stays closed.
 					if (menu)
 					{
-						menu.SetExtendValue(sceneSettingModel.TalkNo, sceneSettingModel.TalkAssetBundleVersion);
+						menu.SetExtendValue(new int[] { sceneSettingModel.TalkNo, sceneSettingModel.TalkAssetBundleVersion });
 						menu.OpenPanel();
 					}
 					break;
@@ -270,7 +270,7 @@ public class Menu_Opening : EX2D_GUIController
 	/// </summary>
 	private void GotoTitle()
 	{
-		Singleton<GUIManager>.I.DispLoadingTips();
+		Singleton<GUIManager>.I.DispLoadingTips(false);
 
 		InitLogoTween();
 

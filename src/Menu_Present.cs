@@ -358,7 +358,7 @@ public class Menu_Present : EX2D_GUIController
 			
 			Action<Action> ShowGemsOverflow = (onOk) =>
 			{
-				Dialog.Open(UI.DialogTitle.None, 
+				Dialog.Open("None", 
 							GameString.GetString(Message.Common_msg.PRESENT_ERROR_CRYSTAL),
 							EX2D_DialogType.OK,
 							(btn)=> {
@@ -368,7 +368,7 @@ public class Menu_Present : EX2D_GUIController
 			
 			Action ShowEquipmentOverflow = () =>
 				Dialog.Open(
-					UI.DialogTitle.None,
+					"None",
 					GameString.GetString(Message.Common_msg.PRESENT_ERROR_CARD),
 					EX2D_DialogType.YESNO,
 					(btn) => {
@@ -402,7 +402,7 @@ public class Menu_Present : EX2D_GUIController
 			{
 				// Some overflowed; the message reports how many did arrive.
 				string message = string.Format(GameString.GetString(Message.Common_msg.PRESENT_ERROR_MULTI), countReceived);
-				Dialog.Open(UI.DialogTitle.None,
+				Dialog.Open("None",
 					message,
 					EX2D_DialogType.OK,
 					null);
@@ -411,7 +411,7 @@ public class Menu_Present : EX2D_GUIController
 			else if (countReceived >= 1 && countOverflown <= 0)
 			{
 				string message = string.Format(GameString.GetString(Message.Common_msg.PRESENT_GET), countReceived);
-				Dialog.Open(UI.DialogTitle.None,
+				Dialog.Open("None",
 					message,
 					EX2D_DialogType.OK,
 					null);

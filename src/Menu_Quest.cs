@@ -389,7 +389,7 @@ public class Menu_Quest : EX2D_GUIController
                                                                               m_PlayersLocator_Map.position,
                                                                               town.m_LocalPos + m_PlayersLocator_Map.parent.position, 0.0f );
 
-                                                                          m_MapCtrl.SetEarthRotate( town.DefaultEarthRotate, 0.0f );
+                                                                          m_MapCtrl.SetEarthRotate( town.DefaultEarthRotate, 0.0f, null );
                                                                        }
                                                                    }
                                                                    else
@@ -779,7 +779,7 @@ public class Menu_Quest : EX2D_GUIController
 			// count has not changed, or when the route index is below the current count.
 			if (m_PreviousDungeonInfo == null || ( m_PreviousDungeonInfo != null && ( m_PreviousDungeonInfo.prev_dungeon_count == current_dungeon_count || idx < current_dungeon_count )))
 			{
-				m_MapCtrl.OpenRoot( idx - 1);
+				m_MapCtrl.OpenRoot( idx - 1, 0.0f, null);
 			}
         });
 
@@ -924,7 +924,7 @@ public class Menu_Quest : EX2D_GUIController
         }
     }
 
-    public override void ClosePanel(string animationName)
+    public override void ClosePanel(string animationName = "None")
     {
         base.ClosePanel(animationName);
         Close(animationName);

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using MiniJSON;
 
 /// <summary>
 /// Ranking menu with daily and weekly tabs, a "my rank" entry and a scrolling list whose slider

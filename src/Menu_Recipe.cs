@@ -183,7 +183,7 @@ public class Menu_Recipe : EX2D_GUIController
 			// タイトル、中段
 			GUIManager.GetMenu<Menu_Title>().SetPositionLower();
 			// 顔出す
-			GUIManager.GetMenu<Menu_Face>().OpenPanel(animationName:"None");
+			GUIManager.GetMenu<Menu_Face>().OpenPanel(animation:"None");
 
 		}, null, "bg_party", false, true);
 	}

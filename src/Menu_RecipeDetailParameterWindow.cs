@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using ResurrectionData;
 
 /// <summary>
 /// Detail panel for a recipe. Widgets record their start positions in Awake so Reset can put them

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using Network;
 using Message;
 
 
@@ -664,7 +663,7 @@ public class Menu_Shinka : EX2D_GUIController
             var errorCode = evolveModel.GetErrorCode();
             // On error, the caches are left untouched and onRequestCompleted is not called. Only
             // ERR_UNKNOWN sends the player back to the title.
-            if (errorCode != ErrorCode.ERR_NO_ERROR)
+            if (errorCode != ErrorCode.NON_ERROR)
             {
                 Dialog.ErrorDialog(evolveModel, (dialogResult) =>
                 {
@@ -721,7 +720,7 @@ public class Menu_Shinka : EX2D_GUIController
             }
             
             // Runs after the completion callback, with whatever achievement the response carries.
-            Network.NetworkNative.unlockAchievement(evolveModel.achievement);
+            NetworkNative.unlockAchievement(evolveModel.achievement);
         });
     }
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using System.Net.Sockets;
-using TcpClient;
 using LitJson;
 using UnityEngine;
 using ex2D;
@@ -92,7 +91,7 @@ public class Menu_Shop : EX2D_GUIController
 		string token = Singleton<CookieManager>.I.GetPtCookieValue();
 		if (string.IsNullOrEmpty(token))
 		{
-			Dialog.OpenNetworkError();
+			Dialog.OpenNetworkError(null);
 			return;
 		}
 		NetworkNative.setHost();

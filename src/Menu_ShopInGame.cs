@@ -1,7 +1,6 @@
 using System;
 using ex2D;
 using ex2D.Detail;
-using TcpClient;
 using LitJson;
 using UnityEngine;
 

@@ -1,4 +1,3 @@
-using ProtocolData;
 
 /// <summary>
 /// ®xAbvÌpbVu.

@@ -370,7 +370,7 @@ public class NewBattleCamera : MonoBehaviour
     float CameraDamp = 0.05f;
     public void OnOrientationChanged(OrientationManager.Orientation orientation)
     {
-        if (orientation == OrientationManager.Orientation.Portrait)
+        if (orientation == OrientationManager.Orientation.PORTRAIT)
         {
             SetFOV(vFOV);
         }

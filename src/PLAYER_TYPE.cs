@@ -4,5 +4,6 @@
 public enum PLAYER_TYPE
 {
 	FRIEND,
+	PLAYER = FRIEND,
 	ENEMY
 }

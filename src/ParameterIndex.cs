@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;
-using Extensions;
 using LitJson;
 
 public class ParameterIndex : ScriptableObject

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Extensions;
 using LitJson;
 using System;
 

@@ -19,7 +19,7 @@ public class PresentScrollView : MonoBehaviour
 
     public void Init()
     {
-        scrollView.Helper.UpdateClipper(withChildren: false);
+        scrollView.Helper.UpdateClipper();
     }
 
     public void SetParentController(EX2D_GUIController controller)
@@ -31,7 +31,7 @@ public class PresentScrollView : MonoBehaviour
     {
         // The old items are cleared before the coroutine, but a coroutine still running from an
         // earlier call is not stopped.
-        scrollView.Helper.Clear(clearChildren: true, updateSync: false);
+        scrollView.Helper.Clear(destroyObject: true);
         StartCoroutine(CreateListItemCoroutine(presents, withAnimation));
     }
 
@@ -49,7 +49,7 @@ public class PresentScrollView : MonoBehaviour
                 scrollView.Helper.AddItemAnimated(
                     listItemPresent.gameObject,
                     ANIMATION_INITIAL_DELAY + i * ANIMATION_INTERVAL,
-                    acceleration: 1000f);
+                    distance: 1000f);
             }
             else
             {

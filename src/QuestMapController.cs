@@ -3,7 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using m2d;
 
 public class QuestMapController : EX2D_GUIController {
 	/// <summary>
@@ -908,7 +907,7 @@ public class QuestMapController : EX2D_GUIController {
 	/// 地球を今のダンジョンタウンの向きに戻すメソッド
 	/// </summary>
 	/// <param name="time">回転にかける時間</param>
-	public void SetRotateToCurrent(float time, System.Action callback) {
+	public void SetRotateToCurrent(float time, System.Action callback = null) {
 		if(m_CurrentTownParam == null){
 			return;
 		}
@@ -1650,7 +1649,7 @@ public class QuestMapController : EX2D_GUIController {
 		if(m_ParentController.CurrentPage == Menu_Quest.Page.DUNGEONSELECTMAP) {
 			GUICamera.fieldOfView 	= stg.m_DefFieldOfView;
 			GUICamera.nearClipPlane = stg.m_DefClipNear;
-		}else if(m_ParentController.CurrentMode == Menu_Quest.Mode.MAP){
+		}else if(m_ParentController.CurrentMode == Menu_Quest.Mode.NORMAL){
 			if(m_ParentController.CurrentPage == Menu_Quest.Page.BALLOON_SELECT || m_ParentController.CurrentPage == Menu_Quest.Page.QUESTSELECT) {
 				GUICamera.fieldOfView	= stg.m_ZoomFieldOfView;
 				GUICamera.nearClipPlane = stg.m_ZoomClipNear;

@@ -4,10 +4,12 @@
 public enum RARITY_TYPE
 {
 	UNKNOWN = 0,
+	NONE = UNKNOWN,
 	C = 10,
 	B = 20,
 	A = 30,
 	S = 40,
 	SS = 50,
-	LE = 60
+	LE = 60,
+	MAX = 70
 }

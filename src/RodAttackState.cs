@@ -97,7 +97,7 @@ public class RodAttackState : WeaponAttackState {
 				character.Operator.ExecuteOperations(damage);
 			} else if( target is StageGimmickBase ) {
 				StageGimmickBase gimmick = (StageGimmickBase)target;
-				var final_damage = gimmick.DamageWithAttack(this.Owner,attack,isOverBarrier:true);
+				var final_damage = gimmick.DamageWithAttack(this.Owner,attack,dry_run:true);
 				var damage = gimmick.CreateaDamageOperation( this.Owner, final_damage );
 				gimmick.Operator.ExecuteOperations(damage);
 			}

@@ -4,5 +4,6 @@
 public enum SKILL_EFFECT_TYPE
 {
 	DAMAGE,
+	FOCUS = DAMAGE,
 	RECOVER
 }

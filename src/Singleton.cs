@@ -4,6 +4,7 @@ public abstract class Singleton<T> : MonoBehaviour where T : Singleton<T>
 {
 	private static T m_Instance;
 	public static T I { get { return GetInstance (); } }
+	public static T Instance { get { return GetInstance (); } }
 	protected abstract void Initialize ();
 
 	public static T GetInstance ()

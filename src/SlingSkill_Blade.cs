@@ -86,8 +86,8 @@ public class SlingSkill_Blade : SlingSkillBase {
         // Counted first so DontFinishSlingSkill is true while the bullet flies.
         ++_shootingBullets;
 
-        // Shoot expects a BounceCurve, and any other curve type leaves this null.
-        var bounce_curve = curve as BounceCurve;
+        // Shoot expects a BounceCurve; any other curve type throws here.
+        var bounce_curve = (BounceCurve)curve;
         var effect = CreateShootBall(bounce_curve.Evaluate(0));
         var bullet = effect.GetComponent<SlingSkillBullet>();
         var bullet_trans = bullet.transform;

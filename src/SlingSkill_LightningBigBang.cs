@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using ExEffect;
 
 /// <summary>
 /// Lightning big bang: the blade strike plus a lingering beam at the ground-hit point that hurts

@@ -26,7 +26,7 @@ public class SmoothMove : MonoBehaviour
 
 	public Coroutine Play()
 	{
-		if (Singleton<OrientationManager>.I.CurrentMode == OrientationMode.Portrait)
+		if (Singleton<OrientationManager>.I.CurrentMode == OrientationManager.Orientation.PORTRAIT)
 		{
 			CacheTrans.position = m_PortPos;
 		}

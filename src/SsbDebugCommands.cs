@@ -6,9 +6,6 @@ using System.Text;
 using System.IO;
 using UnityEngine;
 
-using SS.Coop;
-using SS.Stage;
-using TcpClientImplementation;
 
 
 public static class SsbDebugCommands
@@ -295,7 +292,7 @@ public static class SsbDebugCommands
 
 		// Only a player can change weapons. If the active character is anything else, the command
 		// returns an error message.
-		var player = Singleton<BattleManager>.I.ActiveCharacter as ss.Player;
+		var player = Singleton<BattleManager>.I.ActiveCharacter as Player;
 		if( player == null )
 			return "Error: active character is not player.";
 
@@ -317,7 +314,7 @@ public static class SsbDebugCommands
 		if( !IsInBattleScene )
 			return OUT_OF_BATTLE_SCENE_ERROR_MESSAGE;
 
-		var player = Singleton<BattleManager>.I.ActiveCharacter as ss.Player;
+		var player = Singleton<BattleManager>.I.ActiveCharacter as Player;
 		if( player == null )
 			return null;
 
@@ -371,7 +368,7 @@ public static class SsbDebugCommands
 		var _points = AIUtil.GridPointsSpherePlacable( Singleton<Stage>.I, 3f, .7f, 0f ).ToArray();
 		foreach( var p in _points )
 		{
-			ss.SkillBumper.Create( (ss.Player)StageObjectManager.I.GetCharacter( 0 ), p );
+			SkillBumper.Create( (Player)StageObjectManager.I.GetCharacter( 0 ), p );
 		}
 
 		return null;
@@ -573,7 +570,7 @@ public static class SsbDebugCommands
 			sb.AppendFormat( "Current State: {0}\n", character.State.Current );
 			sb.AppendFormat( "Last State: {0}\n", character.State.Prev );
 
-			var comboCounter = character.ComponentCache.GetComponent<ss.ComboCounter>( false );
+			var comboCounter = character.ComponentCache.GetComponent<ComboCounter>( false );
 			if( comboCounter )
 			{
 				sb.AppendFormat( "Combo Count: {0}\n", comboCounter.ComboCount );
@@ -598,7 +595,7 @@ public static class SsbDebugCommands
 	[DebugCommand("attack")]
 	public static string Attack()
 	{
-		var player = Singleton<BattleManager>.I.ActiveCharacter as ss.Player;
+		var player = Singleton<BattleManager>.I.ActiveCharacter as Player;
 		if( player == null )
 			return "Error: The active character is not player.";
 
@@ -614,7 +611,7 @@ public static class SsbDebugCommands
 	[DebugCommand("player-ai")]
 	public static string PlayerAI()
 	{
-		var player = Singleton<BattleManager>.I.ActiveCharacter as ss.Player;
+		var player = Singleton<BattleManager>.I.ActiveCharacter as Player;
 		if( player == null )
 			return "Error: The active character is not player.";
 
@@ -761,7 +758,7 @@ public static class SsbDebugCommands
 		Singleton<BattleManager>.I.CurrentPhaseId = phase;
 		Singleton<InputManager>.I.HorizenDrag = null;
 		Singleton<InputManager>.I.VerticalDrag = null;
-		Singleton<SS.Sounds>.I.StopBGM();
+		Singleton<Sounds>.I.StopBGM();
 		// Collects every IPhaseEndHandler component on every character before any of them is reset
 		// or destroyed.
 		var handlers = from chara in StageObjectManager.I.Characters

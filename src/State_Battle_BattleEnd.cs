@@ -252,7 +252,7 @@ public class State_Battle_BattleEnd : State_Battle_Base {
 		yield return null;
 
 		CharacterBase voice_chara = Owner.CurrentPlayer;
-        if (voice_chara.PlayerType == CharacterType.Player) {
+        if (voice_chara.PlayerType == PLAYER_TYPE.FRIEND) {
             (voice_chara as Player).Sound.PlayVoice(Singleton<Sounds>.I.VoiceParameter.victory);
         }
 
@@ -843,7 +843,7 @@ public class State_Battle_BattleEnd : State_Battle_Base {
             ch.UI.SetAttackBaseEffect(false);
             ch.CacheAnimator.SetBool(AnimatorHashes.GetHash("Dead"), false);
             // Players above the second id are hidden after the reset.
-            if (ch.PlayerType == CharacterType.Player && ch.Id > PlayerConstants.PLAYER_ID_2nd) {
+            if (ch.PlayerType == PLAYER_TYPE.FRIEND && ch.Id > PlayerConstants.PLAYER_ID_2nd) {
                 ch.gameObject.SetActive(false);
             }
         }

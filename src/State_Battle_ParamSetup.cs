@@ -217,7 +217,7 @@ public class State_Battle_ParamSetup : State<BattleManager> {
                        }
                    }
                 );
-           }
+           }, null, () => true
        );
     }
 

@@ -119,7 +119,7 @@ public class State_Battle_PhaseStart : State_Battle_Base
 
 		case SUB_STATE.OPEN_MONSTERLIST:
 			//フェーズステートのモンスターリストエフェクトを出す
-			GUIManager.GetMenu<Menu_MonsterList>().Open();
+			GUIManager.GetMenu<Menu_MonsterList>().Open("None");
 			m_SubState = SUB_STATE.WAIT_MONSTERLIST;
             break;
 
@@ -316,7 +316,7 @@ public class State_Battle_PhaseStart : State_Battle_Base
             TutorialManager.I.ResetCharacterATB();
         }
 
-		GUIManager.GetMenu<Menu_MonsterList>().Close();
+		GUIManager.GetMenu<Menu_MonsterList>().Close("None");
 
 		// This releases the input lock held between phases; it is assumed to have been acquired
 		// before this state was entered.

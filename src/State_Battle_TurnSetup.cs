@@ -188,7 +188,7 @@ public class State_Battle_TurnSetup : State_Battle_Base
 						targetPoint = GeometryUtils.GetMiddlePoint(otherPositions);
 					}
 
-					YieldInstruction chaseCoroutine = Owner.BattleCamera.StartChasingFromDolly(nextTarget.CacheTrans, nextTarget.CameraDistance);
+					YieldInstruction chaseCoroutine = Owner.BattleCamera.StartChasingFromDolly(nextTarget.CacheTrans, nextTarget.CameraDistance, 0.75f);
 
 					// マップ位置に追いついたら、他のキャラクターの中間点の方向にパンする
 					AIUtil.InvokeAfterCoroutine(this,
@@ -197,7 +197,7 @@ public class State_Battle_TurnSetup : State_Battle_Base
 								// Only a player-controlled character who has not been eaten gets
 								// the extra 0.5 s pan. Every other case finishes as soon as the
 								// chase ends.
-								if (nextTarget.PlayerType == PlayerType.PLAYER_CONTROL 
+								if (nextTarget.PlayerType == PLAYER_TYPE.FRIEND 
 									&& !nextTarget.Status.IsEatenByMonster
 									&& panTarget != null 
 									&& panTarget != nextTarget)

@@ -17,7 +17,7 @@ public class State_Character_Damage : State<CharacterBase>, ICharacterDamageStat
 	public override void OnEnter()
 	{
 
-		if ( Owner.CharacterType == CharacterType.PLAYER)
+		if ( Owner.CharacterType == CHARA_TYPE.PLAYER)
 		{
 			// Player input stays locked until OnExit unlocks it with the same key.
 			Singleton<InputManager>.I.InputLock.Lock(this);
@@ -63,7 +63,7 @@ public class State_Character_Damage : State<CharacterBase>, ICharacterDamageStat
 	{
 		_knockBackParameter = null;
 
-		if (Owner.CharacterType == CharacterType.PLAYER)
+		if (Owner.CharacterType == CHARA_TYPE.PLAYER)
 		{
 			Singleton<InputManager>.I.InputLock.Unlock(this);
 		}

@@ -9,7 +9,7 @@ public class State_Player_Damage : CharacterDamageState {
 	public override void OnEnter() {
 		base.OnEnter();
 		// The damage voice plays only for the PLAYER type.
-		if (Owner.PlayerType == Player.TYPE.PLAYER) {
+		if (Owner.PlayerType == PLAYER_TYPE.FRIEND) {
 			Owner.Sound.PlayVoice(Singleton<Sounds>.I.VoiceParameter.damage);
 		}
 	}

@@ -7,5 +7,12 @@ public static class Str
 		string[] tokens = origin.Split(new string[] {prefix},StringSplitOptions.RemoveEmptyEntries);
 		return tokens;
 	}
+
+	/// <summary>
+	/// string.Format で書式を埋める
+	/// </summary>
+	public static string F(this string format, params object[] args){
+		return string.Format(format, args);
+	}
 	
 }

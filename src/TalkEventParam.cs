@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using GameDataEditor;
 using UnityEngine;
 
 /// <summary>
@@ -118,9 +117,9 @@ public class TalkEventParam : DataClassBase
 						SystemLanguage lang = Application.systemLanguage;
 						switch (lang) {
 						case SystemLanguage.Japanese:
-							return m_Name [(int)Language.Ja];
+							return m_Name [(int)Language.JA];
 						default:
-							return m_Name [(int)Language.En];
+							return m_Name [(int)Language.EN];
 						}
 					}
 				}
@@ -232,9 +231,9 @@ public class TalkEventParam : DataClassBase
 						SystemLanguage lang = Application.systemLanguage;
 						switch (lang) {
 						case SystemLanguage.Japanese:
-							return m_Mesasge [(int)Language.Ja].Replace ("<BR>", "\n");;
+							return m_Mesasge [(int)Language.JA].Replace ("<BR>", "\n");;
 						default:
-							return m_Mesasge [(int)Language.En].Replace ("<BR>", "\n");;
+							return m_Mesasge [(int)Language.EN].Replace ("<BR>", "\n");;
 						}
 					}
 				}

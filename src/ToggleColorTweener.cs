@@ -9,6 +9,8 @@ using System.Linq;
 [RequireComponent(typeof(RecursivelyColorSetter))]
 public class ToggleColorTweener : MonoBehaviour
 {
+    public enum State { Initial, Appear }
+
     [Serializable]
     public class NamedColors
     {

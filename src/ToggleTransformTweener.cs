@@ -6,6 +6,8 @@ using UnityEngine;
 /// </summary>
 public class ToggleTransformTweener : MonoBehaviour
 {
+	public enum State { Opened, Closed, Appear, Disappear }
+
 	[System.Serializable]
 	public class NamedTransform
 	{

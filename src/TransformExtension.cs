@@ -177,4 +177,11 @@ public static class TransformExtension
 
 		return null;
 	}
+
+	/// <summary>
+	/// 名前で子孫から探して T を返す (UITransformHelper.FindRecursively)
+	/// </summary>
+	public static T FindRecursively<T> (this Transform t, string name) where T : Component {
+		return UITransformHelper.FindRecursively<T>(t, name);
+	}
 }

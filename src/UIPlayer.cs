@@ -301,4 +301,47 @@ public class UIPlayer :MonoBehaviour {
 		//目パチを開始
 		m_CacheGenerator.StartBlink ();
 	}
+
+	/// <summary>
+	/// キャラのAnimatorを取得する。
+	/// </summary>
+	public Animator animator {
+		get { return m_CacheGenerator.SkeletonClone.GetComponent<Animator> (); }
+	}
+
+	/// <summary>
+	/// idでモーションの差し替えを取得する。ない場合はnull.
+	/// </summary>
+	public DorrezoWide.CWReplace GetCWReplaceById (string id) {
+		return GetComponentsInChildren<DorrezoWide.CWReplace> (true).FirstOrDefault (c => c.id == id);
+	}
+
+	/// <summary>
+	/// モーションを再生する。layerがNONEでなければキャラをそのレイヤーに移す。
+	/// onStartは再生開始時、onUpdateは再生中の毎フレーム、onEndは再生終了時に呼ばれる。
+	/// </summary>
+	public void PlayMotion (DorrezoWide.CharaMotionDefine.ActKeyName motion, LayerMaskDef layer, Action onStart, Action onUpdate, Action onEnd) {
+		if (layer != LayerMaskDef.NONE) {
+			m_CharaObj.SetLayer ((int)layer);
+		}
+		animator.Play (motion.ToString ());
+		StartCoroutine (WaitMotion (onStart, onUpdate, onEnd));
+	}
+
+	private IEnumerator WaitMotion (Action onStart, Action onUpdate, Action onEnd) {
+		if (onStart != null) {
+			onStart ();
+		}
+		// The animator enters the new state on the next frame, so the state is read from then on.
+		yield return null;
+		while (animator.GetCurrentAnimatorStateInfo (0).normalizedTime < 1f) {
+			if (onUpdate != null) {
+				onUpdate ();
+			}
+			yield return null;
+		}
+		if (onEnd != null) {
+			onEnd ();
+		}
+	}
 }

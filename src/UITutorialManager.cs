@@ -264,7 +264,7 @@ public class UITutorialManager : Singleton<UITutorialManager> {
 	/// <returns>判定結果</returns>
 	private bool IsUIScene()
 	{
-		if (!Application.loadedLevelName.Equals( Sequence.SCENE_NAME.UIScene.ToString() ))
+		if (!Application.loadedLevelName.Equals( "UIScene" ))
 		{
 			return false;
 		}
@@ -278,7 +278,7 @@ public class UITutorialManager : Singleton<UITutorialManager> {
 	/// <param name="userData">ユーザーデータ</param>
 	/// <param name="characters">キャラクターデータ</param>
 	/// <param name="equipments">装備データ</param>
-	public void CheckUserState(EX2D_GUIController controller, MyModel userData, CharaModels characters, EquipmentsModel equipments)
+	public void CheckUserState(EX2D_GUIController controller, MyModel userData = null, CharaModels characters = null, EquipmentsModel equipments = null)
 	{
 		if (!IsUIScene())
 		{

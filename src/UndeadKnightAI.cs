@@ -38,7 +38,7 @@ public class UndeadKnightAI : MonoBehaviour, ICharacterAI {
     }
 
     private void Awake () {
-        _owner = GetComponent<UndeadKnight>(true);
+        _owner = this.GetComponent<UndeadKnight>(true);
         // Subscribed once in Awake; it is never unsubscribed.
         _owner.ResurrectionTrigger.Triggered += ResurrectionTriggered;
     }

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Extensions;
 
 /// <summary>
 /// Hands the target point to the charge state before switching, so it is set on entering.

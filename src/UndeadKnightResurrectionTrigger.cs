@@ -42,6 +42,6 @@ public class UndeadKnightResurrectionTrigger : MonoBehaviour, IGlobalTurnEndHand
     }
 
     private void Awake () {
-        _owner = GetComponent<UndeadKnight>(true);
+        _owner = this.GetComponent<UndeadKnight>(true);
     }
 }

@@ -304,7 +304,7 @@ public static class UnityUtils {
     /// </summary>
     public static YieldInstruction InvokeAfterSeconds(
         this MonoBehaviour self, float time, Action action) {
-        return self.InvokeAfterCoroutine(
+        return InvokeAfterCoroutine(self,
             coroutine: new WaitForSeconds(time),
             action: action
         );

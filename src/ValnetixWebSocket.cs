@@ -150,7 +150,7 @@ public class ValnetixWebSocket : Singleton<ValnetixWebSocket>
                         to_user_id = string.Empty,
                         packet_type = PACKET_TYPE.REGISTER // 상대를 찾는다.
                     };
-		NativeConnect(m_RelayServer, model.Serialize());
+		NativeConnect(m_RelayServer, model.Serialize<Coop_Model_Base>());
 	}
 
     public void Close()

@@ -2,6 +2,6 @@ using System.Collections;
 using UnityEngine;
 
 /// <summary>
-/// T must be an ICollection with a public no-argument constructor.
+/// T must have a public no-argument constructor.
 /// </summary>
-public delegate void WWWJSONResponce<T>(WWW www, T data) where T : ICollection, new();
+public delegate void WWWJSONResponce<T>(WWW www, T data) where T : new();

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Linq;
 using UnityEngine;
-using y_min;
 
 public abstract class WeaponAttackState : State<CharacterBase>, ICollisionDetectorObserver, IComponentInterface
 {

@@ -99,6 +99,11 @@ public class WeaponParameter
         ROD = 3,       //ロッド
         GLOVE = 4,      //ナックル
         
+        // 進化演出のモデル名(SwordModel, AxeModel, BowModel)の種類。武器名からは決まらない
+        SWORD,
+        AXE,
+        BOW,
+        
         MAX_NUM
     }
 

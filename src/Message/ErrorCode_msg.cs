@@ -1,7 +1,7 @@
 namespace Message
 {
 	//SP_02172
-	public enum ErrorCode_msg
+	public enum error_msg
 	{
 		//SP_02177
 		ERR_UNKNOWN,

@@ -1,7 +1,7 @@
 namespace Message
 {
 	/// <summary>
-	/// Values are positional like ErrorCode_msg, so the number of each entry depends on everything
+	/// Values are positional like error_msg, so the number of each entry depends on everything
 	/// declared before it.
 	/// </summary>
 	public  enum Ingame_msg
