@@ -28,7 +28,7 @@ def groups(text):
 
 def trial_project(slot, leftout):
     text = open(GAME, encoding="utf-8").read()
-    refs = re.findall(r"<(?:PackageReference|ProjectReference) [^>]*/>", text)
+    refs = re.findall(r"<(?:PackageReference|ProjectReference|Reference) [^>]*/>", text)
     refs = [r.replace('Include="../', 'Include="' + ROOT + "/") for r in refs]
     removes = "".join('    <Compile Remove="%s" />\n' % os.path.join(SRC, f) for f in sorted(leftout))
     folder = os.path.join(ROOT, ".build", slot, "trial")

@@ -187,6 +187,14 @@ public class PhaseData
         set { m_AllowEnemyFirstAttack = value; }
     }
 
+    /// <summary>
+    /// The party of the phase: one character per filled slot of the battle's player parameters.
+    /// </summary>
+    public List<PlayerParameter> Characters
+    {
+        get { return Singleton<BattleManager>.I.PlayerParamList.Where(param => param != null).ToList(); }
+    }
+
     public List<Character> GetMonsterList()
     {
         return Singleton<BattleManager>.I.ParameterIndex.GetPhaseParameter(m_MainMonster, m_PlaceType, m_PlaceNo).MonsterList;

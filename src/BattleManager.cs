@@ -836,6 +836,7 @@ public class BattleManager : Singleton<BattleManager>
         m_StateManager.AddState(BATTLE_STATE.SET_UP, typeof(State_Battle_SetUp), this);
         m_StateManager.AddState(BATTLE_STATE.PARAM_SETUP, typeof(State_Battle_ParamSetup), this);
         m_StateManager.AddState(BATTLE_STATE.SET_UP_PLAYER, typeof(State_Battle_PlayerSetup), this);
+        m_StateManager.AddState(BATTLE_STATE.WAIT, typeof(State_Battle_Wait), this);
         m_StateManager.AddState(BATTLE_STATE.ENEMY_SETUP, typeof(State_Battle_EnemySetup), this);
         m_StateManager.AddState(BATTLE_STATE.PHASE_START, typeof(State_Battle_PhaseStart), this);
         m_StateManager.AddState(BATTLE_STATE.TURN_SETUP, typeof(State_Battle_TurnSetup), this);

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -20,6 +21,7 @@ public class DataTransferManager : Singleton<DataTransferManager> {
     private QuestInfo m_QuestInfo;
     [SerializeField]
     private UserLobby m_LobbyModel;
+    private List<PlayerParameter> m_AssistCharacters = new List<PlayerParameter>();
 
     protected override void Initialize() {
         // The object survives scene loads, so these values persist from the lobby into the battle
@@ -57,6 +59,14 @@ public class DataTransferManager : Singleton<DataTransferManager> {
     public UserLobby LobbyModel {
         get { return m_LobbyModel; }
         set { m_LobbyModel = value; }
+    }
+
+    /// <summary>
+    /// Characters that join the party from outside the deck; they are not among the players
+    /// StageObjectManager.CreatePlayers creates.
+    /// </summary>
+    public List<PlayerParameter> AssistCharacters {
+        get { return m_AssistCharacters; }
     }
 
     public bool IsFirstBattle { get; set; } // チュートリアルの初回モンスターイベントフラグ

@@ -635,7 +635,7 @@ public class Menu_MapFriend : EX2D_GUIController
 		// show.
 		Singleton<GUIManager>.I.DispConnecting(true);
 
-		HTTP.FormParams p = HTTP.MakePostParams2( "id", id );
+		var p = HTTP.MakePostParams2( "id", id );
 		Singleton<HTTPRequest2>.I.RequestAPI<FollowModel>( url, p, delegate( FollowModel response )
 		{
 			Singleton<GUIManager>.I.DispConnecting(false);
@@ -671,7 +671,7 @@ public class Menu_MapFriend : EX2D_GUIController
 		string url = "/friend/unfollow";
 		Singleton<GUIManager>.I.DispConnecting(true);
 
-		HTTP.FormParams p = HTTP.MakePostParams2( "id", id );
+		var p = HTTP.MakePostParams2( "id", id );
 		Singleton<HTTPRequest2>.I.RequestAPI<UnfollowModel>( url, p, delegate( UnfollowModel response )
 		{
 			Singleton<GUIManager>.I.DispConnecting(false);

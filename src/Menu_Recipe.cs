@@ -7,16 +7,16 @@ public class Menu_Recipe : EX2D_GUIController
 	/// shifts the views left to match.
 	/// </summary>
 	public static EX2D_ScrollView_Parameter RecipeItem_DefaultParam = new EX2D_ScrollView_Parameter(
-		contentWidth:       145,
-		contentHeight:      90,
-		viewWidth:          128,
-		viewHeight:         66,
-		boundsWidth:        40,
-		boundsHeight:       10,
-		padding:            4,
-		marginTop:          -1,
-		viewsOffsetX:       -40,
-		viewsOffsetY:       0
+		width:              145,
+		height:             90,
+		margin_width:       128,
+		margin_height:      66,
+		head_margin:        40,
+		tail_margin:        10,
+		line:               4,
+		ofsx:               -1,
+		ofsy:               -40,
+		ofsz:               0
 	);
 
 	public EX2D_ScrollView ScrollView;

@@ -119,6 +119,24 @@ public class StageObjectManager : MonoBehaviour
         return GetStageObject(id) as StageGimmickBase;
     }
 
+    /// プレイヤーを生成する。
+    /// One player per filled slot of BattleManager.PlayerParamList, with the slot number as its id;
+    /// players after the second wait in reserve (inactive).
+    public void CreatePlayers()
+    {
+        var paramList = Singleton<BattleManager>.I.PlayerParamList;
+        for (int id = 0; id < paramList.Count; id++) {
+            var param = paramList[id];
+            if (param == null)
+                continue;
+            var player = ((GameObject)Instantiate(param.GetPrefab())).GetComponent<Player>();
+            AddStageObject(player, id);
+            player.Init(param, PLAYER_TYPE.FRIEND);
+            if (id > PlayerConstants.PLAYER_ID_2nd)
+                player.gameObject.SetActive(false);
+        }
+    }
+
     /// グループを作成する。
     public void MakeGroups()
     {

@@ -21,7 +21,7 @@ public class State_Battle_PlayerSetup : State<BattleManager>
 		Owner.StageObjectManager.CreatePlayers();
 
 		//プレイヤー(味方)が生成されるまで待つ
-		while(StageObjectManager.I.Players.Count + DataTransferManager.I.AssistCharacters.Count <
+		while(StageObjectManager.I.Players.Count() + DataTransferManager.I.AssistCharacters.Count <
             Owner.BattleData.Phases[Owner.CurrentPhaseId].Characters.Count + DataTransferManager.I.AssistCharacters.Count)
         {
             yield return null;

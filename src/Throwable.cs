@@ -8,6 +8,16 @@ public abstract class Throwable : MonoBehaviour {
     public Vector3 CurrentTarget { get; private set; }
     public float Delay;
 
+    private Transform _cacheTrans;
+    public Transform CacheTrans {
+        get {
+            if (!_cacheTrans) {
+                _cacheTrans = transform;
+            }
+            return _cacheTrans;
+        }
+    }
+
     public Coroutine ThrowAt(Vector3 target) {
         return StartCoroutine(ThrowAtImpl(target));
     }

@@ -935,7 +935,7 @@ public class UITutorialManager : Singleton<UITutorialManager> {
 												continue;
 											}
 
-											if(listItemEquipment != null && listItemEquipment.equipable)
+											if(listItemEquipment != null && listItemEquipment.IsEquiped)
 											{
 												attachTrans = t2;
 

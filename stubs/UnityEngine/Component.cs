@@ -11,6 +11,7 @@ namespace UnityEngine
 
 		public GameObject gameObject { get { return go; } }
 		public Transform transform { get { return go == null ? null : go.tf; } }
+		public bool active { get { return go.active; } set { go.active = value; } }
 		internal override string GetName() { return go == null ? objName : go.name; }
 		internal override void SetName(string value) { if (go == null) objName = value; else go.name = value; }
 

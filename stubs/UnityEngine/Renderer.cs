@@ -125,6 +125,10 @@ namespace UnityEngine
 		public float endWidth { get; set; }
 	}
 
+	public sealed class ClothRenderer : Renderer
+	{
+	}
+
 	public sealed class MeshFilter : Component
 	{
 		Mesh m_Mesh;

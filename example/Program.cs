@@ -1,0 +1,56 @@
+// The start: does Unity's part at launch. It registers the scenes and prefabs (Scenes), loads the first scene,
+// Splash, and runs the player loop, printing the scene loads, panels and API answers (Monitor).
+// Usage: mono Example.exe [seconds] [--realtime] [--returning] [--data FOLDER] [--press BUTTON]... [--press-start]
+//        [--until PANEL]
+//   seconds      game time to run (default 120)
+//   --realtime   pace every frame to the wall clock (otherwise only while a request is in flight)
+//   --returning  the device holds the session cookie a registration left (else it is a new device)
+//   --data       the device's data folder (PlayerPrefs, caches), kept between runs (default: a new temporary one)
+//   --press      tap that button once it can be pressed; presses are made in the order given
+//   --press-start  the same as --press ButtonStart (the title's Start button)
+//   --until      end as soon as that panel opens
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using UnityEngine;
+
+public static class Program
+{
+	public static int Main(string[] args)
+	{
+		return Run(args, Console.WriteLine) ? 0 : 1;
+	}
+
+	/// <summary>Runs the start as Main does, printing through print; false when the --until panel did not open.</summary>
+	public static bool Run(string[] args, Action<string> print)
+	{
+		float seconds = 120f;
+		string until = null, data = Path.Combine(Path.GetTempPath(), "start-" + Guid.NewGuid().ToString("N"));
+		bool returning = false;
+		var presses = new List<string>();
+		for (int i = 0; i < args.Length; i++) {
+			switch (args[i]) {
+			case "--realtime": UnityHost.RealTime = true; break;
+			case "--returning": returning = true; break;
+			case "--data": data = args[++i]; break;
+			case "--press": presses.Add(args[++i]); break;
+			case "--press-start": presses.Add("ButtonStart"); break;
+			case "--until": until = args[++i]; break;
+			default: seconds = float.Parse(args[i], CultureInfo.InvariantCulture); break;
+			}
+		}
+		UnityHost.Reset();
+		UnityHost.DataFolder = data;
+		UnityHost.PlayerPrefsFile = Path.Combine(data, "PlayerPrefs.json");
+		if (returning && !PlayerPrefs.HasKey("COOKIE_STORE"))
+			PlayerPrefs.SetString("COOKIE_STORE", "slingshotpt=" + Guid.NewGuid().ToString("N") + "; path=/; domain=localhost");
+		Monitor.Begin(print, presses);
+		Scenes.Register();
+		UnityHost.LoadFirstScene("Splash");
+		bool done = UnityHost.RunUntil(() => until != null && Monitor.Opened(until), seconds);
+		Monitor.Line(done ? "end: " + until + " opened" : "end after " + seconds + " s");
+		UnityHost.RealTime = false;
+		return until == null || done;
+	}
+}
