@@ -6,6 +6,7 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
+using System.Reflection;
 using System.Text;
 using System.Text.RegularExpressions;
 using UnityEngine;
@@ -59,6 +60,11 @@ public class Monitor : MonoBehaviour
 		Press();
 	}
 
+	void LateUpdate()
+	{
+		WatchPanels();
+	}
+
 	void OnLevelWasLoaded(int level)
 	{
 		shown.Clear();
@@ -76,8 +82,20 @@ public class Monitor : MonoBehaviour
 				shown[c] = kv.Key;
 				s_Opened.Add(kv.Key);
 			} else shown.Remove(c);
-			Line((open ? "open  " : "close ") + kv.Key);
+			var dialog = c as Dialog;
+			Line((open ? "open  " : "close ") + kv.Key + (open && dialog != null ? ": " + DialogText(dialog) : ""));
 		}
+	}
+
+	/// <summary>What a dialog says (its description and error code).</summary>
+	static string DialogText(Dialog dialog)
+	{
+		var text = "";
+		foreach (var field in new[] { "Description", "m_ErrorCode" }) {
+			var mesh = typeof(Dialog).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dialog) as TextMesh;
+			if (mesh != null && !string.IsNullOrEmpty(mesh.text)) text += (text == "" ? "" : " ") + mesh.text.Replace("\n", " ");
+		}
+		return text;
 	}
 
 	void Press()
@@ -159,7 +177,8 @@ public class Monitor : MonoBehaviour
 				body = copy.ToArray();
 				var m = s_Error.Match(Encoding.UTF8.GetString(body));
 				int code = m.Success ? int.Parse(m.Groups[1].Value) : (int)ErrorCode.NON_ERROR;
-				s_Posted.Enqueue("api   " + api + ": " + code + " " + (Enum.IsDefined(typeof(ErrorCode), code) ? ((ErrorCode)code).ToString() : ""));
+				string name = code == (int)ErrorCode.NON_ERROR ? "NON_ERROR" : Enum.IsDefined(typeof(ErrorCode), code) ? ((ErrorCode)code).ToString() : "";
+				s_Posted.Enqueue("api   " + api + ": " + code + " " + name);
 			}
 
 			public override WebHeaderCollection Headers { get { return inner.Headers; } }
