@@ -1,6 +1,7 @@
 // The start's Battle scene and the prefabs, maps and models the battle loads through Resources.
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
 
 public static partial class Scenes
@@ -9,9 +10,22 @@ public static partial class Scenes
 	/// starts the state machine, which uses the other managers.</summary>
 	static void Battle()
 	{
-		GUIRoot(InGameNames);
+		// The layer collision matrix: the floor only takes the touches' rays, and the characters' rebound spheres
+		// (which alone stay on while a charging lance passes through the others) meet only the walls.
+		for (int layer = 0; layer < 32; layer++) {
+			Physics.IgnoreLayerCollision(FloorLayer, layer);
+			Physics.IgnoreLayerCollision(ReboundLayer, layer, layer != WallLayer);
+		}
+		var gui = GUIRoot(InGameNames);
+		var allSling = Obj("AllSlingUI", gui);
+		var upper = Refs(Add<AllSlingUpperUI>(Obj("UpperUI", allSling)), "Text", "HandshakeGem");
+		Add<GUIAnchor>(upper.HandshakeGem);
+		Add<AllSlingUI>(allSling, "UpperUI", upper, "LowerUI", Add<AllSlingLowerUI>(Obj("LowerUI", allSling)));
 		var black = Add<Camera>(Obj("BlackCamera", Obj("Camera")));
 		Obj("BuffUIRoot");
+		Add<MonsterThumbnailHelper>(Obj("MonsterThumbnailHelper"), "thumbnailList", ScriptableObject.CreateInstance<MonsterThumbnails>());
+		var motions = Motions("PlayerAnimatorController");
+		Add<CharacterManager>(Obj("CharacterManager"), "m_WeaponAnimatorController", new[] { motions, motions, motions, motions, motions });
 		var coop = Obj("CoopManager");
 		Add<AllSlingSkillManager>(coop);
 		Add<CoopManager>(coop);
@@ -21,7 +35,7 @@ public static partial class Scenes
 		Add<LightMapController>(stage);
 		Add<Stage>(stage);
 		Singletons(typeof(EffectManager), typeof(SkillManager), typeof(TutorialManager), typeof(DropItemManager),
-			typeof(AllSlingUI), typeof(PlayerEmoteHandler));
+			typeof(PlayerEmoteHandler));
 		var players = new List<PlayerParameter>();
 		for (int i = 0; i < 3; i++)
 			players.Add((PlayerParameter)Resources.Load("Data/Character/Player/TutorialPlayer_" + i, typeof(PlayerParameter)));
@@ -30,15 +44,75 @@ public static partial class Scenes
 		var manager = Obj("BattleManager");
 		Add<StageObjectManager>(manager);
 		Add<ScreenWipe>(manager);
-		Add<BattleManager>(manager, "m_BlackCamera", black, "m_PlayerParamList", players, "m_BattleData", data);
+		var nodes = Add<NodeMap>(Obj("NodeMap"), "XSize", 19f, "ZSize", 19f, "MaxY", 10f, "XNodes", 20, "ZNodes", 20);
+		Add<BattleManager>(manager, "m_BlackCamera", black, "m_PlayerParamList", players, "m_BattleData", data, "NodeMap", nodes,
+			"m_ParameterIndex", Resources.Load("Data/ParameterIndex/Tutorial", typeof(ParameterIndex)));
 	}
 
 	static void RegisterBattlePrefabs()
 	{
-		Asset("Prefabs/Camera/BattleCamera", () => Add<NewBattleCamera>(Obj("BattleCamera")).gameObject);
-		Asset("Prefabs/Camera/EffectCamera", () => Add<EffectCamera>(Obj("EffectCamera")).gameObject);
+		RegisterInGameMenus();
+		RegisterCharacters();
+		// The battle's sounds (SE/Battle, one per SEParameter field), which SEParameter.GetClip needs loaded.
+		foreach (var f in typeof(SEParameter).GetFields())
+			if (f.FieldType == typeof(string)) {
+				string name = f.Name;
+				UnityHost.RegisterAsset(SEParameter.RESOURCE_BASE_PATH + "/" + name, () => AudioClip.Create(name, 44100, 1, 44100, false, false));
+			}
+		foreach (var f in typeof(EffectParameter).GetFields())
+			if (f.FieldType == typeof(string)) {
+				string name = f.Name;
+				Asset("Effects/Battle/" + name, () => Effect(name));
+			}
+		Asset("Prefabs/Battle/UI/HpRing", () => {
+			var g = Obj("HpRing");
+			var ring = Refs(Add<HPRing>(g), "m_RingObject", "frameSprite");
+			Add<MeshRenderer>(Get<GameObject>(ring, "m_RingObject")).sharedMaterial = new Material(Shader.Find("Diffuse"));
+			return g;
+		});
+		foreach (var area in new[] { typeof(FanArea), typeof(CircleArea), typeof(StraightArea) }) {
+			var type = area;
+			Asset("Prefabs/Battle/UI/TargetAreas/" + type.Name, () => {
+				var g = Obj(type.Name);
+				var shape = Obj("Transform", g);
+				Add<MeshFilter>(shape);
+				Add<MeshRenderer>(shape);
+				return Add(g, type).gameObject;
+			});
+		}
+		Asset("Prefabs/Battle/UI/BuffUI", () => Add<BuffUI>(Obj("BuffUI")).gameObject);
+		Asset("Prefabs/Battle/UI/BuffIcon", () => {
+			var g = Obj("BuffIcon");
+			Add<MeshRenderer>(Obj("Icon", g));
+			Set(Refs(Add<BuffIcon>(g), "_text"), "_icon", g.transform.Find("Icon").gameObject);
+			return g;
+		});
+		Asset("Prefabs/Battle/UI/ComboUI", () => {
+			var ui = Refs(Add<ComboUI>(Obj("ComboUI")), "num", "comboNum", "label");
+			Refs(Get<ComboNumbers>(ui, "comboNum"), "font");
+			return ui.gameObject;
+		});
+		Asset("Effects/UI/Hand", () => Obj("Hand"));
+		// The voice bundle of the tutorial players' face (VoiceParameter.m1_asset_bundle_path).
+		Asset("voice_m1", () => Obj("voice_m1"));
+		foreach (var weapon in new[] { "w_l_000", "w_h_000" })
+			Asset(weapon, () => Obj(weapon));
+		Asset("Prefabs/Camera/BattleCamera", () => {
+			var g = Add<Camera>(Obj("BattleCamera")).gameObject;
+			Add<ChaseCameraController>(g);
+			Add<InputCameraController>(g);
+			return Add<NewBattleCamera>(g).gameObject;
+		});
+		Asset("Prefabs/Camera/EffectCamera", () => {
+			var g = Add<Camera>(Obj("EffectCamera")).gameObject;
+			var move = Add<iTweenPath>(Obj("PhaseMovePath", g));
+			var look = Add<iTweenPath>(Obj("PhaseLookPath", g));
+			move.nodes.AddRange(new[] { new Vector3(0f, 8f, -12f), new Vector3(0f, 6f, -8f) });
+			look.nodes.AddRange(new[] { Vector3.zero, Vector3.zero });
+			return Add<EffectCamera>(g, "paths", new List<iTweenPath> { move }, "targetPaths", new List<iTweenPath> { look }).gameObject;
+		});
 		Asset("Prefabs/Camera/LoadingCamera", () => Add<LoadingCamera>(Add<Camera>(Obj("LoadingCamera")).gameObject).gameObject);
-		Asset("Prefabs/Camera/SkillCamera", () => Add<SkillCamera>(Obj("SkillCamera")).gameObject);
+		Asset("Prefabs/Camera/SkillCamera", () => Add<SkillCamera>(Add<Camera>(Obj("SkillCamera")).gameObject).gameObject);
 		Asset("Prefabs/Effect/VictoryAnim", () => Add<SmoothMove>(Obj("VictoryAnim")).gameObject);
 		Asset("Prefabs/Effect/ClearAnim", () => Add<SmoothMove>(Obj("ClearAnim")).gameObject);
 		Asset("Map/map_op", () => {
@@ -48,7 +122,179 @@ public static partial class Scenes
 			move.nodes.AddRange(new[] { new Vector3(0f, 10f, -20f), new Vector3(0f, 10f, -10f) });
 			look.nodes.AddRange(new[] { Vector3.zero, Vector3.zero });
 			Add<MapParameter>(map, "cameraMovePaths", new List<iTweenPath> { move }, "cameraLookPaths", new List<iTweenPath> { look });
+			// The ground the touches are cast on, and the walls around the 20 x 20 arena.
+			var floor = Obj("Floor", map);
+			floor.layer = FloorLayer;
+			floor.transform.localPosition = Vector3.down * 0.5f;
+			Add<BoxCollider>(floor, "size", new Vector3(20f, 1f, 20f));
+			for (int i = 0; i < 4; i++) {
+				var wall = Obj("Wall" + i, map);
+				wall.layer = WallLayer;
+				wall.transform.localPosition = Quaternion.Euler(0f, 90f * i, 0f) * new Vector3(0f, 0f, 15f);
+				wall.transform.localRotation = Quaternion.Euler(0f, 90f * i, 0f);
+				Add<BoxCollider>(wall, "size", new Vector3(40f, 4f, 10f));
+			}
 			return map;
 		});
+	}
+
+	// The in-game menus (Prefabs/UI/InGame), which the Battle scene's GUIManager loads.
+	static void RegisterInGameMenus()
+	{
+		Menu<Menu_FaceInGame>((g, m) => {
+			Set(m, "singleStatusRingroot", Obj("SingleStatusRings", g), "multiStatusRingroot", Obj("MultiStatusRings", g));
+			foreach (var rings in new[] { "singleStatusRings", "multiStatusRings" }) {
+				var list = new StatusRingController[PlayerConstants.RESERVER_ID_2nd + 1];
+				for (int i = 0; i < list.Length; i++)
+					list[i] = Ring(Get<GameObject>(m, rings.Replace("Rings", "Ringroot")), i);
+				Set(m, rings, list);
+			}
+			Refs(m, "skillMaxLabel", "yourTurn", "changeCharaCaption", "skillCounter", "itemNumText", "coinNumText", "materialNumText",
+				"_itemIcon", "_coinIcon", "_materialIcon", "materialInfoTrans");
+			Set(m, "retireButton", Button(g, "RetireButton", true));
+			Refs(Get<SingleSlingUI>(m, "skillCounter"), "Text");
+			var yourTurn = Refs(Get<YourTurn>(m, "yourTurn"), "skillOkLabel", "yourTurnTween", "yourTurnAnimation");
+			Places(Get<Component>(yourTurn, "yourTurnTween").gameObject, "Right", "Center", "RightCoop", "CenterCoop");
+			Refs(Add<ComboNumbersHelper>(g), "numRoot", "label");
+		}, true);
+		Menu<Menu_PhaseDialog>((g, m) => Refs(m, "questTitle", "phaeIconLine"), true);
+		Menu<Menu_MonsterList>((g, m) => Set(Refs(m, "bg"), "listItemPrefab", Prefab("(prefab)/MonsterListItem")), true);
+		Asset("(prefab)/MonsterListItem", () => Refs(Add<MonsterListItem>(Obj("MonsterListItem")), "nameText", "levelText", "countText", "enemyThumb").gameObject);
+		Menu<Menu_TurnList>((g, m) => Set(Refs(m, "listAnchor"), "itemPrefab", Prefab("(prefab)/TurnListItem")), true);
+		Asset("(prefab)/TurnListItem", () => {
+			var item = Refs(Add<TurnListItem>(Obj("TurnListItem")), "m_OrderNumberText");
+			Add<BoxCollider>(item.gameObject);
+			Add<EX2D_Button>(item.gameObject);
+			return item.gameObject;
+		});
+		Menu<Menu_TalkInGame>((g, m) => {
+			Refs(m, "charaIcon", "speech", "talkFrame", "speak", "nospeak");
+			Refs(Get<UICharaFace>(m, "charaIcon"), "m_FaceIconTrans", "m_Locator");
+			Add<TextMesh>(Get<SpeechText>(m, "speech").gameObject);
+			Add<TwoTypePositionOrientationHandler>(Get<Transform>(m, "talkFrame").gameObject);
+		}, true);
+		Menu<Menu_ActionDialog>((g, m) => {
+			Set(m, "forwardButton", Button(g, "ForwardButton"), "backButton", Button(g, "BackButton"));
+			Refs(m, "titleText", "descText", "bg");
+		}, true);
+		Menu<Menu_SkillSelect>((g, m) => {
+			Set(m, "slingSkillButton", Button(g, "SlingSkillButton"), "cancelButton", Button(g, "CancelButton"));
+			Refs(m, "slingSkillTitle", "skillNameBg", "autoNewLineText", "notenoughSling");
+		}, true);
+		Menu<Menu_ResultInGame>((g, m) => {
+			Refs(m, "offsetAnchor", "levelUpAnim", "expBorder", "dungeonNameText", "questNameText", "moneyNumText", "expNumText", "requireExpNumText");
+			Set(m, "button", Button(g, "ButtonOK").gameObject);
+		}, true);
+		Menu<Menu_EmoteSelect>((g, m) => {
+			Set(m, "openCloseButton", Button(g, "OpenCloseButton", true), "emoteButtons", new EX2D_Button[0], "emoteTexts", new TextMesh[0]);
+			Refs(m, "anchor", "titleText");
+		}, true);
+	}
+
+	/// <summary>A player's status ring on the in-game face: gauges, weapon icon and portrait.</summary>
+	static StatusRingController Ring(GameObject parent, int i)
+	{
+		var ring = Refs(Add<StatusRingController>(Obj("StatusRing" + i, parent)), "gauge", "weaponIcon", "thumbnail", "orientationHandler");
+		Refs(Get<UIGaugeController>(ring, "gauge"), "hpGauge", "skillGauge");
+		var clip = ScriptableObject.CreateInstance<exSpriteAnimClip>();
+		clip.name = "WeaponIcon";
+		foreach (WeaponParameter.TYPE t in Enum.GetValues(typeof(WeaponParameter.TYPE)))
+			clip.frameInfos.Add(new exSpriteAnimClip.FrameInfo());
+		Get<exSpriteAnimation>(ring, "weaponIcon").defaultAnimation = clip;
+		var thumbnail = Get<GameObject>(ring, "thumbnail");
+		Add<MeshFilter>(thumbnail).mesh = new Mesh();
+		Add<MeshRenderer>(thumbnail).sharedMaterial = new Material(Shader.Find("Diffuse"));
+		Set(ring, "thumbMat", new Material(Shader.Find("Diffuse")));
+		return ring;
+	}
+
+	public const int FloorLayer = 8, WallLayer = 10, StageObjectLayer = 22, ReboundLayer = 23;	// LayerMask "Floor", "Wall", "StageObject" (Define.LAYER_CHARACTER), "ReboundCollider"
+
+	// The characters' prefabs (Prefabs/Battle/...), their models and animator controllers.
+	static void RegisterCharacters()
+	{
+		Asset(CharacterParameter.GetPrefabPath(CHARA_TYPE.PLAYER), () => {
+			var g = Character("Player", typeof(Logic_Player_Effect), typeof(Logic_Player_State), typeof(Logic_Player_Status),
+				typeof(Logic_Player_Sound), typeof(Logic_Player_Input), typeof(Logic_Player_Shield), typeof(Sling), typeof(WeaponControl),
+				typeof(WeaponSettings), typeof(ComboCounter), typeof(PoisonStatus), typeof(PlayerEffectPlayer), typeof(TrajectoryDrawer));
+			Add<CharacterGenerator>(Obj("Model", g), "m_SkeletonPrefab", Prefab("(prefab)/BattleSkeleton"));
+			Add<HumanBones>(g);
+			Add<Player>(g);
+			return g;
+		});
+		Asset("(prefab)/BattleSkeleton", () => {
+			var g = Obj("Skeleton");
+			Add<Animator>(g);
+			var hips = Obj("Hips", Obj("chr_null", g));
+			Obj("Hips_root", hips);
+			var chest = Obj("Spine2", Obj("Spine1", Obj("Spine", hips)));
+			Obj("Head", Obj("Neck", chest));
+			foreach (var side in new[] { "Right", "Left" })
+				Obj("Wep_null_" + side[0], Obj(side + "Hand", Obj(side + "ForeArm", Obj(side + "Arm", chest))));
+			return g;
+		});
+		Asset(CharacterParameter.GetPrefabPath(CHARA_TYPE.SLIME), () => {
+			var g = Character("Slime", typeof(Logic_Slime_Effect), typeof(Logic_Slime_State), typeof(Logic_Monster_Status), typeof(Logic_Slime_Sound));
+			Add<Slime>(g);
+			return g;
+		});
+		Asset("Model/Monster/slime/slime", () => Add<Animator>(Obj("slime")).gameObject);
+		UnityHost.RegisterAsset("Model/Monster/slime/SlimeAnimatorController", () => Motions("SlimeAnimatorController"));
+	}
+
+	/// <summary>An animator controller with the states whose tags and ends the battle's states wait on: attacks
+	/// (ATTACK, and ATTACK1-3 by AttackType), damage (DAMAGE_WAIT), death (DEAD) and the skill cut-in (CUT_IN).</summary>
+	public static RuntimeAnimatorController Motions(string name)
+	{
+		var c = UnityHost.AnimatorController(name).AddState("Idle", "IDLE", loop: true);
+		foreach (var back in new[] { "Attack=0", "NormalDamage=0", "CutIn=0" })
+			c.AddState("Idle", "IDLE", loop: true, when: back);
+		c.AddState("Attack", "ATTACK", 0.6f, when: "Attack&AttackType=0");
+		for (int i = 1; i <= 3; i++)
+			c.AddState("Attack" + i, "ATTACK" + i, 0.5f, when: "Attack&AttackType=" + i);
+		return c.AddState("Damage", "DAMAGE", 0.3f, when: "NormalDamage", next: "DamageWait").AddState("DamageWait", "DAMAGE_WAIT", loop: true)
+			.AddState("Dead", "DEAD", when: "Dead").AddState("CutIn", "CUT_IN", when: "CutIn", next: "Idle");
+	}
+
+	/// <summary>A character's root: its body (rigidbody and sphere) on the character layer with the logic parts every
+	/// character has and the given ones.</summary>
+	static GameObject Character(string name, params Type[] parts)
+	{
+		var g = Obj(name);
+		g.layer = StageObjectLayer;
+		Add<Rigidbody>(g, "useGravity", false, "constraints", RigidbodyConstraints.FreezePositionY | RigidbodyConstraints.FreezeRotation);
+		Add<SphereCollider>(g, "radius", 0.5f);
+		foreach (var t in new[] { typeof(CharacterOperator), typeof(Logic_Character_Move), typeof(CharacterAnimation), typeof(Logic_Character_Buff),
+				typeof(Logic_Character_UI), typeof(CollisionDetector) })
+			Add(g, t);
+		foreach (var t in parts)
+			Add(g, t);
+		return g;
+	}
+
+	// The effects whose code reads more than an EffectBase, by their EffectParameter field.
+	static readonly Dictionary<string, Type> EffectKinds = new Dictionary<string, Type> {
+		{ "Common_DamageNumbers", typeof(DamageNumbers) }, { "Common_ComboNumbers", typeof(ComboNumbers) },
+		{ "Common_ComboLinkLabel", typeof(ComboLinkLabelEffect) }, { "Common_Weakness", typeof(WeaknessEffect) },
+		{ "Common_ComboDamageEffect", typeof(ComboDamageEffect) }, { "SlingSkill_TrajectoryPoint", typeof(TrajectoryPoint) },
+		{ "SlingSkill_ImpactPoint", typeof(TrajectoryPoint) } };
+
+	/// <summary>An effect (Effects/Battle/field of EffectParameter): its EffectBase, or the kind its code reads with the
+	/// parts that kind shows, and a Chaser for effects that follow a character.</summary>
+	static GameObject Effect(string name)
+	{
+		var g = Obj(name);
+		Type kind;
+		if (EffectKinds.TryGetValue(name, out kind)) {
+			var c = Add(g, kind);
+			for (var t = kind; t != typeof(MonoBehaviour); t = t.BaseType)
+				foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+					if (f.IsDefined(typeof(SerializeField), false) && typeof(Component).IsAssignableFrom(f.FieldType))
+						Refs(c, f.Name);
+		}
+		if (g.GetComponent<EffectBase>() == null)
+			Add<EffectBase>(g);
+		Add<Chaser>(g);
+		return g;
 	}
 }

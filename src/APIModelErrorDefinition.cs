@@ -69,7 +69,7 @@ public static class APIModelErrorDefinition
 		},
 		{
 			typeof(LoginModel),
-			(ErrorCode errorCode) => errorCode == ErrorCode.ERR_MAINTENANCE || errorCode == ErrorCode.ERR_UPDATE_FORCE || errorCode == ErrorCode.ERR_API_REQUEST_CONNECTION_TIMEOUT || errorCode == ErrorCode.ERR_UNCONNECTED
+			(ErrorCode errorCode) => errorCode == ErrorCode.ERR_MAINTENANCE || errorCode == ErrorCode.ERR_UPDATE_FORCE || errorCode == ErrorCode.ERR_REGISTER_BANNED_USER || errorCode == ErrorCode.ERR_API_REQUEST_CONNECTION_TIMEOUT || errorCode == ErrorCode.ERR_UNCONNECTED
 		},
 		{
 			typeof(MessageListModel),

@@ -824,7 +824,7 @@ public class BattleManager : Singleton<BattleManager>
         camera.gameObject.SetActive(true);
         CurrentCamera = CAMERA.BLACK;
         // Input stays locked from the start until a later step releases this key.
-        Singleton<InputManager>.I.InputLock.Lock("BATTLE_INITIAL_LOCK");
+        Singleton<InputManager>.I.InputLock.Lock("LOCK_BETWEEN_PHASES");
     }
 
     /// <summary>

@@ -239,8 +239,8 @@ public class CharaModel
 		// Negative defence values are clamped to 0 for each slot before summing; the weapon is not
 		// counted here.
 		playerParameter.Defense = Mathf.Max(this.head.def, 0) + Mathf.Max(this.body.def, 0) + Mathf.Max(this.accessory.def, 0);
-		playerParameter.BodyPath = this.body.model;
-		playerParameter.HeadPath = this.head.model;
+		playerParameter.BodyPath = this.GetBodyModelPath();
+		playerParameter.HeadPath = this.GetHeadModelPath();
 		playerParameter.BodyVersion = this.body.modelVersion;
 		playerParameter.HeadVersion = this.head.modelVersion;
 		playerParameter.MoveEffectPath = "slide/fire_slide";

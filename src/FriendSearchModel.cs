@@ -33,7 +33,7 @@ public class FriendSearchModel : BaseModel<FriendSearchModel>
 		{
 			f.followStatus = 2;
 		}
-		else if (!isFollower && !isFollower)
+		else if (!isFollowing && !isFollower)
 		{
 			f.followStatus = 0;
 		}

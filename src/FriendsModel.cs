@@ -22,8 +22,5 @@ public class FriendModel
 	public CharaModel chara;
 	public string appeal;
 	public bool isNew;		// DB追加時に使用した、フラグ
-	/// <summary>
-	/// The else-if in ToFriendModel can also give 1 when neither side follows.
-	/// </summary>
 	public int followStatus;	// フォロー関係(成立：2 or フォロー中：1 or フォローされている：0)
 }

@@ -661,7 +661,9 @@ public class HTTPRequest2 : Singleton<HTTPRequest2>
 		while (true) {
 			yield return new WaitForSeconds(10);
 			if (CatchedErrorModelList.Count > 0) {
-				foreach (ErrorCatchModel model in CatchedErrorModelList) {
+				List<ErrorCatchModel> posting = CatchedErrorModelList;
+				CatchedErrorModelList = new List<ErrorCatchModel>();
+				foreach (ErrorCatchModel model in posting) {
 					RequestAPI<UnityErrorModel>("/errortrace/unityerror",
 					                            HTTP.MakePostParams2("condition", model.Condition, "stackTrace", model.StackTrace),
 					                            (res =>
@@ -669,7 +671,6 @@ public class HTTPRequest2 : Singleton<HTTPRequest2>
 					}));
 					yield return new WaitForSeconds(2);
 				}
-				CatchedErrorModelList.Clear();
 			}
 		}
 	}

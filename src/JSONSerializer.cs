@@ -95,7 +95,7 @@ public static class JSONSerializer
 			return array;
 		}
 		if (data.IsArray) {
-			IList list = (IList)Activator.CreateInstance(type);
+			IList list = (IList)Activator.CreateInstance(type.IsInterface ? typeof(System.Collections.Generic.List<>).MakeGenericType(type.GetGenericArguments()) : type);
 			Type elementType = type.GetGenericArguments()[0];
 			for (int i = 0; i < data.Count; i++) {
 				list.Add(Read(data[i], elementType));

@@ -107,7 +107,7 @@ public abstract class ScrollViewListItemCreatorBase<T> : MonoBehaviour {
 
             if (item == null) continue;
 
-            Vector3 pos = scrollViewHelper.GetItemPosition(i);
+            Vector3 pos = scrollViewHelper.GetItemPosition(i, true);
             item.transform.localPosition = pos;
         }
 
@@ -212,7 +212,7 @@ public abstract class ScrollViewListItemCreatorBase<T> : MonoBehaviour {
         }
 
 
-        Vector3 pos = scrollViewHelper.GetItemPosition(index);
+        Vector3 pos = scrollViewHelper.GetItemPosition(index, true);
         item.transform.localPosition = pos;
 
         // Position is set even for hidden items so culling can show them later without moving

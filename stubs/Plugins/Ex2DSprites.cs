@@ -27,9 +27,9 @@ public class exPlane : MonoBehaviour
 		LowerRight = 8, SE = 8,
 	}
 
-	Anchor anchor_ = Anchor.MiddleCenter;
-	Vector2 offset_;
-	Camera renderCamera_;
+	[SerializeField] Anchor anchor_ = Anchor.MiddleCenter;
+	[SerializeField] Vector2 offset_;
+	[SerializeField] Camera renderCamera_;
 	int meshOf;
 	protected bool dirty = true;
 
@@ -118,7 +118,7 @@ public class exPlane : MonoBehaviour
 /// <summary>A plane with a size scale (applied to the mesh, not the transform).</summary>
 public class exSpriteBase : exPlane
 {
-	Vector2 scale_ = Vector2.one;
+	[SerializeField] Vector2 scale_ = Vector2.one;
 
 	public Vector2 scale { get { return scale_; } set { scale_ = value; dirty = true; } }
 }
@@ -126,11 +126,11 @@ public class exSpriteBase : exPlane
 /// <summary>A sprite showing one element of an atlas as a quad of width x height.</summary>
 public class exSprite : exSpriteBase
 {
-	exAtlas atlas_;
-	int index_;
-	bool customSize_;
-	float width_, height_;
-	Color color_ = Color.white;
+	[SerializeField] exAtlas atlas_;
+	[SerializeField] int index_;
+	[SerializeField] bool customSize_;
+	[SerializeField] float width_, height_;
+	[SerializeField] Color color_ = Color.white;
 
 	public exAtlas atlas { get { return atlas_; } }
 	public int index { get { return index_; } }
@@ -185,11 +185,11 @@ public class exSprite : exSpriteBase
 /// <summary>A nine-slice sprite: the border insets of its exGUIBorder keep their size, the middle stretches (16 vertices).</summary>
 public class exSpriteBorder : exSpriteBase
 {
-	exGUIBorder guiBorder_;
-	exAtlas atlas_;
-	int index_;
-	float width_, height_;
-	Color color_ = Color.white;
+	[SerializeField] exGUIBorder guiBorder_;
+	[SerializeField] exAtlas atlas_;
+	[SerializeField] int index_;
+	[SerializeField] float width_, height_;
+	[SerializeField] Color color_ = Color.white;
 
 	public exGUIBorder guiBorder { get { return guiBorder_; } }
 	public exAtlas atlas { get { return atlas_; } }
@@ -231,8 +231,8 @@ public class exSpriteFont : exSpriteBase
 {
 	const float LineHeight = 32f;
 
-	string text_ = string.Empty;
-	Color topColor_ = Color.white, botColor_ = Color.white;
+	[SerializeField] string text_ = string.Empty;
+	[SerializeField] Color topColor_ = Color.white, botColor_ = Color.white;
 
 	public string text { get { return text_; } set { text_ = value ?? string.Empty; dirty = true; } }
 	public Color topColor { get { return topColor_; } set { topColor_ = value; dirty = true; } }

@@ -18,12 +18,14 @@ namespace UnityEngine
 		public bool IsTag(string tag) { return Animator.StringToHash(tag) == m_Tag; }
 	}
 
-	// A state of a controller (UnityHost.AddState): entered when the parameter whenHash is set to
-	// whenValue, or after the end of a state whose next it is.
+	// A state of a controller (UnityHost.AddState): entered when a parameter of its conditions is set
+	// and each of them holds (whenHash[i] has whenValue[i]), or after the end of a state whose next it is.
 	internal sealed class AnimatorState
 	{
-		public int shortHash, fullHash, tagHash, whenHash, nextHash;
-		public float length, whenValue;
+		public int shortHash, fullHash, tagHash, nextHash;
+		public int[] whenHash;
+		public float[] whenValue;
+		public float length;
 		public bool loop;
 	}
 
@@ -83,8 +85,16 @@ namespace UnityEngine
 			if (m_Params.TryGetValue(id, out old) && old == value) return;
 			m_Params[id] = value;
 			if (m_Controller == null) return;
-			var s = m_Controller.states.Find(x => x.whenHash == id && x.whenValue == value);
+			var s = m_Controller.states.Find(x => System.Array.IndexOf(x.whenHash, id) >= 0 && Holds(x));
 			if (s != null && s.fullHash != m_State.m_Name) Enter(s.shortHash);
+		}
+
+		bool Holds(AnimatorState s)
+		{
+			float v;
+			for (int i = 0; i < s.whenHash.Length; i++)
+				if ((m_Params.TryGetValue(s.whenHash[i], out v) ? v : 0f) != s.whenValue[i]) return false;
+			return true;
 		}
 
 		// A state the controller does not know lasts one second and has no tag.
@@ -142,17 +152,25 @@ namespace UnityEngine
 
 		/// <summary>
 		/// Adds a state (the first added is the default one) with its tag, length in seconds and looping.
-		/// The animator enters it when the parameter <paramref name="when"/> is set to <paramref name="value"/>
-		/// (a bool true is 1), and leaves a state that does not loop for <paramref name="next"/> at its end.
+		/// The animator enters it when a parameter of <paramref name="when"/> is set and all its conditions hold:
+		/// "A" or "A&amp;B=2" (a name alone has <paramref name="value"/>; a bool true is 1). It leaves a state that does
+		/// not loop for <paramref name="next"/> at its end.
 		/// </summary>
 		public static RuntimeAnimatorController AddState(this RuntimeAnimatorController controller, string name, string tag = null, float length = 1f,
 			bool loop = false, string when = null, float value = 1f, string next = null)
 		{
-			controller.states.Add(new AnimatorState {
+			var conditions = when == null ? new string[0] : when.Split('&');
+			var state = new AnimatorState {
 				shortHash = Animator.StringToHash(name), fullHash = Animator.StringToHash("Base Layer." + name),
 				tagHash = tag == null ? 0 : Animator.StringToHash(tag), length = length, loop = loop,
-				whenHash = when == null ? 0 : Animator.StringToHash(when), whenValue = value,
-				nextHash = next == null ? 0 : Animator.StringToHash(next) });
+				whenHash = new int[conditions.Length], whenValue = new float[conditions.Length],
+				nextHash = next == null ? 0 : Animator.StringToHash(next) };
+			for (int i = 0; i < conditions.Length; i++) {
+				var c = conditions[i].Split('=');
+				state.whenHash[i] = Animator.StringToHash(c[0]);
+				state.whenValue[i] = c.Length > 1 ? float.Parse(c[1], System.Globalization.CultureInfo.InvariantCulture) : value;
+			}
+			controller.states.Add(state);
 			return controller;
 		}
 	}

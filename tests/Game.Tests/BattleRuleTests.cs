@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -61,6 +62,50 @@ public class BattleRuleTests
 		Assert.Equal(1, status.HP);
 		Assert.Equal(0, status.DirectDamage(40, DAMAGE_FLAGS.DONT_DIE | DAMAGE_FLAGS.DONT_SHOW_DAMAGE));
 		Assert.False(status.IsDie);
+	}
+
+	[Fact]
+	public void ASeededHitSpreadsTheSameWayForTheSameSeedWithinSixPercentAndAnUnseededOneNot()
+	{
+		var status = Wolf(100);
+		Scenes.Set(status, "m_MaxHP", 1000000, "m_HP", 1000000);
+
+		var hits = Enumerable.Range(1, 40).Select(seed => status.DirectDamage(1000, seed, DAMAGE_FLAGS.DONT_SHOW_DAMAGE)).ToArray();
+
+		Assert.All(hits, damage => Assert.InRange(damage, 940, 1060));
+		Assert.True(hits.Distinct().Count() > 10);
+		Assert.Equal(hits[6], status.DirectDamage(1000, 7, DAMAGE_FLAGS.DONT_SHOW_DAMAGE));
+		Assert.Equal(1000, status.DirectDamage(1000, DAMAGE_FLAGS.DONT_SHOW_DAMAGE));
+	}
+
+	[Fact]
+	public void TheBattleRecordsKeepTheHighestHitOnAMonsterAndTheLongestComboButSumTheDamageToPlayers()
+	{
+		var status = Wolf(100);
+		Scenes.Set(status, "m_MaxHP", 1000, "m_HP", 1000);
+		var records = BattleManager.I.achievementParams;
+		var combo = Scenes.Add<ComboCounter>(status.gameObject);
+
+		status.DirectDamage(30, DAMAGE_FLAGS.DONT_SHOW_DAMAGE);
+		status.DirectDamage(20, DAMAGE_FLAGS.DONT_SHOW_DAMAGE);
+		Scenes.Set(status.Owner, "m_PlayerType", PLAYER_TYPE.ENEMY);
+		status.DirectDamage(80, DAMAGE_FLAGS.DONT_SHOW_DAMAGE);
+		status.DirectDamage(40, DAMAGE_FLAGS.DONT_SHOW_DAMAGE);
+		Assert.Equal(50, records.UserDamage);
+		Assert.Equal(80, records.MaxDamage);
+		// A hit that must not kill is recorded at its full size.
+		status.DirectDamage(900, DAMAGE_FLAGS.DONT_SHOW_DAMAGE | DAMAGE_FLAGS.DONT_DIE);
+		Assert.Equal(1, status.HP);
+		Assert.Equal(900, records.MaxDamage);
+
+		combo.AddComboCount(3);
+		records.CurrentComboLinkNum++;
+		records.CurrentComboLinkNum++;
+		combo.ClearComboCount();
+		combo.AddComboCount(1);
+		Assert.Equal(3, records.MaxComboNum);
+		Assert.Equal(0, records.CurrentComboLinkNum);
+		Assert.Equal(2, records.MaxComboLinkNum);
 	}
 
 	[Fact]

@@ -1,0 +1,170 @@
+using System.IO;
+using UnityEngine;
+using Xunit;
+using static HomeTests;
+
+// The config screen (from the home header's "other" button): the switches saved on the server, the safety password,
+// the cache deletion and the serial codes.
+public class ConfigTests : System.IDisposable
+{
+	public void Dispose() { new HomeTests().Dispose(); }
+
+	const string Settings = "{\"setting\": {\"bgm\": \"%bgm\", \"sound\": \"on\", \"stopper\": \"off\", \"safety\": \"on\", \"autorotation\": \"on\"}}";
+
+	/// <summary>A returning player at the config screen (after Play.Server and the answers).</summary>
+	static void Config()
+	{
+		Home();
+		Press("MenuOpenButton");
+		Press("OtherButton");
+		Until(IsOpen<Menu_Config>);
+	}
+
+	static bool Shows(string setting, bool on)
+	{
+		var row = GUIManager.GetMenu<Menu_Config>().transform.Find("ConfigSwitches/" + setting);
+		return row.Find("ActiveOn").gameObject.activeSelf == on && row.Find("ActiveOff").gameObject.activeSelf == !on;
+	}
+
+	[Fact]
+	public void TurningTheMusicOffSavesItAndSilencesTheMusic()
+	{
+		Play.Server();
+		Play.Answer("usersetting/replace", Settings.Replace("%bgm", "off"));
+		Config();
+		var served = Served();
+		Assert.True(Shows("ButtonBgm", true));
+
+		Press("ButtonBgm/DeactiveOff");
+
+		Until(() => Shows("ButtonBgm", false));
+		Assert.Contains("/ajax/usersetting/replace", served.ToString());
+		Assert.Contains("bgm=off", served.ToString());
+		Assert.False(Sounds.I.BGMEnabled);
+		string bgm = null;
+		LocalCacheManager.I.UserSettings.get(s => bgm = s.setting.bgm, null);
+		Assert.Equal("off", bgm);
+	}
+
+	[Fact]
+	public void ASwitchTheServerRefusesStaysAsItWas()
+	{
+		Play.Server();
+		Play.Answer("usersetting/replace", "{\"error\": [\"1001\", \"busy\"]}");
+		Config();
+
+		Press("ButtonBgm/DeactiveOff");
+
+		Answer("busy", "ButtonOK");
+		Assert.True(Shows("ButtonBgm", true));
+		Assert.Equal("on", Field<UserSettingModel>(GUIManager.GetMenu<Menu_Config>(), "m_UserSettings").setting.bgm);
+		Assert.True(Sounds.I.BGMEnabled);
+	}
+
+	/// <summary>Taps a password field and types text on the keyboard that opens.</summary>
+	static void Type(string field, string text)
+	{
+		Press(field);
+		Assert.True(UnityHost.TypeOnKeyboard(text));
+		UnityHost.RunFor(0.5f);
+	}
+
+	/// <summary>At the config screen with the safety lock off, its switch pressed: the password dialog is open.</summary>
+	static StringWriter Safety()
+	{
+		Play.Server();
+		Play.Answer("usersetting/my", Settings.Replace("%bgm", "on").Replace("\"safety\": \"on\"", "\"safety\": \"off\""));
+		Play.Answer("usersetting/replace", Settings.Replace("%bgm", "on").Replace("\"safety\": \"on\"", "\"safety\": \"off\""));
+		Play.Answer("usersetting/replacepassword", Settings.Replace("%bgm", "on"));
+		Config();
+		var served = Served();
+		Press("ButtonSafety/DeactiveOn");
+		Until(IsOpen<Menu_ConfigPasswordDialog>);
+		return served;
+	}
+
+	[Fact]
+	public void TheSafetyLockGoesOnWithANewPassword()
+	{
+		var served = Safety();
+
+		Type("KeyboardNewPassword", "ab12");
+		Type("KeyboardNewConfirmPassword", "ab12");
+		Press("ButtonSend");
+		Answer("SAFETY_ON", "ButtonOK");
+
+		Assert.Contains("/ajax/usersetting/replacepassword status=on nowpassword= newpassword=ab12 confirmpassword=ab12", served.ToString());
+		Assert.True(Shows("ButtonSafety", true));
+		Assert.False(IsOpen<Menu_ConfigPasswordDialog>());
+	}
+
+	[Fact]
+	public void APasswordThatIsNotFourLettersOrDigitsIsNotSent()
+	{
+		var served = Safety();
+
+		Type("KeyboardNewPassword", "ab1");
+		Type("KeyboardNewConfirmPassword", "ab1");
+		Press("ButtonSend");
+
+		Until(() => DialogText() == "SAFETY_ERROR_PASSWORD_0003", 5f);
+		Assert.DoesNotContain("replacepassword", served.ToString());
+	}
+
+	[Fact]
+	public void DeletingTheCacheEmptiesTheImageAndShaderFolders()
+	{
+		Play.Server();
+		Config();
+		string images = ImageCache.CACHE_PATH, shader = Application.persistentDataPath + "/shader";
+		foreach (var dir in new[] { images, shader }) {
+			Directory.CreateDirectory(Path.Combine(dir, "sub"));
+			File.WriteAllText(Path.Combine(dir, "sub", "cached.png"), "x");
+		}
+
+		Press("ButtonCache/Button");
+		Answer("CONFIG_CACHE_YN", "ButtonYes");
+
+		Until(() => DialogText() == "CONFIG_CACHE_COMPLETE", 5f);
+		Assert.False(Directory.Exists(images));
+		Assert.False(Directory.Exists(shader));
+	}
+
+	[Fact]
+	public void ASerialCodeIsEnteredForTheChosenCampaign()
+	{
+		Play.Server();
+		Play.Answer("serial/list", "{\"serials\": [{\"id\": 7, \"name\": \"Spring\", \"endDate\": 2000000000}]}");
+		Play.Answer("serial/input", "{\"serials\": []}");
+		Config();
+		var served = Served();
+
+		Press("ButtonSerial");
+		Press("ButtonSelection");
+		Press("SelectItem_1");
+		Until(() => DialogText().StartsWith("SERIAL"), 5f);
+		Press("KeyboardInput");
+		Assert.True(UnityHost.TypeOnKeyboard("SPRING2"));
+		Press("ButtonYesEx");
+
+		Until(() => DialogText() == "SERIAL_CODE_SUCCESSNOTICE_PRESENT", 5f);
+		Assert.Contains("/ajax/serial/input id=7 code=SPRING2", served.ToString());
+	}
+
+	[Fact]
+	public void AnEmptySerialCodeIsNotSent()
+	{
+		Play.Server();
+		Play.Answer("serial/list", "{\"serials\": [{\"id\": 7, \"name\": \"Spring\", \"endDate\": 2000000000}]}");
+		Config();
+		var served = Served();
+
+		Press("ButtonSerial");
+		Press("ButtonSelection");
+		Press("SelectItem_1");
+		Press("ButtonYesEx");
+
+		Until(() => DialogText() == "ERR_SERIAL_EMPTY_CODE", 5f);
+		Assert.DoesNotContain("serial/input", served.ToString());
+	}
+}

@@ -1,0 +1,151 @@
+using System;
+using System.Linq;
+using System.Text;
+using UnityEngine;
+using Xunit;
+
+// Co-op: the lobby select from the home screen's Co-op button (J24) and joining a lobby from an invitation link (J26),
+// against the server stand-in.
+public class CoopTests
+{
+	/// <summary>The co-op lobby list of the colosseum's quest, searched worldwide (with the device's location service
+	/// on or off).</summary>
+	static Menu_LobbySelect Lobbies(bool located = true)
+	{
+		QuestPlay.Home();
+		UnityHost.SetLocation(35.5f, 139.25f, located);
+		QuestPlay.Tap("CoopButton");
+		var select = QuestPlay.Wait<Menu_LobbySelect>();
+		QuestPlay.Tap("ButtonMultiDungeon");
+		QuestPlay.Tap("ButtonQuest");
+		Assert.True(UnityHost.RunUntil(() => select.m_LobbySelect.activeSelf, 5f), QuestPlay.Screen());
+		return select;
+	}
+
+	static bool InCoopBattle(string myToken)
+	{
+		return UnityHost.RunUntil(() => Application.loadedLevelName == "Battle", 10f) &&
+			DataTransferManager.I.BattleType == DataTransferManager.BATTLE_TYPE.MULTI && DataTransferManager.I.LobbyModel.f == myToken;
+	}
+
+	static string Hash(string text)
+	{
+		var hash = System.Security.Cryptography.MD5.Create().ComputeHash(Encoding.UTF8.GetBytes(text));
+		return string.Concat(hash.Select(b => b.ToString("x2")));
+	}
+
+	[Fact]
+	public void ALobbyOfTheSearchIsAppliedToAndTheCoopBattleLoads()
+	{
+		Play.Server();
+		Lobbies();
+		Assert.Contains("coop/search/questId/201 type=1", QuestPlay.Requests);
+		QuestPlay.Tap("ButtonLobby");
+		QuestPlay.Shown("LOBBY_APPLY");
+		QuestPlay.Tap("ButtonYes");
+
+		Assert.True(InCoopBattle("guest-1"), QuestPlay.Screen());
+		Assert.Contains(QuestPlay.Requests, r => r.StartsWith("coop/apply targetUserId=2 token=1") && r.Contains(" tid="));
+	}
+
+	[Fact]
+	public void ALobbyMadeForPlayersNearbySendsTheLocationAndItsHash()
+	{
+		Play.Server();
+		Lobbies();
+		QuestPlay.Tap("ButtonCreateLobby");
+		QuestPlay.Tap("ButtonCreateLobbyLocation");
+		QuestPlay.Shown("LOBBY_LOCATION_PERMISSION");
+		QuestPlay.Tap("ButtonYes");
+
+		Assert.True(InCoopBattle("owner-1"), QuestPlay.Screen());
+		string lat = 35.5f.ToString(), lon = 139.25f.ToString();
+		Assert.Contains(QuestPlay.Requests, r => r.StartsWith("coop/create questId=201 token=1") &&
+			r.Contains(" wf=0 lat=" + lat + " lon=" + lon + " hash=" + Hash(lat + lon) + " near=1 tid="));
+	}
+
+	[Fact]
+	public void WithoutTheLocationTheNearbySearchIsNotSent()
+	{
+		Play.Server();
+		Lobbies(false);
+		QuestPlay.Tap("ButtonLobbySearchingNearing");
+		QuestPlay.Tap("ButtonYes");
+
+		QuestPlay.Shown("GET_LOCATION_DATA_FAILED");
+		Assert.DoesNotContain(QuestPlay.Requests, r => r.StartsWith("coop/searchnear"));
+	}
+
+	[Fact]
+	public void AnEmptySearchSaysNoLobbyWasFound()
+	{
+		Play.Server();
+		Play.Answer("coop/search/questId/201", "{\"lobbies\": []}");
+		var select = Lobbies();
+
+		QuestPlay.Shown("LOBBY_NOT_FOUND");
+		Assert.Empty(select.m_LobbyListItems);
+	}
+
+	[Fact]
+	public void AnOldAppIsOfferedTheStoreInsteadOfTheLobbies()
+	{
+		Play.Server();
+		Play.Answer("user/home", "{\"count\": 0, \"canMultiPlay\": false}");
+		QuestPlay.Home();
+		QuestPlay.Tap("CoopButton");
+
+		QuestPlay.Shown("COOP_MIN_STABLE_VERSION_DIALOG_MSG");
+		Assert.NotEqual(EX2D_GUIController.State.Opened, GUIManager.GetMenu<Menu_LobbySelect>().CurrentState);
+	}
+
+	/// <summary>The app comes back to the front after the invitation link left its lobby token.</summary>
+	static void FollowLink(string token)
+	{
+		PlayerPrefs.SetString(LoginManager.PLAYER_PREFS_KEY_FOR_LOBBY_TOKEN, token);
+		LoginManager.I.gameObject.SendMessage("OnApplicationFocus", true);
+	}
+
+	[Fact]
+	public void AnInvitationLinkJoinsItsLobbyAfterTwoConfirmations()
+	{
+		Play.Server();
+		QuestPlay.Home();
+		FollowLink("lobby2");
+		QuestPlay.Shown("COOP_LINE_CONFIRM_DIALOG_BODY");
+		QuestPlay.Tap("ButtonYes");
+		QuestPlay.Shown("COOP_LINE_CONFIRM_MSG");
+		QuestPlay.Tap("ButtonOK");
+
+		Assert.True(InCoopBattle("guest-1"), QuestPlay.Screen());
+		Assert.Contains(QuestPlay.Requests, r => r.StartsWith("coop/find/ lobbyToken=lobby2 token=1"));
+		Assert.Equal("", LoginManager.GetPartnerLobbyToken());
+	}
+
+	[Fact]
+	public void AnInvitationToAnAppTooOldForCoopOffersTheStore()
+	{
+		Play.Server();
+		QuestPlay.Edit("coop/find", "\"canMultiPlay\": true", "\"canMultiPlay\": false");
+		QuestPlay.Home();
+		FollowLink("lobby2");
+		QuestPlay.Tap("ButtonYes");
+
+		QuestPlay.Shown("COOP_MIN_STABLE_VERSION_DIALOG_MSG");
+		Assert.Equal("UIScene", Application.loadedLevelName);
+	}
+
+	[Fact]
+	public void AnInvitationWhileABattleWaitsToBeResumedIsDropped()
+	{
+		Play.Server();
+		QuestPlay.Home();
+		SerializeHelper.Serialize(SerializeHelper.CHECK_BATTLE_EXIST_SAVE_DATA, new CheckBattleExistSaveModel("t", "101", "0", 255));
+		int shown = QuestPlay.Lines.Count;
+		FollowLink("lobby2");
+		UnityHost.RunFor(3f);
+
+		Assert.DoesNotContain(QuestPlay.Lines.Skip(shown), l => l.Contains("Dialog"));
+		Assert.Equal("", LoginManager.GetPartnerLobbyToken());
+	}
+}

@@ -1,0 +1,145 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// The equipment hub, the change of a piece with the cost limit (J28), the avatar change (J29) and the equipment
+// list with its detail (J30), run from the home screen against the server stand-in.
+public class EquipmentTests
+{
+	/// <summary>At home (answers as Equip.Home), then in the equipment hub.</summary>
+	internal static void Hub(System.Action prepare = null)
+	{
+		Equip.Home(prepare);
+		Equip.Tap("SoubiButton");
+		Assert.True(UnityHost.RunUntil(() => Equip.IsOpen<Menu_Equipment>() && GUIManager.GetMenu<Menu_Equipment>().ControllerEnabled, 10f), Equip.Screen());
+	}
+
+	/// <summary>In the hub, taps the weapon plate and, in the list of weapons that opens, the piece with that id.</summary>
+	static void PickWeapon(int id)
+	{
+		var plate = GameObject.Find("_weaponSelectionPlateLocator").transform;
+		Equip.Tap("ListItemEquipment(Clone)", b => b.transform.IsChildOf(plate));
+		Assert.True(UnityHost.RunUntil(() => Equip.IsOpen<Menu_EquipmentChangeList>(), 10f), Equip.Screen());
+		Equip.Tap("ListItemEquipment(Clone)", b => b.transform.parent.name == "ScrollViewContent" && b.GetComponent<ListItemEquipment>().equipment.id == id);
+		Assert.Equal(id, GUIManager.GetMenu<Menu_EquipmentChangeList>().CurrentSelectedEquipment.id);
+	}
+
+	[Fact]
+	public void ChangingTheWeaponSendsTheNewSetAndTheHubShowsIt()
+	{
+		Hub();
+		PickWeapon(5);
+		Equip.Tap("ButtonOk");
+
+		Assert.True(UnityHost.RunUntil(() => !Equip.IsOpen<Menu_EquipmentChangeList>() && GUIManager.GetMenu<Menu_Equipment>().ControllerEnabled, 10f), Equip.Screen());
+		Assert.Contains(Equip.Lines, l => l.Contains("api   /chara/changeequipment: 0"));
+		Assert.Equal(5, Singleton<LocalCacheManager>.I.UserChara.GetClone().charas[0].weapon.id);
+		var plate = GameObject.Find("_weaponSelectionPlateLocator").GetComponentInChildren<ListItemEquipment>();
+		Assert.Equal(5, plate.equipment.id);
+	}
+
+	[Fact]
+	public void AChangeOverTheCostLimitIsRefusedBeforeAskingTheServer()
+	{
+		Hub(() => {
+			Equip.Edit("user/login", "\"maxCost\": 30", "\"maxCost\": 7");
+			Equip.Edit("user/my", "\"maxCost\": 30", "\"maxCost\": 7");
+		});
+		PickWeapon(5);
+		Equip.Tap("ButtonOk");
+
+		Assert.True(UnityHost.RunUntil(() => Equip.DialogText().Contains("COST_OVER"), 10f), Equip.Screen());
+		Assert.DoesNotContain(Equip.Lines, l => l.Contains("/chara/changeequipment"));
+		Assert.Equal(1, Singleton<LocalCacheManager>.I.UserChara.GetClone().charas[0].weapon.id);
+	}
+
+	[Fact]
+	public void ThePieceTriedCountsInItsSlotAndLeavesTheSlotOfItsOtherWearer()
+	{
+		var a = new CharaModel { charaId = 1, weapon = new WeaponModel { cost = 3 }, head = new HeadModel { cost = 2 }, body = new BodyModel { cost = 2 } };
+		var b = new CharaModel { charaId = 2, weapon = new WeaponModel { cost = 5 }, head = new HeadModel { cost = 1 }, body = new BodyModel { cost = 1 } };
+		var charas = new CharaModels { charas = new List<CharaModel> { a, b } };
+		var bsWeapon = new EquipmentModel { position = (int)EQUIPMENT_TYPE.WEAPON, cost = 5, equipCharaId = 2 };
+
+		Assert.Equal(14, charas.CalculateTotalCost());
+		Assert.Equal(11, charas.CalculateTotalCost(bsWeapon, 1));
+		Assert.Equal(14, charas.CalculateTotalCost(bsWeapon, 2));
+	}
+
+	/// <summary>At home with gold, then in the avatar change of the first character, reached through the shop.</summary>
+	static void AvatarChange()
+	{
+		Equip.Home("user/myext", "{\"myExt\": {\"gold\": 100}}");
+		Equip.Tap("ShopButton");
+		Equip.Tap("ButtonCharacterChange");
+		Equip.Tap("ButtonOk", b => b.CallBackClass.name.StartsWith("Menu_SelectCharacterList"));
+		Assert.True(UnityHost.RunUntil(() => Equip.IsOpen<Menu_EquipmentChange>() && GUIManager.GetMenu<Menu_EquipmentChange>().ControllerEnabled, 10f), Equip.Screen());
+	}
+
+	[Fact]
+	public void ChangingTheEyesAsksTheServerAndPaysTheFee()
+	{
+		AvatarChange();
+		Equip.Tap("Next", b => b.AliasName == "eye");
+		Equip.Tap("ButtonCharaOK");
+		Equip.Answer("CHARACTER_CHANGE_SAME_GENDER", "ButtonYes");
+		Equip.Answer("SUBMIT_CHANGE_CHARA", "ButtonYes");
+
+		Assert.True(UnityHost.RunUntil(() => Equip.DialogText().Replace(" ", "").Contains("CHARACTER_CHANGE_RESULT"), 10f), Equip.Screen());
+		Assert.Contains(Equip.Requests(), l => l.Contains("/ajax/chara/changeavatar") && l.Contains("eye=2") && l.Contains("face=m1"));
+		Assert.Equal(2, Singleton<LocalCacheManager>.I.UserChara.GetClone().charas[0].avatar.eye);
+		Assert.Equal(100 - MyExtModel.COST_TO_CHANGEC_CHARACTER, Singleton<LocalCacheManager>.I.MyExt.GetClone().myExt.gold);
+	}
+
+	[Fact]
+	public void AnAvatarLeftAsItWasIsNotSent()
+	{
+		AvatarChange();
+		Equip.Tap("ButtonCharaOK");
+
+		Assert.True(UnityHost.RunUntil(() => Equip.DialogText().Replace(" ", "").Contains("CHARACTER_CHANGE_NOT_MODIFIED"), 10f), Equip.Screen());
+		Assert.DoesNotContain(Equip.Requests(), l => l.Contains("/ajax/chara/changeavatar"));
+	}
+
+	/// <summary>The ids of the pieces the equipment list shows, in their order on the screen.</summary>
+	static int[] Listed()
+	{
+		var items = GUIManager.GetMenu<Menu_EquipmentList>().GetComponentsInChildren<ListItemEquipment>()
+			.Where(i => i.transform.parent.name == "ScrollViewContent").ToList();
+		items.Sort((a, b) => a.transform.position.y != b.transform.position.y ? b.transform.position.y.CompareTo(a.transform.position.y)
+			: a.transform.position.x.CompareTo(b.transform.position.x));
+		return items.Select(i => i.equipment.id).ToArray();
+	}
+
+	[Fact]
+	public void TheListShowsEveryPieceAndAPieceOpensItsDetail()
+	{
+		Hub();
+		Equip.Tap("ButtonEquipmentList");
+		Assert.True(UnityHost.RunUntil(() => Equip.IsOpen<Menu_EquipmentList>() && Listed().Length == 5, 10f), Equip.Screen());
+		Assert.Equal(new[] { 6, 5, 1, 2, 3 }, Listed());
+
+		Equip.Tap("ListItemEquipment(Clone)", b => b.transform.parent.name == "ScrollViewContent" && b.GetComponent<ListItemEquipment>().equipment.id == 5);
+		Assert.True(UnityHost.RunUntil(() => Equip.IsOpen<Menu_EquipmentDetail>(), 10f), Equip.Screen());
+		var detail = GUIManager.GetMenu<Menu_EquipmentDetail>();
+		Assert.Equal("Star Sling", detail.GetComponentInChildren<EquipmentDetailWindowCaption>().GetComponentInChildren<TextMesh>().text);
+		Assert.True(Equip.Field<EX2D_Button>(detail, "buttonKyoka").collider.enabled);
+		Assert.False(Equip.Field<EX2D_Button>(detail, "buttonShinka").collider.enabled);
+	}
+
+	[Fact]
+	public void TheFilterKeepsOnlyWeaponsAndTheSortButtonOrdersThemByRarity()
+	{
+		Hub();
+		Equip.Tap("ButtonEquipmentList");
+		Assert.True(UnityHost.RunUntil(() => Equip.IsOpen<Menu_EquipmentList>() && Listed().Length == 5, 10f), Equip.Screen());
+
+		Equip.Tap(Equip_ScrollView.CONDITION_BUTTON_NAME);
+		UnityHost.RunFrames(2);
+		Assert.Equal(new[] { 6, 5, 1 }, Listed());
+		Equip.Tap(Equip_ScrollView.SORT_BUTTON_NAME);
+		UnityHost.RunFrames(2);
+		Assert.Equal(new[] { 5, 6, 1 }, Listed());
+	}
+}

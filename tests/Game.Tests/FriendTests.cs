@@ -1,0 +1,180 @@
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+// Friends (J38), the chat room (J39) and invitations (J40): from the home screen's header Pub button, against the
+// server stand-in.
+public class FriendTests
+{
+	/// <summary>Home → header menu → Pub (the friends hub).</summary>
+	static Menu_Pub Pub()
+	{
+		ShopPlay.Home();
+		ShopPlay.Press("MenuOpenButton");
+		ShopPlay.Press("PubButton");
+		return ShopPlay.Wait<Menu_Pub>();
+	}
+
+	static string Text(object o, string field)
+	{
+		var f = o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+		return ((TextMesh)f.GetValue(o)).text;
+	}
+
+	static bool Shows(Menu_FriendDetail detail, string button)
+	{
+		var f = typeof(Menu_FriendDetail).GetField(button, BindingFlags.Instance | BindingFlags.NonPublic);
+		return ((EX2D_Button)f.GetValue(detail)).gameObject.activeSelf;
+	}
+
+	[Fact]
+	public void UnfollowingAFriendFromTheFollowingListReloadsIt()
+	{
+		Play.Server();
+		var pub = Pub();
+		Assert.Equal("AB12CD", Text(pub, "inviteCode"));
+		ShopPlay.Press("ButtonFriendList");
+		ShopPlay.Wait<Menu_FriendFollowingList>();
+		ShopPlay.Press("ButtonSelect");
+		var detail = ShopPlay.Wait<Menu_FriendDetail>();
+		Assert.Equal("Rin", Text(detail, "textCharacterName"));
+		Assert.True(Shows(detail, "buttonSendMessage") && Shows(detail, "buttonUnfollow") && !Shows(detail, "buttonFollow"));
+
+		ShopPlay.Press("ButtonUnfollow");
+
+		Assert.Contains("friend/list page=0 apv=1.0.0", ShopPlay.After("friend/unfollow id=7"));
+		Assert.Equal(EX2D_GUIController.State.Closed, detail.CurrentState);
+	}
+
+	[Fact]
+	public void FollowingBackAFollowerMakesThemMutual()
+	{
+		Play.Server();
+		Pub();
+		ShopPlay.Press("ButtonFollowerList");
+		ShopPlay.Wait<Menu_FriendFollowerList>();
+		ShopPlay.Press("ButtonSelect");
+		var detail = ShopPlay.Wait<Menu_FriendDetail>();
+		Assert.True(Shows(detail, "buttonFollow") && !Shows(detail, "buttonSendMessage"));
+
+		ShopPlay.Press("ButtonFollow");
+
+		Assert.Contains("friend/follow id=8", ShopPlay.Requests);
+		Assert.True(Shows(detail, "buttonSendMessage") && Shows(detail, "buttonUnfollow") && !Shows(detail, "buttonFollow"));
+		var row = (ListItemFriend)Object.FindObjectOfType(typeof(ListItemFriend));
+		Assert.Equal((int)FOLLOW_STATUS.RERATION_FOLLOW, row.GetFriendInfo().followStatus);
+	}
+
+	[Fact]
+	public void SearchingByInviteCodeShowsThatPlayer()
+	{
+		Play.Server();
+		Pub();
+		ShopPlay.Press("ButtonSearchFriend");
+		ShopPlay.Shown("FRIEND_INPUT_INVITE_CODE");
+		ShopPlay.Type("KeyboardInput", "XY99");
+		ShopPlay.Press("ButtonYesEx");
+
+		Assert.Contains("friend/search code=XY99", ShopPlay.Requests);
+		ShopPlay.Wait<Menu_FriendSearch>();
+		UnityHost.RunFor(1f);
+		var row = (ListItemFriend)Object.FindObjectOfType(typeof(ListItemFriend));
+		Assert.Equal("Mio", row.GetFriendInfo().name);
+		// One this player follows, who does not follow back.
+		Assert.Equal((int)FOLLOW_STATUS.SINGLE_FOLLOW, row.GetFriendInfo().followStatus);
+	}
+
+	[Fact]
+	public void SearchingForOnesOwnCodeIsRefused()
+	{
+		Play.Server();
+		Pub();
+		ShopPlay.Press("ButtonSearchFriend");
+		ShopPlay.Type("KeyboardInput", "AB12CD");
+		ShopPlay.Press("ButtonYesEx");
+
+		ShopPlay.Shown("FRIEND_CANT_SEARCH_ONESELF");
+		Assert.DoesNotContain(ShopPlay.Requests, r => r.StartsWith("friend/search"));
+	}
+
+	[Fact]
+	public void TheOwnCommentIsSentAndShownAsTheServerKeptIt()
+	{
+		Play.Server();
+		Play.Answer("user/updatecomment", "{\"my\": {\"id\": 1, \"name\": \"Player\", \"lv\": 1, \"action\": 10, \"maxAction\": 10, \"recoveryMin\": 5, \"appeal\": \"See you\"}}");
+		var pub = Pub();
+		ShopPlay.Type("KeyboardMessage", "See you");
+		ShopPlay.Shown("PROFILE_COMMENT_CONF");
+		ShopPlay.Press("ButtonYes");
+
+		Assert.Contains("user/updatecomment comment=See you", ShopPlay.Requests);
+		Assert.Equal("See you", Text(pub, "appealComment"));
+		Assert.Equal("See you", LocalCacheManager.I.My.GetClone().my.appeal);
+	}
+
+	[Fact]
+	public void ChattingWithAMutualFriendListsAndPostsMessages()
+	{
+		Play.Server();
+		Pub();
+		ShopPlay.Press("ButtonMessage");
+		ShopPlay.Wait<Menu_FriendMutualList>();
+		ShopPlay.Press("ButtonSelect");
+		ShopPlay.Wait<Menu_ChatRoom>();
+		UnityHost.RunFor(1f);
+		Assert.Contains("message/list page=0 toUserId=7", ShopPlay.Requests);
+		var balloon = (ListItemMessageBalloon)Object.FindObjectOfType(typeof(ListItemMessageBalloon));
+		Assert.Equal("Rin", Text(balloon, "textUserName"));
+
+		ShopPlay.Type("ButtonOpenKeyboard", "Hi there");
+		ShopPlay.Press("ButtonSend");
+		ShopPlay.Shown("FRIEND_MESSAGE_CONF");
+		ShopPlay.Press("ButtonYes");
+
+		Assert.Contains("message/list page=0 toUserId=7", ShopPlay.After("message/post toUserId=7 message=Hi there"));
+	}
+
+	[Fact]
+	public void MessagesAreClosedToAPlayerUnderThirteen()
+	{
+		Play.Server();
+		Play.Answer("user/myext", "{\"myExt\": {\"inviteCode\": \"AB12CD\", \"isAgeAuthenticated\": true, \"is13thOver\": false}}");
+		Pub();
+		ShopPlay.Press("ButtonMessage");
+
+		ShopPlay.Shown("AGELIMIT_INPUT_MSG");
+		Assert.DoesNotContain(ShopPlay.Requests, r => r.StartsWith("friend/mutuallist"));
+	}
+
+	[Fact]
+	public void ACustomInviteCodeIsSentUpperCasedAndShown()
+	{
+		Play.Server();
+		Pub();
+		ShopPlay.Press("ButtonInvitation");
+		var invitation = ShopPlay.Wait<Menu_Invitation>();
+		Assert.Equal("AB12CD", Text(invitation, "m_LabelInviteCode"));
+		ShopPlay.Press("ButtonSettingCode");
+		ShopPlay.Type("KeyboardInput", "mycode");
+		ShopPlay.Press("ButtonYesEx");
+
+		Assert.Contains("user/createcode code=MYCODE", ShopPlay.Requests);
+		ShopPlay.Shown("CUSTOM_INVITE_CHANGE");
+		Assert.Equal("MYCODE", Text(invitation, "m_LabelInviteCode"));
+		Assert.Equal("MYCODE", LocalCacheManager.I.MyExt.GetClone().myExt.customInviteCode);
+	}
+
+	[Fact]
+	public void SharingTheCodeWithNoSuchAppSaysSo()
+	{
+		Play.Server();
+		Pub();
+		ShopPlay.Press("ButtonInvitation");
+		ShopPlay.Wait<Menu_Invitation>();
+		ShopPlay.Press("ButtonLine");
+
+		Assert.Contains("Line Post FRIEND", Native.Calls);
+		ShopPlay.Shown("No app on this device can share to Line.");
+	}
+}

@@ -1,0 +1,129 @@
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+// Items (J34) and recipes (J35): from the home screen's equipment button to the item list and the recipe list,
+// against the server stand-in.
+public class ItemTests
+{
+	/// <summary>Home → equipment → the item list; then taps the cell of the item with that id.</summary>
+	static Menu_ItemDetail OpenItem(int id)
+	{
+		ShopPlay.Home();
+		ShopPlay.Press("SoubiButton");
+		ShopPlay.Press("ButtonItemList");
+		ShopPlay.Wait<Menu_ItemList>();
+		UnityHost.RunFor(0.5f);
+		var cell = Object.FindObjectsOfType(typeof(ListItemEquipment)).Cast<ListItemEquipment>().First(c => c.item != null && c.item.id == id);
+		ShopPlay.Tap(cell.GetComponent<EX2D_Button>());
+		return ShopPlay.Wait<Menu_ItemDetail>();
+	}
+
+	static T Field<T>(object o, string name) where T : class
+	{
+		return o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o) as T;
+	}
+
+	[Fact]
+	public void SellingItemsSendsTheCountAndKeepsTheServersMoney()
+	{
+		Play.Server();
+		var detail = OpenItem(501);
+		Assert.Equal("5", Field<TextMesh>(detail, "textItemCountValue").text);
+		ShopPlay.Press("ButtonItemCountPlus");
+		ShopPlay.Press("ButtonItemCountPlus");
+		ShopPlay.Press("ButtonSell");
+
+		var sale = ShopPlay.Requests.Find(r => r.StartsWith("item/sell items=501:2 token="));
+		Assert.NotNull(sale);
+		ShopPlay.Shown("MESSAGE_ITEM_SELL_RESULT");
+		Assert.Equal(1040, LocalCacheManager.I.My.GetClone().my.money);
+		// Reloaded from the server after the sale.
+		Assert.Contains("item/list apv=1.0.0", ShopPlay.After(sale));
+	}
+
+	[Fact]
+	public void ARareItemAsksFirstAndNoSellsNothing()
+	{
+		Play.Server();
+		OpenItem(503);
+		ShopPlay.Press("ButtonItemCountPlus");
+		ShopPlay.Press("ButtonSell");
+		ShopPlay.Shown("MESSAGE_ITEM_SELL_RARE");
+		ShopPlay.Press("ButtonNo");
+
+		Assert.DoesNotContain(ShopPlay.Requests, r => r.StartsWith("item/sell"));
+	}
+
+	[Fact]
+	public void NoCountChosenSellsNothing()
+	{
+		Play.Server();
+		OpenItem(501);
+		ShopPlay.Press("ButtonSell");
+
+		Assert.DoesNotContain(ShopPlay.Requests, r => r.StartsWith("item/sell"));
+	}
+
+	[Fact]
+	public void ARefusedSaleShowsWhyAndLeavesTheItems()
+	{
+		Play.Server();
+		Play.Answer("item/sell", "{\"error\": [\"8003\", \"already sold\"]}");
+		OpenItem(501);
+		int money = LocalCacheManager.I.My.GetClone().my.money;
+		ShopPlay.Press("ButtonItemCountPlus");
+		ShopPlay.Press("ButtonSell");
+
+		ShopPlay.Shown("already sold");
+		Assert.Equal(5, LocalCacheManager.I.Items.GetClone().items.First(i => i.id == 501).count);
+		Assert.Equal(money, LocalCacheManager.I.My.GetClone().my.money);
+	}
+
+	[Fact]
+	public void TheRecipeListShowsEachStoneWithItsPieces()
+	{
+		Play.Server();
+		ShopPlay.Home();
+		ShopPlay.Press("SoubiButton");
+		ShopPlay.Press("ButtonRecipe");
+		ShopPlay.Wait<Menu_Recipe>();
+		UnityHost.RunFor(0.5f);
+
+		var rows = Object.FindObjectsOfType(typeof(ListItemRecipe)).Cast<ListItemRecipe>().OrderBy(r => r.recipe.id).ToList();
+		Assert.Equal(new[] { 1, 2 }, rows.Select(r => r.recipe.id));
+		Assert.Equal("2/4", rows[0].TextInfo.text);
+		Assert.Equal(" ？？？", rows[0].TextTitle.text);
+		Assert.Equal("Iron Cap", rows[1].TextTitle.text);
+		Assert.True(Field<GameObject>(rows[1], "m_ImgComplete").activeSelf && !rows[1].TextInfo.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void ARecipesDetailShowsTheOwnedPiecesAndItsHintOnATap()
+	{
+		Play.Server();
+		ShopPlay.Home();
+		ShopPlay.Press("SoubiButton");
+		ShopPlay.Press("ButtonRecipe");
+		ShopPlay.Wait<Menu_Recipe>();
+		UnityHost.RunFor(0.5f);
+		// As the quest map opens a dungeon's recipe, with the recipe the server sent.
+		var recipe = Object.FindObjectsOfType(typeof(ListItemRecipe)).Cast<ListItemRecipe>().First(r => r.recipe.id == 1).recipe;
+		GUIManager.GetMenu<Menu_RecipeDetail>().init(recipe, null);
+		var detail = ShopPlay.Wait<Menu_RecipeDetail>();
+
+		var pieces = Field<GameObject>(detail, "m_PiecesModel").transform;
+		Assert.Equal(new[] { true, true, false, false }, Enumerable.Range(0, 4).Select(i => pieces.GetChild(i).renderer.enabled));
+		Assert.Equal("2/4", Field<TextMesh>(detail, "m_TextInfo").text);
+		var advice = Field<PrefabLocator>(detail, "_uIAdviceCharacterWindowLocator");
+		Assert.False(advice.GetInstance<UIAdviceCharacterWindow>().gameObject.activeSelf);
+
+		var at = detail.GUICamera.WorldToScreenPoint(advice.transform.position);
+		UnityHost.Tap(new Vector2(at.x, at.y));
+		UnityHost.RunFor(0.5f);
+		var window = advice.GetInstance<UIAdviceCharacterWindow>();
+		Assert.True(window.gameObject.activeSelf);
+		Assert.Equal("Found in the\nforest.", Field<TextMesh>(window, "textMessage").text);
+	}
+}

@@ -1,0 +1,309 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using LitJson;
+using UnityEngine;
+using Xunit;
+
+// The quest map (J17) and its friend helper (J18), from the home screen's Quest button, against the server stand-in.
+public class QuestTests
+{
+	/// <summary>A player with a party of three, on the quest map (after the test's own answers).</summary>
+	static Menu_Quest QuestMap()
+	{
+		QuestPlay.Party();
+		QuestPlay.Home();
+		QuestPlay.Tap("QuestButton");
+		return QuestPlay.Wait<Menu_Quest>();
+	}
+
+	/// <summary>Walks into the town, opens its balloon and picks its quest: the party confirm page.</summary>
+	static Menu_Quest Confirm()
+	{
+		var quest = QuestMap();
+		QuestPlay.Tap("ButtonDungeon");
+		QuestPlay.Tap("ButtonBalloon");
+		QuestPlay.Tap("ButtonQuest");
+		Assert.True(UnityHost.RunUntil(() => quest.CurrentPage == Menu_Quest.Page.CONFIRM, 5f), quest.CurrentPage.ToString());
+		return quest;
+	}
+
+	[Fact]
+	public void TheChosenQuestIsRequestedWithTheChosenLeaderAndTheBattleLoads()
+	{
+		Play.Server();
+		Confirm();
+		QuestPlay.Tap("Player3");
+		QuestPlay.Tap("ButtonQuestStart");
+
+		Assert.True(UnityHost.RunUntil(() => Application.loadedLevelName == "Battle", 20f), QuestPlay.Screen());
+		Assert.Contains(QuestPlay.Requests, r => r.StartsWith("quest/battle token=1") && r.EndsWith(" questId=101 partnerId=0"));
+		Assert.Equal(new[] { 3, 1, 2 }, DataTransferManager.I.BattleData.deck.Select(c => c.charaId));
+		Assert.Equal(3, UserSettings.I.FirstCharacterId);
+		Assert.NotNull(SerializeHelper.Deserialize<CheckBattleExistSaveModel>(SerializeHelper.CHECK_BATTLE_EXIST_SAVE_DATA));
+	}
+
+	[Fact]
+	public void AQuestCostingMoreThanTheMaximumStaminaIsRefused()
+	{
+		Play.Server();
+		QuestPlay.Edit("quest/normallist", "\"requiredAction\": 3", "\"requiredAction\": 11");
+		Confirm();
+		QuestPlay.Tap("ButtonQuestStart");
+
+		QuestPlay.Shown("QUEST_OVER_MAX_ACTION");
+		Assert.DoesNotContain(QuestPlay.Requests, r => r.StartsWith("quest/battle"));
+	}
+
+	[Fact]
+	public void TooLittleStaminaIsRefilledWithGoldBeforeTheBattle()
+	{
+		Play.Server();
+		QuestPlay.Edit("user/my", "\"action\": 10", "\"action\": 1, \"refActionAt\": " + DateTimeOffset.UtcNow.ToUnixTimeSeconds());
+		Play.Answer("user/myext", "{\"myExt\": {\"gold\": 5}}");
+		Play.Answer("gold/use", "{\"my\": {\"name\": \"Player\", \"action\": 10, \"maxAction\": 10, \"recoveryMin\": 5}, \"myext\": {\"gold\": 4}}");
+		Confirm();
+		QuestPlay.Tap("ButtonQuestStart");
+		QuestPlay.Shown("CONFIRM_COSMO_REFRESH");
+		Assert.DoesNotContain(QuestPlay.Requests, r => r.StartsWith("quest/battle"));
+
+		QuestPlay.Tap("ButtonYes");
+		QuestPlay.Shown("RESULT_LVUP_CHARGE");
+		QuestPlay.Tap("ButtonOK");
+
+		Assert.Contains(QuestPlay.Requests, r => r.StartsWith("gold/use type=action token="));
+		Assert.True(UnityHost.RunUntil(() => QuestPlay.Requests.Any(r => r.StartsWith("quest/battle")), 5f), QuestPlay.Screen());
+	}
+
+	[Fact]
+	public void AFullItemBoxOpensTheBoxDialogInsteadOfTheBattle()
+	{
+		Play.Server();
+		QuestPlay.Edit("user/my", "\"boxCount\": 100", "\"boxCount\": 0");
+		Confirm();
+		QuestPlay.Tap("ButtonQuestStart");
+
+		QuestPlay.Wait<Menu_BoxFullDialog>();
+		Assert.DoesNotContain(QuestPlay.Requests, r => r.StartsWith("quest/battle"));
+	}
+
+	[Fact]
+	public void AQuestNewerThanTheAppAsksForAnUpdate()
+	{
+		Play.Server();
+		QuestPlay.Edit("quest/normallist", "\"enableFlag\": true", "\"enableFlag\": false");
+		QuestMap();
+		QuestPlay.Tap("ButtonDungeon");
+		QuestPlay.Tap("ButtonBalloon");
+		QuestPlay.Tap("ButtonQuest");
+
+		QuestPlay.Shown("QUEST_VERSION_NOT_AVAILABLE");
+		Assert.Equal(Menu_Quest.Page.QUESTSELECT, GUIManager.GetMenu<Menu_Quest>().CurrentPage);
+	}
+
+	[Fact]
+	public void AQuestWithAPreBattleTalkOpensTheTalkThatLeadsToTheBattle()
+	{
+		Play.Server();
+		QuestPlay.Edit("quest/battle", "\"pretalkevent\": 0", "\"pretalkevent\": 1");
+		Confirm();
+		QuestPlay.Tap("ButtonQuestStart");
+
+		var talk = QuestPlay.Wait<Menu_Talk>();
+		Assert.Equal(Menu_Talk.NEXT_MENU.BATTLE, talk.NextMenu);
+		Assert.Equal("UIScene", Application.loadedLevelName);
+	}
+
+	[Fact]
+	public void AStaminaShortageFoundByTheServerOffersTheRefillAndRetriesWithTheSameToken()
+	{
+		Play.Server();
+		Play.Answer("quest/battle", "{\"error\": [\"" + (int)ErrorCode.ERR_QUEST_LACK_ACTION + "\", \"lack\"]}");
+		Play.Answer("user/myext", "{\"myExt\": {\"gold\": 5}}");
+		Play.Answer("gold/use", "{\"my\": {\"name\": \"Player\", \"action\": 10, \"maxAction\": 10, \"recoveryMin\": 5}, \"myext\": {\"gold\": 4}}");
+		Confirm();
+		QuestPlay.Tap("ButtonQuestStart");
+		QuestPlay.Shown("CONFIRM_COSMO_REFRESH");
+		QuestPlay.Tap("ButtonYes");
+		QuestPlay.Tap("ButtonOK");
+
+		Assert.True(UnityHost.RunUntil(() => QuestPlay.Requests.Count(r => r.StartsWith("quest/battle")) == 2, 5f), QuestPlay.Screen());
+		var tokens = QuestPlay.Requests.Where(r => r.StartsWith("quest/battle")).Distinct();
+		Assert.Single(tokens);
+	}
+
+	[Fact]
+	public void SpecialQuestsAreListedByDungeonAndLeadToThePartyConfirm()
+	{
+		Play.Server();
+		var quest = QuestMap();
+		QuestPlay.Tap("SpecialQuestStart");
+		QuestPlay.Tap("ButtonSpecialDungeon");
+		Assert.Equal(Menu_Quest.Mode.SPECIAL, quest.CurrentMode);
+		QuestPlay.Tap("ButtonQuest");
+
+		Assert.True(UnityHost.RunUntil(() => quest.CurrentPage == Menu_Quest.Page.CONFIRM, 5f), quest.CurrentPage.ToString());
+		Assert.Equal(301, quest.SelectedDungeonInfo.quest_id);
+		Assert.Contains("quest/speciallist apv=1.0.0", QuestPlay.Requests);
+	}
+
+	[Fact]
+	public void TheFriendOnTheMapGivesItsGiftAndCanBeUnfollowedAndFollowed()
+	{
+		Play.Server();
+		QuestMap();
+		QuestPlay.Tap("MapFriend");
+		var friend = QuestPlay.Wait<Menu_MapFriend>();
+		Assert.Contains("quest/assignuserwatch order=3", QuestPlay.Requests);
+		Assert.Equal(EX2D_GUIController.State.Opened, GUIManager.GetMenu<Menu_FriendDetail>().CurrentState);
+
+		QuestPlay.Tap("ButtonUnfollow", friend);
+		QuestPlay.Shown("FRIEND_FOLLOW_DELETE_SUCCESS");
+		QuestPlay.Tap("ButtonOK");
+		Assert.Contains("friend/unfollow id=3", QuestPlay.Requests);
+		QuestPlay.Tap("ButtonFollow", friend);
+		QuestPlay.Shown("FRIEND_FOLLOW_SUCCESS");
+		QuestPlay.Tap("ButtonOK");
+		Assert.Contains("friend/follow id=3", QuestPlay.Requests);
+		Assert.False(HomeTests.Field<GameObject>(friend, "m_ButtonFollow").activeSelf);
+	}
+
+	[Fact]
+	public void AFollowTheServerRefusesKeepsTheFollowButtons()
+	{
+		Play.Server();
+		Play.Answer("friend/unfollow", "{\"error\": [\"" + (int)ErrorCode.ERR_UNKNOWN + "\", \"no\"]}");
+		QuestMap();
+		QuestPlay.Tap("MapFriend");
+		var friend = QuestPlay.Wait<Menu_MapFriend>();
+		QuestPlay.Tap("ButtonUnfollow", friend);
+
+		Assert.True(UnityHost.RunUntil(() => Dialog.sInstance != null && Dialog.sInstance.gameObject.activeInHierarchy, 5f));
+		Assert.DoesNotContain(QuestPlay.Lines, l => l.Contains("FRIEND_FOLLOW_DELETE_SUCCESS"));
+		Assert.True(HomeTests.Field<GameObject>(friend, "m_ButtonUnfollow").activeSelf);
+	}
+}
+
+/// <summary>Runs the start to the home screen of a returning player against the server stand-in, taps as a finger
+/// would (also on the quest map's globe, whose controller is not a panel), and keeps what the server was asked.</summary>
+static class QuestPlay
+{
+	static readonly List<string> s_Requests = new List<string>();
+	static TextWriter s_Out;
+	static int s_Recorders;
+
+	/// <summary>What the start printed (scene loads, panels, dialogs with their text, API answers), still growing.</summary>
+	public static List<string> Lines;
+
+	/// <summary>The API requests the server served since Home: "api field=value ...".</summary>
+	public static List<string> Requests { get { lock (s_Requests) return s_Requests.ToList(); } }
+
+	/// <summary>Gives the player the three characters of a party (the quest battle's deck).</summary>
+	public static void Party()
+	{
+		var deck = JsonMapper.ToObject(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data/quest/battle.json")))["deck"];
+		var login = JsonMapper.ToObject(Read("user/login"));
+		login["charas"] = deck;
+		Play.Answer("user/login", login.ToJson());
+		var list = new JsonData();
+		list["charas"] = deck;
+		Play.Answer("chara/list", list.ToJson());
+	}
+
+	/// <summary>Runs the start to the home screen (after Play.Server and the test's own answers).</summary>
+	public static void Home()
+	{
+		if (Console.Out != s_Out) {
+			Console.SetOut(new Recorder(Console.Out, ++s_Recorders));
+			s_Out = Console.Out;
+		}
+		Lines = Play.Start("60", "--returning", "--press", "ButtonNo", "--press-start", "--press", "Close", "--until", "Menu_Home");
+		Assert.True(Lines.Last().EndsWith("Menu_Home opened"), string.Join("\n", Lines));
+		lock (s_Requests) s_Requests.Clear();
+	}
+
+	public static string Read(string api)
+	{
+		return File.ReadAllText(Path.Combine(GameServer.DataFolder, api + ".json"));
+	}
+
+	/// <summary>Changes the server's answer for api by replacing text (pairs: from, to, ...) in its data file.</summary>
+	public static void Edit(string api, params string[] pairs)
+	{
+		string json = Read(api);
+		for (int i = 0; i < pairs.Length; i += 2) {
+			Assert.Contains(pairs[i], json);
+			json = json.Replace(pairs[i], pairs[i + 1]);
+		}
+		Play.Answer(api, json);
+	}
+
+	/// <summary>Taps the button of that name (or alias), in menu when given, once its controller takes input; then
+	/// runs a second of game time.</summary>
+	public static void Tap(string name, EX2D_GUIController menu = null)
+	{
+		EX2D_Button button = null;
+		Assert.True(UnityHost.RunUntil(() => (button = Pressable(name, menu)) != null, 10f), name + " cannot be pressed; " + Screen());
+		// A user takes a moment to see the button (and a tween to bring it in).
+		UnityHost.RunFor(0.5f);
+		var camera = button.CallBackClass.GetComponent<EX2D_GUIController>().GUICamera;
+		Vector3 p = camera.WorldToScreenPoint(button.transform.position);
+		UnityHost.Tap(new Vector2(p.x, p.y));
+		UnityHost.RunFor(1f);
+	}
+
+	/// <summary>Runs until the menu T has opened.</summary>
+	public static T Wait<T>() where T : EX2D_GUIController
+	{
+		var menu = GUIManager.GetMenu<T>();
+		Assert.True(UnityHost.RunUntil(() => menu.CurrentState == EX2D_GUIController.State.Opened, 15f), typeof(T).Name + " did not open; " + Screen());
+		return menu;
+	}
+
+	/// <summary>Asserts that a dialog opens whose text holds that (the dialog's line breaks left out).</summary>
+	public static void Shown(string text)
+	{
+		Assert.True(UnityHost.RunUntil(() => Lines.Any(l => l.Contains("open  Dialog: ") && l.Replace(" ", "").Contains(text)), 10f),
+			"no dialog says " + text + "; " + Screen());
+	}
+
+	/// <summary>The open panels and the last lines printed, for a failure's message.</summary>
+	public static string Screen()
+	{
+		var open = GUIManager.I.MenuDict.Where(kv => kv.Value.gameObject.activeInHierarchy).Select(kv => kv.Key);
+		return "open: " + string.Join(" ", open) + "\n" + string.Join("\n", Lines.Skip(Math.Max(0, Lines.Count - 15)));
+	}
+
+	static EX2D_Button Pressable(string name, EX2D_GUIController menu)
+	{
+		foreach (EX2D_Button b in UnityEngine.Object.FindObjectsOfType(typeof(EX2D_Button))) {
+			var c = (b.name == name || b.GetAliasNameOrObjectName() == name) && b.gameObject.activeInHierarchy && b.ButtonEnable &&
+				b.collider != null && b.collider.enabled && b.CallBackClass != null ? b.CallBackClass.GetComponent<EX2D_GUIController>() : null;
+			// A panel takes taps once it has opened; the globe's controller, which is no panel, while it is enabled.
+			if (c != null && c.ControllerEnabled && (menu == null || c == menu) && c.GUICamera != null &&
+					(c.CurrentState == EX2D_GUIController.State.Opened || !GUIManager.I.MenuDict.ContainsValue(c)) &&
+					(!Singleton<GUIBgManager>.I.IsFading || c.gameObject.layer == Scenes.DialogLayer))
+				return b;
+		}
+		return null;
+	}
+
+	/// <summary>Keeps the server's "GameServer: POST /ajax/..." lines (as "api fields") and passes all on; only the
+	/// newest recorder keeps them, so one that others' writers still pass through counts nothing twice.</summary>
+	sealed class Recorder : TextWriter
+	{
+		readonly TextWriter inner;
+		readonly int number;
+		public Recorder(TextWriter inner, int number) { this.inner = inner; this.number = number; }
+		public override System.Text.Encoding Encoding { get { return inner.Encoding; } }
+		public override void Write(char value) { inner.Write(value); }
+		public override void WriteLine(string value)
+		{
+			const string prefix = "GameServer: POST /ajax/";
+			if (value != null && value.StartsWith(prefix) && number == s_Recorders)
+				lock (s_Requests) s_Requests.Add(value.Substring(prefix.Length).TrimEnd());
+			inner.WriteLine(value);
+		}
+	}
+}
