@@ -117,22 +117,28 @@ public class AccountTests : IDisposable
 		Press("ButtonYes");
 		Until("Menu_Registration");
 
-		// A blank name and unticked terms are refused.
+		// A blank name, unticked terms and an invite code the server does not know are refused.
 		Type("KeyboardUserName", "   ");
 		Press("ButtonRegistration");
 		Says("REG_NAME_ERROR");
 		Press("ButtonOK");
 		Type("KeyboardUserName", "Alice");
+		Type("KeyboardInviteCode", "abc12");
 		Press("ButtonRegistration");
 		Press("ButtonOk");
 		Says("REG_AGREEMENT");
 		Assert.False(Served("/ajax/user/create"), Run());
 		Press("ButtonOK");
-
 		Press("Checkbox");
+		Play.Answer("user/create", "{\"error\":[\"13013\",\"no such code\"]}");
+		Press("ButtonOk");
+		Says("no such code 13013");
+		Press("ButtonOK");
+
+		Play.Answer("user/create", File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data/user/create.json")));
 		Press("ButtonOk");
 		Until("Menu_GooglePlayGamesDialog");
-		Assert.True(Served("/ajax/user/create name=Alice inviteCode= leaderFace=f2 leaderEye=1 initWeapon=2 agreement=1"), Run());
+		Assert.True(Served("/ajax/user/create name=Alice inviteCode=ABC12 leaderFace=f2 leaderEye=1 initWeapon=2 agreement=1"), Run());
 		Assert.True(CookieManager.HasCookie());
 		Press("ButtonClose");
 		Until("Menu_Home");

@@ -5,8 +5,10 @@ using Xunit;
 
 // The equipment hub, the change of a piece with the cost limit (J28), the avatar change (J29) and the equipment
 // list with its detail (J30), run from the home screen against the server stand-in.
-public class EquipmentTests
+public class EquipmentTests : System.IDisposable
 {
+	public void Dispose() { Equip.Restore(); }
+
 	/// <summary>At home (answers as Equip.Home), then in the equipment hub.</summary>
 	internal static void Hub(System.Action prepare = null)
 	{

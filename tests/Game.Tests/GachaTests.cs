@@ -6,8 +6,10 @@ using UnityEngine;
 using Xunit;
 
 // The gacha (J27), run from the home screen against the server stand-in.
-public class GachaTests
+public class GachaTests : IDisposable
 {
+	public void Dispose() { Equip.Restore(); }
+
 	/// <summary>A returning player with gold at home, then in the gacha with its lineup shown.</summary>
 	static void Gacha(int gold)
 	{
@@ -90,6 +92,7 @@ static class Equip
 	{
 		Play.Server();
 		s_Server = new System.IO.StringWriter();
+		if (s_Console == null) s_Console = Console.Out;
 		Console.SetOut(System.IO.TextWriter.Synchronized(s_Server));
 		if (prepare != null) prepare();
 		for (int i = 0; i < answers.Length; i += 2)
@@ -114,6 +117,14 @@ static class Equip
 	}
 
 	static System.IO.StringWriter s_Server = new System.IO.StringWriter();
+	static System.IO.TextWriter s_Console;
+
+	/// <summary>Gives the console back (the server prints there again); each test class calls it when a test ends.</summary>
+	internal static void Restore()
+	{
+		if (s_Console != null) Console.SetOut(s_Console);
+		s_Console = null;
+	}
 
 	/// <summary>Changes the server's answer for api by replacing text (pairs: from, to, ...) in its data file.</summary>
 	internal static void Edit(string api, params string[] pairs)

@@ -5,8 +5,10 @@ using Xunit;
 
 // The enhancement (Kyoka) with the bottle and the synthesis result (J31), the evolution (J32) and the disintegration
 // of several pieces (J33), run from the equipment hub against the server stand-in.
-public class SynthesisTests
+public class SynthesisTests : System.IDisposable
 {
+	public void Dispose() { Equip.Restore(); }
+
 	/// <summary>In the hub (prepare changes the server's data first), then in the enhancement.</summary>
 	static Menu_Kyoka Kyoka(Action prepare = null)
 	{
