@@ -13,8 +13,7 @@ public static partial class Scenes
 	{
 		Menu<Menu_Quest>((g, m) => {
 			Set(m, "GUILayerMask", (LayerMask)(1 << GUILayer | 1 << QuestClipLayer | 1 << QuestOverClipLayer));
-			Refs(m, "m_QuestSelect", "m_HelpSelect", "m_BackGround", "m_SpecialDungeon", "m_LabelSpriteClear", "m_QuestTitleText",
-				"bgMask", "m_Pinch");
+			Refs(m, "m_QuestSelect", "m_HelpSelect", "m_LabelSpriteClear", "bgMask", "m_Pinch");
 			// The quest list dialog opens in the quest tab.
 			Set(m, "m_QuestListDialogLocator", Obj("QuestListDialogLocator", Get<GameObject>(m, "m_QuestSelect")).transform);
 			Set(m, "m_QuestTitle", QuestCaptionAt(g, "QuestTitle"), "m_SpecialQuestTitle", QuestCaptionAt(g, "SpecialQuestTitle"),
@@ -83,6 +82,78 @@ public static partial class Scenes
 				if (name.EndsWith("ollow")) Set(m, "m_" + name, b.gameObject);
 			}
 		});
+		Menu<Menu_LevelUpDetailDialog>((g, m) => {
+			Set(m, "forwardButton", Button(g, "ForwardButton"));
+			Refs(m, "descText", "bg");
+		}, true);
+		Menu<Menu_ShopInGame>((g, m) => {
+			var rows = new List<PrefabLocator>();
+			for (int i = 0; i < 3; i++) {
+				var row = Locator(g, "(prefab)/ListItemShop");
+				row.transform.localPosition = new Vector3(0f, -70f * i, 0f);
+				rows.Add(row);
+			}
+			foreach (var terms in new[] { "Terms1", "Terms2", "Terms3" })
+				Button(g, terms);
+			Set(m, "ListItemShopList", rows, "m_TermsContract", Add<TermsContract>(Obj("TermsContract", g)),
+				"m_CloseButton", Button(g, "CloseButton").gameObject);
+			Refs(m, "bg");
+		}, true);
+		// The battle's GUIManager also has the web view, where the shop's terms open.
+		InGameNames.Add(typeof(Menu_WebView).Name);
+		// The co-op lobby in the Battle scene: the player's windows above the partner's (the landscape ones aside).
+		Menu<Menu_Lobby>((g, m) => {
+			var windows = new[] { "_playerRegularSelectWindowLocatorPortrait", "_partnerRegularSelectWindowLocatorPortrait",
+				"_playerRegularSelectWindowLocatorLandscape", "_partnerRegularSelectWindowLocatorLandscape" };
+			for (int i = 0; i < windows.Length; i++) {
+				var window = Locator(g, "(prefab)/LobbyRegularSelectWindow");
+				window.transform.localPosition = new Vector3(i < 2 ? 0f : 2000f, i % 2 == 0 ? 250f : -100f, 0f);
+				Set(m, windows[i], window);
+			}
+			foreach (var tween in new[] { "waitingPartnerWindowTween", "snsInvitationWindowTween" }) {
+				var t = Obj(tween, g);
+				Places(t, "Initial", "Show");
+				Set(m, tween, t.GetComponent<ToggleTransformTweener>());
+			}
+			foreach (var sns in new[] { "Line", "Facebook", "Twitter", "GooglePlus", "Mail" })
+				Set(m, "buttonInvitation" + sns, Button(g, "ButtonInvitation" + sns));
+			Add<MeshRenderer>(Obj("Background", g));
+			Set(m, "m_Background", g.transform.Find("Background").gameObject, "m_BlankMaterial", new Material(Shader.Find("Diffuse")),
+				"m_ButtonReady", Button(g, "ButtonReady", true), "m_ButtonCancel", Button(g, "ButtonCancel"),
+				"uiPlayer", Prefab(CharacterGenerator.UIPlayerPrefabPath).GetComponent<UIPlayer>(), "textSelectCharacters", Obj("TextSelectCharacters", g),
+				"thumbnailCreatorPrefab", Prefab("(prefab)/ThumbnailCreator").GetComponent<ThumbnailCreator>());
+		}, true);
+		Asset("Prefabs/UI/BlackBg", () => Add<exSprite>(Obj("BlackBg")).gameObject);
+		Asset("(prefab)/LobbyRegularSelectWindow", () => {
+			var g = Obj("LobbyRegularSelectWindow");
+			g.layer = GUILayer;
+			var buttons = new PrefabLocator[3];
+			for (int i = 0; i < 3; i++) {
+				buttons[i] = Locator(g, "(prefab)/LobbyCharacterSelectButton");
+				buttons[i].transform.localPosition = new Vector3(-150f + 150f * i, 0f, 100f);
+			}
+			var window = Add<LobbyRegularSelectWindow>(g, "_characterSelectButtonLocators", buttons,
+				"_lobbySelectCountIconLocators", new[] { Locator(g, "(prefab)/LobbySelectCountIcon"), Locator(g, "(prefab)/LobbySelectCountIcon") });
+			Refs(window, "textPlayerName", "readyTextLocator");
+			foreach (var tween in new[] { "characterSelectTween", "playerNameTween", "readyTextTween" }) {
+				var t = Obj(tween, g);
+				Places(t, "Initial", "Show");
+				Set(window, tween, t.GetComponent<ToggleTransformTweener>());
+			}
+			return g;
+		});
+		Asset("(prefab)/LobbyCharacterSelectButton", () => {
+			var g = Obj("LobbyCharacterSelectButton");
+			g.layer = GUILayer;
+			Add<BoxCollider>(g, "size", new Vector3(140f, 200f, 10f));
+			var button = Add<LobbyCharacterSelectButton>(g, "selectButton", Add<EX2D_Button>(g),
+				"_uiPlayerLocator", Add<PrefabLocator>(Obj("UIPlayerLocator", g)));
+			Refs(button, "selectedMarker", "selectionNumberOne", "selectionNumberTwo", "windowBgPlayer", "windowBgFriend", "loadingIndicator");
+			foreach (var icon in new[] { "_atkIconTextLocator", "_hpIconTextLocator", "_defIconTextLocator" })
+				Set(button, icon, Locator(g, "(prefab)/EquipmentStatusIconText"));
+			return g;
+		});
+		Asset("(prefab)/LobbySelectCountIcon", () => Refs(Add<LobbySelectCountIcon>(Obj("LobbySelectCountIcon")), "iconNone", "iconPlayer", "iconFriend").gameObject);
 		Menu<Menu_GiftItem>((g, m) => {
 			Button(g, "ButtonOK");
 			Refs(m, "m_HeadyText", "m_BodyText", "m_RewardIconItem", "m_RewardIconOther", "m_BlackMask");
@@ -94,15 +165,15 @@ public static partial class Scenes
 		});
 		Menu<Menu_LobbySelect>((g, m) => {
 			Set(m, "GUILayerMask", (LayerMask)(1 << GUILayer | 1 << QuestClipLayer | 1 << QuestOverClipLayer));
-			Refs(m, "bgMask", "m_QuestSelect", "m_HelpSelect", "m_LobbySelect", "m_Confirm", "m_BackGround", "m_LabelSpriteClear", "m_QuestTitleText");
+			Refs(m, "bgMask", "m_QuestSelect", "m_HelpSelect", "m_LobbySelect", "m_Confirm");
 			var lobbies = Get<GameObject>(m, "m_LobbySelect");
 			foreach (var name in new[] { "ButtonLobbySearchingWorld", "ButtonLobbySearchingNearing", "ButtonCreateLobby" })
 				Button(lobbies, name);
 			var create = Obj("LobbyCreatingDialog", g);
 			foreach (var name in new[] { "ButtonCreateLobbyFriend", "ButtonCreateLobbyLocation", "ButtonCreateLobbyNonLocation", "LobbyCreateDialogButtonClose" })
 				Button(create, name);
-			Set(m, "m_QuestTitle", QuestCaptionAt(g, "QuestTitle"), "m_SpecialQuestTitle", QuestCaptionAt(g, "SpecialQuestTitle"),
-				"m_MultiQuestTitle", QuestCaptionAt(g, "MultiQuestTitle"), "m_LobbyCreatingDialog", create,
+			Set(m, "m_QuestTitle", QuestCaptionAt(g, "QuestTitle"), "m_MultiQuestTitle", QuestCaptionAt(g, "MultiQuestTitle"),
+				"m_LobbyCreatingDialog", create,
 				"m_HelpScrollViewHelper", QuestScroll(Get<GameObject>(m, "m_HelpSelect"), "HelpScrollView"),
 				"m_LobbyScrollViewHelper", QuestScroll(lobbies, "LobbyScrollView"),
 				"m_ListItemQuestPrefab", Prefab("(prefab)/ListItemQuest"), "m_ListItemDungeonPrefab", Prefab("(prefab)/ListItemDungeon"),
@@ -120,12 +191,6 @@ public static partial class Scenes
 			foreach (var icon in new[] { "_levelIconTextLocator", "_atkIconTextLocator", "_hpIconTextLocator", "_defIconTextLocator" })
 				Set(item, icon, Locator(g, "(prefab)/EquipmentStatusIconText"));
 			return g;
-		});
-		Asset("Prefabs/UI/CharacterSelectButton", () => {
-			var g = Obj("CharacterSelectButton");
-			Add<BoxCollider>(g, "size", new Vector3(140f, 200f, 10f));
-			Add<EX2D_Button>(g);
-			return Refs(Add<ListItemCharacterConfirm>(g), "m_Locator").gameObject;
 		});
 		Asset("Prefabs/UI/QuestPartyConfirmSelectButton", () => {
 			var g = Obj("QuestPartyConfirmSelectButton");
@@ -193,11 +258,15 @@ public static partial class Scenes
 			Obj("Background", g);
 			var balloons = Obj("BalloonLocators", g);
 			for (int i = 0; i < 3; i++)
-				Obj("Ball" + "oon_" + i, balloons);
+				Obj("Balloon_" + i, balloons);
 			return g;
 		});
 		Asset("Effects/UI_Eff/FriendBonus_UI_Eff", () => Obj("FriendBonus_UI_Eff"));
 		Asset("(prefab)/ThumbnailCreator", () => Add<ThumbnailCreator>(Add<Camera>(Obj("ThumbnailCreator")).gameObject).gameObject);
+		// The logos of a battle's end: SmoothMove plays the Animation beside it (ClearAnim as Battle.cs builds it, with
+		// that Animation, which the end of a quest waits for).
+		foreach (var logo in new[] { "ClearAnim", "DefeatAnim" })
+			Asset("Prefabs/Effect/" + logo, () => Add<SmoothMove>(Add<Animation>(Obj(logo)).gameObject).gameObject);
 		// The quest battle's map bundle: the one map the start has.
 		Asset("map_op", () => Prefab("Map/map_op"));
 		// The world and town asset bundles: their main asset is the map texture.

@@ -112,15 +112,18 @@ public class Monitor : MonoBehaviour
 		readySince = -1f;
 	}
 
-	/// <summary>The active button of that name whose panel takes input now, if any.</summary>
+	/// <summary>The active button of that name (or alias) whose panel takes input now, if any.</summary>
 	static EX2D_Button Pressable(string name)
 	{
 		foreach (EX2D_Button b in FindObjectsOfType(typeof(EX2D_Button))) {
-			if (b.name != name || !b.enabled || !b.ButtonEnable || b.collider == null || !b.collider.enabled || b.CallBackClass == null)
+			if (b.name != name && b.GetAliasNameOrObjectName() != name || !b.enabled || !b.ButtonEnable || b.collider == null || !b.collider.enabled ||
+					b.CallBackClass == null)
 				continue;
 			var c = b.CallBackClass.GetComponent<EX2D_GUIController>();
 			var bg = Singleton<GUIBgManager>.I;
-			if (c != null && c.ControllerEnabled && c.CurrentState == EX2D_GUIController.State.Opened && c.GUICamera != null &&
+			// A panel takes taps once it has opened; a controller that is no panel (the quest map's globe) while it is enabled.
+			if (c != null && c.ControllerEnabled && (c.CurrentState == EX2D_GUIController.State.Opened || !Singleton<GUIManager>.I.MenuDict.ContainsValue(c)) &&
+					c.GUICamera != null &&
 					(bg == null || !bg.IsFading || c.gameObject.layer == LayerMask.NameToLayer("Dialog")))
 				return b;
 		}

@@ -1,11 +1,15 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Net.WebSockets;
 using System.Text;
+using System.Threading;
+using LitJson;
 using UnityEngine;
 using Xunit;
 
-// Co-op: the lobby select from the home screen's Co-op button (J24) and joining a lobby from an invitation link (J26),
-// against the server stand-in.
+// Co-op: the lobby select from the home screen's Co-op button (J24), joining a lobby from an invitation link (J26)
+// and the lobby of the Battle scene with its partner on the relay (J25), against the server stand-in.
 public class CoopTests
 {
 	/// <summary>The co-op lobby list of the colosseum's quest, searched worldwide (with the device's location service
@@ -147,5 +151,103 @@ public class CoopTests
 
 		Assert.DoesNotContain(QuestPlay.Lines.Skip(shown), l => l.Contains("Dialog"));
 		Assert.Equal("", LoginManager.GetPartnerLobbyToken());
+	}
+
+	/// <summary>The lobby's host: the other device, a client of the relay that registers with its token.</summary>
+	sealed class Host : IDisposable
+	{
+		readonly ClientWebSocket socket = new ClientWebSocket();
+		readonly List<JsonData> received = new List<JsonData>();
+
+		public Host()
+		{
+			socket.ConnectAsync(new Uri("ws://localhost:8103/relay"), CancellationToken.None).Wait();
+			Send("{\"c\": 1, \"f\": \"owner-2\"}");
+			new Thread(() => {
+				var buffer = new byte[65536];
+				try {
+					for (var r = Receive(buffer); r.MessageType == WebSocketMessageType.Text; r = Receive(buffer))
+						lock (received) received.Add(JsonMapper.ToObject(Encoding.UTF8.GetString(buffer, 0, r.Count)));
+				} catch (Exception) {
+				}
+			}) { IsBackground = true }.Start();
+		}
+
+		WebSocketReceiveResult Receive(byte[] buffer)
+		{
+			return socket.ReceiveAsync(new ArraySegment<byte>(buffer), CancellationToken.None).Result;
+		}
+
+		/// <summary>The packets the guest sent to the host.</summary>
+		public List<JsonData> Received { get { lock (received) return received.ToList(); } }
+
+		/// <summary>Sends the guest a character choice packet (PLAYER_SELECT).</summary>
+		public void Select(bool complete, bool cancelled, params int[] indexes)
+		{
+			Send("{\"f\": \"owner-2\", \"t\": \"guest-1\", \"id\": 1000, \"c\": " + (int)PACKET_TYPE.PLAYER_SELECT + ", \"s\": 1, \"sc\": " +
+				(complete ? "true" : "false") + ", \"pc\": " + (cancelled ? "true" : "false") + ", \"cids\": [" + string.Join(", ", indexes) + "]}");
+		}
+
+		void Send(string json)
+		{
+			socket.SendAsync(new ArraySegment<byte>(Encoding.UTF8.GetBytes(json)), WebSocketMessageType.Text, true, CancellationToken.None).Wait();
+		}
+
+		public void Dispose()
+		{
+			socket.Dispose();
+		}
+	}
+
+	/// <summary>The lobby of the Battle scene, entered by applying to the host's lobby of the search.</summary>
+	static Menu_Lobby Lobby()
+	{
+		Lobbies();
+		QuestPlay.Tap("ButtonLobby");
+		QuestPlay.Tap("ButtonYes");
+		Assert.True(UnityHost.RunUntil(() => Application.loadedLevelName == "Battle", 10f), QuestPlay.Screen());
+		return QuestPlay.Wait<Menu_Lobby>();
+	}
+
+	[Fact]
+	public void TheLobbyTradesTheChoicesWithTheHostOverTheRelayAndAsksForTheBattle()
+	{
+		Play.Server();
+		using (var host = new Host()) {
+			var lobby = Lobby();
+			Assert.True(UnityHost.RunUntil(() => host.Received.Any(p => (int)p["c"] == (int)PACKET_TYPE.INIT && (string)p["f"] == "guest-1"), 5f));
+			host.Select(true, false, 0, 1);
+			Assert.True(UnityHost.RunUntil(() => CoopManager.I.PartnerSelected, 5f));
+
+			var window = HomeTests.Field<PrefabLocator>(lobby, "_playerRegularSelectWindowLocatorPortrait").GetInstance<LobbyRegularSelectWindow>();
+			foreach (var character in window.GetComponentsInChildren<LobbyCharacterSelectButton>().Take(2)) {
+				HomeTests.Field<EX2D_Button>(character, "selectButton").OnButtonPressedCallBack();
+				UnityHost.RunFor(0.5f);
+			}
+			QuestTests.PressInBattle("ButtonReady");
+			QuestTests.Says("LOBBY_CHARA_SELECTE_COMPLETE");
+			QuestTests.PressInBattle("ForwardButton");
+
+			Assert.True(UnityHost.RunUntil(() => QuestPlay.Requests.Any(r => r.StartsWith("coop/battle myIndexes=0,1 partnerIndexes=0,1 token=1")), 5f), QuestPlay.Screen());
+			var choice = host.Received.Last(p => (int)p["c"] == (int)PACKET_TYPE.PLAYER_SELECT);
+			Assert.True((bool)choice["sc"]);
+			Assert.Equal("[0,1]", choice["cids"].ToJson());
+		}
+	}
+
+	[Fact]
+	public void AHostThatLeavesTheLobbySendsTheGuestBackToTheLobbyList()
+	{
+		Play.Server();
+		using (var host = new Host()) {
+			Lobby();
+			Assert.True(UnityHost.RunUntil(() => host.Received.Any(), 5f));
+			host.Select(false, true);
+
+			QuestTests.Says("LOBBY_OWNER_CANCLED");
+			QuestTests.PressInBattle("ForwardButton");
+			Assert.True(UnityHost.RunUntil(() => Application.loadedLevelName == "UIScene", 10f), QuestPlay.Screen());
+			QuestPlay.Wait<Menu_LobbySelect>();
+		}
 	}
 }

@@ -183,6 +183,199 @@ public class QuestTests
 		Assert.DoesNotContain(QuestPlay.Lines, l => l.Contains("FRIEND_FOLLOW_DELETE_SUCCESS"));
 		Assert.True(HomeTests.Field<GameObject>(friend, "m_ButtonUnfollow").activeSelf);
 	}
+
+	// The end of the quest's battle (J20) and the shop in it (J21).
+
+	/// <summary>The quest's battle at the turn of its first player, started from the party confirm.</summary>
+	static BattleManager QuestBattle()
+	{
+		Confirm();
+		QuestPlay.Tap("ButtonQuestStart");
+		Assert.True(UnityHost.RunUntil(() => AtTurn() != null, 40f), QuestPlay.Screen());
+		return BattleManager.I;
+	}
+
+	/// <summary>The player whose sling waits for the finger, else null.</summary>
+	static Player AtTurn()
+	{
+		var battle = BattleManager.I;
+		if (battle == null || battle.State == null || battle.State.CurrentStateNo != BATTLE_STATE.TURN_MAIN) return null;
+		var player = battle.CurrentPlayer;
+		return player != null && player.State.Current == Logic_Character_State.STATE.ATTACK_HOLD ? player : null;
+	}
+
+	/// <summary>A finger pulls the sling of the player at turn 2 units toward the camera and lets go.</summary>
+	static void Shoot()
+	{
+		var at = AtTurn().CacheTrans.position;
+		var camera = BattleManager.I.BattleCamera.camera;
+		Vector2 from = camera.WorldToScreenPoint(at), to = camera.WorldToScreenPoint(at + Vector3.back * 2f);
+		UnityHost.TouchDown(from);
+		for (int i = 1; i <= 4; i++)
+			UnityHost.TouchMove(Vector2.Lerp(from, to, i / 4f));
+		UnityHost.TouchUp();
+	}
+
+	/// <summary>Takes all the HP of each character, through its operator as a hit of the battle does.</summary>
+	static void StrikeDown(IEnumerable<CharacterBase> characters)
+	{
+		foreach (var c in characters.ToArray())
+			c.Operator.ExecuteOperations(new Operation[] { new PercentDamageOperation { percent = 100f } });
+	}
+
+	/// <summary>Presses a button of the battle's menus through its own callback, which a finished tap calls (a tap in
+	/// the Battle scene presses nothing yet: the scene has no GUIBgManager, which EX2D_GUIController asks first).</summary>
+	internal static void PressInBattle(string name)
+	{
+		EX2D_Button button = null;
+		Assert.True(UnityHost.RunUntil(() => (button = UnityEngine.Object.FindObjectsOfType(typeof(EX2D_Button)).Cast<EX2D_Button>().FirstOrDefault(b =>
+			b.name == name && b.gameObject.activeInHierarchy && b.ButtonEnable && b.CallBackClass != null &&
+			b.CallBackClass.GetComponent<EX2D_GUIController>().ControllerEnabled)) != null, 10f), name + " cannot be pressed; " + QuestPlay.Screen());
+		button.OnButtonPressedCallBack();
+		UnityHost.RunFor(1f);
+	}
+
+	/// <summary>Runs until the battle's dialog says text (a message key).</summary>
+	internal static void Says(string text)
+	{
+		var dialog = GUIManager.GetMenu<Menu_ActionDialog>();
+		Assert.True(UnityHost.RunUntil(() => dialog.CurrentState == EX2D_GUIController.State.Opened && dialog.ControllerEnabled &&
+			HomeTests.Field<TextMesh>(dialog, "descText").text.Replace("\n", "").StartsWith(text), 20f), "no battle dialog says " + text + " (" + HomeTests.Field<TextMesh>(dialog, "descText").text + "); " + QuestPlay.Screen());
+	}
+
+	/// <summary>The result parameter the server got, decrypted with the user key the battle's answer gave.</summary>
+	static string ResultParam()
+	{
+		string request = QuestPlay.Requests.Single(r => r.StartsWith("quest/result "));
+		string param = request.Substring("quest/result resultParam=".Length).Split(' ')[0];
+		return AES.Decrypt(param, (string)JsonMapper.ToObject(QuestPlay.Read("quest/battle"))["uhkey"]);
+	}
+
+	static bool BackOnTheMap()
+	{
+		return UnityHost.RunUntil(() => Application.loadedLevelName == "UIScene" && GUIManager.GetMenu<Menu_Quest>().CurrentState == EX2D_GUIController.State.Opened, 20f);
+	}
+
+	[Fact]
+	public void AWonQuestSendsItsEncryptedResultShowsTheLevelUpAndReturnsToTheMap()
+	{
+		Play.Server();
+		var battle = QuestBattle();
+		StrikeDown(StageObjectUtils.Enemies(StageObjectManager.I.Characters));
+		Shoot();
+
+		var levelUp = GUIManager.GetMenu<Menu_LevelUpDetailDialog>();
+		Assert.True(UnityHost.RunUntil(() => levelUp.CurrentState == EX2D_GUIController.State.Opened, 30f), QuestPlay.Screen());
+		Assert.StartsWith("clear,", ResultParam());
+		Assert.Equal("LEVELUP_DETAILLEVELUP_DETAIL_STAMINALEVELUP_DETAIL_COST", HomeTests.Field<TextMesh>(levelUp, "descText").text);
+		int level = 0;
+		LocalCacheManager.I.My.get(m => level = m.my.lv, null);
+		Assert.Equal(2, level);
+		PressInBattle("ForwardButton");
+		Assert.Equal("10", HomeTests.Field<TextMesh>(GUIManager.GetMenu<Menu_ResultInGame>(), "moneyNumText").text);
+		PressInBattle("ButtonOK");
+
+		Assert.True(BackOnTheMap(), QuestPlay.Screen());
+	}
+
+	[Fact]
+	public void AWonQuestOffersToFollowThePartnerItWasPlayedWith()
+	{
+		Play.Server();
+		QuestPlay.Edit("quest/result", "\"canFollow\": false", "\"canFollow\": true, \"partner\": {\"id\": 3, \"name\": \"Helper\"}");
+		QuestBattle();
+		StrikeDown(StageObjectUtils.Enemies(StageObjectManager.I.Characters));
+		Shoot();
+		Assert.True(UnityHost.RunUntil(() => GUIManager.GetMenu<Menu_LevelUpDetailDialog>().CurrentState == EX2D_GUIController.State.Opened, 30f));
+		PressInBattle("ForwardButton");
+		PressInBattle("ButtonOK");
+
+		Says("FRIEND_FOLLOW_CONF");
+		PressInBattle("ForwardButton");
+		Says("FRIEND_FOLLOW_SUCCESS");
+		Assert.Contains("friend/follow id=3", QuestPlay.Requests);
+		PressInBattle("ForwardButton");
+		Assert.True(BackOnTheMap(), QuestPlay.Screen());
+	}
+
+	[Fact]
+	public void ARetiredQuestSendsAFailedResultAndReturnsToTheMap()
+	{
+		Play.Server();
+		QuestBattle();
+		PressInBattle("RetireButton");
+		Says("RETIRE_MENU_STR1");
+		PressInBattle("ForwardButton");
+		Says("RETIRE_MENU_STR2");
+		PressInBattle("ForwardButton");
+
+		Assert.True(BackOnTheMap(), QuestPlay.Screen());
+		Assert.StartsWith("fail,", ResultParam());
+		Assert.Null(SerializeHelper.Deserialize<CheckBattleExistSaveModel>(SerializeHelper.CHECK_BATTLE_EXIST_SAVE_DATA));
+	}
+
+	[Fact]
+	public void AResultTheServerRefusesIsOfferedAgainAndGivenUpLeavesForTheTitle()
+	{
+		Play.Server();
+		Play.Answer("quest/result", "{\"error\": [\"" + (int)ErrorCode.ERR_UNKNOWN + "\", \"down\"]}");
+		QuestBattle();
+		PressInBattle("RetireButton");
+		PressInBattle("ForwardButton");
+		Says("RETIRE_MENU_STR2");
+		PressInBattle("ForwardButton");
+		Says("NETWORK_ERROR_YESNO");
+		PressInBattle("BackButton");
+		Says("NETWORK_ERROR_IMAGE");
+		PressInBattle("ForwardButton");
+
+		Assert.True(UnityHost.RunUntil(() => QuestPlay.Lines.Any(l => l.EndsWith("scene Splash")), 10f), QuestPlay.Screen());
+	}
+
+	/// <summary>The quest's battle lost: the party struck down, the battle ends as the end of a phase ends it (the
+	/// party's death motions never end under the stand-in's animator, so the turn's judge is not reached).</summary>
+	static void Lose()
+	{
+		QuestBattle();
+		StrikeDown(StageObjectManager.I.Players);
+		SceneManager.I.m_IsCleared = false;
+		BattleManager.I.ChangeState(BATTLE_STATE.BATTLE_END);
+		Says("CONTINUE_BODY");
+	}
+
+	[Fact]
+	public void ALostBattleIsContinuedWithGoldAndThePartyRevives()
+	{
+		Play.Server();
+		Play.Answer("user/myext", "{\"myExt\": {\"gold\": 5}}");
+		Lose();
+		PressInBattle("ForwardButton");
+
+		Assert.True(UnityHost.RunUntil(() => AtTurn() != null, 30f), QuestPlay.Screen());
+		Assert.Contains(QuestPlay.Requests, r => r.StartsWith("quest/continue token=1"));
+		Assert.All(StageObjectManager.I.Players, p => Assert.False(p.IsDead));
+		Assert.Equal(4, BattleManager.I.BattleData.PrevMyExt.myExt.gold);
+	}
+
+	[Fact]
+	public void WithoutGoldTheContinueOpensTheBattleShopWhoseStoreLeavesItUnpaid()
+	{
+		Play.Server();
+		QuestPlay.Edit("gold/purchaseitemlist", "\"gold\": 5", "\"gold\": 0");
+		Native.Calls.Clear();
+		Lose();
+		PressInBattle("ForwardButton");
+		Says("CONTINUE_PURCHASE_BODY");
+		PressInBattle("ForwardButton");
+		var shop = GUIManager.GetMenu<Menu_ShopInGame>();
+		Assert.True(UnityHost.RunUntil(() => shop.CurrentState == EX2D_GUIController.State.Opened, 10f), QuestPlay.Screen());
+		PressInBattle("BuyButton");
+
+		Assert.True(UnityHost.RunUntil(() => Native.Calls.Contains("RequestPurchase gold100"), 10f), string.Join(", ", Native.Calls));
+		Assert.DoesNotContain(QuestPlay.Requests, r => r.StartsWith("quest/continue"));
+		PressInBattle("CloseButton");
+		Says("CONTINUE_PURCHASE_BODY");
+	}
 }
 
 /// <summary>Runs the start to the home screen of a returning player against the server stand-in, taps as a finger
@@ -271,7 +464,7 @@ static class QuestPlay
 	/// <summary>The open panels and the last lines printed, for a failure's message.</summary>
 	public static string Screen()
 	{
-		var open = GUIManager.I.MenuDict.Where(kv => kv.Value.gameObject.activeInHierarchy).Select(kv => kv.Key);
+		var open = GUIManager.I == null ? new string[0] : GUIManager.I.MenuDict.Where(kv => kv.Value.gameObject.activeInHierarchy).Select(kv => kv.Key);
 		return "open: " + string.Join(" ", open) + "\n" + string.Join("\n", Lines.Skip(Math.Max(0, Lines.Count - 15)));
 	}
 
