@@ -17,10 +17,17 @@ public static partial class Scenes
 			Physics.IgnoreLayerCollision(ReboundLayer, layer, layer != WallLayer);
 		}
 		var gui = GUIRoot(InGameNames);
+		// The in-game menus take taps only while a GUIBgManager is not fading, as under UIScene's GUI.
+		Add<GUIBgManager>(Obj("GUIBGManager", gui));
 		var allSling = Obj("AllSlingUI", gui);
 		var upper = Refs(Add<AllSlingUpperUI>(Obj("UpperUI", allSling)), "Text", "HandshakeGem");
 		Add<GUIAnchor>(upper.HandshakeGem);
-		Add<AllSlingUI>(allSling, "UpperUI", upper, "LowerUI", Add<AllSlingLowerUI>(Obj("LowerUI", allSling)));
+		var lower = Add<AllSlingLowerUI>(Obj("LowerUI", allSling), "StartButton", Add<AllSlingStartButton>(Obj("StartButton")));
+		lower.StartButton.transform.parent = lower.transform;
+		Add<AllSlingUI>(allSling, "UpperUI", upper, "LowerUI", lower);
+		// The co-op turn's countdown (TimeoutTurnSkip).
+		var countDown = Refs(Add<CountDownUI>(Obj("CountDownUI", gui)), "indicator", "num");
+		Set(Get<CircularIndicator>(countDown, "indicator"), "IndicatorMat", new Material(Shader.Find("Diffuse")));
 		var black = Add<Camera>(Obj("BlackCamera", Obj("Camera")));
 		Obj("BuffUIRoot");
 		Add<MonsterThumbnailHelper>(Obj("MonsterThumbnailHelper"), "thumbnailList", ScriptableObject.CreateInstance<MonsterThumbnails>());
@@ -39,6 +46,7 @@ public static partial class Scenes
 		var players = new List<PlayerParameter>();
 		for (int i = 0; i < 3; i++)
 			players.Add((PlayerParameter)Resources.Load("Data/Character/Player/TutorialPlayer_" + i, typeof(PlayerParameter)));
+		players.Add(null);	// one slot a player id (PlayerConstants): a co-op deck fills all four, a solo one leaves the last empty
 		var data = new BattleData { Map = MAP.OP, LightMap = LIGHT_MAP.OP };
 		data.Phases = new List<PhaseData> { new PhaseData { MainMonster = CHARA_TYPE.SLIME }, new PhaseData { MainMonster = CHARA_TYPE.DRAGON } };
 		var manager = Obj("BattleManager");
@@ -114,7 +122,9 @@ public static partial class Scenes
 		Asset("Prefabs/Camera/LoadingCamera", () => Add<LoadingCamera>(Add<Camera>(Obj("LoadingCamera")).gameObject).gameObject);
 		Asset("Prefabs/Camera/SkillCamera", () => Add<SkillCamera>(Add<Camera>(Obj("SkillCamera")).gameObject).gameObject);
 		Asset("Prefabs/Effect/VictoryAnim", () => Add<SmoothMove>(Obj("VictoryAnim")).gameObject);
-		Asset("Prefabs/Effect/ClearAnim", () => Add<SmoothMove>(Obj("ClearAnim")).gameObject);
+		// The logos of a battle's end: SmoothMove plays the Animation beside it, which the end of a quest waits for.
+		foreach (var logo in new[] { "ClearAnim", "DefeatAnim" })
+			Asset("Prefabs/Effect/" + logo, () => Add<SmoothMove>(Add<Animation>(Obj(logo)).gameObject).gameObject);
 		Asset("Map/map_op", () => {
 			var map = Obj("map_op");
 			var move = Add<iTweenPath>(Obj("CameraMovePath", map));
@@ -264,7 +274,7 @@ public static partial class Scenes
 		g.layer = StageObjectLayer;
 		Add<Rigidbody>(g, "useGravity", false, "constraints", RigidbodyConstraints.FreezePositionY | RigidbodyConstraints.FreezeRotation);
 		Add<SphereCollider>(g, "radius", 0.5f);
-		foreach (var t in new[] { typeof(CharacterOperator), typeof(Logic_Character_Move), typeof(CharacterAnimation), typeof(Logic_Character_Buff),
+		foreach (var t in new[] { typeof(CharacterOperator), typeof(Coop_Helper), typeof(Logic_Character_Move), typeof(CharacterAnimation), typeof(Logic_Character_Buff),
 				typeof(Logic_Character_UI), typeof(CollisionDetector) })
 			Add(g, t);
 		foreach (var t in parts)

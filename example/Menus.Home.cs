@@ -140,6 +140,8 @@ public static partial class Scenes
 			Add<TextMesh>(Obj("Text", g));
 			return g;
 		});
+		// The help a quest's battle shows over the battle until a tap (its window is BattleHelp's).
+		Menu<Menu_HelpInGame>(null, inGame: true);
 	}
 
 	/// <summary>UIScene's part for the tutorials: the menu buttons stay locked until the tutorial step before them, and
@@ -153,6 +155,26 @@ public static partial class Scenes
 			new LoadingTipsWindow.MessageList { key = "CLEAR_QUEST", messages = new List<string> { "LOADING_TIPS_003" } } };
 		var root = Obj("Root", tips);
 		Add<LoadingTipsWindow>(tips, "root", root, "messageLists", lists, "textTips", Add<TextMesh>(Obj("Tips", root)), "uiCharaFace", CharaFace(root));
+		BattleHelp();
+	}
+
+	/// <summary>The in-battle help window (kept across scenes, as the tips): the speaker's face and typed text, one panel a
+	/// help (0 recovery to 4 character change) with its captions, and the material that shows the help's picture.</summary>
+	static void BattleHelp()
+	{
+		var g = Obj("BattleHelpWindow");
+		var root = Obj("DialogRoot", g);
+		var frame = Obj("TalkFrame", root);
+		var w = Add<BattleHelpWindow>(g, "dialogRoot", root.transform, "charaIcon", CharaFace(root), "talkFrame", frame.transform,
+			"speech", Add<SpeechText>(Add<TextMesh>(Obj("Speech", frame)).gameObject), "speak", Add<MeshRenderer>(Obj("Speak", frame)),
+			"nospeak", Add<MeshRenderer>(Obj("NoSpeak", frame)), "imgMat", new Material(Shader.Find("Diffuse")));
+		var captions = new[] { "recovery01", "skill01 skill02", "combo01 combo02", "backattack01", "charachange01 charachange02" };
+		for (int i = 0; i < captions.Length; i++) {
+			var panel = Obj("Help" + i, root);
+			Set(w, "help" + i, panel);
+			foreach (var name in captions[i].Split(' '))
+				Set(w, name, Add<TextMesh>(Obj(name, panel)));
+		}
 	}
 
 	/// <summary>A character's face: its icon plane, which shows the face picture.</summary>

@@ -263,10 +263,6 @@ public static partial class Scenes
 		});
 		Asset("Effects/UI_Eff/FriendBonus_UI_Eff", () => Obj("FriendBonus_UI_Eff"));
 		Asset("(prefab)/ThumbnailCreator", () => Add<ThumbnailCreator>(Add<Camera>(Obj("ThumbnailCreator")).gameObject).gameObject);
-		// The logos of a battle's end: SmoothMove plays the Animation beside it (ClearAnim as Battle.cs builds it, with
-		// that Animation, which the end of a quest waits for).
-		foreach (var logo in new[] { "ClearAnim", "DefeatAnim" })
-			Asset("Prefabs/Effect/" + logo, () => Add<SmoothMove>(Add<Animation>(Obj(logo)).gameObject).gameObject);
 		// The quest battle's map bundle: the one map the start has.
 		Asset("map_op", () => Prefab("Map/map_op"));
 		// The world and town asset bundles: their main asset is the map texture.

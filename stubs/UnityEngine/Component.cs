@@ -7,7 +7,8 @@ namespace UnityEngine
 {
 	public partial class Component : Object
 	{
-		internal GameObject go;
+		GameObject goValue;
+		internal GameObject go { get { return goValue; } set { goValue = value; } }
 
 		public GameObject gameObject { get { return go; } }
 		public Transform transform { get { return go == null ? null : go.tf; } }
@@ -35,8 +36,10 @@ namespace UnityEngine
 
 	public class Behaviour : Component
 	{
-		internal bool enabledValue = true;
-		internal bool live; // OnEnable has been sent and OnDisable not yet
+		bool enabledField = true;
+		internal bool enabledValue { get { return enabledField; } set { enabledField = value; } }
+		bool liveValue;
+		internal bool live { get { return liveValue; } set { liveValue = value; } } // OnEnable has been sent and OnDisable not yet
 
 		public bool enabled
 		{
@@ -47,8 +50,11 @@ namespace UnityEngine
 
 	public class MonoBehaviour : Behaviour
 	{
-		internal bool awoken, started;
-		internal List<Coroutine> coroutines;
+		bool awokenValue, startedValue;
+		internal bool awoken { get { return awokenValue; } set { awokenValue = value; } }
+		internal bool started { get { return startedValue; } set { startedValue = value; } }
+		List<Coroutine> coroutinesValue;
+		internal List<Coroutine> coroutines { get { return coroutinesValue; } set { coroutinesValue = value; } }
 
 		public Coroutine StartCoroutine(IEnumerator routine) { return Scheduler.Start(this, routine, null); }
 		public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }

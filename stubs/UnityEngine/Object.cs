@@ -10,10 +10,13 @@ namespace UnityEngine
 	public class Object
 	{
 		static int lastId;
-		internal int instanceId = Interlocked.Increment(ref lastId);
+		int instanceIdValue = Interlocked.Increment(ref lastId);
+		internal int instanceId { get { return instanceIdValue; } set { instanceIdValue = value; } }
 		internal static int NewId() { return Interlocked.Increment(ref lastId); }
-		internal bool destroyed;
-		internal string objName = "";
+		bool destroyedValue;
+		internal bool destroyed { get { return destroyedValue; } set { destroyedValue = value; } }
+		string objNameValue = "";
+		internal string objName { get { return objNameValue; } set { objNameValue = value; } }
 
 		public string name { get { return GetName(); } set { SetName(value); } }
 		internal virtual string GetName() { return objName; }

@@ -214,24 +214,50 @@ public class CoopTests
 	{
 		Play.Server();
 		using (var host = new Host()) {
-			var lobby = Lobby();
-			Assert.True(UnityHost.RunUntil(() => host.Received.Any(p => (int)p["c"] == (int)PACKET_TYPE.INIT && (string)p["f"] == "guest-1"), 5f));
-			host.Select(true, false, 0, 1);
-			Assert.True(UnityHost.RunUntil(() => CoopManager.I.PartnerSelected, 5f));
-
-			var window = HomeTests.Field<PrefabLocator>(lobby, "_playerRegularSelectWindowLocatorPortrait").GetInstance<LobbyRegularSelectWindow>();
-			foreach (var character in window.GetComponentsInChildren<LobbyCharacterSelectButton>().Take(2)) {
-				HomeTests.Field<EX2D_Button>(character, "selectButton").OnButtonPressedCallBack();
-				UnityHost.RunFor(0.5f);
-			}
-			QuestTests.PressInBattle("ButtonReady");
-			QuestTests.Says("LOBBY_CHARA_SELECTE_COMPLETE");
-			QuestTests.PressInBattle("ForwardButton");
+			ChooseAndStart(Lobby(), host);
 
 			Assert.True(UnityHost.RunUntil(() => QuestPlay.Requests.Any(r => r.StartsWith("coop/battle myIndexes=0,1 partnerIndexes=0,1 token=1")), 5f), QuestPlay.Screen());
 			var choice = host.Received.Last(p => (int)p["c"] == (int)PACKET_TYPE.PLAYER_SELECT);
 			Assert.True((bool)choice["sc"]);
 			Assert.Equal("[0,1]", choice["cids"].ToJson());
+		}
+	}
+
+	/// <summary>The guest picks its first two characters and starts the battle with the host's choice.</summary>
+	static void ChooseAndStart(Menu_Lobby lobby, Host host)
+	{
+		Assert.True(UnityHost.RunUntil(() => host.Received.Any(p => (int)p["c"] == (int)PACKET_TYPE.INIT && (string)p["f"] == "guest-1"), 5f));
+		host.Select(true, false, 0, 1);
+		Assert.True(UnityHost.RunUntil(() => CoopManager.I.PartnerSelected, 5f));
+		var window = HomeTests.Field<PrefabLocator>(lobby, "_playerRegularSelectWindowLocatorPortrait").GetInstance<LobbyRegularSelectWindow>();
+		foreach (var character in window.GetComponentsInChildren<LobbyCharacterSelectButton>().Take(2)) {
+			HomeTests.Field<EX2D_Button>(character, "selectButton").OnButtonPressedCallBack();
+			UnityHost.RunFor(0.5f);
+		}
+		QuestPlay.Tap("ButtonReady");
+		QuestTests.Says("LOBBY_CHARA_SELECTE_COMPLETE");
+		QuestTests.PressInBattle("ForwardButton");
+	}
+
+	[Fact]
+	public void AHostLeavingTheCoopBattleIsPlayedByTheAIUpToTheResult()
+	{
+		Play.Server();
+		using (var host = new Host()) {
+			ChooseAndStart(Lobby(), host);
+			Assert.True(UnityHost.RunUntil(() => StageObjectManager.I != null && StageObjectManager.I.Players.Count() == 4, 20f), QuestPlay.Screen());
+			host.Dispose();
+			// The turn's sync waits 15 s for the host before it gives the host up.
+			UnityHost.RunUntil(() => GUIManager.GetMenu<Menu_ActionDialog>().CurrentState == EX2D_GUIController.State.Opened, 30f);
+			QuestTests.Says("AI_NOTIFICATE_DESCRIPTION");
+			QuestPlay.Tap("ForwardButton");
+			Assert.True(CoopManager.I.IsAI);
+			Assert.All(StageObjectManager.I.Players.Where(p => PlayerConstants.HostPlayerIds.Contains(p.Id)),
+				p => Assert.Contains(p.GetComponents<MonoBehaviour>(), m => m is ICharacterAI));
+			foreach (var c in StageObjectUtils.Enemies(StageObjectManager.I.Characters).ToArray())
+				c.Operator.ExecuteOperations(new Operation[] { new PercentDamageOperation { percent = 100f } });
+			Assert.True(UnityHost.RunUntil(() => QuestPlay.Requests.Any(r => r.StartsWith("coop/result ")), 40f), QuestPlay.Screen());
+			Assert.Contains(" ai=1", QuestPlay.Requests.Single(r => r.StartsWith("coop/result ")));
 		}
 	}
 

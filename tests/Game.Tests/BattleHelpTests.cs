@@ -1,0 +1,39 @@
+using UnityEngine;
+using Xunit;
+
+// The in-battle help (J23): the battle of quests 1 to 4 stops at its setup for the help on what the quest teaches, which
+// a tap puts away for good.
+public class BattleHelpTests
+{
+	[Fact]
+	public void TheBattleOfQuestTwoShowsTheComboHelpUntilATapThatMarksItSeen()
+	{
+		Play.Server();
+		QuestPlay.Edit("quest/normallist", "\"id\": 101", "\"id\": 2");
+		QuestPlay.Party();
+		QuestPlay.Home();
+		QuestPlay.Tap("QuestButton");
+		var quest = QuestPlay.Wait<Menu_Quest>();
+		QuestPlay.Tap("ButtonDungeon");
+		QuestPlay.Tap("ButtonBalloon");
+		QuestPlay.Tap("ButtonQuest");
+		Assert.True(UnityHost.RunUntil(() => quest.CurrentPage == Menu_Quest.Page.CONFIRM, 5f), quest.CurrentPage.ToString());
+		QuestPlay.Tap("ButtonQuestStart");
+
+		var help = GUIManager.GetMenu<Menu_HelpInGame>();
+		var window = GUIManager.I.BattleHelpWindow;
+		Assert.True(UnityHost.RunUntil(() => help.CurrentState == EX2D_GUIController.State.Opened && window.helpImageLoaded && !window.IsTalking, 40f),
+			QuestPlay.Screen());
+		Assert.True(HomeTests.Field<GameObject>(window, "help2").activeInHierarchy && !HomeTests.Field<GameObject>(window, "help1").activeSelf);
+		Assert.Equal(BATTLE_STATE.SUSPEND, BattleManager.I.State.CurrentStateNo);
+
+		UnityHost.Tap(new Vector2(10f, 10f));
+
+		Assert.True(UnityHost.RunUntil(() => BattleManager.I.State.CurrentStateNo == BATTLE_STATE.TURN_MAIN, 20f), QuestPlay.Screen());
+		Assert.Equal(EX2D_GUIController.State.Closed, help.CurrentState);
+		Assert.False(HomeTests.Field<Transform>(window, "dialogRoot").gameObject.activeSelf);
+		Assert.True(PlayerPrefs.HasKey(TutorialManager.QuestHelpImg_Combo));
+		TutorialManager.I.SetHelp(2);
+		Assert.False(TutorialManager.I.TutorialEnabled);
+	}
+}
