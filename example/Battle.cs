@@ -22,9 +22,7 @@ public static partial class Scenes
 		var allSling = Obj("AllSlingUI", gui);
 		var upper = Refs(Add<AllSlingUpperUI>(Obj("UpperUI", allSling)), "Text", "HandshakeGem");
 		Add<GUIAnchor>(upper.HandshakeGem);
-		var lower = Add<AllSlingLowerUI>(Obj("LowerUI", allSling), "StartButton", Add<AllSlingStartButton>(Obj("StartButton")));
-		lower.StartButton.transform.parent = lower.transform;
-		Add<AllSlingUI>(allSling, "UpperUI", upper, "LowerUI", lower);
+		Add<AllSlingUI>(allSling, "UpperUI", upper, "LowerUI", Refs(Add<AllSlingLowerUI>(Obj("LowerUI", allSling)), "StartButton"));
 		// The co-op turn's countdown (TimeoutTurnSkip).
 		var countDown = Refs(Add<CountDownUI>(Obj("CountDownUI", gui)), "indicator", "num");
 		Set(Get<CircularIndicator>(countDown, "indicator"), "IndicatorMat", new Material(Shader.Find("Diffuse")));
