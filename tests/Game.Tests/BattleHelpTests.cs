@@ -9,7 +9,7 @@ public class BattleHelpTests
 	public void TheBattleOfQuestTwoShowsTheComboHelpUntilATapThatMarksItSeen()
 	{
 		Play.Server();
-		QuestPlay.Edit("quest/normallist", "\"id\": 101", "\"id\": 2");
+		Play.Edit("quest/normallist", "\"id\": 101", "\"id\": 2");
 		QuestPlay.Party();
 		QuestPlay.Home();
 		QuestPlay.Tap("QuestButton");
@@ -24,14 +24,14 @@ public class BattleHelpTests
 		var window = GUIManager.I.BattleHelpWindow;
 		Assert.True(UnityHost.RunUntil(() => help.CurrentState == EX2D_GUIController.State.Opened && window.helpImageLoaded && !window.IsTalking, 40f),
 			QuestPlay.Screen());
-		Assert.True(HomeTests.Field<GameObject>(window, "help2").activeInHierarchy && !HomeTests.Field<GameObject>(window, "help1").activeSelf);
+		Assert.True(Play.Field<GameObject>(window, "help2").activeInHierarchy && !Play.Field<GameObject>(window, "help1").activeSelf);
 		Assert.Equal(BATTLE_STATE.SUSPEND, BattleManager.I.State.CurrentStateNo);
 
 		UnityHost.Tap(new Vector2(10f, 10f));
 
 		Assert.True(UnityHost.RunUntil(() => BattleManager.I.State.CurrentStateNo == BATTLE_STATE.TURN_MAIN, 20f), QuestPlay.Screen());
 		Assert.Equal(EX2D_GUIController.State.Closed, help.CurrentState);
-		Assert.False(HomeTests.Field<Transform>(window, "dialogRoot").gameObject.activeSelf);
+		Assert.False(Play.Field<Transform>(window, "dialogRoot").gameObject.activeSelf);
 		Assert.True(PlayerPrefs.HasKey(TutorialManager.QuestHelpImg_Combo));
 		TutorialManager.I.SetHelp(2);
 		Assert.False(TutorialManager.I.TutorialEnabled);

@@ -5,10 +5,8 @@ using static HomeTests;
 
 // The config screen (from the home header's "other" button): the switches saved on the server, the safety password,
 // the cache deletion and the serial codes.
-public class ConfigTests : System.IDisposable
+public class ConfigTests
 {
-	public void Dispose() { new HomeTests().Dispose(); }
-
 	const string Settings = "{\"setting\": {\"bgm\": \"%bgm\", \"sound\": \"on\", \"stopper\": \"off\", \"safety\": \"on\", \"autorotation\": \"on\"}}";
 
 	/// <summary>A returning player at the config screen (after Play.Server and the answers).</summary>
@@ -17,7 +15,7 @@ public class ConfigTests : System.IDisposable
 		Home();
 		Press("MenuOpenButton");
 		Press("OtherButton");
-		Until(IsOpen<Menu_Config>);
+		Until(Play.IsOpen<Menu_Config>);
 	}
 
 	static bool Shows(string setting, bool on)
@@ -32,14 +30,14 @@ public class ConfigTests : System.IDisposable
 		Play.Server();
 		Play.Answer("usersetting/replace", Settings.Replace("%bgm", "off"));
 		Config();
-		var served = Served();
+		Play.Record();
 		Assert.True(Shows("ButtonBgm", true));
 
 		Press("ButtonBgm/DeactiveOff");
 
 		Until(() => Shows("ButtonBgm", false));
-		Assert.Contains("/ajax/usersetting/replace", served.ToString());
-		Assert.Contains("bgm=off", served.ToString());
+		Assert.Contains("/ajax/usersetting/replace", Play.Printed());
+		Assert.Contains("bgm=off", Play.Printed());
 		Assert.False(Sounds.I.BGMEnabled);
 		string bgm = null;
 		LocalCacheManager.I.UserSettings.get(s => bgm = s.setting.bgm, null);
@@ -57,7 +55,7 @@ public class ConfigTests : System.IDisposable
 
 		Answer("busy", "ButtonOK");
 		Assert.True(Shows("ButtonBgm", true));
-		Assert.Equal("on", Field<UserSettingModel>(GUIManager.GetMenu<Menu_Config>(), "m_UserSettings").setting.bgm);
+		Assert.Equal("on", Play.Field<UserSettingModel>(GUIManager.GetMenu<Menu_Config>(), "m_UserSettings").setting.bgm);
 		Assert.True(Sounds.I.BGMEnabled);
 	}
 
@@ -70,45 +68,44 @@ public class ConfigTests : System.IDisposable
 	}
 
 	/// <summary>At the config screen with the safety lock off, its switch pressed: the password dialog is open.</summary>
-	static StringWriter Safety()
+	static void Safety()
 	{
 		Play.Server();
 		Play.Answer("usersetting/my", Settings.Replace("%bgm", "on").Replace("\"safety\": \"on\"", "\"safety\": \"off\""));
 		Play.Answer("usersetting/replace", Settings.Replace("%bgm", "on").Replace("\"safety\": \"on\"", "\"safety\": \"off\""));
 		Play.Answer("usersetting/replacepassword", Settings.Replace("%bgm", "on"));
 		Config();
-		var served = Served();
+		Play.Record();
 		Press("ButtonSafety/DeactiveOn");
-		Until(IsOpen<Menu_ConfigPasswordDialog>);
-		return served;
+		Until(Play.IsOpen<Menu_ConfigPasswordDialog>);
 	}
 
 	[Fact]
 	public void TheSafetyLockGoesOnWithANewPassword()
 	{
-		var served = Safety();
+		Safety();
 
 		Type("KeyboardNewPassword", "ab12");
 		Type("KeyboardNewConfirmPassword", "ab12");
 		Press("ButtonSend");
 		Answer("SAFETY_ON", "ButtonOK");
 
-		Assert.Contains("/ajax/usersetting/replacepassword status=on nowpassword= newpassword=ab12 confirmpassword=ab12", served.ToString());
+		Assert.Contains("/ajax/usersetting/replacepassword status=on nowpassword= newpassword=ab12 confirmpassword=ab12", Play.Printed());
 		Assert.True(Shows("ButtonSafety", true));
-		Assert.False(IsOpen<Menu_ConfigPasswordDialog>());
+		Assert.False(Play.IsOpen<Menu_ConfigPasswordDialog>());
 	}
 
 	[Fact]
 	public void APasswordThatIsNotFourLettersOrDigitsIsNotSent()
 	{
-		var served = Safety();
+		Safety();
 
 		Type("KeyboardNewPassword", "ab1");
 		Type("KeyboardNewConfirmPassword", "ab1");
 		Press("ButtonSend");
 
-		Until(() => DialogText() == "SAFETY_ERROR_PASSWORD_0003", 5f);
-		Assert.DoesNotContain("replacepassword", served.ToString());
+		Until(() => Play.DialogText() == "SAFETY_ERROR_PASSWORD_0003", 5f);
+		Assert.DoesNotContain("replacepassword", Play.Printed());
 	}
 
 	[Fact]
@@ -125,7 +122,7 @@ public class ConfigTests : System.IDisposable
 		Press("ButtonCache/Button");
 		Answer("CONFIG_CACHE_YN", "ButtonYes");
 
-		Until(() => DialogText() == "CONFIG_CACHE_COMPLETE", 5f);
+		Until(() => Play.DialogText() == "CONFIG_CACHE_COMPLETE", 5f);
 		Assert.False(Directory.Exists(images));
 		Assert.False(Directory.Exists(shader));
 	}
@@ -137,18 +134,18 @@ public class ConfigTests : System.IDisposable
 		Play.Answer("serial/list", "{\"serials\": [{\"id\": 7, \"name\": \"Spring\", \"endDate\": 2000000000}]}");
 		Play.Answer("serial/input", "{\"serials\": []}");
 		Config();
-		var served = Served();
+		Play.Record();
 
 		Press("ButtonSerial");
 		Press("ButtonSelection");
 		Press("SelectItem_1");
-		Until(() => DialogText().StartsWith("SERIAL"), 5f);
+		Until(() => Play.DialogText().StartsWith("SERIAL"), 5f);
 		Press("KeyboardInput");
 		Assert.True(UnityHost.TypeOnKeyboard("SPRING2"));
 		Press("ButtonYesEx");
 
-		Until(() => DialogText() == "SERIAL_CODE_SUCCESSNOTICE_PRESENT", 5f);
-		Assert.Contains("/ajax/serial/input id=7 code=SPRING2", served.ToString());
+		Until(() => Play.DialogText() == "SERIAL_CODE_SUCCESSNOTICE_PRESENT", 5f);
+		Assert.Contains("/ajax/serial/input id=7 code=SPRING2", Play.Printed());
 	}
 
 	[Fact]
@@ -157,14 +154,14 @@ public class ConfigTests : System.IDisposable
 		Play.Server();
 		Play.Answer("serial/list", "{\"serials\": [{\"id\": 7, \"name\": \"Spring\", \"endDate\": 2000000000}]}");
 		Config();
-		var served = Served();
+		Play.Record();
 
 		Press("ButtonSerial");
 		Press("ButtonSelection");
 		Press("SelectItem_1");
 		Press("ButtonYesEx");
 
-		Until(() => DialogText() == "ERR_SERIAL_EMPTY_CODE", 5f);
-		Assert.DoesNotContain("serial/input", served.ToString());
+		Until(() => Play.DialogText() == "ERR_SERIAL_EMPTY_CODE", 5f);
+		Assert.DoesNotContain("serial/input", Play.Printed());
 	}
 }

@@ -130,7 +130,7 @@ public class CoopTests
 	public void AnInvitationToAnAppTooOldForCoopOffersTheStore()
 	{
 		Play.Server();
-		QuestPlay.Edit("coop/find", "\"canMultiPlay\": true", "\"canMultiPlay\": false");
+		Play.Edit("coop/find", "\"canMultiPlay\": true", "\"canMultiPlay\": false");
 		QuestPlay.Home();
 		FollowLink("lobby2");
 		QuestPlay.Tap("ButtonYes");
@@ -229,9 +229,9 @@ public class CoopTests
 		Assert.True(UnityHost.RunUntil(() => host.Received.Any(p => (int)p["c"] == (int)PACKET_TYPE.INIT && (string)p["f"] == "guest-1"), 5f));
 		host.Select(true, false, 0, 1);
 		Assert.True(UnityHost.RunUntil(() => CoopManager.I.PartnerSelected, 5f));
-		var window = HomeTests.Field<PrefabLocator>(lobby, "_playerRegularSelectWindowLocatorPortrait").GetInstance<LobbyRegularSelectWindow>();
+		var window = Play.Field<PrefabLocator>(lobby, "_playerRegularSelectWindowLocatorPortrait").GetInstance<LobbyRegularSelectWindow>();
 		foreach (var character in window.GetComponentsInChildren<LobbyCharacterSelectButton>().Take(2)) {
-			HomeTests.Field<EX2D_Button>(character, "selectButton").OnButtonPressedCallBack();
+			Play.Field<EX2D_Button>(character, "selectButton").OnButtonPressedCallBack();
 			UnityHost.RunFor(0.5f);
 		}
 		QuestPlay.Tap("ButtonReady");

@@ -5,16 +5,14 @@ using Xunit;
 
 // The equipment hub, the change of a piece with the cost limit (J28), the avatar change (J29) and the equipment
 // list with its detail (J30), run from the home screen against the server stand-in.
-public class EquipmentTests : System.IDisposable
+public class EquipmentTests
 {
-	public void Dispose() { Equip.Restore(); }
-
 	/// <summary>At home (answers as Equip.Home), then in the equipment hub.</summary>
 	internal static void Hub(System.Action prepare = null)
 	{
 		Equip.Home(prepare);
 		Equip.Tap("SoubiButton");
-		Assert.True(UnityHost.RunUntil(() => Equip.IsOpen<Menu_Equipment>() && GUIManager.GetMenu<Menu_Equipment>().ControllerEnabled, 10f), Equip.Screen());
+		Assert.True(UnityHost.RunUntil(() => Play.IsOpen<Menu_Equipment>() && GUIManager.GetMenu<Menu_Equipment>().ControllerEnabled, 10f), Equip.Screen());
 	}
 
 	/// <summary>In the hub, taps the weapon plate and, in the list of weapons that opens, the piece with that id.</summary>
@@ -22,7 +20,7 @@ public class EquipmentTests : System.IDisposable
 	{
 		var plate = GameObject.Find("_weaponSelectionPlateLocator").transform;
 		Equip.Tap("ListItemEquipment(Clone)", b => b.transform.IsChildOf(plate));
-		Assert.True(UnityHost.RunUntil(() => Equip.IsOpen<Menu_EquipmentChangeList>(), 10f), Equip.Screen());
+		Assert.True(UnityHost.RunUntil(() => Play.IsOpen<Menu_EquipmentChangeList>(), 10f), Equip.Screen());
 		Equip.Tap("ListItemEquipment(Clone)", b => b.transform.parent.name == "ScrollViewContent" && b.GetComponent<ListItemEquipment>().equipment.id == id);
 		Assert.Equal(id, GUIManager.GetMenu<Menu_EquipmentChangeList>().CurrentSelectedEquipment.id);
 	}
@@ -34,7 +32,7 @@ public class EquipmentTests : System.IDisposable
 		PickWeapon(5);
 		Equip.Tap("ButtonOk");
 
-		Assert.True(UnityHost.RunUntil(() => !Equip.IsOpen<Menu_EquipmentChangeList>() && GUIManager.GetMenu<Menu_Equipment>().ControllerEnabled, 10f), Equip.Screen());
+		Assert.True(UnityHost.RunUntil(() => !Play.IsOpen<Menu_EquipmentChangeList>() && GUIManager.GetMenu<Menu_Equipment>().ControllerEnabled, 10f), Equip.Screen());
 		Assert.Contains(Equip.Lines, l => l.Contains("api   /chara/changeequipment: 0"));
 		Assert.Equal(5, Singleton<LocalCacheManager>.I.UserChara.GetClone().charas[0].weapon.id);
 		var plate = GameObject.Find("_weaponSelectionPlateLocator").GetComponentInChildren<ListItemEquipment>();
@@ -45,13 +43,13 @@ public class EquipmentTests : System.IDisposable
 	public void AChangeOverTheCostLimitIsRefusedBeforeAskingTheServer()
 	{
 		Hub(() => {
-			Equip.Edit("user/login", "\"maxCost\": 30", "\"maxCost\": 7");
-			Equip.Edit("user/my", "\"maxCost\": 30", "\"maxCost\": 7");
+			Play.Edit("user/login", "\"maxCost\": 30", "\"maxCost\": 7");
+			Play.Edit("user/my", "\"maxCost\": 30", "\"maxCost\": 7");
 		});
 		PickWeapon(5);
 		Equip.Tap("ButtonOk");
 
-		Assert.True(UnityHost.RunUntil(() => Equip.DialogText().Contains("COST_OVER"), 10f), Equip.Screen());
+		Assert.True(UnityHost.RunUntil(() => Play.DialogText().Contains("COST_OVER"), 10f), Equip.Screen());
 		Assert.DoesNotContain(Equip.Lines, l => l.Contains("/chara/changeequipment"));
 		Assert.Equal(1, Singleton<LocalCacheManager>.I.UserChara.GetClone().charas[0].weapon.id);
 	}
@@ -76,7 +74,7 @@ public class EquipmentTests : System.IDisposable
 		Equip.Tap("ShopButton");
 		Equip.Tap("ButtonCharacterChange");
 		Equip.Tap("ButtonOk", b => b.CallBackClass.name.StartsWith("Menu_SelectCharacterList"));
-		Assert.True(UnityHost.RunUntil(() => Equip.IsOpen<Menu_EquipmentChange>() && GUIManager.GetMenu<Menu_EquipmentChange>().ControllerEnabled, 10f), Equip.Screen());
+		Assert.True(UnityHost.RunUntil(() => Play.IsOpen<Menu_EquipmentChange>() && GUIManager.GetMenu<Menu_EquipmentChange>().ControllerEnabled, 10f), Equip.Screen());
 	}
 
 	[Fact]
@@ -88,8 +86,8 @@ public class EquipmentTests : System.IDisposable
 		Equip.Answer("CHARACTER_CHANGE_SAME_GENDER", "ButtonYes");
 		Equip.Answer("SUBMIT_CHANGE_CHARA", "ButtonYes");
 
-		Assert.True(UnityHost.RunUntil(() => Equip.DialogText().Replace(" ", "").Contains("CHARACTER_CHANGE_RESULT"), 10f), Equip.Screen());
-		Assert.Contains(Equip.Requests(), l => l.Contains("/ajax/chara/changeavatar") && l.Contains("eye=2") && l.Contains("face=m1"));
+		Assert.True(UnityHost.RunUntil(() => Play.DialogText().Replace(" ", "").Contains("CHARACTER_CHANGE_RESULT"), 10f), Equip.Screen());
+		Assert.Contains(Play.Requests(), l => l.Contains("chara/changeavatar") && l.Contains("eye=2") && l.Contains("face=m1"));
 		Assert.Equal(2, Singleton<LocalCacheManager>.I.UserChara.GetClone().charas[0].avatar.eye);
 		Assert.Equal(100 - MyExtModel.COST_TO_CHANGEC_CHARACTER, Singleton<LocalCacheManager>.I.MyExt.GetClone().myExt.gold);
 	}
@@ -100,8 +98,8 @@ public class EquipmentTests : System.IDisposable
 		AvatarChange();
 		Equip.Tap("ButtonCharaOK");
 
-		Assert.True(UnityHost.RunUntil(() => Equip.DialogText().Replace(" ", "").Contains("CHARACTER_CHANGE_NOT_MODIFIED"), 10f), Equip.Screen());
-		Assert.DoesNotContain(Equip.Requests(), l => l.Contains("/ajax/chara/changeavatar"));
+		Assert.True(UnityHost.RunUntil(() => Play.DialogText().Replace(" ", "").Contains("CHARACTER_CHANGE_NOT_MODIFIED"), 10f), Equip.Screen());
+		Assert.DoesNotContain(Play.Requests(), l => l.Contains("chara/changeavatar"));
 	}
 
 	/// <summary>The ids of the pieces the equipment list shows, in their order on the screen.</summary>
@@ -119,15 +117,15 @@ public class EquipmentTests : System.IDisposable
 	{
 		Hub();
 		Equip.Tap("ButtonEquipmentList");
-		Assert.True(UnityHost.RunUntil(() => Equip.IsOpen<Menu_EquipmentList>() && Listed().Length == 5, 10f), Equip.Screen());
+		Assert.True(UnityHost.RunUntil(() => Play.IsOpen<Menu_EquipmentList>() && Listed().Length == 5, 10f), Equip.Screen());
 		Assert.Equal(new[] { 6, 5, 1, 2, 3 }, Listed());
 
 		Equip.Tap("ListItemEquipment(Clone)", b => b.transform.parent.name == "ScrollViewContent" && b.GetComponent<ListItemEquipment>().equipment.id == 5);
-		Assert.True(UnityHost.RunUntil(() => Equip.IsOpen<Menu_EquipmentDetail>(), 10f), Equip.Screen());
+		Assert.True(UnityHost.RunUntil(() => Play.IsOpen<Menu_EquipmentDetail>(), 10f), Equip.Screen());
 		var detail = GUIManager.GetMenu<Menu_EquipmentDetail>();
 		Assert.Equal("Star Sling", detail.GetComponentInChildren<EquipmentDetailWindowCaption>().GetComponentInChildren<TextMesh>().text);
-		Assert.True(Equip.Field<EX2D_Button>(detail, "buttonKyoka").collider.enabled);
-		Assert.False(Equip.Field<EX2D_Button>(detail, "buttonShinka").collider.enabled);
+		Assert.True(Play.Field<EX2D_Button>(detail, "buttonKyoka").collider.enabled);
+		Assert.False(Play.Field<EX2D_Button>(detail, "buttonShinka").collider.enabled);
 	}
 
 	[Fact]
@@ -135,7 +133,7 @@ public class EquipmentTests : System.IDisposable
 	{
 		Hub();
 		Equip.Tap("ButtonEquipmentList");
-		Assert.True(UnityHost.RunUntil(() => Equip.IsOpen<Menu_EquipmentList>() && Listed().Length == 5, 10f), Equip.Screen());
+		Assert.True(UnityHost.RunUntil(() => Play.IsOpen<Menu_EquipmentList>() && Listed().Length == 5, 10f), Equip.Screen());
 
 		Equip.Tap(Equip_ScrollView.CONDITION_BUTTON_NAME);
 		UnityHost.RunFrames(2);

@@ -60,7 +60,7 @@ public class FriendTests
 
 		ShopPlay.Press("ButtonFollow");
 
-		Assert.Contains("friend/follow id=8", ShopPlay.Requests);
+		Assert.Contains("friend/follow id=8", Play.Requests());
 		Assert.True(Shows(detail, "buttonSendMessage") && Shows(detail, "buttonUnfollow") && !Shows(detail, "buttonFollow"));
 		var row = (ListItemFriend)Object.FindObjectOfType(typeof(ListItemFriend));
 		Assert.Equal((int)FOLLOW_STATUS.RERATION_FOLLOW, row.GetFriendInfo().followStatus);
@@ -76,7 +76,7 @@ public class FriendTests
 		ShopPlay.Type("KeyboardInput", "XY99");
 		ShopPlay.Press("ButtonYesEx");
 
-		Assert.Contains("friend/search code=XY99", ShopPlay.Requests);
+		Assert.Contains("friend/search code=XY99", Play.Requests());
 		ShopPlay.Wait<Menu_FriendSearch>();
 		UnityHost.RunFor(1f);
 		var row = (ListItemFriend)Object.FindObjectOfType(typeof(ListItemFriend));
@@ -95,7 +95,7 @@ public class FriendTests
 		ShopPlay.Press("ButtonYesEx");
 
 		ShopPlay.Shown("FRIEND_CANT_SEARCH_ONESELF");
-		Assert.DoesNotContain(ShopPlay.Requests, r => r.StartsWith("friend/search"));
+		Assert.DoesNotContain(Play.Requests(), r => r.StartsWith("friend/search"));
 	}
 
 	[Fact]
@@ -108,7 +108,7 @@ public class FriendTests
 		ShopPlay.Shown("PROFILE_COMMENT_CONF");
 		ShopPlay.Press("ButtonYes");
 
-		Assert.Contains("user/updatecomment comment=See you", ShopPlay.Requests);
+		Assert.Contains("user/updatecomment comment=See you", Play.Requests());
 		Assert.Equal("See you", Text(pub, "appealComment"));
 		Assert.Equal("See you", LocalCacheManager.I.My.GetClone().my.appeal);
 	}
@@ -123,7 +123,7 @@ public class FriendTests
 		ShopPlay.Press("ButtonSelect");
 		ShopPlay.Wait<Menu_ChatRoom>();
 		UnityHost.RunFor(1f);
-		Assert.Contains("message/list page=0 toUserId=7", ShopPlay.Requests);
+		Assert.Contains("message/list page=0 toUserId=7", Play.Requests());
 		var balloon = (ListItemMessageBalloon)Object.FindObjectOfType(typeof(ListItemMessageBalloon));
 		Assert.Equal("Rin", Text(balloon, "textUserName"));
 
@@ -144,7 +144,7 @@ public class FriendTests
 		ShopPlay.Press("ButtonMessage");
 
 		ShopPlay.Shown("AGELIMIT_INPUT_MSG");
-		Assert.DoesNotContain(ShopPlay.Requests, r => r.StartsWith("friend/mutuallist"));
+		Assert.DoesNotContain(Play.Requests(), r => r.StartsWith("friend/mutuallist"));
 	}
 
 	[Fact]
@@ -159,7 +159,7 @@ public class FriendTests
 		ShopPlay.Type("KeyboardInput", "mycode");
 		ShopPlay.Press("ButtonYesEx");
 
-		Assert.Contains("user/createcode code=MYCODE", ShopPlay.Requests);
+		Assert.Contains("user/createcode code=MYCODE", Play.Requests());
 		ShopPlay.Shown("CUSTOM_INVITE_CHANGE");
 		Assert.Equal("MYCODE", Text(invitation, "m_LabelInviteCode"));
 		Assert.Equal("MYCODE", LocalCacheManager.I.MyExt.GetClone().myExt.customInviteCode);

@@ -6,16 +6,14 @@ using UnityEngine;
 using Xunit;
 
 // The gacha (J27), run from the home screen against the server stand-in.
-public class GachaTests : IDisposable
+public class GachaTests
 {
-	public void Dispose() { Equip.Restore(); }
-
 	/// <summary>A returning player with gold at home, then in the gacha with its lineup shown.</summary>
 	static void Gacha(int gold)
 	{
 		Equip.Home("user/myext", "{\"myExt\": {\"gold\": " + gold + "}}");
 		Equip.Tap("GachaButton");
-		Assert.True(UnityHost.RunUntil(() => Equip.IsOpen<Menu_Gacha>() && GUIManager.GetMenu<Menu_Gacha>().ControllerEnabled, 10f), Equip.Screen());
+		Assert.True(UnityHost.RunUntil(() => Play.IsOpen<Menu_Gacha>() && GUIManager.GetMenu<Menu_Gacha>().ControllerEnabled, 10f), Equip.Screen());
 	}
 
 	static int Gold() { return Singleton<LocalCacheManager>.I.MyExt.GetClone().myExt.gold; }
@@ -26,7 +24,7 @@ public class GachaTests : IDisposable
 		Gacha(1000);
 		Equip.Tap("ButtonCosmoGacha");
 		Equip.Answer("CONFIRM_COSMO_GACHA", "ButtonYes");
-		Assert.True(UnityHost.RunUntil(() => Equip.IsOpen<Menu_GachaEquipmentDetail>(), 20f), Equip.Screen());
+		Assert.True(UnityHost.RunUntil(() => Play.IsOpen<Menu_GachaEquipmentDetail>(), 20f), Equip.Screen());
 
 		Assert.Contains(Equip.Lines, l => l.EndsWith("scene Gacha"));
 		Assert.Equal(700, Gold());
@@ -42,7 +40,7 @@ public class GachaTests : IDisposable
 		Equip.Tap("ButtonCosmoGacha");
 		Equip.Answer("QUEST_RECOVER_ACTION", "ButtonYes");
 
-		Assert.True(UnityHost.RunUntil(() => Equip.IsOpen<Menu_Shop>(), 10f), Equip.Screen());
+		Assert.True(UnityHost.RunUntil(() => Play.IsOpen<Menu_Shop>(), 10f), Equip.Screen());
 		Assert.DoesNotContain(Equip.Lines, l => l.Contains("/shop/get"));
 	}
 
@@ -50,10 +48,10 @@ public class GachaTests : IDisposable
 	public void APresentRaisesTheBoxCountInsteadOfJoiningTheList()
 	{
 		Gacha(1000);
-		Equip.Edit("shop/get", "\"isPresent\": false", "\"isPresent\": true");
+		Play.Edit("shop/get", "\"isPresent\": false", "\"isPresent\": true");
 		Equip.Tap("ButtonCosmoGacha");
 		Equip.Answer("CONFIRM_COSMO_GACHA", "ButtonYes");
-		Assert.True(UnityHost.RunUntil(() => Equip.IsOpen<Menu_GachaEquipmentDetail>(), 20f), Equip.Screen());
+		Assert.True(UnityHost.RunUntil(() => Play.IsOpen<Menu_GachaEquipmentDetail>(), 20f), Equip.Screen());
 
 		Assert.DoesNotContain(Singleton<LocalCacheManager>.I.Equipments.GetClone().equipments, e => e.id == 11);
 		Assert.Equal(1, Singleton<LocalCacheManager>.I.UserHome.GetClone().count);
@@ -67,11 +65,11 @@ public class GachaTests : IDisposable
 		Equip.Tap("ButtonCosmoGacha");
 		Equip.Answer("CONFIRM_COSMO_GACHA", "ButtonYes");
 
-		Assert.True(UnityHost.RunUntil(() => Equip.DialogText() != "", 10f), Equip.Screen());
+		Assert.True(UnityHost.RunUntil(() => Play.DialogText() != "", 10f), Equip.Screen());
 		Assert.Equal(1000, Gold());
 		Equip.Tap("ButtonOK");
 		Assert.True(UnityHost.RunUntil(() => !GUIManager.GetMenu<Menu_Gacha>().gameObject.activeSelf, 10f), Equip.Screen());
-		Assert.False(Equip.IsOpen<Menu_GachaEquipmentDetail>());
+		Assert.False(Play.IsOpen<Menu_GachaEquipmentDetail>());
 	}
 }
 
@@ -91,9 +89,7 @@ static class Equip
 	internal static void Home(Action prepare, params string[] answers)
 	{
 		Play.Server();
-		s_Server = new System.IO.StringWriter();
-		if (s_Console == null) s_Console = Console.Out;
-		Console.SetOut(System.IO.TextWriter.Synchronized(s_Server));
+		Play.Record();
 		if (prepare != null) prepare();
 		for (int i = 0; i < answers.Length; i += 2)
 			Play.Answer(answers[i], answers[i + 1]);
@@ -108,34 +104,6 @@ static class Equip
 	{
 		UnityHost.Tap(new Vector2(UnityEngine.Screen.width / 2f, UnityEngine.Screen.height / 2f));
 		UnityHost.RunFor(1f);
-	}
-
-	/// <summary>The requests the server stand-in printed since the start ("POST /ajax/api field=value ...").</summary>
-	internal static string[] Requests()
-	{
-		return s_Server.ToString().Split('\n');
-	}
-
-	static System.IO.StringWriter s_Server = new System.IO.StringWriter();
-	static System.IO.TextWriter s_Console;
-
-	/// <summary>Gives the console back (the server prints there again); each test class calls it when a test ends.</summary>
-	internal static void Restore()
-	{
-		if (s_Console != null) Console.SetOut(s_Console);
-		s_Console = null;
-	}
-
-	/// <summary>Changes the server's answer for api by replacing text (pairs: from, to, ...) in its data file.</summary>
-	internal static void Edit(string api, params string[] pairs)
-	{
-		string file = System.IO.Path.Combine(GameServer.DataFolder, api + ".json");
-		string json = System.IO.File.ReadAllText(file);
-		for (int i = 0; i < pairs.Length; i += 2) {
-			Assert.Contains(pairs[i], json);
-			json = json.Replace(pairs[i], pairs[i + 1]);
-		}
-		System.IO.File.WriteAllText(file, json);
 	}
 
 	/// <summary>Taps, as a finger does through the GUI camera, the button of that name (the first where match holds)
@@ -164,28 +132,15 @@ static class Equip
 	/// <summary>Runs until the common dialog says text (a message key), then taps button on it.</summary>
 	internal static void Answer(string text, string button)
 	{
-		Assert.True(UnityHost.RunUntil(() => DialogText().Replace(" ", "").Contains(text), 10f), "no dialog " + text + ": " + Screen());
+		Assert.True(UnityHost.RunUntil(() => Play.DialogText().Replace(" ", "").Contains(text), 10f), "no dialog " + text + ": " + Screen());
 		Tap(button);
-	}
-
-	internal static bool IsOpen<T>() where T : EX2D_GUIController
-	{
-		var menu = GUIManager.GetMenu<T>();
-		return menu != null && menu.gameObject.activeInHierarchy && menu.CurrentState == EX2D_GUIController.State.Opened;
-	}
-
-	/// <summary>What the open common dialog says ("" when it is closed).</summary>
-	internal static string DialogText()
-	{
-		var dialog = Dialog.sInstance;
-		return dialog == null || !dialog.gameObject.activeInHierarchy ? "" : Field<TextMesh>(dialog, "Description").text.Replace("\n", "");
 	}
 
 	/// <summary>The error code the open common dialog shows ("" when none).</summary>
 	internal static string DialogCode()
 	{
 		var dialog = Dialog.sInstance;
-		return dialog == null || !dialog.gameObject.activeInHierarchy ? "" : Field<TextMesh>(dialog, "m_ErrorCode").text;
+		return dialog == null || !dialog.gameObject.activeInHierarchy ? "" : Play.Field<TextMesh>(dialog, "m_ErrorCode").text;
 	}
 
 	/// <summary>The open panels, the dialog's text and the buttons that can be seen, for a failure's message.</summary>
@@ -195,20 +150,11 @@ static class Equip
 		foreach (var kv in GUIManager.I.MenuDict)
 			if (kv.Value != null && kv.Value.gameObject.activeInHierarchy)
 				text += kv.Key + (kv.Value.ControllerEnabled ? "" : "(off)") + " ";
-		text += "[" + DialogText() + " " + DialogCode() + "] buttons:";
+		text += "[" + Play.DialogText() + " " + DialogCode() + "] buttons:";
 		foreach (EX2D_Button b in UnityEngine.Object.FindObjectsOfType(typeof(EX2D_Button)))
 			if (b.gameObject.activeInHierarchy)
 				text += " " + b.name;
 		return text + "\n" + string.Join("\n", Lines);
 	}
 
-	/// <summary>A field of o at any visibility, in its class or a base.</summary>
-	internal static T Field<T>(object o, string name)
-	{
-		for (var t = o.GetType(); t != null; t = t.BaseType) {
-			var f = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-			if (f != null) return (T)f.GetValue(o);
-		}
-		throw new MissingFieldException(o.GetType().Name, name);
-	}
 }

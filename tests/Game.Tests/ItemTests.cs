@@ -20,22 +20,17 @@ public class ItemTests
 		return ShopPlay.Wait<Menu_ItemDetail>();
 	}
 
-	static T Field<T>(object o, string name) where T : class
-	{
-		return o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o) as T;
-	}
-
 	[Fact]
 	public void SellingItemsSendsTheCountAndKeepsTheServersMoney()
 	{
 		Play.Server();
 		var detail = OpenItem(501);
-		Assert.Equal("5", Field<TextMesh>(detail, "textItemCountValue").text);
+		Assert.Equal("5", Play.Field<TextMesh>(detail, "textItemCountValue").text);
 		ShopPlay.Press("ButtonItemCountPlus");
 		ShopPlay.Press("ButtonItemCountPlus");
 		ShopPlay.Press("ButtonSell");
 
-		var sale = ShopPlay.Requests.Find(r => r.StartsWith("item/sell items=501:2 token="));
+		var sale = Play.Requests().Find(r => r.StartsWith("item/sell items=501:2 token="));
 		Assert.NotNull(sale);
 		ShopPlay.Shown("MESSAGE_ITEM_SELL_RESULT");
 		Assert.Equal(1040, LocalCacheManager.I.My.GetClone().my.money);
@@ -53,7 +48,7 @@ public class ItemTests
 		ShopPlay.Shown("MESSAGE_ITEM_SELL_RARE");
 		ShopPlay.Press("ButtonNo");
 
-		Assert.DoesNotContain(ShopPlay.Requests, r => r.StartsWith("item/sell"));
+		Assert.DoesNotContain(Play.Requests(), r => r.StartsWith("item/sell"));
 	}
 
 	[Fact]
@@ -63,7 +58,7 @@ public class ItemTests
 		OpenItem(501);
 		ShopPlay.Press("ButtonSell");
 
-		Assert.DoesNotContain(ShopPlay.Requests, r => r.StartsWith("item/sell"));
+		Assert.DoesNotContain(Play.Requests(), r => r.StartsWith("item/sell"));
 	}
 
 	[Fact]
@@ -96,7 +91,7 @@ public class ItemTests
 		Assert.Equal("2/4", rows[0].TextInfo.text);
 		Assert.Equal(" ？？？", rows[0].TextTitle.text);
 		Assert.Equal("Iron Cap", rows[1].TextTitle.text);
-		Assert.True(Field<GameObject>(rows[1], "m_ImgComplete").activeSelf && !rows[1].TextInfo.gameObject.activeSelf);
+		Assert.True(Play.Field<GameObject>(rows[1], "m_ImgComplete").activeSelf && !rows[1].TextInfo.gameObject.activeSelf);
 	}
 
 	[Fact]
@@ -113,10 +108,10 @@ public class ItemTests
 		GUIManager.GetMenu<Menu_RecipeDetail>().init(recipe, null);
 		var detail = ShopPlay.Wait<Menu_RecipeDetail>();
 
-		var pieces = Field<GameObject>(detail, "m_PiecesModel").transform;
+		var pieces = Play.Field<GameObject>(detail, "m_PiecesModel").transform;
 		Assert.Equal(new[] { true, true, false, false }, Enumerable.Range(0, 4).Select(i => pieces.GetChild(i).renderer.enabled));
-		Assert.Equal("2/4", Field<TextMesh>(detail, "m_TextInfo").text);
-		var advice = Field<PrefabLocator>(detail, "_uIAdviceCharacterWindowLocator");
+		Assert.Equal("2/4", Play.Field<TextMesh>(detail, "m_TextInfo").text);
+		var advice = Play.Field<PrefabLocator>(detail, "_uIAdviceCharacterWindowLocator");
 		Assert.False(advice.GetInstance<UIAdviceCharacterWindow>().gameObject.activeSelf);
 
 		var at = detail.GUICamera.WorldToScreenPoint(advice.transform.position);
@@ -124,6 +119,6 @@ public class ItemTests
 		UnityHost.RunFor(0.5f);
 		var window = advice.GetInstance<UIAdviceCharacterWindow>();
 		Assert.True(window.gameObject.activeSelf);
-		Assert.Equal("Found in the\nforest.", Field<TextMesh>(window, "textMessage").text);
+		Assert.Equal("Found in the\nforest.", Play.Field<TextMesh>(window, "textMessage").text);
 	}
 }

@@ -48,7 +48,7 @@ public class QuestTests
 	public void AQuestCostingMoreThanTheMaximumStaminaIsRefused()
 	{
 		Play.Server();
-		QuestPlay.Edit("quest/normallist", "\"requiredAction\": 3", "\"requiredAction\": 11");
+		Play.Edit("quest/normallist", "\"requiredAction\": 3", "\"requiredAction\": 11");
 		Confirm();
 		QuestPlay.Tap("ButtonQuestStart");
 
@@ -60,7 +60,7 @@ public class QuestTests
 	public void TooLittleStaminaIsRefilledWithGoldBeforeTheBattle()
 	{
 		Play.Server();
-		QuestPlay.Edit("user/my", "\"action\": 10", "\"action\": 1, \"refActionAt\": " + DateTimeOffset.UtcNow.ToUnixTimeSeconds());
+		Play.Edit("user/my", "\"action\": 10", "\"action\": 1, \"refActionAt\": " + DateTimeOffset.UtcNow.ToUnixTimeSeconds());
 		Play.Answer("user/myext", "{\"myExt\": {\"gold\": 5}}");
 		Play.Answer("gold/use", "{\"my\": {\"name\": \"Player\", \"action\": 10, \"maxAction\": 10, \"recoveryMin\": 5}, \"myext\": {\"gold\": 4}}");
 		Confirm();
@@ -80,7 +80,7 @@ public class QuestTests
 	public void AFullItemBoxOpensTheBoxDialogInsteadOfTheBattle()
 	{
 		Play.Server();
-		QuestPlay.Edit("user/my", "\"boxCount\": 100", "\"boxCount\": 0");
+		Play.Edit("user/my", "\"boxCount\": 100", "\"boxCount\": 0");
 		Confirm();
 		QuestPlay.Tap("ButtonQuestStart");
 
@@ -92,7 +92,7 @@ public class QuestTests
 	public void AQuestNewerThanTheAppAsksForAnUpdate()
 	{
 		Play.Server();
-		QuestPlay.Edit("quest/normallist", "\"enableFlag\": true", "\"enableFlag\": false");
+		Play.Edit("quest/normallist", "\"enableFlag\": true", "\"enableFlag\": false");
 		QuestMap();
 		QuestPlay.Tap("ButtonDungeon");
 		QuestPlay.Tap("ButtonBalloon");
@@ -106,7 +106,7 @@ public class QuestTests
 	public void AQuestWithAPreBattleTalkOpensTheTalkThatLeadsToTheBattle()
 	{
 		Play.Server();
-		QuestPlay.Edit("quest/battle", "\"pretalkevent\": 0", "\"pretalkevent\": 1");
+		Play.Edit("quest/battle", "\"pretalkevent\": 0", "\"pretalkevent\": 1");
 		Confirm();
 		QuestPlay.Tap("ButtonQuestStart");
 
@@ -166,7 +166,7 @@ public class QuestTests
 		QuestPlay.Shown("FRIEND_FOLLOW_SUCCESS");
 		QuestPlay.Tap("ButtonOK");
 		Assert.Contains("friend/follow id=3", QuestPlay.Requests);
-		Assert.False(HomeTests.Field<GameObject>(friend, "m_ButtonFollow").activeSelf);
+		Assert.False(Play.Field<GameObject>(friend, "m_ButtonFollow").activeSelf);
 	}
 
 	[Fact]
@@ -181,7 +181,7 @@ public class QuestTests
 
 		Assert.True(UnityHost.RunUntil(() => Dialog.sInstance != null && Dialog.sInstance.gameObject.activeInHierarchy, 5f));
 		Assert.DoesNotContain(QuestPlay.Lines, l => l.Contains("FRIEND_FOLLOW_DELETE_SUCCESS"));
-		Assert.True(HomeTests.Field<GameObject>(friend, "m_ButtonUnfollow").activeSelf);
+		Assert.True(Play.Field<GameObject>(friend, "m_ButtonUnfollow").activeSelf);
 	}
 
 	// The end of the quest's battle (J20) and the shop in it (J21).
@@ -240,7 +240,7 @@ public class QuestTests
 	{
 		var dialog = GUIManager.GetMenu<Menu_ActionDialog>();
 		Assert.True(UnityHost.RunUntil(() => dialog.CurrentState == EX2D_GUIController.State.Opened && dialog.ControllerEnabled &&
-			HomeTests.Field<TextMesh>(dialog, "descText").text.Replace("\n", "").StartsWith(text), 20f), "no battle dialog says " + text + " (" + HomeTests.Field<TextMesh>(dialog, "descText").text + "); " + QuestPlay.Screen());
+			Play.Field<TextMesh>(dialog, "descText").text.Replace("\n", "").StartsWith(text), 20f), "no battle dialog says " + text + " (" + Play.Field<TextMesh>(dialog, "descText").text + "); " + QuestPlay.Screen());
 	}
 
 	/// <summary>The result parameter the server got, decrypted with the user key the battle's answer gave.</summary>
@@ -267,12 +267,12 @@ public class QuestTests
 		var levelUp = GUIManager.GetMenu<Menu_LevelUpDetailDialog>();
 		Assert.True(UnityHost.RunUntil(() => levelUp.CurrentState == EX2D_GUIController.State.Opened, 30f), QuestPlay.Screen());
 		Assert.StartsWith("clear,", ResultParam());
-		Assert.Equal("LEVELUP_DETAILLEVELUP_DETAIL_STAMINALEVELUP_DETAIL_COST", HomeTests.Field<TextMesh>(levelUp, "descText").text);
+		Assert.Equal("LEVELUP_DETAILLEVELUP_DETAIL_STAMINALEVELUP_DETAIL_COST", Play.Field<TextMesh>(levelUp, "descText").text);
 		int level = 0;
 		LocalCacheManager.I.My.get(m => level = m.my.lv, null);
 		Assert.Equal(2, level);
 		PressInBattle("ForwardButton");
-		Assert.Equal("10", HomeTests.Field<TextMesh>(GUIManager.GetMenu<Menu_ResultInGame>(), "moneyNumText").text);
+		Assert.Equal("10", Play.Field<TextMesh>(GUIManager.GetMenu<Menu_ResultInGame>(), "moneyNumText").text);
 		PressInBattle("ButtonOK");
 
 		Assert.True(BackOnTheMap(), QuestPlay.Screen());
@@ -282,7 +282,7 @@ public class QuestTests
 	public void AWonQuestOffersToFollowThePartnerItWasPlayedWith()
 	{
 		Play.Server();
-		QuestPlay.Edit("quest/result", "\"canFollow\": false", "\"canFollow\": true, \"partner\": {\"id\": 3, \"name\": \"Helper\"}");
+		Play.Edit("quest/result", "\"canFollow\": false", "\"canFollow\": true, \"partner\": {\"id\": 3, \"name\": \"Helper\"}");
 		QuestBattle();
 		StrikeDown(StageObjectUtils.Enemies(StageObjectManager.I.Characters));
 		Shoot();
@@ -361,7 +361,7 @@ public class QuestTests
 	public void WithoutGoldTheContinueOpensTheBattleShopWhoseStoreLeavesItUnpaid()
 	{
 		Play.Server();
-		QuestPlay.Edit("gold/purchaseitemlist", "\"gold\": 5", "\"gold\": 0");
+		Play.Edit("gold/purchaseitemlist", "\"gold\": 5", "\"gold\": 0");
 		Native.Calls.Clear();
 		Lose();
 		PressInBattle("ForwardButton");
@@ -382,15 +382,11 @@ public class QuestTests
 /// would (also on the quest map's globe, whose controller is not a panel), and keeps what the server was asked.</summary>
 static class QuestPlay
 {
-	static readonly List<string> s_Requests = new List<string>();
-	static TextWriter s_Out;
-	static int s_Recorders;
-
 	/// <summary>What the start printed (scene loads, panels, dialogs with their text, API answers), still growing.</summary>
 	public static List<string> Lines;
 
 	/// <summary>The API requests the server served since Home: "api field=value ...".</summary>
-	public static List<string> Requests { get { lock (s_Requests) return s_Requests.ToList(); } }
+	public static List<string> Requests { get { return Play.Requests(); } }
 
 	/// <summary>Gives the player the three characters of a party (the quest battle's deck).</summary>
 	public static void Party()
@@ -407,29 +403,14 @@ static class QuestPlay
 	/// <summary>Runs the start to the home screen (after Play.Server and the test's own answers).</summary>
 	public static void Home()
 	{
-		if (Console.Out != s_Out) {
-			Console.SetOut(new Recorder(Console.Out, ++s_Recorders));
-			s_Out = Console.Out;
-		}
 		Lines = Play.Start("60", "--returning", "--press", "ButtonNo", "--press-start", "--press", "Close", "--until", "Menu_Home");
 		Assert.True(Lines.Last().EndsWith("Menu_Home opened"), string.Join("\n", Lines));
-		lock (s_Requests) s_Requests.Clear();
+		Play.Record();
 	}
 
 	public static string Read(string api)
 	{
 		return File.ReadAllText(Path.Combine(GameServer.DataFolder, api + ".json"));
-	}
-
-	/// <summary>Changes the server's answer for api by replacing text (pairs: from, to, ...) in its data file.</summary>
-	public static void Edit(string api, params string[] pairs)
-	{
-		string json = Read(api);
-		for (int i = 0; i < pairs.Length; i += 2) {
-			Assert.Contains(pairs[i], json);
-			json = json.Replace(pairs[i], pairs[i + 1]);
-		}
-		Play.Answer(api, json);
 	}
 
 	/// <summary>Taps the button of that name (or alias), in menu when given, once its controller takes input; then
@@ -480,23 +461,5 @@ static class QuestPlay
 				return b;
 		}
 		return null;
-	}
-
-	/// <summary>Keeps the server's "GameServer: POST /ajax/..." lines (as "api fields") and passes all on; only the
-	/// newest recorder keeps them, so one that others' writers still pass through counts nothing twice.</summary>
-	sealed class Recorder : TextWriter
-	{
-		readonly TextWriter inner;
-		readonly int number;
-		public Recorder(TextWriter inner, int number) { this.inner = inner; this.number = number; }
-		public override System.Text.Encoding Encoding { get { return inner.Encoding; } }
-		public override void Write(char value) { inner.Write(value); }
-		public override void WriteLine(string value)
-		{
-			const string prefix = "GameServer: POST /ajax/";
-			if (value != null && value.StartsWith(prefix) && number == s_Recorders)
-				lock (s_Requests) s_Requests.Add(value.Substring(prefix.Length).TrimEnd());
-			inner.WriteLine(value);
-		}
 	}
 }

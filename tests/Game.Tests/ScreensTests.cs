@@ -43,13 +43,13 @@ public class ScreensTests
 
 		UnityHost.KeyDown(KeyCode.Return);
 		UnityHost.RunFrames(2);
-		Assert.False(Field<bool>(console, "_guiOpen"));
+		Assert.False(Play.Field<bool>(console, "_guiOpen"));
 
 		Assert.Equal("1", DebugCommand.RunCommand("userid", new string[0]));
 		Assert.Null(DebugCommand.RunCommand("no-such-command", new string[0]));
 		DebugCommand.RunCommand("web-debug", new string[0]);
 		Until(() => tool.initialized);
-		Assert.Equal("my", Field<APIS>(tool, "apis").apis[0].name);
+		Assert.Equal("my", Play.Field<APIS>(tool, "apis").apis[0].name);
 		DebugCommand.RunCommand("x2", new string[0]);
 		Assert.Equal(2f, Time.timeScale);
 		Time.timeScale = 1f;
@@ -75,17 +75,17 @@ public class ScreensTests
 		Play.Server();
 		Home();
 		var tips = UnityEngine.Object.FindObjectOfType<LoadingTipsWindow>();
-		var text = Field<TextMesh>(tips, "textTips");
+		var text = Play.Field<TextMesh>(tips, "textTips");
 
 		GUIManager.I.DispLoadingTips(true, "CLEAR_QUEST");
 
-		Assert.True(Field<GameObject>(tips, "root").activeSelf);
+		Assert.True(Play.Field<GameObject>(tips, "root").activeSelf);
 		Assert.Equal("LOADING_TIPS_003", text.text);
 		GUIManager.I.DispLoadingTips(false);
-		Assert.False(Field<GameObject>(tips, "root").activeSelf);
+		Assert.False(Play.Field<GameObject>(tips, "root").activeSelf);
 		// A tip is shown only for a key.
 		GUIManager.I.DispLoadingTips(true, "");
-		Assert.False(Field<GameObject>(tips, "root").activeSelf);
+		Assert.False(Play.Field<GameObject>(tips, "root").activeSelf);
 	}
 
 	[Fact]

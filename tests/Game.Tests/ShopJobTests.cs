@@ -25,7 +25,7 @@ public class ShopJobTests
 		OpenGoldList();
 		ShopPlay.Press("BuyButton");
 
-		Assert.Contains("gold/canpurchase productionId=jp.brarovik.slingshot.gold100 safetyLockPassword=", ShopPlay.Requests);
+		Assert.Contains("gold/canpurchase productionId=jp.brarovik.slingshot.gold100 safetyLockPassword=", Play.Requests());
 		Assert.Contains("RequestPurchase gold100", Native.Calls);
 		// Unpaid: the gold the list left in the cache stays, and the shop stays open.
 		Assert.Equal(5, LocalCacheManager.I.MyExt.GetClone().myExt.gold);
@@ -46,7 +46,7 @@ public class ShopJobTests
 		ShopPlay.Press("ButtonYes");
 
 		ShopPlay.Shown("REG_AGE_ERROR");
-		Assert.DoesNotContain(ShopPlay.Requests, r => r.StartsWith("user/updateage") || r.StartsWith("gold/canpurchase"));
+		Assert.DoesNotContain(Play.Requests(), r => r.StartsWith("user/updateage") || r.StartsWith("gold/canpurchase"));
 	}
 
 	[Fact]
@@ -62,7 +62,7 @@ public class ShopJobTests
 		ShopPlay.Shown("REG_AGE_CONFIRM");
 		ShopPlay.Press("ButtonYes");
 
-		Assert.Contains("user/updateage birthYear=2000 birthMonth=4", ShopPlay.Requests);
+		Assert.Contains("user/updateage birthYear=2000 birthMonth=4", Play.Requests());
 		Assert.True(LocalCacheManager.I.MyExt.GetClone().myExt.is13thOver);
 		ShopPlay.Press("BuyButton");
 		Assert.Contains("RequestPurchase gold100", Native.Calls);
@@ -77,7 +77,7 @@ public class ShopJobTests
 		ShopPlay.Press("BuyButton");
 
 		ShopPlay.Shown("AGELIMIT_SHOP_BODY");
-		Assert.DoesNotContain(ShopPlay.Requests, r => r.StartsWith("gold/canpurchase"));
+		Assert.DoesNotContain(Play.Requests(), r => r.StartsWith("gold/canpurchase"));
 	}
 
 	[Fact]
@@ -91,7 +91,7 @@ public class ShopJobTests
 		ShopPlay.Type("KeyboardInput", "1234");
 		ShopPlay.Press("ButtonYesEx");
 
-		Assert.Contains("gold/canpurchase productionId=jp.brarovik.slingshot.gold100 safetyLockPassword=1234", ShopPlay.Requests);
+		Assert.Contains("gold/canpurchase productionId=jp.brarovik.slingshot.gold100 safetyLockPassword=1234", Play.Requests());
 	}
 
 	[Fact]
@@ -125,19 +125,13 @@ public class ShopJobTests
 /// finger would, and keeps what the server was asked.</summary>
 static class ShopPlay
 {
-	static readonly List<string> s_Requests = new List<string>();
-	static TextWriter s_Out;
-
 	/// <summary>What the start printed (scene loads, panels, dialogs with their text, API answers), still growing.</summary>
 	public static List<string> Lines;
-
-	/// <summary>The API requests the server served since Home: "api field=value ...".</summary>
-	public static List<string> Requests { get { lock (s_Requests) return s_Requests.ToList(); } }
 
 	/// <summary>The requests made after the first one that is request (which must have been made).</summary>
 	public static List<string> After(string request)
 	{
-		var all = Requests;
+		var all = Play.Requests();
 		Assert.Contains(request, all);
 		return all.Skip(all.IndexOf(request) + 1).ToList();
 	}
@@ -145,15 +139,10 @@ static class ShopPlay
 	/// <summary>Runs the start to the home screen (after Play.Server and the test's own answers).</summary>
 	public static void Home()
 	{
-		// Another test may have set its own writer since.
-		if (Console.Out != s_Out) {
-			Console.SetOut(new Recorder(Console.Out));
-			s_Out = Console.Out;
-		}
 		Native.Calls.Clear();
 		Lines = Play.Start("60", "--returning", "--press", "ButtonNo", "--press-start", "--press", "Close", "--until", "Menu_Home");
 		Assert.True(Lines.Last().EndsWith("Menu_Home opened"), string.Join("\n", Lines));
-		lock (s_Requests) s_Requests.Clear();
+		Play.Record();
 	}
 
 	/// <summary>The gold list's answer, with the player's age given or not and 13 or over or not.</summary>
@@ -216,21 +205,5 @@ static class ShopPlay
 				return b;
 		}
 		return null;
-	}
-
-	/// <summary>Keeps the server's "GameServer: POST /ajax/..." lines (as "api fields") and passes all on.</summary>
-	sealed class Recorder : TextWriter
-	{
-		readonly TextWriter inner;
-		public Recorder(TextWriter inner) { this.inner = inner; }
-		public override System.Text.Encoding Encoding { get { return inner.Encoding; } }
-		public override void Write(char value) { inner.Write(value); }
-		public override void WriteLine(string value)
-		{
-			const string prefix = "GameServer: POST /ajax/";
-			if (value != null && value.StartsWith(prefix))
-				lock (s_Requests) s_Requests.Add(value.Substring(prefix.Length));
-			inner.WriteLine(value);
-		}
 	}
 }

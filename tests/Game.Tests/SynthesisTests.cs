@@ -5,17 +5,15 @@ using Xunit;
 
 // The enhancement (Kyoka) with the bottle and the synthesis result (J31), the evolution (J32) and the disintegration
 // of several pieces (J33), run from the equipment hub against the server stand-in.
-public class SynthesisTests : System.IDisposable
+public class SynthesisTests
 {
-	public void Dispose() { Equip.Restore(); }
-
 	/// <summary>In the hub (prepare changes the server's data first), then in the enhancement.</summary>
 	static Menu_Kyoka Kyoka(Action prepare = null)
 	{
 		EquipmentTests.Hub(prepare);
 		Equip.Tap("ButtonKyoka");
 		var kyoka = GUIManager.GetMenu<Menu_Kyoka>();
-		Assert.True(UnityHost.RunUntil(() => Equip.IsOpen<Menu_Kyoka>() && kyoka.ControllerEnabled, 10f), Equip.Screen());
+		Assert.True(UnityHost.RunUntil(() => Play.IsOpen<Menu_Kyoka>() && kyoka.ControllerEnabled, 10f), Equip.Screen());
 		return kyoka;
 	}
 
@@ -33,7 +31,7 @@ public class SynthesisTests : System.IDisposable
 		Equip.Tap("ListItemItem(Clone)", b => b.GetComponent<ListItemItem>().GetItemInfo().id == id);
 	}
 
-	static string Text(Component window, string field) { return Equip.Field<TextMesh>(window, field).text; }
+	static string Text(Component window, string field) { return Play.Field<TextMesh>(window, field).text; }
 
 	static SingleEquipmentSelectionWindow BaseWindow()
 	{
@@ -53,10 +51,10 @@ public class SynthesisTests : System.IDisposable
 		PutMaterial(501);
 		Equip.Tap("ButtonStartKyoka");
 
-		Assert.True(UnityHost.RunUntil(() => Equip.IsOpen<Menu_GouseiShaker>(), 10f), Equip.Screen());
+		Assert.True(UnityHost.RunUntil(() => Play.IsOpen<Menu_GouseiShaker>(), 10f), Equip.Screen());
 		var main = GUIManager.GetMenu<Menu_GouseiMain>();
-		Assert.True(UnityHost.RunUntil(() => Equip.IsOpen<Menu_GouseiMain>() && main.GoseiResult.activeSelf, 20f), Equip.Screen());
-		Assert.Contains(Equip.Requests(), l => l.Contains("/ajax/equipment/compo") && l.Contains("baseId=5") && l.Contains("items=501:1"));
+		Assert.True(UnityHost.RunUntil(() => Play.IsOpen<Menu_GouseiMain>() && main.GoseiResult.activeSelf, 20f), Equip.Screen());
+		Assert.Contains(Play.Requests(), l => l.Contains("equipment/compo") && l.Contains("baseId=5") && l.Contains("items=501:1"));
 		Equip.TapScreen();
 		Assert.Equal("4", main.GoseiResult_Level.transform.Find("LevelNum").GetComponent<exSpriteFont>().text);
 		Assert.Equal("23", main._endValueText.text);
@@ -86,32 +84,32 @@ public class SynthesisTests : System.IDisposable
 		GUIManager.GetMenu<Menu_Kyoka>().InitialEquipmentModel = Singleton<LocalCacheManager>.I.Equipments.GetClone().equipments.Find(e => e.id == 6);
 		Equip.Tap("ButtonKyoka");
 		var kyoka = GUIManager.GetMenu<Menu_Kyoka>();
-		Assert.True(UnityHost.RunUntil(() => Equip.IsOpen<Menu_Kyoka>() && kyoka.ControllerEnabled, 10f), Equip.Screen());
-		var start = Equip.Field<EX2D_Button>(kyoka, "buttonStartKyoka");
+		Assert.True(UnityHost.RunUntil(() => Play.IsOpen<Menu_Kyoka>() && kyoka.ControllerEnabled, 10f), Equip.Screen());
+		var start = Play.Field<EX2D_Button>(kyoka, "buttonStartKyoka");
 
 		kyoka.OnButtonPressed(start);
 		Equip.Answer("MSG_UNSELECT_COMPO_ITEM", "ButtonOK");
 		PutMaterial(501);
 		kyoka.OnButtonPressed(start);
 		Equip.Answer("MSG_COMPO_LEVEL_MAX", "ButtonOK");
-		Assert.DoesNotContain(Equip.Requests(), l => l.Contains("/ajax/equipment/compo"));
+		Assert.DoesNotContain(Play.Requests(), l => l.Contains("equipment/compo"));
 	}
 
 	[Fact]
 	public void TooLittleMoneyTurnsTheStartOffAndIsRefused()
 	{
 		var kyoka = Kyoka(() => {
-			Equip.Edit("user/login", "\"money\": 1000", "\"money\": 5");
-			Equip.Edit("user/my", "\"money\": 1000", "\"money\": 5");
+			Play.Edit("user/login", "\"money\": 1000", "\"money\": 5");
+			Play.Edit("user/my", "\"money\": 1000", "\"money\": 5");
 		});
 		PickBase(5);
 		PutMaterial(501);
-		var start = Equip.Field<EX2D_Button>(kyoka, "buttonStartKyoka");
+		var start = Play.Field<EX2D_Button>(kyoka, "buttonStartKyoka");
 		Assert.False(start.collider.enabled);
 
 		kyoka.OnButtonPressed(start);
-		Assert.True(UnityHost.RunUntil(() => Equip.DialogText().Contains("LACK_MONEY"), 10f), Equip.Screen());
-		Assert.DoesNotContain(Equip.Requests(), l => l.Contains("/ajax/equipment/compo"));
+		Assert.True(UnityHost.RunUntil(() => Play.DialogText().Contains("LACK_MONEY"), 10f), Equip.Screen());
+		Assert.DoesNotContain(Play.Requests(), l => l.Contains("equipment/compo"));
 	}
 
 	/// <summary>In the hub, then in the evolution with the piece of id 6 chosen as the base.</summary>
@@ -120,7 +118,7 @@ public class SynthesisTests : System.IDisposable
 		EquipmentTests.Hub(prepare);
 		Equip.Tap("ButtonShinka");
 		var shinka = GUIManager.GetMenu<Menu_Shinka>();
-		Assert.True(UnityHost.RunUntil(() => Equip.IsOpen<Menu_Shinka>() && shinka.ControllerEnabled, 10f), Equip.Screen());
+		Assert.True(UnityHost.RunUntil(() => Play.IsOpen<Menu_Shinka>() && shinka.ControllerEnabled, 10f), Equip.Screen());
 		Equip.Tap("ListItemShinkaEquipment(Clone)", b => b.GetComponent<ListItemShinkaEquipment>().GetBaseEquipmentInfo().id == 6);
 		return shinka;
 	}
@@ -134,7 +132,7 @@ public class SynthesisTests : System.IDisposable
 		var main = GUIManager.GetMenu<Menu_GouseiMain>();
 		Assert.True(UnityHost.RunUntil(() => main.EvolvedDestName.text == "Great Sling", 20f), Equip.Screen());
 		Assert.Equal("Old Sling", main.EvolvedSrcName.text);
-		Assert.Contains(Equip.Requests(), l => l.Contains("/ajax/equipment/evolve") && l.Contains("baseId=6"));
+		Assert.Contains(Play.Requests(), l => l.Contains("equipment/evolve") && l.Contains("baseId=6"));
 		Assert.Equal(10004, Singleton<LocalCacheManager>.I.Equipments.GetClone().equipments.Find(e => e.id == 6).equipmentId);
 		Assert.Equal(900, Singleton<LocalCacheManager>.I.My.GetClone().my.money);
 		Assert.Equal(1, Singleton<LocalCacheManager>.I.Items.GetClone().items.Find(i => i.id == 502).count);
@@ -143,19 +141,19 @@ public class SynthesisTests : System.IDisposable
 	[Fact]
 	public void EvolutionIsRefusedBelowMaxLevelAndWithoutTheMoney()
 	{
-		var shinka = Shinka(() => Equip.Edit("equipment/list", "\"level\": 10, \"maxLevel\": 10, \"cost\": 6", "\"level\": 9, \"maxLevel\": 10, \"cost\": 6"));
-		var start = Equip.Field<EX2D_Button>(shinka, "buttonStartShinka");
+		var shinka = Shinka(() => Play.Edit("equipment/list", "\"level\": 10, \"maxLevel\": 10, \"cost\": 6", "\"level\": 9, \"maxLevel\": 10, \"cost\": 6"));
+		var start = Play.Field<EX2D_Button>(shinka, "buttonStartShinka");
 		Assert.False(start.collider.enabled);
 		shinka.OnButtonPressed(start);
 		Equip.Answer("MSG_EVOLVE_LEVEL_SHORT", "ButtonOK");
 
 		shinka = Shinka(() => {
-			Equip.Edit("user/login", "\"money\": 1000", "\"money\": 50");
-			Equip.Edit("user/my", "\"money\": 1000", "\"money\": 50");
+			Play.Edit("user/login", "\"money\": 1000", "\"money\": 50");
+			Play.Edit("user/my", "\"money\": 1000", "\"money\": 50");
 		});
-		shinka.OnButtonPressed(Equip.Field<EX2D_Button>(shinka, "buttonStartShinka"));
+		shinka.OnButtonPressed(Play.Field<EX2D_Button>(shinka, "buttonStartShinka"));
 		Equip.Answer("MSG_EVOLVE_COST_SHORT", "ButtonOK");
-		Assert.DoesNotContain(Equip.Requests(), l => l.Contains("/ajax/equipment/evolve"));
+		Assert.DoesNotContain(Play.Requests(), l => l.Contains("equipment/evolve"));
 	}
 
 	/// <summary>In the hub, then in the disintegration with the list of pieces to choose from open.</summary>
@@ -164,9 +162,9 @@ public class SynthesisTests : System.IDisposable
 		EquipmentTests.Hub();
 		Equip.Tap("ButtonDisintegration");
 		var disint = GUIManager.GetMenu<Menu_DisintMulti>();
-		Assert.True(UnityHost.RunUntil(() => Equip.IsOpen<Menu_DisintMulti>() && disint.ControllerEnabled, 10f), Equip.Screen());
+		Assert.True(UnityHost.RunUntil(() => Play.IsOpen<Menu_DisintMulti>() && disint.ControllerEnabled, 10f), Equip.Screen());
 		Equip.Tap("ListItemLocators");
-		Assert.True(UnityHost.RunUntil(() => Equip.Field<Transform>(disint, "m_SelectGrp").gameObject.activeSelf && disint.ControllerEnabled, 10f), Equip.Screen());
+		Assert.True(UnityHost.RunUntil(() => Play.Field<Transform>(disint, "m_SelectGrp").gameObject.activeSelf && disint.ControllerEnabled, 10f), Equip.Screen());
 		return disint;
 	}
 
@@ -184,8 +182,8 @@ public class SynthesisTests : System.IDisposable
 		Equip.Tap("ButtonStart");
 		Equip.Answer("DISINT_MSG_START", "ButtonYes");
 
-		Assert.True(UnityHost.RunUntil(() => Equip.DialogText().Replace(" ", "").Contains("MESSAGE_REDUCE_COMPLETE"), 10f), Equip.Screen());
-		Assert.Contains(Equip.Requests(), l => l.Contains("/ajax/equipment/reduce") && l.Contains("ids=5"));
+		Assert.True(UnityHost.RunUntil(() => Play.DialogText().Replace(" ", "").Contains("MESSAGE_REDUCE_COMPLETE"), 10f), Equip.Screen());
+		Assert.Contains(Play.Requests(), l => l.Contains("equipment/reduce") && l.Contains("ids=5"));
 		Assert.DoesNotContain(Singleton<LocalCacheManager>.I.Equipments.GetClone().equipments, e => e.id == 5);
 		Assert.Equal(7, Singleton<LocalCacheManager>.I.Items.GetClone().items.Find(i => i.id == 501).count);
 	}
