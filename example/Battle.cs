@@ -22,7 +22,13 @@ public static partial class Scenes
 		var allSling = Obj("AllSlingUI", gui);
 		var upper = Refs(Add<AllSlingUpperUI>(Obj("UpperUI", allSling)), "Text", "HandshakeGem");
 		Add<GUIAnchor>(upper.HandshakeGem);
-		Add<AllSlingUI>(allSling, "UpperUI", upper, "LowerUI", Refs(Add<AllSlingLowerUI>(Obj("LowerUI", allSling)), "StartButton"));
+		var lower = Refs(Add<AllSlingLowerUI>(Obj("LowerUI", allSling)), "Bar1", "Bar2", "StartButton");
+		// The co-op point bars (a co-op turn's status sync refreshes them): borders stretched between two anchors.
+		foreach (var bar in new[] { lower.Bar1, lower.Bar2 }) {
+			Add<exSpriteBorder>(bar.gameObject);
+			Refs(Add<FlexibleSpriteBorder>(bar.gameObject), "leftAnchor", "rightAnchor");
+		}
+		Add<AllSlingUI>(allSling, "UpperUI", upper, "LowerUI", lower);
 		// The co-op turn's countdown (TimeoutTurnSkip).
 		var countDown = Refs(Add<CountDownUI>(Obj("CountDownUI", gui)), "indicator", "num");
 		Set(Get<CircularIndicator>(countDown, "indicator"), "IndicatorMat", new Material(Shader.Find("Diffuse")));

@@ -158,6 +158,7 @@ public class CoopTests
 	{
 		readonly ClientWebSocket socket = new ClientWebSocket();
 		readonly List<JsonData> received = new List<JsonData>();
+		int sequence = 100;
 
 		public Host()
 		{
@@ -186,6 +187,40 @@ public class CoopTests
 		{
 			Send("{\"f\": \"owner-2\", \"t\": \"guest-1\", \"id\": 1000, \"c\": " + (int)PACKET_TYPE.PLAYER_SELECT + ", \"s\": 1, \"sc\": " +
 				(complete ? "true" : "false") + ", \"pc\": " + (cancelled ? "true" : "false") + ", \"cids\": [" + string.Join(", ", indexes) + "]}");
+		}
+
+		/// <summary>Sends the guest a packet of the host's own model, stamped as the host's relay client stamps it.</summary>
+		public void Send(Coop_Model_Base packet)
+		{
+			packet.f = "owner-2";
+			packet.t = "guest-1";
+			packet.s = sequence++;
+			Send(JSONSerializer.Serialize(packet, packet.GetType()));
+		}
+
+		/// <summary>Answers the guest's turn setup as the host: every character's status, then whose turn it is.</summary>
+		public void SetUpTurn(int activePlayerId)
+		{
+			Assert.True(UnityHost.RunUntil(() => BattleManager.I.State.CurrentStateNo == BATTLE_STATE.TURN_SETUP, 20f), BattleManager.I.State.CurrentStateNo + QuestPlay.Screen());
+			var status = new Coop_Model_Status();
+			foreach (var c in StageObjectManager.I.Characters.Select(c => c.GetComponent<Logic_Character_Sync>()).Where(c => c != null))
+				status.status_list.Add(c.CreateSyncStatus());
+			Send(status);
+			Send(new Coop_Model_BattleChange(activePlayerId, JUDGE.CONTINUE) { turn_no = BattleManager.I.TurnNo });
+			Assert.True(UnityHost.RunUntil(() => BattleManager.I.State.CurrentStateNo == BATTLE_STATE.TURN_MAIN, 20f), BattleManager.I.State.CurrentStateNo + QuestPlay.Screen());
+			Assert.Equal(activePlayerId, BattleManager.I.ActivePlayerId);
+		}
+
+		/// <summary>Sends the operations of the host's player as its Coop_Helper sends them.</summary>
+		public void Operate(int playerId, params Operation[] operations)
+		{
+			foreach (var operation in operations) {
+				var packet = Coop_Model_OperationPacket.ToPacket(operation);
+				packet.time = BattleManager.I.TurnTime;
+				packet.dest_object_id = playerId;
+				packet.turn_no = BattleManager.I.TurnNo;
+				Send(packet);
+			}
 		}
 
 		void Send(string json)
@@ -223,6 +258,17 @@ public class CoopTests
 		}
 	}
 
+	/// <summary>Presses a button of the battle's dialogs through its own callback, which a finished tap calls.</summary>
+	static void Press(string name)
+	{
+		EX2D_Button button = null;
+		Assert.True(UnityHost.RunUntil(() => (button = UnityEngine.Object.FindObjectsOfType(typeof(EX2D_Button)).Cast<EX2D_Button>().FirstOrDefault(b =>
+			b.name == name && b.gameObject.activeInHierarchy && b.ButtonEnable && b.CallBackClass != null &&
+			b.CallBackClass.GetComponent<EX2D_GUIController>().ControllerEnabled)) != null, 10f), name + " cannot be pressed; " + QuestPlay.Screen());
+		button.OnButtonPressedCallBack();
+		UnityHost.RunFor(1f);
+	}
+
 	/// <summary>The guest picks its first two characters and starts the battle with the host's choice.</summary>
 	static void ChooseAndStart(Menu_Lobby lobby, Host host)
 	{
@@ -236,7 +282,7 @@ public class CoopTests
 		}
 		QuestPlay.Tap("ButtonReady");
 		QuestTests.Says("LOBBY_CHARA_SELECTE_COMPLETE");
-		QuestTests.PressInBattle("ForwardButton");
+		Press("ForwardButton");
 	}
 
 	[Fact]
@@ -262,6 +308,30 @@ public class CoopTests
 	}
 
 	[Fact]
+	public void AHostsTurnPacketsMoveItsPlayerOnTheGuestsFieldAndTheGuestsTurnIsSentBack()
+	{
+		Play.Server();
+		using (var host = new Host()) {
+			ChooseAndStart(Lobby(), host);
+			Assert.True(UnityHost.RunUntil(() => StageObjectManager.I != null && StageObjectManager.I.Players.Count() == 4, 20f), QuestPlay.Screen());
+			host.SetUpTurn(PlayerConstants.FirstPlayerId);
+			var player = StageObjectManager.I.GetPlayer(PlayerConstants.FirstPlayerId);
+			var start = player.CacheTrans.position;
+			host.Operate(player.Id,
+				new CharacterStateOperation { State = Logic_Character_State.STATE.ATTACK_HOLD },
+				new PlayerRubberStateOperation { RubberState = RUBBER_STATE.PULL, Direction = Vector3.forward, Power = 1f },
+				new PlayerRubberStateOperation { RubberState = RUBBER_STATE.RELEASE, Direction = Vector3.forward, Power = 1f });
+			Assert.True(UnityHost.RunUntil(() => Vector3.Distance(player.CacheTrans.position, start) > 1f, 5f), player.State.Current + QuestPlay.Screen());
+			host.Operate(player.Id, new FinishTurnOperation());
+
+			host.SetUpTurn(PlayerConstants.SecondPlayerId);
+			var mine = StageObjectManager.I.GetPlayer(PlayerConstants.SecondPlayerId);
+			mine.GetComponent<Sling>().ShootAutomatically(Vector3.forward, 1f, 0.5f);
+			Assert.True(UnityHost.RunUntil(() => host.Received.Any(p => (int)p["c"] == (int)PACKET_TYPE.PLAYER_RUBBER_STATE && (int)p["id"] == mine.Id), 5f));
+		}
+	}
+
+	[Fact]
 	public void AHostThatLeavesTheLobbySendsTheGuestBackToTheLobbyList()
 	{
 		Play.Server();
@@ -271,7 +341,7 @@ public class CoopTests
 			host.Select(false, true);
 
 			QuestTests.Says("LOBBY_OWNER_CANCLED");
-			QuestTests.PressInBattle("ForwardButton");
+			Press("ForwardButton");
 			Assert.True(UnityHost.RunUntil(() => Application.loadedLevelName == "UIScene", 10f), QuestPlay.Screen());
 			QuestPlay.Wait<Menu_LobbySelect>();
 		}

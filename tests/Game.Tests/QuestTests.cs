@@ -217,22 +217,16 @@ public class QuestTests
 	}
 
 	/// <summary>Takes all the HP of each character, through its operator as a hit of the battle does.</summary>
-	static void StrikeDown(IEnumerable<CharacterBase> characters)
+	static void StrikeDown(IEnumerable<CharacterBase> characters, DAMAGE_FLAGS flags = 0)
 	{
 		foreach (var c in characters.ToArray())
-			c.Operator.ExecuteOperations(new Operation[] { new PercentDamageOperation { percent = 100f } });
+			c.Operator.ExecuteOperations(new Operation[] { new PercentDamageOperation { percent = 100f, damage_flags = flags } });
 	}
 
-	/// <summary>Presses a button of the battle's menus through its own callback, which a finished tap calls (a tap in
-	/// the Battle scene presses nothing yet: the scene has no GUIBgManager, which EX2D_GUIController asks first).</summary>
+	/// <summary>Taps a button of the battle's menus as a finger would.</summary>
 	internal static void PressInBattle(string name)
 	{
-		EX2D_Button button = null;
-		Assert.True(UnityHost.RunUntil(() => (button = UnityEngine.Object.FindObjectsOfType(typeof(EX2D_Button)).Cast<EX2D_Button>().FirstOrDefault(b =>
-			b.name == name && b.gameObject.activeInHierarchy && b.ButtonEnable && b.CallBackClass != null &&
-			b.CallBackClass.GetComponent<EX2D_GUIController>().ControllerEnabled)) != null, 10f), name + " cannot be pressed; " + QuestPlay.Screen());
-		button.OnButtonPressedCallBack();
-		UnityHost.RunFor(1f);
+		QuestPlay.Tap(name);
 	}
 
 	/// <summary>Runs until the battle's dialog says text (a message key).</summary>
@@ -332,14 +326,15 @@ public class QuestTests
 		Assert.True(UnityHost.RunUntil(() => QuestPlay.Lines.Any(l => l.EndsWith("scene Splash")), 10f), QuestPlay.Screen());
 	}
 
-	/// <summary>The quest's battle lost: the party struck down, the battle ends as the end of a phase ends it (the
-	/// party's death motions never end under the stand-in's animator, so the turn's judge is not reached).</summary>
+	/// <summary>The quest's battle lost: the party struck down falls through its death motions, then the turn is ended
+	/// as its timeout ends it, and the battle's own states judge the phase lost.</summary>
 	static void Lose()
 	{
 		QuestBattle();
-		StrikeDown(StageObjectManager.I.Players);
-		SceneManager.I.m_IsCleared = false;
-		BattleManager.I.ChangeState(BATTLE_STATE.BATTLE_END);
+		var players = StageObjectManager.I.Players.ToArray();
+		StrikeDown(players, DAMAGE_FLAGS.CHANGE_INTO_DAMAGE_STATE);
+		Assert.True(UnityHost.RunUntil(() => players.All(p => p.IsDead && !p.gameObject.activeInHierarchy), 10f), QuestPlay.Screen());
+		BattleManager.I.CurrentCharacter.Operator.ExecuteOperations(new CharacterStateOperation(), new FinishTurnOperation());
 		Says("CONTINUE_BODY");
 	}
 
