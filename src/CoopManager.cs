@@ -152,11 +152,11 @@ public class CoopManager : Singleton<CoopManager>
           }
           else
           {
-            return IsMyTurn() ? COOP_NETWORK_MODE.SENDER : COOP_NETWORK_MODE.RECEIVER;
+            return IsMyTurn() ? COOP_NETWORK_MODE.OWNER : COOP_NETWORK_MODE.PARTNER;
           }
         }
       }
-      return IsHost() ? COOP_NETWORK_MODE.SENDER : COOP_NETWORK_MODE.RECEIVER;
+      return IsHost() ? COOP_NETWORK_MODE.OWNER : COOP_NETWORK_MODE.PARTNER;
     }
   }
   public void ClearOldTurnReceivedPacktSequence()
