@@ -23,19 +23,19 @@ public static partial class Scenes
 				"m_TermsContractLocator", Locator(g, "(equip)/TermsContract"));
 		});
 		Asset("(equip)/GachaEquipmentListDisplay", () => {
-			var g = EquipUI("GachaEquipmentListDisplay");
+			var g = UI("GachaEquipmentListDisplay");
 			var list = Refs(Add<GachaEquipmentListDisplay>(g, "listItemPrefab", Prefab("(equip)/ListItemGachaEquipment").GetComponent<ListItemGachaEquipment>()),
 				"displayStandCenterPosition");
 			Get<List<GachaDisplayStandStepDefinition>>(list, "standStepDefaultDefinitions").Add(new GachaDisplayStandStepDefinition { rowCount = 4 });
 			return g;
 		});
 		Asset("(equip)/ListItemGachaEquipment", () => {
-			var g = EquipUI("ListItemGachaEquipment");
+			var g = UI("ListItemGachaEquipment");
 			Add<GachaShowCaseDisplayObject>(g);
 			return Add<ListItemGachaEquipment>(g, "_listItemEquipmentLocator", Locator(g, "(equip)/ListItemEquipment")).gameObject;
 		});
 		Asset("(equip)/TermsContract", () => {
-			var g = EquipUI("TermsContract");
+			var g = UI("TermsContract");
 			foreach (var name in new[] { "Terms1", "Terms2", "Terms3" })
 				Button(g, name);
 			return Add<TermsContract>(g).gameObject;
@@ -55,7 +55,7 @@ public static partial class Scenes
 		foreach (var type in new[] { typeof(IconEquipmentType), typeof(IconMaterial), typeof(IconWeaponType), typeof(UIRarityIcon) })
 			EquipIcon(type);
 		Asset("(equip)/EquipmentDetailWindowCaption", () => {
-			var caption = Refs(Add<EquipmentDetailWindowCaption>(EquipUI("EquipmentDetailWindowCaption")), "textName");
+			var caption = Refs(Add<EquipmentDetailWindowCaption>(UI("EquipmentDetailWindowCaption")), "textName");
 			var g = caption.gameObject;
 			Set(caption, "_iconEquipmentTypeLocator", Locator(g, "(equip)/IconEquipmentType"), "_iconMaterialLocator", Locator(g, "(equip)/IconMaterial"),
 				"_iconWeaponTypeLocator", Locator(g, "(equip)/IconWeaponType"), "_rarityIconLocator", Locator(g, "(equip)/UIRarityIcon"));
@@ -112,7 +112,7 @@ public static partial class Scenes
 				"buttonDisintegration", Button(g, "ButtonDisintegration"), "buttonItemList", Button(g, "ButtonItemList"), "buttonRecipe", Button(g, "ButtonRecipe"));
 		});
 		Asset("(equip)/EquipmentCharacterStatusWindow", () => {
-			var g = EquipUI("EquipmentCharacterStatusWindow");
+			var g = UI("EquipmentCharacterStatusWindow");
 			Refs(Add<EquipmentCharacterStatusWindow>(g, "_atkIconTextLocatorLocator", Locator(g, "(prefab)/EquipmentStatusIconText"),
 				"_hpIconTextLocatorLocator", Locator(g, "(prefab)/EquipmentStatusIconText"), "_defIconTextLocatorLocator", Locator(g, "(prefab)/EquipmentStatusIconText"),
 				"_iconMaterialLocator", Locator(g, "(equip)/IconMaterial")),
@@ -120,7 +120,7 @@ public static partial class Scenes
 			return g;
 		});
 		Asset("(equip)/EquipmentSelectionPlate", () => {
-			var g = EquipUI("EquipmentSelectionPlate");
+			var g = UI("EquipmentSelectionPlate");
 			var plate = Refs(Add<EquipmentSelectionPlate>(g, "_iconEquipmentTypeLocator", Locator(g, "(equip)/IconEquipmentType"),
 				"_listItemEquipmentLocator", Locator(g, "(equip)/ListItemEquipment"), "_costIconTextLocator", Locator(g, "(prefab)/EquipmentStatusIconText"),
 				"_levelIconTextLocator", Locator(g, "(prefab)/EquipmentStatusIconText")), "textEquipmentName");
@@ -132,7 +132,7 @@ public static partial class Scenes
 		Menu<Menu_EquipmentList>((g, m) => Set(m, "_equipmentScrollViewLocator", EquipAt(Locator(g, "(equip)/Equip_ScrollView"), 0f, 130f),
 			"_boxExtendLocator", EquipAt(Locator(g, "(equip)/BoxExtend"), 150f, 330f)));
 		Asset("(equip)/BoxExtend", () => {
-			var g = EquipUI("BoxExtend");
+			var g = UI("BoxExtend");
 			return Refs(Add<BoxExtend>(g, "extendButton", EquipAt(Button(g, "ButtonBoxExtend"), 0f, 0f, 0f)), "textMessage").gameObject;
 		});
 		Menu<Menu_EquipmentDetail>((g, m) => {
@@ -196,14 +196,14 @@ public static partial class Scenes
 			EquipFront(g);
 		});
 		Asset("(equip)/EquipmentChangeDetailSelected", () => {
-			var g = EquipUI("EquipmentChangeDetailSelected");
+			var g = UI("EquipmentChangeDetailSelected");
 			Refs(Add<EquipmentChangeDetailSelected>(g, "_selectedListItemEquipmentLocator", Locator(g, "(equip)/ListItemEquipment"),
 				"_selectedCostIconTextLocator", Locator(g, "(prefab)/EquipmentStatusIconText"), "_selectedParameterIconTextLocator",
 				Locator(g, "(prefab)/EquipmentStatusIconText"), "buttonDetail", EquipAt(Button(g, "ButtonDetail"), 150f, 0f, 0f)), "textSelectedEquipmentName");
 			return g;
 		});
 		Asset("(equip)/EquipmentChangeStatusWindow", () => {
-			var g = EquipUI("EquipmentChangeStatusWindow");
+			var g = UI("EquipmentChangeStatusWindow");
 			Refs(Add<EquipmentChangeStatusWindow>(g, "_costIconTextLocator", Locator(g, "(prefab)/EquipmentStatusIconText"),
 				"_atkIconTextLocatorLocator", Locator(g, "(prefab)/EquipmentStatusIconText"), "_hpIconTextLocatorLocator", Locator(g, "(prefab)/EquipmentStatusIconText"),
 				"_defIconTextLocatorLocator", Locator(g, "(prefab)/EquipmentStatusIconText"), "_iconMaterialLocator", Locator(g, "(equip)/IconMaterial")),
@@ -211,7 +211,7 @@ public static partial class Scenes
 			return g;
 		});
 		Asset("(equip)/Equip_ScrollView", () => {
-			var g = EquipUI("Equip_ScrollView");
+			var g = UI("Equip_ScrollView");
 			var scroll = Obj("ScrollView", g);
 			var view = Add<EX2D_ScrollView>(scroll, "direction", EX2D_ScrollView_Direction.Vertical);
 			Add<ScrollViewSizeOrientationHandler>(scroll, "scrollView", view, "portraitSize", new Vector2(420f, 300f), "landscapeSize", new Vector2(420f, 300f));
@@ -223,7 +223,7 @@ public static partial class Scenes
 			return g;
 		});
 		Asset("(equip)/EquipmentScrollViewSorter", () => {
-			var g = EquipUI("EquipmentScrollViewSorter");
+			var g = UI("EquipmentScrollViewSorter");
 			var sorter = EquipParts(Add<EquipmentScrollViewSorter>(g,
 				"buttonFilter", EquipAt(Button(g, Equip_ScrollView.CONDITION_BUTTON_NAME), -150f, -380f, 0f),
 				"buttonSort", EquipAt(Button(g, Equip_ScrollView.SORT_BUTTON_NAME), 0f, -380f, 0f)), "textFilterType", "textSortType", "backgroundSprite");
@@ -259,7 +259,7 @@ public static partial class Scenes
 				"expCoinWindowLocator", EquipAt(Locator(g, "(equip)/GouseiExpCoinWindow"), 120f, 250f));
 		});
 		Asset("(equip)/SingleEquipmentSelectionWindow", () => {
-			var g = EquipUI("SingleEquipmentSelectionWindow");
+			var g = UI("SingleEquipmentSelectionWindow");
 			var window = Refs(Add<SingleEquipmentSelectionWindow>(g, "listItemEquipmentLocator", Locator(g, "(equip)/ListItemEquipment"),
 				"LevelIconTextLocator", Locator(g, "(prefab)/EquipmentStatusIconText"), "equipmentStatusIconTextLocator", Locator(g, "(prefab)/EquipmentStatusIconText"),
 				"costIconTextLocator", Locator(g, "(prefab)/EquipmentStatusIconText"), "buttonDetail", EquipAt(Button(g, "ButtonDetail"), 150f, 0f, 0f)),
@@ -273,7 +273,7 @@ public static partial class Scenes
 			return g;
 		});
 		Asset("(equip)/GouseiItemSelectionScale", () => {
-			var g = EquipUI("GouseiItemSelectionScale");
+			var g = UI("GouseiItemSelectionScale");
 			var plates = new PrefabLocator[3];
 			var bodies = new Rigidbody[3];
 			for (int i = 0; i < 3; i++) {
@@ -283,20 +283,20 @@ public static partial class Scenes
 			return Refs(Add<GouseiItemSelectionScale>(g, "scalePlateLocators", plates, "scalePlateRigidbodies", bodies), "scaleAxisTransform", "scrollRing").gameObject;
 		});
 		Asset("(equip)/GouseiItemScalePlate", () => {
-			var g = EquipUI("GouseiItemScalePlate");
+			var g = UI("GouseiItemScalePlate");
 			Add<GouseiItemScalePlateSpring>(g, "oscillator", Add<HarmonicOscillationTween>(g));
 			return Refs(Add<GouseiItemScalePlate>(g, "itemMaterialPrefab", Prefab("(equip)/GouseiPhysicalItemMaterial").GetComponent<GouseiPhysicalItemMaterial>()),
 				"itemShooter", "shootTarget").gameObject;
 		});
 		Asset("(equip)/GouseiPhysicalItemMaterial", () => {
-			var g = EquipUI("GouseiPhysicalItemMaterial");
+			var g = UI("GouseiPhysicalItemMaterial");
 			Add<PrefabLocator>(g, "prefab", Prefab("(equip)/ItemMaterial"));
 			Add<Rigidbody>(g);
 			return Add<GouseiPhysicalItemMaterial>(g).gameObject;
 		});
-		Asset("(equip)/ItemMaterial", () => Refs(Add<ItemMaterial>(EquipUI("ItemMaterial")), "m_Locator").gameObject);
+		Asset("(equip)/ItemMaterial", () => Refs(Add<ItemMaterial>(UI("ItemMaterial")), "m_Locator").gameObject);
 		Asset("(equip)/ItemsScrollView", () => {
-			var g = EquipUI("ItemsScrollView");
+			var g = UI("ItemsScrollView");
 			var scroll = Obj("ScrollView", g);
 			var view = Add<EX2D_ScrollView>(scroll, "direction", EX2D_ScrollView_Direction.Vertical);
 			Add<ScrollViewSizeOrientationHandler>(scroll, "scrollView", view, "portraitSize", new Vector2(420f, 120f), "landscapeSize", new Vector2(420f, 120f));
@@ -308,18 +308,18 @@ public static partial class Scenes
 			return g;
 		});
 		Asset("(equip)/ListItemItem", () => {
-			var g = EquipUI("ListItemItem");
+			var g = UI("ListItemItem");
 			Add<BoxCollider>(g, "size", new Vector3(90f, 110f, 10f));
 			return Refs(Add<ListItemItem>(g, "listItemEquipmentLocator", Locator(g, "(equip)/ListItemEquipment"), "button", Add<EX2D_Button>(g)),
 				"textItemCount", "synergyIcon").gameObject;
 		});
 		Asset("(equip)/GouseiExpCoinWindow", () => {
-			var window = Refs(Add<GouseiExpCoinWindow>(EquipUI("GouseiExpCoinWindow")), "textCostCoin", "textOwnCoin");
+			var window = Refs(Add<GouseiExpCoinWindow>(UI("GouseiExpCoinWindow")), "textCostCoin", "textOwnCoin");
 			Add<PunchScaleTween>(Get<Component>(window, "textCostCoin").gameObject);
 			return window.gameObject;
 		});
 		Asset("(equip)/CountSelectSlider", () => {
-			var g = EquipUI("CountSelectSlider");
+			var g = UI("CountSelectSlider");
 			var count = Refs(Add<CountSelectSlider>(g, "buttonItemCountMinus", EquipAt(Button(g, "ButtonItemCountMinus"), -150f, 0f, 0f),
 				"buttonItemCountPlus", EquipAt(Button(g, "ButtonItemCountPlus"), 150f, 0f, 0f)), "itemCountSlider");
 			var slider = Refs(Get<EX2D_Slider>(count, "itemCountSlider"), "slidingKnob", "slideBgFilled", "slideBgEmpty", "startPoint", "endPoint");
@@ -342,7 +342,7 @@ public static partial class Scenes
 			Set(m, "itemShakeBottleLocator", bottle);
 		});
 		Asset("(equip)/GouseiItemShakeBottle", () => {
-			var g = EquipUI("GouseiItemShakeBottle");
+			var g = UI("GouseiItemShakeBottle");
 			var shake = Refs(Add<GouseiItemShakeBottle>(g, "itemSpawningPosition", new[] { Obj("ItemSpawningPosition", g).transform },
 				"itemMaterialPrefab", Prefab("(equip)/ItemMaterial").GetComponent<ItemMaterial>()), "bottleSwinger", "powderSpawner");
 			var swinger = Refs(Get<GouseiItemShakeBottleSwinger>(shake, "bottleSwinger"), "rotationOscillator", "positionOscillator", "colliderTransform");
@@ -354,7 +354,7 @@ public static partial class Scenes
 			return g;
 		});
 		Asset("(equip)/GouseiMagicalPowder", () => {
-			var g = EquipUI("GouseiMagicalPowder");
+			var g = UI("GouseiMagicalPowder");
 			Add<Rigidbody>(g);
 			return Add<GouseiMagicalPowder>(g, "powderSprite", Add<exSprite>(Obj("Sprite", g))).gameObject;
 		});
@@ -402,20 +402,20 @@ public static partial class Scenes
 				"shinkaEquipmentScrollViewLocator", EquipAt(Locator(g, "(equip)/ShinkaEquipmentScrollView"), 0f, 60f, 90f),
 				"itemsSelectionScaleLocator", EquipAt(Locator(g, "(equip)/GouseiItemSelectionScale"), 0f, 0f, 150f),
 				"expCoinWindowLocator", EquipAt(Locator(g, "(equip)/GouseiExpCoinWindow"), 150f, 250f),
-				"_uIAdviceCharacterWindowLocator", EquipAt(Locator(g, "(equip)/UIAdviceCharacterWindow"), 0f, -360f, 110f),
+				"_uIAdviceCharacterWindowLocator", EquipAt(Locator(g, "(prefab)/UIAdviceCharacterWindow"), 0f, -360f, 110f),
 				"buttonTouchToAdvice", EquipAt(Button(g, "ButtonTouchToAdvice"), -150f, 360f));
 		});
 		Asset("(equip)/ShinkaBaseEquipmentSelectionWindow", () => {
-			var g = EquipUI("ShinkaBaseEquipmentSelectionWindow");
+			var g = UI("ShinkaBaseEquipmentSelectionWindow");
 			Refs(Add<ShinkaBaseEquipmentSelectionWindow>(g, "baseListItemEquipmentLocator", Locator(g, "(equip)/ListItemEquipment"),
 				"targetListItemEquipmentLocator", EquipAt(Locator(g, "(equip)/ListItemEquipment"), 150f, 0f, 0f),
 				"LevelIconTextLocator", Locator(g, "(prefab)/EquipmentStatusIconText"), "progressionArrowLocator", Locator(g, "(equip)/ShinkaProgressionArrow"),
 				"buttonDetail", EquipAt(Button(g, "ButtonDetail"), 0f, -90f, 0f)), "textBaseEquipmentName", "textTargetEquipmentName", "spriteAvailableHalo");
 			return g;
 		});
-		Asset("(equip)/ShinkaProgressionArrow", () => Refs(Add<ShinkaProgressionArrow>(EquipUI("ShinkaProgressionArrow")), "gaugeSprite").gameObject);
+		Asset("(equip)/ShinkaProgressionArrow", () => Refs(Add<ShinkaProgressionArrow>(UI("ShinkaProgressionArrow")), "gaugeSprite").gameObject);
 		Asset("(equip)/ShinkaEquipmentScrollView", () => {
-			var g = EquipUI("ShinkaEquipmentScrollView");
+			var g = UI("ShinkaEquipmentScrollView");
 			var view = Add<EX2D_ScrollView>(g, "direction", EX2D_ScrollView_Direction.Vertical);
 			Add<ScrollViewSizeOrientationHandler>(g, "scrollView", view, "portraitSize", new Vector2(420f, 300f), "landscapeSize", new Vector2(420f, 300f));
 			var creator = Add<EquipmentScrollViewListItemCreator>(g);
@@ -424,7 +424,7 @@ public static partial class Scenes
 				"listItemShinkaEquipmentPrefab", Prefab("(equip)/ListItemShinkaEquipment").GetComponent<ListItemShinkaEquipment>()).gameObject;
 		});
 		Asset("(equip)/ShinkaEquipmentScrollViewSorter", () => {
-			var g = EquipUI("ShinkaEquipmentScrollViewSorter");
+			var g = UI("ShinkaEquipmentScrollViewSorter");
 			var sorter = EquipParts(Add<ShinkaEquipmentScrollViewSorter>(g,
 				"buttonFilter", EquipAt(Button(g, Equip_ScrollView.CONDITION_BUTTON_NAME), -150f, -200f, 0f),
 				"buttonSort", EquipAt(Button(g, Equip_ScrollView.SORT_BUTTON_NAME), 0f, -200f, 0f)), "textFilterType", "textSortType", "backgroundSprite");
@@ -432,7 +432,7 @@ public static partial class Scenes
 			return g;
 		});
 		Asset("(equip)/ListItemShinkaEquipment", () => {
-			var g = EquipUI("ListItemShinkaEquipment");
+			var g = UI("ListItemShinkaEquipment");
 			Add<BoxCollider>(g, "size", new Vector3(400f, 100f, 10f), "center", new Vector3(0f, 0f, -5f));
 			Add<EX2D_Button>(g);
 			Refs(Add<ListItemShinkaEquipment>(g, "baseListItemEquipmentLocator", EquipAt(Locator(g, "(equip)/ListItemEquipment"), -150f, 0f, 0f),
@@ -442,19 +442,10 @@ public static partial class Scenes
 			return g;
 		});
 		Asset("(equip)/ListItemShinkaItem", () => {
-			var g = EquipUI("ListItemShinkaItem");
+			var g = UI("ListItemShinkaItem");
 			var item = Refs(Add<ListItemShinkaItem>(g, "_listItemEquipmentLocator", Locator(g, "(equip)/ListItemEquipment")),
 				"textCountOwn", "textCountNecessary", "countOwnPart", "countNecessaryPart");
 			Set(item, "textCountOwnColorTween", Add<TextMeshColorTween>(Get<TextMesh>(item, "textCountOwn").gameObject, "textMesh", Get<TextMesh>(item, "textCountOwn")));
-			return g;
-		});
-		Asset("(equip)/UIAdviceCharacterWindow", () => {
-			var g = EquipUI("UIAdviceCharacterWindow");
-			var window = Refs(Add<UIAdviceCharacterWindow>(g), "charaFace", "textMessage");
-			Places(g, "Initial", "Show");
-			Set(window, "windowTweener", g.GetComponent<ToggleTransformTweener>());
-			var face = Get<UICharaFace>(window, "charaFace");
-			Set(face, "m_FaceIconTrans", Add<MeshRenderer>(Obj("FaceIcon", face.gameObject)).transform);
 			return g;
 		});
 	}
@@ -492,7 +483,7 @@ public static partial class Scenes
 	/// <summary>An equipment or item cell: the button, the frames the rarity picks, the badges and captions.</summary>
 	static GameObject EquipListItem()
 	{
-		var g = EquipUI("ListItemEquipment");
+		var g = UI("ListItemEquipment");
 		Add<BoxCollider>(g, "size", new Vector3(100f, 100f, 10f));
 		Add<EX2D_Button>(g, "resetTransfromOnEnable", false);
 		var item = EquipParts(Add<ListItemEquipment>(g), "texture", "Border", "Background", "TextCountValue", "itemCountLabels", "m_Gender", "m_Material",
@@ -509,19 +500,11 @@ public static partial class Scenes
 	static void EquipIcon(Type type)
 	{
 		Asset("(equip)/" + type.Name, () => {
-			var g = EquipUI(type.Name);
+			var g = UI(type.Name);
 			Set(Add(g, type), "ToggleClip", EquipClip(12));
 			Add<ShaderChanger>(g);
 			return g;
 		});
-	}
-
-	/// <summary>The root of a UI prefab: in the GUI layer, as the menus' parts are, so that a touch finds its buttons.</summary>
-	static GameObject EquipUI(string name)
-	{
-		var g = Obj(name);
-		g.layer = GUILayer;
-		return g;
 	}
 
 	/// <summary>c's object placed at (x, y) in its parent: a part of a menu in front of the GUI camera, a part of a

@@ -34,7 +34,7 @@ public static partial class Scenes
 			return g;
 		});
 		Asset("(home)/ListItemPresent", () => {
-			var g = HomeUI("ListItemPresent");
+			var g = UI("ListItemPresent");
 			var item = Refs(Add<ListItemPresent>(g, "_listItemEquipmentLocator", Locator(g, "(home)/ListItemEquipment"),
 				"_presentIconLocator", Locator(g, "(home)/UIPresentIcon"), "buttonReceive", Button(g, "ButtonReceive")),
 				"textPresentDescription", "textMessage", "textRecievedTime");
@@ -44,7 +44,7 @@ public static partial class Scenes
 		});
 		// What a present's picture and the disintegration's base icon need of an equipment cell.
 		Asset("(home)/ListItemEquipment", () => {
-			var g = HomeUI("ListItemEquipment");
+			var g = UI("ListItemEquipment");
 			Add<BoxCollider>(g, "size", new Vector3(100f, 100f, 10f));
 			Add<EX2D_Button>(g);
 			var item = Refs(Add<ListItemEquipment>(g, "_parameterIconTextLocator", Locator(g, "(prefab)/EquipmentStatusIconText")), "texture",
@@ -56,21 +56,21 @@ public static partial class Scenes
 			return g;
 		});
 		Asset("(home)/UIAdviceCharacterWindow", () => {
-			var g = HomeUI("UIAdviceCharacterWindow");
+			var g = UI("UIAdviceCharacterWindow");
 			var w = Refs(Add<UIAdviceCharacterWindow>(g), "textMessage");
 			Places(g, "Initial", "Show");
 			Set(w, "windowTweener", g.GetComponent<ToggleTransformTweener>(), "charaFace", CharaFace(g));
 			return g;
 		});
 		Asset("(home)/UIPresentIcon", () => {
-			var g = HomeUI("UIPresentIcon");
+			var g = UI("UIPresentIcon");
 			Add<exSprite>(g);
 			Set(Add<ToggleImage>(g), "ToggleClip", HomeClip(Enum.GetValues(typeof(PresentIconType)).Length));
 			Add<UIPresentIcon>(g);
 			return g;
 		});
 		Asset("(home)/UIPagingOperator", () => {
-			var g = HomeUI("UIPagingOperator");
+			var g = UI("UIPagingOperator");
 			Refs(Add<UIPagingOperator>(g, "leftArrow", Button(g, "LeftArrow"), "rightArrow", Button(g, "RightArrow")), "textCurrentPage", "textMaxPage");
 			return g;
 		});
@@ -244,18 +244,10 @@ public static partial class Scenes
 		return button;
 	}
 
-	/// <summary>The root of a UI prefab, in the GUI layer as the menus' parts are, so that a touch finds its buttons.</summary>
-	static GameObject HomeUI(string name)
-	{
-		var g = Obj(name);
-		g.layer = GUILayer;
-		return g;
-	}
-
 	/// <summary>A vertical scroll view (a prefab's root, or a child of parent): its helper lays the items out in a column.</summary>
 	static GameObject HomeScroll(string name, GameObject parent = null)
 	{
-		var g = parent == null ? HomeUI(name) : Obj(name, parent);
+		var g = parent == null ? UI(name) : Obj(name, parent);
 		Add<EX2D_ScrollView_Helper>(g, "m_ItemWidth", 400, "m_ItemHeight", 90);
 		Add<EX2D_ScrollView>(g, "direction", EX2D_ScrollView_Direction.Vertical, "ScrollViewSize", new Vector2(400f, 600f));
 		return g;

@@ -87,16 +87,7 @@ public static partial class Scenes
 			Refs(m, "descText", "bg");
 		}, true);
 		Menu<Menu_ShopInGame>((g, m) => {
-			var rows = new List<PrefabLocator>();
-			for (int i = 0; i < 3; i++) {
-				var row = Locator(g, "(prefab)/ListItemShop");
-				row.transform.localPosition = new Vector3(0f, -70f * i, 0f);
-				rows.Add(row);
-			}
-			foreach (var terms in new[] { "Terms1", "Terms2", "Terms3" })
-				Button(g, terms);
-			Set(m, "ListItemShopList", rows, "m_TermsContract", Add<TermsContract>(Obj("TermsContract", g)),
-				"m_CloseButton", Button(g, "CloseButton").gameObject);
+			ShopRows(g, m, "m_CloseButton", Button(g, "CloseButton").gameObject);
 			Refs(m, "bg");
 		}, true);
 		// The battle's GUIManager also has the web view, where the shop's terms open.

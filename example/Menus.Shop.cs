@@ -95,17 +95,7 @@ public static partial class Scenes
 				"buttonBoxExtend", boxExtend, "buttonCharacterChange", Button(g, "ButtonCharacterChange"),
 				"_uiAdviceCharacterWindowLocator", Locator(g, "(prefab)/UIAdviceCharacterWindow"));
 		});
-		Panel<Menu_Shop>((g, m) => {
-			var rows = new List<PrefabLocator>();
-			for (int i = 0; i < 3; i++) {
-				var row = Locator(g, "(prefab)/ListItemShop");
-				row.transform.localPosition = new Vector3(0f, -70f * i, 0f);
-				rows.Add(row);
-			}
-			foreach (var terms in new[] { "Terms1", "Terms2", "Terms3" })
-				Button(g, terms);
-			Set(m, "ListItemShopList", rows, "m_TermsContract", Add<TermsContract>(Obj("TermsContract", g)), "background", Obj("Background", g));
-		});
+		Panel<Menu_Shop>((g, m) => ShopRows(g, m, "background", Obj("Background", g)));
 		Asset("(prefab)/ListItemShop", () => {
 			var g = UI("ListItemShop");
 			var item = Refs(Add<ListItemShop>(g, "m_Button", Button(g, "BuyButton")), "m_Icon", "m_ItemName", "m_Num", "m_Price", "m_Message");
@@ -271,6 +261,21 @@ public static partial class Scenes
 	}
 
 	/// <summary>The root of a part of a menu, in the GUI layer as the menus are (its children take its layer).</summary>
+	/// <summary>A shop's three product rows and its terms links (Menu_Shop, Menu_ShopInGame), with other fields of m.</summary>
+	static void ShopRows(GameObject g, Component m, params object[] fields)
+	{
+		var rows = new List<PrefabLocator>();
+		for (int i = 0; i < 3; i++) {
+			var row = Locator(g, "(prefab)/ListItemShop");
+			row.transform.localPosition = new Vector3(0f, -70f * i, 0f);
+			rows.Add(row);
+		}
+		foreach (var terms in new[] { "Terms1", "Terms2", "Terms3" })
+			Button(g, terms);
+		Set(m, "ListItemShopList", rows, "m_TermsContract", Add<TermsContract>(Obj("TermsContract", g)));
+		Set(m, fields);
+	}
+
 	static GameObject UI(string name)
 	{
 		var g = Obj(name);
