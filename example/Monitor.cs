@@ -1,6 +1,7 @@
 // The start's eyes and finger: a hidden object that prints the panels of the scene's GUIManager as they open and
-// close and the API answers as they come (with their error code), and taps the buttons it was asked to press, as a
-// device's touch screen would, once each can be pressed.
+// close and the API answers as they come (with their error code), taps the buttons it was asked to press, as a
+// device's touch screen would, once each can be pressed, types on the keyboard a tap opens, and pulls the sling of
+// the battle's player when it waits for the finger.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -18,23 +19,28 @@ public class Monitor : MonoBehaviour
 
 	static Action<string> s_Print;
 	static readonly ConcurrentQueue<string> s_Posted = new ConcurrentQueue<string>();
-	static readonly Queue<string> s_Presses = new Queue<string>();
+	static readonly Queue<KeyValuePair<string, string>> s_Presses = new Queue<KeyValuePair<string, string>>();
 	static readonly HashSet<string> s_Opened = new HashSet<string>();
+	static bool s_Sling;
+	static string s_Typing;
 	readonly Dictionary<EX2D_GUIController, string> shown = new Dictionary<EX2D_GUIController, string>();
-	float readySince = -1f;
+	float readySince = -1f, aimSince = -1f, pulledAt = -1f;
 
 	static Monitor()
 	{
 		WebRequest.RegisterPrefix(ApiPrefix, new ApiWatch());
 	}
 
-	/// <summary>Starts watching (after UnityHost.Reset): lines go to print, presses are button names to tap in turn.</summary>
-	public static void Begin(Action<string> print, IEnumerable<string> presses)
+	/// <summary>Starts watching (after UnityHost.Reset): lines go to print, presses are button names to tap in turn,
+	/// each with the text to type on the keyboard its tap opens (null: none); sling pulls the sling at each turn.</summary>
+	public static void Begin(Action<string> print, IEnumerable<KeyValuePair<string, string>> presses, bool sling)
 	{
 		s_Print = print;
 		s_Opened.Clear();
 		s_Presses.Clear();
 		foreach (var p in presses) s_Presses.Enqueue(p);
+		s_Sling = sling;
+		s_Typing = null;
 		string ignored;
 		while (s_Posted.TryDequeue(out ignored)) { }
 		var g = new GameObject("Monitor");
@@ -49,8 +55,8 @@ public class Monitor : MonoBehaviour
 		if (s_Print != null) s_Print(string.Format("{0,8:0.00}  {1}", Time.realtimeSinceStartup, text));
 	}
 
-	/// <summary>True once a panel of that name has opened.</summary>
-	public static bool Opened(string panel) { return s_Opened.Contains(panel); }
+	/// <summary>True once a panel of that name has opened after the last press was made.</summary>
+	public static bool Opened(string panel) { return s_Presses.Count == 0 && s_Typing == null && s_Opened.Contains(panel); }
 
 	void Update()
 	{
@@ -58,6 +64,7 @@ public class Monitor : MonoBehaviour
 		while (s_Posted.TryDequeue(out text)) Line(text);
 		WatchPanels();
 		Press();
+		if (s_Sling) Sling();
 	}
 
 	void LateUpdate()
@@ -100,34 +107,98 @@ public class Monitor : MonoBehaviour
 
 	void Press()
 	{
-		var button = s_Presses.Count > 0 ? Pressable(s_Presses.Peek()) : null;
+		// The keyboard the last tap opened takes the text.
+		if (s_Typing != null) {
+			if (UnityHost.TypeOnKeyboard(s_Typing)) {
+				Line("type  " + s_Typing);
+				s_Typing = null;
+			}
+			return;
+		}
+		var button = s_Presses.Count > 0 ? Pressable(s_Presses.Peek().Key) : null;
 		if (button == null) { readySince = -1f; return; }
 		// A user takes a moment to see the button.
 		if (readySince < 0f) readySince = Time.realtimeSinceStartup;
 		if (Time.realtimeSinceStartup - readySince < 2f) return;
-		var camera = button.CallBackClass.GetComponent<EX2D_GUIController>().GUICamera;
-		Vector3 p = camera.WorldToScreenPoint(button.transform.position);
-		UnityHost.Tap(new Vector2(p.x, p.y));
-		Line("tap   " + s_Presses.Dequeue() + " at " + (int)p.x + "," + (int)p.y);
+		Vector2 p = Tap(button);
+		var press = s_Presses.Dequeue();
+		Line("tap   " + press.Key + " at " + (int)p.x + "," + (int)p.y);
+		s_Typing = press.Value;
+		s_Opened.Clear();
 		readySince = -1f;
 	}
 
-	/// <summary>The active button of that name (or alias) whose panel takes input now, if any.</summary>
-	static EX2D_Button Pressable(string name)
+	/// <summary>Taps the button as a finger does: a touch where the GUI camera of its panel shows it. Returns the point.</summary>
+	public static Vector2 Tap(EX2D_Button button)
 	{
+		var camera = button.CallBackClass.GetComponent<EX2D_GUIController>().GUICamera;
+		Vector2 p = camera.WorldToScreenPoint(button.transform.position);
+		UnityHost.Tap(p);
+		return p;
+	}
+
+	void Sling()
+	{
+		var player = AtTurn();
+		if (player == null) { aimSince = pulledAt = -1f; return; }
+		// A user takes a moment to aim; a pull the battle did not take (its input still locked) is made again.
+		if (aimSince < 0f) aimSince = Time.realtimeSinceStartup;
+		if (Time.realtimeSinceStartup - aimSince < 1f || pulledAt >= 0f && Time.realtimeSinceStartup - pulledAt < 5f) return;
+		Pull(player);
+		Line("pull  " + player.name + " (turn " + BattleManager.I.TurnNo + ")");
+		pulledAt = Time.realtimeSinceStartup;
+	}
+
+	/// <summary>The battle's player whose sling waits for this device's finger, else null.</summary>
+	public static Player AtTurn()
+	{
+		var battle = BattleManager.I;
+		if (battle == null || battle.State == null || battle.State.CurrentStateNo != BATTLE_STATE.TURN_MAIN) return null;
+		// In co-op the partner's player is moved by the partner's finger.
+		if (CoopManager.I != null && CoopManager.I.IsCoop && CoopManager.I.CurrentNetworkMode != COOP_NETWORK_MODE.SENDER) return null;
+		var player = battle.CurrentPlayer;
+		return player != null && player.State.Current == Logic_Character_State.STATE.ATTACK_HOLD ? player : null;
+	}
+
+	/// <summary>A finger on the player pulls the sling 2 units (power 0.8) straight away from the nearest monster (with
+	/// none left, toward the camera) and lets go.</summary>
+	public static void Pull(Player player)
+	{
+		var at = player.CacheTrans.position;
+		var target = StageObjectUtils.NearestOpponent(player);
+		var away = target != null ? at - target.CacheTrans.position : Vector3.back;
+		away.y = 0f;
+		var camera = BattleManager.I.BattleCamera.camera;
+		Vector2 from = camera.WorldToScreenPoint(at), to = camera.WorldToScreenPoint(at + away.normalized * 2f);
+		UnityHost.TouchDown(from);
+		for (int i = 1; i <= 4; i++)
+			UnityHost.TouchMove(Vector2.Lerp(from, to, i / 4f));
+		UnityHost.TouchUp();
+	}
+
+	/// <summary>The active button of that name (its alias, or "Parent/Name" where names repeat) whose panel takes input
+	/// now, if any.</summary>
+	public static EX2D_Button Pressable(string name)
+	{
+		return Pressable(b => b.name == name || b.GetAliasNameOrObjectName() == name || b.transform.parent != null && b.transform.parent.name + "/" + b.name == name);
+	}
+
+	/// <summary>The active button where match holds whose panel takes input now, if any; a dialog's first, as it is in front.</summary>
+	public static EX2D_Button Pressable(Func<EX2D_Button, bool> match)
+	{
+		EX2D_Button found = null;
 		foreach (EX2D_Button b in FindObjectsOfType(typeof(EX2D_Button))) {
-			if (b.name != name && b.GetAliasNameOrObjectName() != name || !b.enabled || !b.ButtonEnable || b.collider == null || !b.collider.enabled ||
-					b.CallBackClass == null)
+			if (!b.enabled || !b.ButtonEnable || b.collider == null || !b.collider.enabled || b.CallBackClass == null || !match(b))
 				continue;
 			var c = b.CallBackClass.GetComponent<EX2D_GUIController>();
 			var bg = Singleton<GUIBgManager>.I;
+			bool dialog = c != null && c.gameObject.layer == LayerMask.NameToLayer("Dialog");
 			// A panel takes taps once it has opened; a controller that is no panel (the quest map's globe) while it is enabled.
 			if (c != null && c.ControllerEnabled && (c.CurrentState == EX2D_GUIController.State.Opened || !Singleton<GUIManager>.I.MenuDict.ContainsValue(c)) &&
-					c.GUICamera != null &&
-					(bg == null || !bg.IsFading || c.gameObject.layer == LayerMask.NameToLayer("Dialog")))
-				return b;
+					c.GUICamera != null && (bg == null || !bg.IsFading || dialog) && (found == null || dialog))
+				found = b;
 		}
-		return null;
+		return found;
 	}
 
 	/// <summary>Sees each API request the game's WWW makes (through WebRequest.Create) and posts its answer's error

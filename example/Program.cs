@@ -1,14 +1,18 @@
 // The start: does Unity's part at launch. It registers the scenes and prefabs (Scenes), loads the first scene,
 // Splash, and runs the player loop, printing the scene loads, panels and API answers (Monitor).
-// Usage: mono Example.exe [seconds] [--realtime] [--returning] [--data FOLDER] [--press BUTTON]... [--press-start]
-//        [--until PANEL]
+// Usage: mono Example.exe [seconds] [--realtime] [--returning] [--data FOLDER] [--language LANGUAGE] [--landscape]
+//        [--press BUTTON | --type FIELD TEXT | --press-start]... [--sling] [--until PANEL]
 //   seconds      game time to run (default 120)
 //   --realtime   pace every frame to the wall clock (otherwise only while a request is in flight)
 //   --returning  the device holds the session cookie a registration left (else it is a new device)
 //   --data       the device's data folder (PlayerPrefs, caches), kept between runs (default: a new temporary one)
+//   --language   the device's language (Application.systemLanguage, default Japanese)
+//   --landscape  the device is held in landscape
 //   --press      tap that button once it can be pressed; presses are made in the order given
+//   --type       tap that input field (in the order of the presses) and type TEXT on the keyboard it opens
 //   --press-start  the same as --press ButtonStart (the title's Start button)
-//   --until      end as soon as that panel opens
+//   --sling      whenever a player's sling waits for the finger in a battle, pull it away from the nearest monster
+//   --until      end as soon as that panel opens after the last press
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -27,25 +31,32 @@ public static class Program
 	{
 		float seconds = 120f;
 		string until = null, data = Path.Combine(Path.GetTempPath(), "start-" + Guid.NewGuid().ToString("N"));
-		bool returning = false;
-		var presses = new List<string>();
+		bool returning = false, sling = false, landscape = false;
+		var language = SystemLanguage.Japanese;
+		var presses = new List<KeyValuePair<string, string>>();
 		for (int i = 0; i < args.Length; i++) {
 			switch (args[i]) {
 			case "--realtime": UnityHost.RealTime = true; break;
 			case "--returning": returning = true; break;
 			case "--data": data = args[++i]; break;
-			case "--press": presses.Add(args[++i]); break;
-			case "--press-start": presses.Add("ButtonStart"); break;
+			case "--language": language = (SystemLanguage)Enum.Parse(typeof(SystemLanguage), args[++i]); break;
+			case "--landscape": landscape = true; break;
+			case "--press": presses.Add(new KeyValuePair<string, string>(args[++i], null)); break;
+			case "--type": presses.Add(new KeyValuePair<string, string>(args[++i], args[++i])); break;
+			case "--press-start": presses.Add(new KeyValuePair<string, string>("ButtonStart", null)); break;
+			case "--sling": sling = true; break;
 			case "--until": until = args[++i]; break;
 			default: seconds = float.Parse(args[i], CultureInfo.InvariantCulture); break;
 			}
 		}
 		UnityHost.Reset();
+		UnityHost.SystemLanguage = language;
+		if (landscape) UnityHost.RotateDevice(ScreenOrientation.LandscapeLeft);
 		UnityHost.DataFolder = data;
 		UnityHost.PlayerPrefsFile = Path.Combine(data, "PlayerPrefs.json");
 		if (returning && !PlayerPrefs.HasKey("COOKIE_STORE"))
 			PlayerPrefs.SetString("COOKIE_STORE", "slingshotpt=" + Guid.NewGuid().ToString("N") + "; path=/; domain=localhost");
-		Monitor.Begin(print, presses);
+		Monitor.Begin(print, presses, sling);
 		Scenes.Register();
 		UnityHost.LoadFirstScene("Splash");
 		bool done = UnityHost.RunUntil(() => until != null && Monitor.Opened(until), seconds);
