@@ -23,7 +23,8 @@ public class Monitor : MonoBehaviour
 	static readonly HashSet<string> s_Opened = new HashSet<string>();
 	static bool s_Sling;
 	static string s_Typing;
-	readonly Dictionary<EX2D_GUIController, string> shown = new Dictionary<EX2D_GUIController, string>();
+	static float s_PressedAt;
+	static readonly Dictionary<EX2D_GUIController, string> s_Shown = new Dictionary<EX2D_GUIController, string>();
 	float readySince = -1f, aimSince = -1f, pulledAt = -1f;
 
 	static Monitor()
@@ -41,6 +42,8 @@ public class Monitor : MonoBehaviour
 		foreach (var p in presses) s_Presses.Enqueue(p);
 		s_Sling = sling;
 		s_Typing = null;
+		s_Shown.Clear();
+		s_PressedAt = 0f;
 		string ignored;
 		while (s_Posted.TryDequeue(out ignored)) { }
 		var g = new GameObject("Monitor");
@@ -55,8 +58,13 @@ public class Monitor : MonoBehaviour
 		if (s_Print != null) s_Print(string.Format("{0,8:0.00}  {1}", Time.realtimeSinceStartup, text));
 	}
 
-	/// <summary>True once a panel of that name has opened after the last press was made.</summary>
-	public static bool Opened(string panel) { return s_Presses.Count == 0 && s_Typing == null && s_Opened.Contains(panel); }
+	/// <summary>True once the presses are made and a panel of that name has opened since the last press or, a moment
+	/// after it (when what the press closes has closed), is open.</summary>
+	public static bool Opened(string panel)
+	{
+		return s_Presses.Count == 0 && s_Typing == null &&
+			(s_Opened.Contains(panel) || Time.realtimeSinceStartup - s_PressedAt >= 1f && s_Shown.ContainsValue(panel));
+	}
 
 	void Update()
 	{
@@ -74,7 +82,7 @@ public class Monitor : MonoBehaviour
 
 	void OnLevelWasLoaded(int level)
 	{
-		shown.Clear();
+		s_Shown.Clear();
 	}
 
 	void WatchPanels()
@@ -84,11 +92,11 @@ public class Monitor : MonoBehaviour
 		foreach (var kv in gui.MenuDict) {
 			var c = kv.Value;
 			bool open = c != null && c.gameObject.activeInHierarchy && c.CurrentState == EX2D_GUIController.State.Opened;
-			if (open == shown.ContainsKey(c)) continue;
+			if (open == s_Shown.ContainsKey(c)) continue;
 			if (open) {
-				shown[c] = kv.Key;
+				s_Shown[c] = kv.Key;
 				s_Opened.Add(kv.Key);
-			} else shown.Remove(c);
+			} else s_Shown.Remove(c);
 			var dialog = c as Dialog;
 			Line((open ? "open  " : "close ") + kv.Key + (open && dialog != null ? ": " + DialogText(dialog) : ""));
 		}
@@ -109,10 +117,7 @@ public class Monitor : MonoBehaviour
 	{
 		// The keyboard the last tap opened takes the text.
 		if (s_Typing != null) {
-			if (UnityHost.TypeOnKeyboard(s_Typing)) {
-				Line("type  " + s_Typing);
-				s_Typing = null;
-			}
+			if (Type(s_Typing)) s_Typing = null;
 			return;
 		}
 		var button = s_Presses.Count > 0 ? Pressable(s_Presses.Peek().Key) : null;
@@ -125,7 +130,16 @@ public class Monitor : MonoBehaviour
 		Line("tap   " + press.Key + " at " + (int)p.x + "," + (int)p.y);
 		s_Typing = press.Value;
 		s_Opened.Clear();
+		s_PressedAt = Time.realtimeSinceStartup;
 		readySince = -1f;
+	}
+
+	/// <summary>Types text on the keyboard that is open, as a finger does; false when none is.</summary>
+	public static bool Type(string text)
+	{
+		if (!UnityHost.TypeOnKeyboard(text)) return false;
+		Line("type  " + text);
+		return true;
 	}
 
 	/// <summary>Taps the button as a finger does: a touch where the GUI camera of its panel shows it. Returns the point.</summary>
@@ -139,6 +153,18 @@ public class Monitor : MonoBehaviour
 
 	void Sling()
 	{
+		// The in-battle help waits for a tap anywhere; a user takes a moment to read it.
+		var help = BattleManager.I != null ? GUIManager.GetMenu<Menu_HelpInGame>() : null;
+		if (help != null && help.CurrentState == EX2D_GUIController.State.Opened && GUIManager.I.BattleHelpWindow.helpImageLoaded &&
+				!GUIManager.I.BattleHelpWindow.IsTalking && help.OnForward != null) {
+			if (aimSince < 0f) aimSince = Time.realtimeSinceStartup;
+			else if (Time.realtimeSinceStartup - aimSince >= 1f) {
+				UnityHost.Tap(new Vector2(10f, 10f));
+				Line("tap   the help");
+				aimSince = Time.realtimeSinceStartup;
+			}
+			return;
+		}
 		var player = AtTurn();
 		if (player == null) { aimSince = pulledAt = -1f; return; }
 		// A user takes a moment to aim; a pull the battle did not take (its input still locked) is made again.
@@ -176,11 +202,12 @@ public class Monitor : MonoBehaviour
 		UnityHost.TouchUp();
 	}
 
-	/// <summary>The active button of that name (its alias, or "Parent/Name" where names repeat) whose panel takes input
-	/// now, if any.</summary>
-	public static EX2D_Button Pressable(string name)
+	/// <summary>The active button of that name (its alias, or "Parent/Name" where names repeat) where match holds whose
+	/// panel takes input now, if any.</summary>
+	public static EX2D_Button Pressable(string name, Func<EX2D_Button, bool> match = null)
 	{
-		return Pressable(b => b.name == name || b.GetAliasNameOrObjectName() == name || b.transform.parent != null && b.transform.parent.name + "/" + b.name == name);
+		return Pressable(b => (b.name == name || b.GetAliasNameOrObjectName() == name || b.transform.parent != null && b.transform.parent.name + "/" + b.name == name) &&
+			(match == null || match(b)));
 	}
 
 	/// <summary>The active button where match holds whose panel takes input now, if any; a dialog's first, as it is in front.</summary>

@@ -12,7 +12,7 @@
 //   --type       tap that input field (in the order of the presses) and type TEXT on the keyboard it opens
 //   --press-start  the same as --press ButtonStart (the title's Start button)
 //   --sling      whenever a player's sling waits for the finger in a battle, pull it away from the nearest monster
-//   --until      end as soon as that panel opens after the last press
+//   --until      end once the presses are made and that panel is open or has opened since the last press
 using System;
 using System.Collections.Generic;
 using System.Globalization;
