@@ -181,8 +181,8 @@ public static partial class Scenes
 		});
 		foreach (var face in new[] { "m2", "m3", "f1", "f2", "f3" })
 			Asset("h_" + face + "_000", () => Part("h_" + face + "_000"));
-		// The body as the detail model asks for it: the character's body model, "%s" left in.
-		Asset("b_%s_000", () => Part("b_%s_000"));
+		// A woman's body, beside the man's of Menus.cs ("b_%s_000" with the gender).
+		Asset("b_f_000", () => Part("b_f_000"));
 		Asset("(equip)/EquipmentDetailModel", () => {
 			var g = Obj("EquipmentDetailModel");
 			return Add<EquipmentDetailModel>(g, "_uiPlayerLocator", Locator(g, CharacterGenerator.UIPlayerPrefabPath)).gameObject;

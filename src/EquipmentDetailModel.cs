@@ -75,6 +75,8 @@ public class EquipmentDetailModel : MonoBehaviour {
 		// Rewrites the head model path in place on the chosen HeadModel, replacing "%s" with the
 		// avatar face.
 		head.model	= SetFaceType( cachedCharaModel, head.model );
+		// The body's "%s" is the gender, as in CharaModel.GetBodyModelPath.
+		body.model	= body.model.Replace( "%s", cachedCharaModel.IsMan() ? "m" : "f" );
 		
 		// Empty model paths are skipped, so the lookups below must allow missing keys.
 		var urls	= new List<LoadCommand>();

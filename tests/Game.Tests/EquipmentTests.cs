@@ -77,10 +77,18 @@ public class EquipmentTests
 		Assert.True(UnityHost.RunUntil(() => Play.IsOpen<Menu_EquipmentChange>() && GUIManager.GetMenu<Menu_EquipmentChange>().ControllerEnabled, 10f), Equip.Screen());
 	}
 
+	/// <summary>The character the avatar change shows.</summary>
+	static UIPlayer Shown()
+	{
+		return Play.Field<PrefabLocator>(GUIManager.GetMenu<Menu_EquipmentChange>(), "_equipmentDetailModelLocator").GetInstance<EquipmentDetailModel>().uiPlayer;
+	}
+
 	[Fact]
 	public void ChangingTheEyesAsksTheServerAndPaysTheFee()
 	{
 		AvatarChange();
+		// Its body ("b_%s_000" of a man) and head, merged into one mesh.
+		Assert.Equal(2, Shown().CacheGenerator.MeshRenderer.sharedMaterials.Length);
 		Equip.Tap("Next", b => b.AliasName == "eye");
 		Equip.Tap("ButtonCharaOK");
 		Equip.Answer("CHARACTER_CHANGE_SAME_GENDER", "ButtonYes");
