@@ -179,8 +179,10 @@ public static partial class Scenes
 			EquipAt(Button(g, "ButtonCharaOK"), -150f, -330f);
 			EquipAt(Button(g, "ButtonCharaCancel"), 0f, -330f);
 		});
+		// The other faces' heads: the character's ("%s" replaced) and the default one a change of gender puts on.
 		foreach (var face in new[] { "m2", "m3", "f1", "f2", "f3" })
-			Asset("h_" + face + "_000", () => Part("h_" + face + "_000"));
+			foreach (var head in new[] { "h_" + face + "_000", "h_" + face + "_0000_01_0" })
+				Asset(head, () => Part(head));
 		// A woman's body, beside the man's of Menus.cs ("b_%s_000" with the gender).
 		Asset("b_f_000", () => Part("b_f_000"));
 		Asset("(equip)/EquipmentDetailModel", () => {

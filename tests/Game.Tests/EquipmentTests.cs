@@ -101,6 +101,21 @@ public class EquipmentTests
 	}
 
 	[Fact]
+	public void ChangingTheGenderPutsOnTheOtherGendersHeadOfTheFaceAndSendsIt()
+	{
+		AvatarChange();
+		Equip.Tap("Next", b => b.AliasName == "face");
+		Equip.Tap("Next", b => b.AliasName == "gender");
+		Assert.Equal("f2", Shown().CacheGenerator.FaceId);
+		Equip.Tap("ButtonCharaOK");
+		Equip.Answer("CHARACTER_CHANGE_SAME_GENDER", "ButtonYes");
+		Equip.Answer("SUBMIT_CHANGE_CHARA", "ButtonYes");
+
+		Assert.True(UnityHost.RunUntil(() => Play.DialogText().Replace(" ", "").Contains("CHARACTER_CHANGE_RESULT"), 10f), Equip.Screen());
+		Assert.Contains(Play.Requests(), l => l.Contains("chara/changeavatar") && l.Contains("face=f2"));
+	}
+
+	[Fact]
 	public void AnAvatarLeftAsItWasIsNotSent()
 	{
 		AvatarChange();
