@@ -1138,7 +1138,7 @@ public class Menu_Lobby : EX2D_GUIController
 	{
 		get
 		{
-			return m_HostCharaModels;
+			return m_IsHost ? m_HostCharaModels : m_GuestCharaModels;
 		}
 	}
 
@@ -1146,7 +1146,7 @@ public class Menu_Lobby : EX2D_GUIController
 	{
 		get
 		{
-			return m_GuestCharaModels;
+			return m_IsHost ? m_GuestCharaModels : m_HostCharaModels;
 		}
 	}
 

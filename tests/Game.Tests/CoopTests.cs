@@ -276,6 +276,8 @@ public class CoopTests
 		host.Select(true, false, 0, 1);
 		Assert.True(UnityHost.RunUntil(() => CoopManager.I.PartnerSelected, 5f));
 		var window = Play.Field<PrefabLocator>(lobby, "_playerRegularSelectWindowLocatorPortrait").GetInstance<LobbyRegularSelectWindow>();
+		// The guest's own window shows its own characters (guestCharas of coop/charas).
+		Assert.Equal(new[] { 1, 2, 3 }, window.GetComponentsInChildren<LobbyCharacterSelectButton>().Select(c => c.GetUIPlayer().CharaModel.charaId));
 		foreach (var character in window.GetComponentsInChildren<LobbyCharacterSelectButton>().Take(2)) {
 			Play.Field<EX2D_Button>(character, "selectButton").OnButtonPressedCallBack();
 			UnityHost.RunFor(0.5f);
