@@ -214,12 +214,14 @@ public class Menu_Shop : EX2D_GUIController
 					Debug.Log("EX2D_DialogButtonType");
 
 					isConnecting = false;
-					// Retries only if the age dialog marked the same model as authenticated;
-					// otherwise the user has to tap Buy again.
-					if (myExtModel.isAgeAuthenticated == true)
+					// Retries with the player's state read again, which the age entry changed.
+					RequestMyExt((updatedUserMyExtModel) =>
 					{
-						PurchaseItem(model, myExtModel);
-					}
+						if (updatedUserMyExtModel.myExt.isAgeAuthenticated == true)
+						{
+							PurchaseItem(model, updatedUserMyExtModel.myExt);
+						}
+					});
 				},
 				(buttonType) =>
 				{

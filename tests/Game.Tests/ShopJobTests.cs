@@ -50,7 +50,7 @@ public class ShopJobTests
 	}
 
 	[Fact]
-	public void AGivenAgeIsSentAndTheNextTapBuys()
+	public void AGivenAgeIsSentAndThePurchaseGoesOn()
 	{
 		Play.Server();
 		Play.Answer("gold/purchaseitemlist", ShopPlay.GoldList(false, false));
@@ -64,7 +64,6 @@ public class ShopJobTests
 
 		Assert.Contains("user/updateage birthYear=2000 birthMonth=4", Play.Requests());
 		Assert.True(LocalCacheManager.I.MyExt.GetClone().myExt.is13thOver);
-		ShopPlay.Press("BuyButton");
 		Assert.Contains("RequestPurchase gold100", Native.Calls);
 	}
 
