@@ -510,6 +510,7 @@ public class Menu_GouseiMain : EX2D_GUIController
         // stay in step.
         float time = 0.75f;
         float a = 0.0f;
+        float start = Time.time;
 
         if (Singleton<Sounds>.I != null)
             Singleton<Sounds>.I.PlayUISE(Singleton<Sounds>.I.UISEParameter.GouseiEvolve);
@@ -528,7 +529,8 @@ public class Menu_GouseiMain : EX2D_GUIController
                     delegate ()
                     {
                         // The base fades out while the evolved model fades in; the alphas always
-                        // add to 1.
+                        // add to 1. a is the time left of the fade.
+                        a = Mathf.Max(0.0f, start + time - Time.time);
                         baseEquipment_material.color = new Color(1.0f, 1.0f, 1.0f, 1.0f - (time - a) / time);
                         evolve_material.color = new Color(1.0f, 1.0f, 1.0f, (time - a) / time);
                     },

@@ -128,10 +128,18 @@ public class SynthesisTests
 	{
 		Shinka();
 		Equip.Tap("ButtonStartShinka");
+		// The start's pieces have no mesh: each gets one, for the crossfade to fade.
+		Transform stand = null;
+		Assert.True(UnityHost.RunUntil(() => Singleton<GUIBgManager>.I.GetGachaController() != null &&
+			(stand = Singleton<GUIBgManager>.I.GetGachaController().GetStandLocator()).GetComponentsInChildren<UIPlayer>().Length == 2, 20f), Equip.Screen());
+		foreach (var piece in stand.GetComponentsInChildren<UIPlayer>())
+			piece.gameObject.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Diffuse"));
 
 		var main = GUIManager.GetMenu<Menu_GouseiMain>();
 		Assert.True(UnityHost.RunUntil(() => main.EvolvedDestName.text == "Great Sling", 20f), Equip.Screen());
 		Assert.Equal("Old Sling", main.EvolvedSrcName.text);
+		// The base piece has faded out, the evolved one in.
+		Assert.Equal(new[] { 0f, 1f }, stand.GetComponentsInChildren<MeshRenderer>(true).Select(r => Mathf.Round(r.material.color.a)));
 		Assert.Contains(Play.Requests(), l => l.Contains("equipment/evolve") && l.Contains("baseId=6"));
 		Assert.Equal(10004, Singleton<LocalCacheManager>.I.Equipments.GetClone().equipments.Find(e => e.id == 6).equipmentId);
 		Assert.Equal(900, Singleton<LocalCacheManager>.I.My.GetClone().my.money);
