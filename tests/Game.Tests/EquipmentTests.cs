@@ -77,10 +77,18 @@ public class EquipmentTests
 		Assert.True(UnityHost.RunUntil(() => Play.IsOpen<Menu_EquipmentChange>() && GUIManager.GetMenu<Menu_EquipmentChange>().ControllerEnabled, 10f), Equip.Screen());
 	}
 
+	/// <summary>The character the avatar change shows.</summary>
+	static UIPlayer Shown()
+	{
+		return Play.Field<PrefabLocator>(GUIManager.GetMenu<Menu_EquipmentChange>(), "_equipmentDetailModelLocator").GetInstance<EquipmentDetailModel>().uiPlayer;
+	}
+
 	[Fact]
 	public void ChangingTheEyesAsksTheServerAndPaysTheFee()
 	{
 		AvatarChange();
+		// Its body ("b_%s_000" of a man) and head, merged into one mesh.
+		Assert.Equal(2, Shown().CacheGenerator.MeshRenderer.sharedMaterials.Length);
 		Equip.Tap("Next", b => b.AliasName == "eye");
 		Equip.Tap("ButtonCharaOK");
 		Equip.Answer("CHARACTER_CHANGE_SAME_GENDER", "ButtonYes");
@@ -90,6 +98,21 @@ public class EquipmentTests
 		Assert.Contains(Play.Requests(), l => l.Contains("chara/changeavatar") && l.Contains("eye=2") && l.Contains("face=m1"));
 		Assert.Equal(2, Singleton<LocalCacheManager>.I.UserChara.GetClone().charas[0].avatar.eye);
 		Assert.Equal(100 - MyExtModel.COST_TO_CHANGEC_CHARACTER, Singleton<LocalCacheManager>.I.MyExt.GetClone().myExt.gold);
+	}
+
+	[Fact]
+	public void ChangingTheGenderPutsOnTheOtherGendersHeadOfTheFaceAndSendsIt()
+	{
+		AvatarChange();
+		Equip.Tap("Next", b => b.AliasName == "face");
+		Equip.Tap("Next", b => b.AliasName == "gender");
+		Assert.Equal("f2", Shown().CacheGenerator.FaceId);
+		Equip.Tap("ButtonCharaOK");
+		Equip.Answer("CHARACTER_CHANGE_SAME_GENDER", "ButtonYes");
+		Equip.Answer("SUBMIT_CHANGE_CHARA", "ButtonYes");
+
+		Assert.True(UnityHost.RunUntil(() => Play.DialogText().Replace(" ", "").Contains("CHARACTER_CHANGE_RESULT"), 10f), Equip.Screen());
+		Assert.Contains(Play.Requests(), l => l.Contains("chara/changeavatar") && l.Contains("face=f2"));
 	}
 
 	[Fact]
