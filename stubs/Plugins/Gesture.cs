@@ -13,7 +13,7 @@ public class DragInfo
 }
 
 /// <summary>
-/// Events of touch 0 (or of the left mouse button when nothing touches), read from Input each frame by a
+/// Events of touch 0, read from Input each frame by a
 /// hidden object made at the first subscription: down, up, and a drag that starts once the touch has moved
 /// DragStart pixels from where it began, then moves, then ends when it lifts.
 /// </summary>
@@ -26,7 +26,7 @@ public static class Gesture
 
 	static TouchHandler touchDown, touchUp;
 	static DragHandler dragStart, dragging, dragEnd;
-	static bool polling, down, mouse, dragged;
+	static bool polling, down, dragged;
 	static Vector2 startPos, lastPos;
 
 	public static event TouchHandler onTouchDownE { add { Listen(); touchDown += value; } remove { touchDown -= value; } }
@@ -53,28 +53,15 @@ public static class Gesture
 	static void Poll()
 	{
 		if (!down) {
-			if (Input.touchCount > 0 && Input.GetTouch(0).phase == TouchPhase.Began) {
-				mouse = false;
-				Down(Input.GetTouch(0).position);
-				return;
-			}
-			if (Input.touchCount == 0 && Input.GetMouseButtonDown(0)) {
-				mouse = true;
-				Down(Input.mousePosition);
-			}
+			if (Input.touchCount > 0 && Input.GetTouch(0).phase == TouchPhase.Began) Down(Input.GetTouch(0).position);
 			return;
 		}
 		Vector2 pos = lastPos;
 		bool up = true;
-		if (mouse) {
-			pos = Input.mousePosition;
-			up = !Input.GetMouseButton(0);
-		} else {
-			if (Input.touchCount > 0) {
-				Touch t = Input.GetTouch(0);
-				pos = t.position;
-				up = t.phase == TouchPhase.Ended || t.phase == TouchPhase.Canceled;
-			}
+		if (Input.touchCount > 0) {
+			Touch t = Input.GetTouch(0);
+			pos = t.position;
+			up = t.phase == TouchPhase.Ended || t.phase == TouchPhase.Canceled;
 		}
 		if (!dragged && (pos - startPos).magnitude >= DragStart) {
 			dragged = true;

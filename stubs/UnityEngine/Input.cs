@@ -44,17 +44,15 @@ namespace UnityEngine
 	}
 
 	// Everything the host feeds is queued and applied at the start of a later frame (EngineLoop.BeforeFrame), at
-	// most one event per finger, per mouse and per key and frame, so Began/Down and Ended/Up are each seen on a
-	// frame of their own.
+	// most one event per finger and per key and frame, so Began and Ended are each seen on a frame of their own.
+	// The host feeds no mouse: no button is ever held and mousePosition stays at zero.
 	public sealed class Input
 	{
 		struct Pending { public int id; public int kind; public Vector2? pos; }	// touches: kind is a TouchPhase
 
 		static readonly List<Touch> s_Touches = new List<Touch>();
-		static readonly List<Pending> s_TouchQueue = new List<Pending>(), s_MouseQueue = new List<Pending>();
+		static readonly List<Pending> s_TouchQueue = new List<Pending>();
 		static readonly List<KeyCode> s_KeyQueue = new List<KeyCode>(), s_KeysDown = new List<KeyCode>();
-		static readonly bool[] s_Held = new bool[3], s_Down = new bool[3], s_Up = new bool[3];
-		static Vector3 s_MousePosition;
 		static LocationService s_Location = new LocationService();
 		internal static bool s_LocationEnabled = true;
 		internal static LocationInfo s_Fix;
@@ -68,10 +66,10 @@ namespace UnityEngine
 		public static int touchCount { get { return s_Touches.Count; } }
 		public static Touch GetTouch(int index) { return s_Touches[index]; }
 		public static Touch[] touches { get { return s_Touches.ToArray(); } }
-		public static Vector3 mousePosition { get { return s_MousePosition; } }
-		public static bool GetMouseButton(int button) { return s_Held[button]; }
-		public static bool GetMouseButtonDown(int button) { return s_Down[button]; }
-		public static bool GetMouseButtonUp(int button) { return s_Up[button]; }
+		public static Vector3 mousePosition { get { return Vector3.zero; } }
+		public static bool GetMouseButton(int button) { return false; }
+		public static bool GetMouseButtonDown(int button) { return false; }
+		public static bool GetMouseButtonUp(int button) { return false; }
 		public static bool GetKeyDown(KeyCode key) { return s_KeysDown.Contains(key); }
 		public static LocationService location { get { return s_Location; } }
 
@@ -90,12 +88,6 @@ namespace UnityEngine
 		internal static void QueueTouch(int fingerId, TouchPhase phase, Vector2? position)
 		{
 			s_TouchQueue.Add(new Pending { id = fingerId, kind = (int)phase, pos = position });
-		}
-
-		// kind: 0 move, 1 down, 2 up.
-		internal static void QueueMouse(int button, int kind, Vector2? position)
-		{
-			s_MouseQueue.Add(new Pending { id = button, kind = kind, pos = position });
 		}
 
 		internal static void QueueKey(KeyCode key) { s_KeyQueue.Add(key); }
@@ -123,16 +115,6 @@ namespace UnityEngine
 				if (i < 0) s_Touches.Add(touch); else s_Touches[i] = touch;
 			}
 
-			Array.Clear(s_Down, 0, 3);
-			Array.Clear(s_Up, 0, 3);
-			if (s_MouseQueue.Count > 0) {
-				Pending m = s_MouseQueue[0];
-				s_MouseQueue.RemoveAt(0);
-				if (m.pos.HasValue) s_MousePosition = m.pos.Value;
-				if (m.kind == 1) { s_Held[m.id] = true; s_Down[m.id] = true; }
-				if (m.kind == 2) { s_Held[m.id] = false; s_Up[m.id] = true; }
-			}
-
 			s_KeysDown.Clear();
 			s_KeysDown.AddRange(s_KeyQueue);
 			s_KeyQueue.Clear();
@@ -147,13 +129,8 @@ namespace UnityEngine
 		{
 			s_Touches.Clear();
 			s_TouchQueue.Clear();
-			s_MouseQueue.Clear();
 			s_KeyQueue.Clear();
 			s_KeysDown.Clear();
-			Array.Clear(s_Held, 0, 3);
-			Array.Clear(s_Down, 0, 3);
-			Array.Clear(s_Up, 0, 3);
-			s_MousePosition = Vector3.zero;
 			s_Location = new LocationService();
 		}
 	}

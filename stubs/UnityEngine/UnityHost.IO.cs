@@ -33,18 +33,12 @@ namespace UnityEngine
 			Screen.FollowDevice();
 		}
 
-		// Input is applied at the start of a later frame, one event per finger, mouse and key and frame: Tap gives
+		// Input is applied at the start of a later frame, one event per finger and key and frame: Tap gives
 		// Began on the next frame and Ended on the one after.
 		public static void TouchDown(Vector2 position, int fingerId = 0) { Input.QueueTouch(fingerId, TouchPhase.Began, position); }
 		public static void TouchMove(Vector2 position, int fingerId = 0) { Input.QueueTouch(fingerId, TouchPhase.Moved, position); }
 		public static void TouchUp(int fingerId = 0) { Input.QueueTouch(fingerId, TouchPhase.Ended, null); }
-		public static void SetTouch(int fingerId, TouchPhase phase, Vector2 position) { Input.QueueTouch(fingerId, phase, position); }
 		public static void Tap(Vector2 position) { TouchDown(position); TouchUp(); }
-
-		public static void MouseMove(Vector2 position) { Input.QueueMouse(0, 0, position); }
-		public static void MouseDown(Vector2 position, int button = 0) { Input.QueueMouse(button, 1, position); }
-		public static void MouseUp(int button = 0) { Input.QueueMouse(button, 2, null); }
-		public static void Click(Vector2 position) { MouseDown(position); MouseUp(); }
 
 		// Input.GetKeyDown(key) is true for the next frame.
 		public static void KeyDown(KeyCode key) { Input.QueueKey(key); }
