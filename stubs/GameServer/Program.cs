@@ -15,7 +15,6 @@ public static class GameServer
 {
 	public static int Port = 8103;
 	public static string DataFolder;
-	static TcpListener listener;
 
 	public static void Main(string[] args)
 	{
@@ -30,7 +29,7 @@ public static class GameServer
 	{
 		Port = port;
 		DataFolder = dataFolder;
-		listener = new TcpListener(IPAddress.Loopback, port);
+		var listener = new TcpListener(IPAddress.Loopback, port);
 		listener.Start();
 		new Thread(() => {
 			while (true) {
@@ -39,11 +38,6 @@ public static class GameServer
 				new Thread(() => Serve(client)) { IsBackground = true }.Start();
 			}
 		}) { IsBackground = true }.Start();
-	}
-
-	public static void Stop()
-	{
-		listener.Stop();
 	}
 
 	static void Serve(TcpClient client)

@@ -1,5 +1,5 @@
 // Stand-in of the unity-webview plug-in's WebViewObject (with this code's SetCookie): it fetches pages over HTTP and shows nothing.
-// Host hook: Click(link) follows a link of the loaded page as a tap would; Links lists them.
+// Host hook: Click(link) follows a link of the loaded page as a tap would.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -78,16 +78,6 @@ public class WebViewObject : MonoBehaviour
 		get {
 			try { return page.Result; }
 			catch (AggregateException) { return string.Empty; }
-		}
-	}
-
-	/// <summary>The addresses of the links on the loaded page.</summary>
-	public string[] Links
-	{
-		get {
-			var list = new List<string>();
-			foreach (Match m in Anchor.Matches(Html)) list.Add(WebUtility.HtmlDecode(m.Groups[1].Value));
-			return list.ToArray();
 		}
 	}
 

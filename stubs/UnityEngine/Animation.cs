@@ -17,19 +17,13 @@ namespace UnityEngine
 
 	public sealed class AnimationClip : Object
 	{
-		float m_Length;
 		internal readonly List<AnimationEvent> events = new List<AnimationEvent>();
 
-		// The clip lasts as long as its longest curve.
-		public float length { get { return m_Length; } }
+		// No curve is set on a clip here: it lasts 0 seconds.
+		public float length { get { return 0f; } }
 		public WrapMode wrapMode { get; set; }
 
 		public void AddEvent(AnimationEvent evt) { events.Add(evt); }
-		public void SetCurve(string relativePath, Type type, string propertyName, AnimationCurve curve)
-		{
-			var keys = curve.keys;
-			if (keys.Length > 0) m_Length = Mathf.Max(m_Length, keys[keys.Length - 1].time);
-		}
 	}
 
 	public sealed class AnimationState
@@ -115,25 +109,12 @@ namespace UnityEngine
 	public struct Keyframe
 	{
 		public float time, value, inTangent, outTangent;
-
-		public Keyframe(float time, float value) : this(time, value, 0f, 0f) { }
-		public Keyframe(float time, float value, float inTangent, float outTangent)
-		{
-			this.time = time; this.value = value; this.inTangent = inTangent; this.outTangent = outTangent;
-		}
 	}
 
 	[Serializable]
 	public sealed class AnimationCurve
 	{
 		[SerializeField] Keyframe[] m_Curve = new Keyframe[0];
-
-		public AnimationCurve() { }
-		public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
-
-		public Keyframe[] keys { get { return (Keyframe[])m_Curve.Clone(); } set { m_Curve = (Keyframe[])value.Clone(); Array.Sort(m_Curve, (a, b) => a.time.CompareTo(b.time)); } }
-		public int length { get { return m_Curve.Length; } }
-		public Keyframe this[int index] { get { return m_Curve[index]; } }
 
 		// Cubic Hermite between the surrounding keys, clamped outside them.
 		public float Evaluate(float time)

@@ -5,16 +5,13 @@ namespace UnityEngine
 {
 	public struct AnimatorStateInfo
 	{
-		internal int m_Name, m_Short, m_Tag;
+		internal int m_Name, m_Tag;
 		internal float m_Time, m_Length;
 		internal bool m_Loop;
 
 		public int nameHash { get { return m_Name; } }
 		public int tagHash { get { return m_Tag; } }
 		public float normalizedTime { get { return m_Time; } }
-		public float length { get { return m_Length; } }
-		public bool loop { get { return m_Loop; } }
-		public bool IsName(string name) { int h = Animator.StringToHash(name); return h == m_Name || h == m_Short; }
 		public bool IsTag(string tag) { return Animator.StringToHash(tag) == m_Tag; }
 	}
 
@@ -101,8 +98,8 @@ namespace UnityEngine
 		void Enter(int hash)
 		{
 			var s = m_Controller != null ? m_Controller.Find(hash) : null;
-			m_State = s == null ? new AnimatorStateInfo { m_Name = hash, m_Short = hash, m_Length = 1f }
-				: new AnimatorStateInfo { m_Name = s.fullHash, m_Short = s.shortHash, m_Tag = s.tagHash, m_Length = s.length, m_Loop = s.loop };
+			m_State = s == null ? new AnimatorStateInfo { m_Name = hash, m_Length = 1f }
+				: new AnimatorStateInfo { m_Name = s.fullHash, m_Tag = s.tagHash, m_Length = s.length, m_Loop = s.loop };
 			m_Next = s != null ? s.nextHash : 0;
 		}
 

@@ -34,12 +34,11 @@ namespace UnityEngine
 			Log(e.GetType().Name + ": " + e.Message, e.StackTrace, LogType.Exception);
 		}
 
-		internal static void ResetState() { logCallback = null; loadedLevelName = ""; loadedLevel = 0; targetFrameRate = -1; }
+		internal static void ResetState() { logCallback = null; loadedLevelName = ""; targetFrameRate = -1; }
 
 		public static bool isPlaying { get { return true; } }
 		public static bool isEditor { get { return false; } }
 		public static string loadedLevelName { get; internal set; } = "";
-		internal static int loadedLevel;
 		public static int targetFrameRate { get; set; } = -1;
 		public static SystemLanguage systemLanguage { get { return UnityHost.SystemLanguage; } }
 		public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }

@@ -245,7 +245,6 @@ namespace UnityEngine
 				objects.RemoveAll(x => x.destroyed);
 				behaviours.RemoveAll(x => x.destroyed);
 				Application.loadedLevelName = name;
-				Application.loadedLevel = index;
 			}
 			suspend++;
 			try { scenes[index].Value(); }

@@ -34,8 +34,6 @@ namespace UnityEngine
 		public float GetFloat(string propertyName) { return Get(propertyName, 0f); }
 		public void SetColor(string propertyName, Color value) { m_Props[propertyName] = value; }
 		public Color GetColor(string propertyName) { return Get(propertyName, Color.white); }
-		public void SetVector(string propertyName, Vector4 value) { m_Props[propertyName] = value; }
-		public Vector4 GetVector(string propertyName) { return Get(propertyName, Vector4.zero); }
 		public void SetTexture(string propertyName, Texture value) { m_Props[propertyName] = value; }
 		public Texture GetTexture(string propertyName) { return Get<Texture>(propertyName, null); }
 		public void SetMatrix(string propertyName, Matrix4x4 value) { m_Props[propertyName] = value; }
@@ -52,8 +50,6 @@ namespace UnityEngine
 
 		public void AddFloat(string name, float value) { m_Props[name] = value; }
 		public void AddVector(string name, Vector4 value) { m_Props[name] = value; }
-		public void AddColor(string name, Color value) { m_Props[name] = value; }
-		public void Clear() { m_Props.Clear(); }
 	}
 
 	// Find gives one Shader per name, whatever the name.
@@ -81,7 +77,7 @@ namespace UnityEngine
 
 	public sealed class GL
 	{
-		public const int TRIANGLES = 4, TRIANGLE_STRIP = 5, QUADS = 7, LINES = 1;
+		public const int LINES = 1;
 
 		public static void PushMatrix() { }
 		public static void PopMatrix() { }
@@ -95,7 +91,6 @@ namespace UnityEngine
 	public sealed class LightmapData
 	{
 		public Texture2D lightmapFar { get; set; }
-		public Texture2D lightmapNear { get; set; }
 	}
 
 	public sealed class LightmapSettings

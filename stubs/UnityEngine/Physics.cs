@@ -20,7 +20,6 @@ namespace UnityEngine
 		public bool enabled { get; set; } = true;
 		public bool isTrigger { get; set; }
 		public PhysicMaterial material { get; set; }
-		public PhysicMaterial sharedMaterial { get { return material; } set { material = value; } }
 		public Bounds bounds { get { return Shape().Bounds(); } }
 		public Rigidbody attachedRigidbody
 		{
@@ -152,7 +151,6 @@ namespace UnityEngine
 		public float distance { get; set; }
 		public Collider collider { get; internal set; }
 		public Transform transform { get { return collider != null ? collider.transform : null; } }
-		public Rigidbody rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
 	}
 
 	public struct ContactPoint
@@ -169,7 +167,6 @@ namespace UnityEngine
 		public Rigidbody rigidbody { get; internal set; }
 		public Collider collider { get; internal set; }
 		public GameObject gameObject { get; internal set; }
-		public Transform transform { get { return gameObject != null ? gameObject.transform : null; } }
 		public ContactPoint[] contacts { get; internal set; }
 	}
 
@@ -217,7 +214,6 @@ namespace UnityEngine
 		internal static readonly List<Collider> colliders = new List<Collider>();
 		internal static readonly List<Rigidbody> bodies = new List<Rigidbody>();
 		static readonly int[] ignoredLayers = new int[32];
-		static readonly HashSet<Pair> ignoredPairs = new HashSet<Pair>();
 		static Dictionary<Pair, Touch> touching = new Dictionary<Pair, Touch>();
 
 		struct Pair : IEquatable<Pair>
@@ -234,7 +230,7 @@ namespace UnityEngine
 		{
 			EngineLoop.PhysicsStep += Step;
 			EngineLoop.ResetAll += () => {
-				colliders.Clear(); bodies.Clear(); ignoredPairs.Clear(); touching.Clear();
+				colliders.Clear(); bodies.Clear(); touching.Clear();
 				Array.Clear(ignoredLayers, 0, 32);
 				gravity = new Vector3(0f, -9.81f, 0f);
 			};
@@ -242,12 +238,6 @@ namespace UnityEngine
 
 		// On an active scene object (prefabs built as assets take no part).
 		internal static bool Live(Component c) { return c != null && !c.go.isAsset && c.go.activeInHierarchy; }
-
-		public static void IgnoreCollision(Collider collider1, Collider collider2, bool ignore = true)
-		{
-			var k = new Pair(collider1, collider2);
-			if (ignore) ignoredPairs.Add(k); else ignoredPairs.Remove(k);
-		}
 
 		public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
 		{
@@ -500,7 +490,7 @@ namespace UnityEngine
 					Collider A = live[i], B = live[j];
 					var key = new Pair(A, B);
 					bool trigger = A.isTrigger || B.isTrigger;
-					if ((ignoredLayers[A.gameObject.layer] >> B.gameObject.layer & 1) != 0 || ignoredPairs.Contains(key)) continue;
+					if ((ignoredLayers[A.gameObject.layer] >> B.gameObject.layer & 1) != 0) continue;
 					if (!trigger && !Dynamic(ra) && !Dynamic(rb)) continue;
 					Vector3 n, p;
 					float depth;

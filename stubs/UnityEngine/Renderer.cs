@@ -30,7 +30,6 @@ namespace UnityEngine
 		}
 
 		public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
-		public bool isVisible { get { return m_Enabled && gameObject.activeInHierarchy; } }
 
 		public Material sharedMaterial
 		{
@@ -150,8 +149,7 @@ namespace UnityEngine
 
 	public struct BoneWeight
 	{
-		public int boneIndex0, boneIndex1, boneIndex2, boneIndex3;
-		public float weight0, weight1, weight2, weight3;
+		public int boneIndex0;
 	}
 
 	public struct CombineInstance
@@ -192,7 +190,6 @@ namespace UnityEngine
 		public Color[] colors { get { return Copy(m_Colors); } set { m_Colors = Copy(value); } }
 		public int[] triangles { get { return Copy(m_Triangles); } set { m_Triangles = Copy(value); RecalculateBounds(); } }
 		public BoneWeight[] boneWeights { get { return Copy(m_BoneWeights); } set { m_BoneWeights = Copy(value); } }
-		public int vertexCount { get { return m_Vertices.Length; } }
 		public int subMeshCount { get { return m_SubMeshCount; } set { m_SubMeshCount = value; } }
 		public Bounds bounds { get { return m_Bounds; } set { m_Bounds = value; } }
 

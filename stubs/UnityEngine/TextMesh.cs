@@ -61,30 +61,25 @@ namespace UnityEngine
 		string m_Text = "";
 		Font m_Font;
 		Color m_Color = Color.white;
-		float m_CharacterSize = 1f, m_LineSpacing = 1f, m_OffsetZ;
-		int m_FontSize, m_TabSize = 4;
+		float m_CharacterSize = 1f, m_LineSpacing = 1f;
+		int m_FontSize;
 		TextAnchor m_Anchor = TextAnchor.UpperLeft;
 		TextAlignment m_Alignment = TextAlignment.Left;
 		FontStyle m_FontStyle = FontStyle.Normal;
-		bool m_RichText = true;
 
 		public string text { get { return m_Text; } set { m_Text = value; } }
 		public Font font { get { return m_Font != null ? m_Font : Font.Default; } set { m_Font = value; } }
 		public Color color { get { return m_Color; } set { m_Color = value; } }
 		public float characterSize { get { return m_CharacterSize; } set { m_CharacterSize = value; } }
 		public float lineSpacing { get { return m_LineSpacing; } set { m_LineSpacing = value; } }
-		public float offsetZ { get { return m_OffsetZ; } set { m_OffsetZ = value; } }
 		public int fontSize { get { return m_FontSize; } set { m_FontSize = value; } }
-		public int tabSize { get { return m_TabSize; } set { m_TabSize = value; } }
 		public TextAnchor anchor { get { return m_Anchor; } set { m_Anchor = value; } }
 		public TextAlignment alignment { get { return m_Alignment; } set { m_Alignment = value; } }
 		public FontStyle fontStyle { get { return m_FontStyle; } set { m_FontStyle = value; } }
-		public bool richText { get { return m_RichText; } set { m_RichText = value; } }
 
 		internal Bounds LocalBounds()
 		{
-			string t = m_Text ?? "";
-			if (m_RichText) t = s_Tags.Replace(t, "");
+			string t = s_Tags.Replace(m_Text ?? "", "");
 			if (t.Length == 0) return new Bounds();
 			float unit = m_CharacterSize / 10f, size = m_FontSize > 0 ? m_FontSize : 16, w = 0f;
 			string[] lines = t.Split('\n');

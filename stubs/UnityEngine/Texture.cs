@@ -45,33 +45,6 @@ namespace UnityEngine
 		public void Apply() { }
 		public void ReadPixels(Rect source, int destX, int destY) { }
 
-		// Takes the size from a PNG or JPEG header; the pixels are not decoded.
-		public bool LoadImage(byte[] data)
-		{
-			int w = 0, h = 0;
-			if (data.Length > 24 && data[0] == 0x89 && data[1] == 'P')
-			{
-				w = data[16] << 24 | data[17] << 16 | data[18] << 8 | data[19];
-				h = data[20] << 24 | data[21] << 16 | data[22] << 8 | data[23];
-			}
-			else if (data.Length > 4 && data[0] == 0xFF && data[1] == 0xD8)
-			{
-				for (int i = 2; i + 8 < data.Length && data[i] == 0xFF; i += 2 + (data[i + 2] << 8 | data[i + 3]))
-				{
-					byte m = data[i + 1];
-					if (m >= 0xC0 && m <= 0xCF && m != 0xC4 && m != 0xC8 && m != 0xCC)
-					{
-						h = data[i + 5] << 8 | data[i + 6];
-						w = data[i + 7] << 8 | data[i + 8];
-						break;
-					}
-				}
-			}
-			if (w <= 0 || h <= 0) { m_Width = m_Height = 8; m_Pixels = null; return false; }
-			m_Width = w; m_Height = h; m_Pixels = null;
-			return true;
-		}
-
 		// A plain RGBA PNG of the kept pixels (row 0 of the texture is the bottom one).
 		public byte[] EncodeToPNG()
 		{
