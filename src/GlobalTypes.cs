@@ -1,5 +1,3 @@
-// The small top-level types that sort before ErrorCode (HTTPLogic.cs holds those from ErrorCode on),
-// and IComponentInterface, the base of the observer interfaces there.
 public delegate void APISuccess<T>(T model);
 public enum ARROW_ANCHOR
 {
@@ -311,5 +309,6 @@ public enum EX2D_DialogButtonType
 }
 public delegate void EX2D_DialogCallback(EX2D_DialogButtonType buttonType);
 public delegate void EX2D_DialogSelectionCallback(EX2D_DialogButtonType buttonType, string selectedString, int selectedIndex);
-public interface IComponentInterface {
+public interface IComponentInterface
+{
 }
