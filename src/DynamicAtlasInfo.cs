@@ -2,11 +2,11 @@ using UnityEngine;
 using System.Collections.Generic;
 
 /// <summary>
-/// 実行時に作ったアトラスの情報。A value type, so an unknown atlas name gives an empty info
-/// whose material is null.
+/// 実行時に作ったアトラスの情報
 /// </summary>
 public struct DynamicAtlasInfo
 {
+	// A value type, so an unknown atlas name gives an empty info whose material is null.
 	public Material material;
 	/// <summary>
 	/// Key=テクスチャ名, Value=アトラス内のUV矩形

@@ -6,11 +6,11 @@ using LitJson;
 
 /// <summary>
 /// サーバーと協力プレイのパケットのJSON変換
-/// A model travels as its public fields; its properties only wrap those fields and are left out.
-/// Enums are written as numbers and read from numbers or names.
 /// </summary>
 public static class JSONSerializer
 {
+	// A model travels as its public fields; its properties only wrap those fields and are left out.
+	// Enums are written as numbers and read from numbers or names.
 	public static string Serialize<T>(T obj)
 	{
 		return Serialize(obj, typeof(T));

@@ -2,10 +2,10 @@ using System.Collections.Generic;
 
 /// <summary>
 /// キーを使ったロック。キーがひとつでも残っていればロック中
-/// Any object can be a key; locking twice with the same key needs only one unlock.
 /// </summary>
 public class Locker
 {
+	// Any object can be a key; locking twice with the same key needs only one unlock.
 	private HashSet<object> m_Keys = new HashSet<object>();
 
 	public bool IsLocked { get { return m_Keys.Count > 0; } }
