@@ -2,7 +2,6 @@ using UnityEngine;
 
 /// <summary>
 /// ドラッグで地球(このオブジェクト)を回し、フリックすると惰性で回り続ける
-/// Each axis marked Freeze is held between its Min and Max euler angle.
 /// </summary>
 public class EL_FlickRotation : MonoBehaviour
 {
@@ -11,6 +10,7 @@ public class EL_FlickRotation : MonoBehaviour
 	/// </summary>
 	public Camera	m_TargetCamera;
 
+	// Each axis marked Freeze is held between its Min and Max euler angle.
 	public bool		m_FreezeX;
 	public float	m_MinX;
 	public float	m_MaxX;

@@ -2,11 +2,11 @@ using UnityEngine;
 
 /// <summary>
 /// 画面の向きに合わせてレイアウトを変えるハンドラの基底
-/// While enabled it follows OrientationManager; subscribing lays it out at once for the current
-/// orientation.
 /// </summary>
 public abstract class OrientationHandler : MonoBehaviour
 {
+	// While enabled it follows OrientationManager; subscribing lays it out at once for the current
+	// orientation.
 	/// <summary>
 	/// A handler whose layout this one reads; it is laid out first for a new orientation.
 	/// </summary>

@@ -2,10 +2,10 @@ using UnityEngine;
 
 /// <summary>
 /// プレイヤーのAI。操作する人がいないプレイヤーを、一番近い相手へ向けて撃つ。
-/// The player is already in ATTACK_HOLD when its turn's Play comes (Player.OnTurnMain).
 /// </summary>
 public class PlayerAI : MonoBehaviour, ICharacterAI
 {
+    // The player is already in ATTACK_HOLD when its turn's Play comes (Player.OnTurnMain).
     Player _owner;
 
     void Awake()

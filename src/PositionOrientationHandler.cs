@@ -2,11 +2,11 @@ using UnityEngine;
 
 /// <summary>
 /// 縦と横で座標を切り替える回転ハンドラ
-/// Positions are viewport points (0..1) placed by OrientationManager.CalcPosition relative to Root;
-/// the Z values are local.
 /// </summary>
 public class PositionOrientationHandler : OrientationHandler
 {
+	// Positions are viewport points (0..1) placed by OrientationManager.CalcPosition relative to Root;
+	// the Z values are local.
 	#region Seriaized Field
 	/// <summary>
 	/// ポジションの原点位置

@@ -2,10 +2,10 @@ using UnityEngine;
 
 /// <summary>
 /// Vector3 の成分を差し替えた新しい値を返す拡張
-/// Add* adds to one component; Merge* and *ReplacedBy both replace it.
 /// </summary>
 public static class Vector3Utils
 {
+	// Add* adds to one component; Merge* and *ReplacedBy both replace it.
 	public static Vector3 AddX(this Vector3 v, float x)
 	{
 		return new Vector3(v.x + x, v.y, v.z);

@@ -11,10 +11,11 @@ public static class WeaponUtils
 	}
 
 	/// <summary>
-	/// 名前で子孫から探す。root itself is not checked.
+	/// 名前で子孫から探す
 	/// </summary>
 	public static Transform FindChildByName(Transform root, string name)
 	{
+		// root itself is not checked.
 		return UITransformHelper.FindRecursively(root, name);
 	}
 
