@@ -1,4 +1,5 @@
-// Stand-in of the Unity engine: the host's hooks for input, screen, assets, PlayerPrefs and the device.
+// The Unity stand-in's host interface for the start and the tests, not part of Unity's API: input, screen, assets,
+// PlayerPrefs and the device.
 using System;
 using System.IO;
 

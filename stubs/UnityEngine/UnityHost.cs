@@ -1,4 +1,4 @@
-// Stand-in of the Unity engine: the host's controls (core part): frames, scenes, folders.
+// The Unity stand-in's host interface for the start and the tests, not part of Unity's API: frames, scenes, folders.
 using System;
 using System.Diagnostics;
 using System.IO;
