@@ -12,7 +12,6 @@ public class AccountTests : IDisposable
 {
 	readonly TextWriter console = Console.Out;
 	readonly StringWriter server = new StringWriter();
-	List<string> lines;
 
 	public AccountTests() { Console.SetOut(TextWriter.Synchronized(server)); }
 
@@ -22,11 +21,11 @@ public class AccountTests : IDisposable
 	void Start(string panel, params string[] args)
 	{
 		Play.Server();
-		lines = Play.Start(new[] { "60", "--until", panel }.Concat(args).ToArray());
-		Assert.True(lines.Last().EndsWith(panel + " opened"), Run());
+		Play.Start(new[] { "60", "--until", panel }.Concat(args).ToArray());
+		Assert.True(Play.Lines.Last().EndsWith(panel + " opened"), Run());
 	}
 
-	string Run() { return string.Join("\n", lines) + "\n" + server; }
+	string Run() { return string.Join("\n", Play.Lines) + "\n" + server; }
 
 	/// <summary>Runs until the panel opens.</summary>
 	void Until(string panel, float seconds = 30f)
@@ -34,35 +33,8 @@ public class AccountTests : IDisposable
 		Assert.True(UnityHost.RunUntil(() => Monitor.Opened(panel), seconds), panel + " did not open:\n" + Run());
 	}
 
-	/// <summary>Runs until a dialog that says text has opened, that many times in all.</summary>
-	void Says(string text, int times = 1)
-	{
-		// A dialog breaks long texts in lines, which the monitor joins with a space.
-		Assert.True(UnityHost.RunUntil(() => lines.Count(l => l.Replace(" ", "").Contains("openDialog:" + text.Replace(" ", ""))) >= times, 10f),
-			"no dialog " + text + ":\n" + Run());
-	}
-
 	/// <summary>True once the server has served a request of that line, e.g. "/ajax/user/create name=Alice".</summary>
 	bool Served(string request) { return server.ToString().Contains("GameServer: POST " + request); }
-
-	/// <summary>Taps the named button, as a finger would, once its panel takes input.</summary>
-	void Press(string name)
-	{
-		EX2D_Button button = null;
-		Assert.True(UnityHost.RunUntil(() => (button = Pressable(name)) != null, 20f), name + " cannot be pressed:\n" + Run());
-		Vector3 p = button.CallBackClass.GetComponent<EX2D_GUIController>().GUICamera.WorldToScreenPoint(button.transform.position);
-		UnityHost.Tap(new Vector2(p.x, p.y));
-		// A controller drops a tap that comes within 0.2 s of the last.
-		UnityHost.RunFor(0.3f);
-	}
-
-	/// <summary>Taps the keyboard field and types text.</summary>
-	void Type(string field, string text)
-	{
-		Press(field);
-		Assert.True(UnityHost.TypeOnKeyboard(text), field);
-		UnityHost.RunFrames(3);
-	}
 
 	/// <summary>Makes a request through the game's HTTPRequest2 and runs until it is answered.</summary>
 	static T Request<T>(string api) where T : BaseModel<T>, new()
@@ -75,20 +47,6 @@ public class AccountTests : IDisposable
 
 	/// <summary>The device loses its connection: the game's requests go to a host where nothing answers.</summary>
 	static void Disconnect() { Singleton<HTTP>.I.HttpHostType = HTTP_HOST.US_LOCAL; }
-
-	/// <summary>The button of that name whose panel takes input; a dialog's first, as it is in front.</summary>
-	static EX2D_Button Pressable(string name)
-	{
-		EX2D_Button found = null;
-		foreach (EX2D_Button b in UnityEngine.Object.FindObjectsOfType(typeof(EX2D_Button))) {
-			var c = b.name == name && b.gameObject.activeInHierarchy && b.ButtonEnable && b.collider != null && b.collider.enabled &&
-				b.CallBackClass != null ? b.CallBackClass.GetComponent<EX2D_GUIController>() : null;
-			if (c != null && c.ControllerEnabled && c.CurrentState == EX2D_GUIController.State.Opened &&
-					(!Singleton<GUIBgManager>.I.IsFading || c is Dialog) && (found == null || c is Dialog))
-				found = b;
-		}
-		return found;
-	}
 
 	[Fact]
 	public void TheFirstLaunchIntroHandsOverToTheTutorialBattle()
@@ -107,40 +65,40 @@ public class AccountTests : IDisposable
 		// What the tutorial battle's end does.
 		Singleton<SceneManager>.I.Load(SceneManager.Scene.UIScene, new SceneSettingModel { NextPanel = SCENE_PANEL_NAME.TALK, TalkNo = 0 });
 		Until("Menu_InitialWeaponSelect");
-		Press("ButtonNext");
-		Press("ButtonOK");
-		Press("ButtonYes");
+		Play.Press("ButtonNext");
+		Play.Press("ButtonOK");
+		Play.Press("ButtonYes");
 		Until("Menu_InitializeCharaSelect");
-		Press("GenderNext");
-		Press("FaceNext");
-		Press("ButtonCharaOK");
-		Press("ButtonYes");
+		Play.Press("GenderNext");
+		Play.Press("FaceNext");
+		Play.Press("ButtonCharaOK");
+		Play.Press("ButtonYes");
 		Until("Menu_Registration");
 
 		// A blank name, unticked terms and an invite code the server does not know are refused.
-		Type("KeyboardUserName", "   ");
-		Press("ButtonRegistration");
-		Says("REG_NAME_ERROR");
-		Press("ButtonOK");
-		Type("KeyboardUserName", "Alice");
-		Type("KeyboardInviteCode", "abc12");
-		Press("ButtonRegistration");
-		Press("ButtonOk");
-		Says("REG_AGREEMENT");
+		Play.Type("KeyboardUserName", "   ");
+		Play.Press("ButtonRegistration");
+		Play.Shown("REG_NAME_ERROR");
+		Play.Press("ButtonOK");
+		Play.Type("KeyboardUserName", "Alice");
+		Play.Type("KeyboardInviteCode", "abc12");
+		Play.Press("ButtonRegistration");
+		Play.Press("ButtonOk");
+		Play.Shown("REG_AGREEMENT");
 		Assert.False(Served("/ajax/user/create"), Run());
-		Press("ButtonOK");
-		Press("Checkbox");
+		Play.Press("ButtonOK");
+		Play.Press("Checkbox");
 		Play.Answer("user/create", "{\"error\":[\"13013\",\"no such code\"]}");
-		Press("ButtonOk");
-		Says("no such code 13013");
-		Press("ButtonOK");
+		Play.Press("ButtonOk");
+		Play.Shown("no such code 13013");
+		Play.Press("ButtonOK");
 
 		Play.Answer("user/create", File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data/user/create.json")));
-		Press("ButtonOk");
+		Play.Press("ButtonOk");
 		Until("Menu_GooglePlayGamesDialog");
 		Assert.True(Served("/ajax/user/create name=Alice inviteCode=ABC12 leaderFace=f2 leaderEye=1 initWeapon=2 agreement=1"), Run());
 		Assert.True(CookieManager.HasCookie());
-		Press("ButtonClose");
+		Play.Press("ButtonClose");
 		Until("Menu_Home");
 		Assert.True(Served("/ajax/user/login"), Run());
 	}
@@ -150,8 +108,8 @@ public class AccountTests : IDisposable
 	{
 		Start("Menu_Opening", "--returning");
 		string cookie = PlayerPrefs.GetString("COOKIE_STORE");
-		Press("ButtonNo");
-		Press("ButtonStart");
+		Play.Press("ButtonNo");
+		Play.Press("ButtonStart");
 		Until("Menu_WebView");
 
 		Assert.True(Served("/ajax/user/login apv=1.0.0"), Run());
@@ -160,7 +118,7 @@ public class AccountTests : IDisposable
 		Assert.True(Singleton<LoginManager>.I.Logined);
 		var caches = Singleton<LocalCacheManager>.I;
 		Assert.Equal("Player", caches.My.GetClone().my.name);
-		Assert.Equal(1, caches.UserChara.GetClone().charas.Count);
+		Assert.Equal(3, caches.UserChara.GetClone().charas.Count);
 		Assert.NotNull(caches.Tips.GetClone());
 		Assert.Equal("on", caches.UserSettings.GetClone().setting.bgm);
 		Assert.Equal(255, caches.TutorialFlag);
@@ -171,31 +129,31 @@ public class AccountTests : IDisposable
 	public void MaintenanceForcedUpdateAndBanAnswersToTheLoginReachTheirScreens()
 	{
 		Start("Menu_Opening", "--returning");
-		Press("ButtonNo");
+		Play.Press("ButtonNo");
 		Play.Answer("user/login", "{\"error\":[\"1002\",\"maintenance\"]}");
-		Press("ButtonStart");
-		Says("ERR_MAINTENANCE");
-		Press("ButtonOK");
+		Play.Press("ButtonStart");
+		Play.Shown("ERR_MAINTENANCE");
+		Play.Press("ButtonOK");
 		// Back at the title, which again offers the account transfer.
-		Press("ButtonNo");
+		Play.Press("ButtonNo");
 
 		Play.Answer("user/login", "{\"error\":[\"1003\",\"update\"]}");
-		Press("ButtonStart");
-		Says("ERR_UPDATE_FORCE");
+		Play.Press("ButtonStart");
+		Play.Shown("ERR_UPDATE_FORCE");
 		Native.Calls.Clear();
-		Press("ButtonOK");
+		Play.Press("ButtonOK");
 		Assert.Contains("LaunchMyselfMarket", Native.Calls);
-		Press("ButtonNo");
+		Play.Press("ButtonNo");
 
 		Play.Answer("user/login", "{\"error\":[\"16003\",\"banned\"]}");
-		Press("ButtonStart");
+		Play.Press("ButtonStart");
 		Until("Menu_BAN");
 		Assert.False(Singleton<LoginManager>.I.Logined);
 	}
 
 	/// <summary>Runs the start of a returning device that was in a battle when it was closed, until the title opens;
-	/// the server answers quest/battle with battle when given.</summary>
-	void StartWithABattleSave(string battle = null)
+	/// answer changes the server's answers first.</summary>
+	void StartWithABattleSave(Action answer)
 	{
 		string data = Path.Combine(Path.GetTempPath(), "device-" + Guid.NewGuid().ToString("N"));
 		Start("Menu_Opening", "--returning", "--data", data);
@@ -203,42 +161,42 @@ public class AccountTests : IDisposable
 		SerializeHelper.Serialize(SerializeHelper.CHECK_BATTLE_EXIST_SAVE_DATA, new CheckBattleExistSaveModel("token-1", "101", "", 255));
 		SerializeHelper.Serialize(SerializeHelper.BATTLE_SAVE_DATA, new BattleSaveModel { PhaseId = 2, Token = "token-1" });
 		PlayerPrefs.Save();
-		if (battle != null) Play.Answer("quest/battle", battle);
-		lines = Play.Start("60", "--returning", "--data", data, "--until", "Menu_Opening");
+		answer();
+		Play.Start("60", "--returning", "--data", data, "--until", "Menu_Opening");
 	}
 
 	[Fact]
 	public void AnInterruptedBattleResumesAfterLoginWithTheCharactersStillOwned()
 	{
-		StartWithABattleSave();
+		// Character 2 of the saved deck is no longer the player's.
+		StartWithABattleSave(() => Play.Edit("chara/list", "{\"charaId\": 2, ", "{\"charaId\": 4, "));
 
 		Assert.True(UnityHost.RunUntil(() => Application.loadedLevelName == "Battle", 20f), Run());
 		Assert.True(Served("/ajax/quest/battle token=token-1 questId=101"), Run());
 		var transfer = Singleton<DataTransferManager>.I;
 		Assert.Equal("token-1", transfer.BattleToken);
-		// The saved deck's characters 2 and 3 are no longer the player's (chara/list).
-		Assert.Equal(new[] { 1 }, transfer.BattleData.deck.Select(c => c.charaId));
+		Assert.Equal(new[] { 1, 3 }, transfer.BattleData.deck.Select(c => c.charaId));
 	}
 
 	[Fact]
 	public void AResumeTheServerRefusesDropsTheSaveAndShowsTheTitle()
 	{
-		StartWithABattleSave("{\"error\":[\"12009\",\"closed\"]}");
-		Says("closed");
-		Press("ButtonOK");
+		StartWithABattleSave(() => Play.Answer("quest/battle", "{\"error\":[\"12009\",\"closed\"]}"));
+		Play.Shown("closed");
+		Play.Press("ButtonOK");
 
 		Assert.False(PlayerPrefs.HasKey(SerializeHelper.CHECK_BATTLE_EXIST_SAVE_DATA));
 		Assert.False(PlayerPrefs.HasKey(SerializeHelper.BATTLE_SAVE_DATA));
 		// The title again, which offers the account transfer.
-		Says("ADVANCED_INFO_0003");
+		Play.Shown("ADVANCED_INFO_0003");
 	}
 
 	[Fact]
 	public void RequestsWithoutParametersAreAnsweredFromTheCacheUntilAnAnswerOrALostConnectionClearsIt()
 	{
 		Start("Menu_Opening", "--returning");
-		Press("ButtonNo");
-		Press("ButtonStart");
+		Play.Press("ButtonNo");
+		Play.Press("ButtonStart");
 		Until("Menu_WebView");
 		Play.Answer("user/my", "{\"my\":{\"id\":1,\"name\":\"Renamed\"}}");
 
@@ -257,13 +215,13 @@ public class AccountTests : IDisposable
 	public void ALoginWithoutConnectionShowsTheClientsErrorTextThenTheTitleAgain()
 	{
 		Start("Menu_Opening", "--returning");
-		Press("ButtonNo");
+		Play.Press("ButtonNo");
 		Disconnect();
-		Press("ButtonStart");
+		Play.Press("ButtonStart");
 
-		Says("ERR_UNKNOWN ERROR_DIALOG_DESCRIPTION");
-		Press("ButtonOK");
-		Says("ADVANCED_INFO_0003", 2);
+		Play.Shown("ERR_UNKNOWN ERROR_DIALOG_DESCRIPTION");
+		Play.Press("ButtonOK");
+		Play.Shown("ADVANCED_INFO_0003", 2);
 		Assert.False(Singleton<LoginManager>.I.Logined);
 	}
 
@@ -272,27 +230,27 @@ public class AccountTests : IDisposable
 	{
 		Start("Menu_Opening", "--returning");
 		// The title offers the set-up to a player who has not made it.
-		Press("ButtonYes");
+		Play.Press("ButtonYes");
 		Until("Menu_WebView");
-		Press("Close");
+		Play.Press("Close");
 		Until("Menu_Advanced");
-		Press("ButtonOK");
-		Press("ButtonMailAccount");
-		Type("InputMail", "player@");
-		Says("ADVANCED_ERROR_MAIL");
-		Press("ButtonOK");
-		Type("InputMail", "player@example.com");
-		Type("InputPassword", "secret1");
-		Type("InputPassword2", "secret1");
-		Press("InputQuestion");
-		Press("ButtonQuestion2");
-		Type("InputQuestionAnswer", "Tama");
-		Press("ButtonOK");
+		Play.Press("ButtonOK");
+		Play.Press("ButtonMailAccount");
+		Play.Type("InputMail", "player@");
+		Play.Shown("ADVANCED_ERROR_MAIL");
+		Play.Press("ButtonOK");
+		Play.Type("InputMail", "player@example.com");
+		Play.Type("InputPassword", "secret1");
+		Play.Type("InputPassword2", "secret1");
+		Play.Press("InputQuestion");
+		Play.Press("ButtonQuestion2");
+		Play.Type("InputQuestionAnswer", "Tama");
+		Play.Press("ButtonOK");
 
-		Says("ADVANCED_OK");
+		Play.Shown("ADVANCED_OK");
 		Assert.True(Served("/ajax/register/createslingshotaccount email=player@example.com password=secret1 confirmPassword=secret1 " +
 			"secretQuestionType=2 secretQuestionAnswer=Tama"), Run());
-		Press("ButtonOK");
+		Play.Press("ButtonOK");
 		Assert.True(Singleton<UserSettings>.I.IsAdvanced);
 		Assert.True(Singleton<LocalCacheManager>.I.MyExt.GetClone().myExt.isAdvancedUser);
 	}
@@ -301,15 +259,15 @@ public class AccountTests : IDisposable
 	public void ANewDeviceLogsInToATransferredAccountByMail()
 	{
 		Start("Menu_Opening");
-		Press("ButtonAdvancedLogin");
-		Press("ButtonMailAccount");
-		Type("InputMail", "player@example.com");
-		Type("InputPassword", "secret1");
-		Press("ButtonOK");
+		Play.Press("ButtonAdvancedLogin");
+		Play.Press("ButtonMailAccount");
+		Play.Type("InputMail", "player@example.com");
+		Play.Type("InputPassword", "secret1");
+		Play.Press("ButtonOK");
 
-		Says("ADVANCED_AUTH");
+		Play.Shown("ADVANCED_AUTH");
 		Assert.True(Served("/ajax/register/authslingshot email=player@example.com password=secret1 uniqueId=standin-device-0001"), Run());
-		Press("ButtonOK");
+		Play.Press("ButtonOK");
 		Until("Menu_Home");
 		Assert.True(CookieManager.HasCookie());
 		Assert.True(Singleton<UserSettings>.I.IsAdvanced);
@@ -319,23 +277,23 @@ public class AccountTests : IDisposable
 	public void TheForgottenPasswordFormWritesToTheSupportOnlyWhenComplete()
 	{
 		Start("Menu_Opening");
-		Press("ButtonAdvancedLogin");
-		Press("ButtonForget");
-		Press("ButtonSelectAccount_F");
-		Press("SelectItem_1");
-		Type("InputName_F", "Player");
-		Type("InputLevel_F", "12");
-		Type("InputMail_F", "player");
-		Press("ButtonSelectDomain_F");
-		Press("SelectItem_1");
-		Press("ButtonOK");
+		Play.Press("ButtonAdvancedLogin");
+		Play.Press("ButtonForget");
+		Play.Press("ButtonSelectAccount_F");
+		Play.Press("SelectItem_1");
+		Play.Type("InputName_F", "Player");
+		Play.Type("InputLevel_F", "12");
+		Play.Type("InputMail_F", "player");
+		Play.Press("ButtonSelectDomain_F");
+		Play.Press("SelectItem_1");
+		Play.Press("ButtonOK");
 		// A mail account's form needs the secret question and answer too.
-		Says("FORGET_NOTICE_MSG");
-		Press("ButtonOK");
-		Press("ButtonSelectQ_F");
-		Press("SelectItem_1");
-		Type("InputA_F", "Tama");
-		Press("ButtonOK");
+		Play.Shown("FORGET_NOTICE_MSG");
+		Play.Press("ButtonOK");
+		Play.Press("ButtonSelectQ_F");
+		Play.Press("SelectItem_1");
+		Play.Type("InputA_F", "Tama");
+		Play.Press("ButtonOK");
 
 		string mail = server.ToString();
 		Assert.Contains("[Application.OpenURL] mailto:support@help-desk.example?subject=FORGET_MAIL_SUBJECT&body=", mail);
@@ -357,14 +315,14 @@ public class AccountTests : IDisposable
 		string bundle = Path.Combine(GameServer.DataFolder, "assets/dev/4.3/item/i_100.android.unity3d");
 		Directory.CreateDirectory(Path.GetDirectoryName(bundle));
 		File.WriteAllText(bundle, "bundle");
-		lines = Play.Start("60", "--returning", "--data", data, "--press", "ButtonNo", "--press-start", "--press", "Close", "--until", "Menu_Home");
+		Play.Start("60", "--returning", "--data", data, "--press", "ButtonNo", "--press-start", "--press", "Close", "--until", "Menu_Home");
 
-		Assert.Contains(lines, l => l.EndsWith("open  Progress"));
+		Assert.Contains(Play.Lines, l => l.EndsWith("open  Progress"));
 		Assert.True(server.ToString().Contains("GET /assets/dev/4.3/item/i_100.android.unity3d v=1"), Run());
 		Assert.True(Singleton<ResourceManager>.I.CheckFileExists("i_100", 1));
 
 		// Started again, the device has it on disk at version 1; version 2 is downloaded anew.
-		lines = Play.Start("60", "--returning", "--data", data, "--until", "Menu_Opening");
+		Play.Start("60", "--returning", "--data", data, "--until", "Menu_Opening");
 		Assert.False(Singleton<ResourceManager>.I.IsNewVersion("i_100", 1));
 		Dictionary<string, ResourceHolder> loaded = null;
 		Singleton<ResourceManager>.I.Load(new List<LoadCommand> { new LoadCommand("i_100", 2) }, holders => loaded = holders);

@@ -10,26 +10,25 @@ public class BattleHelpTests
 	{
 		Play.Server();
 		Play.Edit("quest/normallist", "\"id\": 101", "\"id\": 2");
-		QuestPlay.Party();
-		QuestPlay.Home();
-		QuestPlay.Tap("QuestButton");
-		var quest = QuestPlay.Wait<Menu_Quest>();
-		QuestPlay.Tap("ButtonDungeon");
-		QuestPlay.Tap("ButtonBalloon");
-		QuestPlay.Tap("ButtonQuest");
+		Play.Home();
+		Play.Press("QuestButton");
+		var quest = Play.Wait<Menu_Quest>();
+		Play.Press("ButtonDungeon");
+		Play.Press("ButtonBalloon");
+		Play.Press("ButtonQuest");
 		Assert.True(UnityHost.RunUntil(() => quest.CurrentPage == Menu_Quest.Page.CONFIRM, 5f), quest.CurrentPage.ToString());
-		QuestPlay.Tap("ButtonQuestStart");
+		Play.Press("ButtonQuestStart");
 
 		var help = GUIManager.GetMenu<Menu_HelpInGame>();
 		var window = GUIManager.I.BattleHelpWindow;
 		Assert.True(UnityHost.RunUntil(() => help.CurrentState == EX2D_GUIController.State.Opened && window.helpImageLoaded && !window.IsTalking, 40f),
-			QuestPlay.Screen());
+			Play.Screen());
 		Assert.True(Play.Field<GameObject>(window, "help2").activeInHierarchy && !Play.Field<GameObject>(window, "help1").activeSelf);
 		Assert.Equal(BATTLE_STATE.SUSPEND, BattleManager.I.State.CurrentStateNo);
 
 		UnityHost.Tap(new Vector2(10f, 10f));
 
-		Assert.True(UnityHost.RunUntil(() => BattleManager.I.State.CurrentStateNo == BATTLE_STATE.TURN_MAIN, 20f), QuestPlay.Screen());
+		Assert.True(UnityHost.RunUntil(() => BattleManager.I.State.CurrentStateNo == BATTLE_STATE.TURN_MAIN, 20f), Play.Screen());
 		Assert.Equal(EX2D_GUIController.State.Closed, help.CurrentState);
 		Assert.False(Play.Field<Transform>(window, "dialogRoot").gameObject.activeSelf);
 		Assert.True(PlayerPrefs.HasKey(TutorialManager.QuestHelpImg_Combo));

@@ -1,7 +1,7 @@
 using System.IO;
 using UnityEngine;
 using Xunit;
-using static HomeTests;
+using static Play;
 
 // The config screen (from the home header's "other" button): the switches saved on the server, the safety password,
 // the cache deletion and the serial codes.
@@ -53,7 +53,7 @@ public class ConfigTests
 
 		Press("ButtonBgm/DeactiveOff");
 
-		Answer("busy", "ButtonOK");
+		Reply("busy", "ButtonOK");
 		Assert.True(Shows("ButtonBgm", true));
 		Assert.Equal("on", Play.Field<UserSettingModel>(GUIManager.GetMenu<Menu_Config>(), "m_UserSettings").setting.bgm);
 		Assert.True(Sounds.I.BGMEnabled);
@@ -88,7 +88,7 @@ public class ConfigTests
 		Type("KeyboardNewPassword", "ab12");
 		Type("KeyboardNewConfirmPassword", "ab12");
 		Press("ButtonSend");
-		Answer("SAFETY_ON", "ButtonOK");
+		Reply("SAFETY_ON", "ButtonOK");
 
 		Assert.Contains("/ajax/usersetting/replacepassword status=on nowpassword= newpassword=ab12 confirmpassword=ab12", Play.Printed());
 		Assert.True(Shows("ButtonSafety", true));
@@ -120,7 +120,7 @@ public class ConfigTests
 		}
 
 		Press("ButtonCache/Button");
-		Answer("CONFIG_CACHE_YN", "ButtonYes");
+		Reply("CONFIG_CACHE_YN", "ButtonYes");
 
 		Until(() => Play.DialogText() == "CONFIG_CACHE_COMPLETE", 5f);
 		Assert.False(Directory.Exists(images));

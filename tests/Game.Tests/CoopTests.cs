@@ -16,13 +16,13 @@ public class CoopTests
 	/// on or off).</summary>
 	static Menu_LobbySelect Lobbies(bool located = true)
 	{
-		QuestPlay.Home();
+		Play.Home();
 		UnityHost.SetLocation(35.5f, 139.25f, located);
-		QuestPlay.Tap("CoopButton");
-		var select = QuestPlay.Wait<Menu_LobbySelect>();
-		QuestPlay.Tap("ButtonMultiDungeon");
-		QuestPlay.Tap("ButtonQuest");
-		Assert.True(UnityHost.RunUntil(() => select.m_LobbySelect.activeSelf, 5f), QuestPlay.Screen());
+		Play.Press("CoopButton");
+		var select = Play.Wait<Menu_LobbySelect>();
+		Play.Press("ButtonMultiDungeon");
+		Play.Press("ButtonQuest");
+		Assert.True(UnityHost.RunUntil(() => select.m_LobbySelect.activeSelf, 5f), Play.Screen());
 		return select;
 	}
 
@@ -43,13 +43,13 @@ public class CoopTests
 	{
 		Play.Server();
 		Lobbies();
-		Assert.Contains("coop/search/questId/201 type=1", QuestPlay.Requests);
-		QuestPlay.Tap("ButtonLobby");
-		QuestPlay.Shown("LOBBY_APPLY");
-		QuestPlay.Tap("ButtonYes");
+		Assert.Contains("coop/search/questId/201 type=1", Play.Requests());
+		Play.Press("ButtonLobby");
+		Play.Shown("LOBBY_APPLY");
+		Play.Press("ButtonYes");
 
-		Assert.True(InCoopBattle("guest-1"), QuestPlay.Screen());
-		Assert.Contains(QuestPlay.Requests, r => r.StartsWith("coop/apply targetUserId=2 token=1") && r.Contains(" tid="));
+		Assert.True(InCoopBattle("guest-1"), Play.Screen());
+		Assert.Contains(Play.Requests(), r => r.StartsWith("coop/apply targetUserId=2 token=1") && r.Contains(" tid="));
 	}
 
 	[Fact]
@@ -57,14 +57,14 @@ public class CoopTests
 	{
 		Play.Server();
 		Lobbies();
-		QuestPlay.Tap("ButtonCreateLobby");
-		QuestPlay.Tap("ButtonCreateLobbyLocation");
-		QuestPlay.Shown("LOBBY_LOCATION_PERMISSION");
-		QuestPlay.Tap("ButtonYes");
+		Play.Press("ButtonCreateLobby");
+		Play.Press("ButtonCreateLobbyLocation");
+		Play.Shown("LOBBY_LOCATION_PERMISSION");
+		Play.Press("ButtonYes");
 
-		Assert.True(InCoopBattle("owner-1"), QuestPlay.Screen());
+		Assert.True(InCoopBattle("owner-1"), Play.Screen());
 		string lat = 35.5f.ToString(), lon = 139.25f.ToString();
-		Assert.Contains(QuestPlay.Requests, r => r.StartsWith("coop/create questId=201 token=1") &&
+		Assert.Contains(Play.Requests(), r => r.StartsWith("coop/create questId=201 token=1") &&
 			r.Contains(" wf=0 lat=" + lat + " lon=" + lon + " hash=" + Hash(lat + lon) + " near=1 tid="));
 	}
 
@@ -73,11 +73,11 @@ public class CoopTests
 	{
 		Play.Server();
 		Lobbies(false);
-		QuestPlay.Tap("ButtonLobbySearchingNearing");
-		QuestPlay.Tap("ButtonYes");
+		Play.Press("ButtonLobbySearchingNearing");
+		Play.Press("ButtonYes");
 
-		QuestPlay.Shown("GET_LOCATION_DATA_FAILED");
-		Assert.DoesNotContain(QuestPlay.Requests, r => r.StartsWith("coop/searchnear"));
+		Play.Shown("GET_LOCATION_DATA_FAILED");
+		Assert.DoesNotContain(Play.Requests(), r => r.StartsWith("coop/searchnear"));
 	}
 
 	[Fact]
@@ -87,7 +87,7 @@ public class CoopTests
 		Play.Answer("coop/search/questId/201", "{\"lobbies\": []}");
 		var select = Lobbies();
 
-		QuestPlay.Shown("LOBBY_NOT_FOUND");
+		Play.Shown("LOBBY_NOT_FOUND");
 		Assert.Empty(select.m_LobbyListItems);
 	}
 
@@ -96,10 +96,10 @@ public class CoopTests
 	{
 		Play.Server();
 		Play.Answer("user/home", "{\"count\": 0, \"canMultiPlay\": false}");
-		QuestPlay.Home();
-		QuestPlay.Tap("CoopButton");
+		Play.Home();
+		Play.Press("CoopButton");
 
-		QuestPlay.Shown("COOP_MIN_STABLE_VERSION_DIALOG_MSG");
+		Play.Shown("COOP_MIN_STABLE_VERSION_DIALOG_MSG");
 		Assert.NotEqual(EX2D_GUIController.State.Opened, GUIManager.GetMenu<Menu_LobbySelect>().CurrentState);
 	}
 
@@ -114,15 +114,15 @@ public class CoopTests
 	public void AnInvitationLinkJoinsItsLobbyAfterTwoConfirmations()
 	{
 		Play.Server();
-		QuestPlay.Home();
+		Play.Home();
 		FollowLink("lobby2");
-		QuestPlay.Shown("COOP_LINE_CONFIRM_DIALOG_BODY");
-		QuestPlay.Tap("ButtonYes");
-		QuestPlay.Shown("COOP_LINE_CONFIRM_MSG");
-		QuestPlay.Tap("ButtonOK");
+		Play.Shown("COOP_LINE_CONFIRM_DIALOG_BODY");
+		Play.Press("ButtonYes");
+		Play.Shown("COOP_LINE_CONFIRM_MSG");
+		Play.Press("ButtonOK");
 
-		Assert.True(InCoopBattle("guest-1"), QuestPlay.Screen());
-		Assert.Contains(QuestPlay.Requests, r => r.StartsWith("coop/find/ lobbyToken=lobby2 token=1"));
+		Assert.True(InCoopBattle("guest-1"), Play.Screen());
+		Assert.Contains(Play.Requests(), r => r.StartsWith("coop/find/ lobbyToken=lobby2 token=1"));
 		Assert.Equal("", LoginManager.GetPartnerLobbyToken());
 	}
 
@@ -131,11 +131,11 @@ public class CoopTests
 	{
 		Play.Server();
 		Play.Edit("coop/find", "\"canMultiPlay\": true", "\"canMultiPlay\": false");
-		QuestPlay.Home();
+		Play.Home();
 		FollowLink("lobby2");
-		QuestPlay.Tap("ButtonYes");
+		Play.Press("ButtonYes");
 
-		QuestPlay.Shown("COOP_MIN_STABLE_VERSION_DIALOG_MSG");
+		Play.Shown("COOP_MIN_STABLE_VERSION_DIALOG_MSG");
 		Assert.Equal("UIScene", Application.loadedLevelName);
 	}
 
@@ -143,13 +143,13 @@ public class CoopTests
 	public void AnInvitationWhileABattleWaitsToBeResumedIsDropped()
 	{
 		Play.Server();
-		QuestPlay.Home();
+		Play.Home();
 		SerializeHelper.Serialize(SerializeHelper.CHECK_BATTLE_EXIST_SAVE_DATA, new CheckBattleExistSaveModel("t", "101", "0", 255));
-		int shown = QuestPlay.Lines.Count;
+		int shown = Play.Lines.Count;
 		FollowLink("lobby2");
 		UnityHost.RunFor(3f);
 
-		Assert.DoesNotContain(QuestPlay.Lines.Skip(shown), l => l.Contains("Dialog"));
+		Assert.DoesNotContain(Play.Lines.Skip(shown), l => l.Contains("Dialog"));
 		Assert.Equal("", LoginManager.GetPartnerLobbyToken());
 	}
 
@@ -201,13 +201,13 @@ public class CoopTests
 		/// <summary>Answers the guest's turn setup as the host: every character's status, then whose turn it is.</summary>
 		public void SetUpTurn(int activePlayerId)
 		{
-			Assert.True(UnityHost.RunUntil(() => BattleManager.I.State.CurrentStateNo == BATTLE_STATE.TURN_SETUP, 20f), BattleManager.I.State.CurrentStateNo + QuestPlay.Screen());
+			Assert.True(UnityHost.RunUntil(() => BattleManager.I.State.CurrentStateNo == BATTLE_STATE.TURN_SETUP, 20f), BattleManager.I.State.CurrentStateNo + Play.Screen());
 			var status = new Coop_Model_Status();
 			foreach (var c in StageObjectManager.I.Characters.Select(c => c.GetComponent<Logic_Character_Sync>()).Where(c => c != null))
 				status.status_list.Add(c.CreateSyncStatus());
 			Send(status);
 			Send(new Coop_Model_BattleChange(activePlayerId, JUDGE.CONTINUE) { turn_no = BattleManager.I.TurnNo });
-			Assert.True(UnityHost.RunUntil(() => BattleManager.I.State.CurrentStateNo == BATTLE_STATE.TURN_MAIN, 20f), BattleManager.I.State.CurrentStateNo + QuestPlay.Screen());
+			Assert.True(UnityHost.RunUntil(() => BattleManager.I.State.CurrentStateNo == BATTLE_STATE.TURN_MAIN, 20f), BattleManager.I.State.CurrentStateNo + Play.Screen());
 			Assert.Equal(activePlayerId, BattleManager.I.ActivePlayerId);
 		}
 
@@ -238,10 +238,10 @@ public class CoopTests
 	static Menu_Lobby Lobby()
 	{
 		Lobbies();
-		QuestPlay.Tap("ButtonLobby");
-		QuestPlay.Tap("ButtonYes");
-		Assert.True(UnityHost.RunUntil(() => Application.loadedLevelName == "Battle", 10f), QuestPlay.Screen());
-		return QuestPlay.Wait<Menu_Lobby>();
+		Play.Press("ButtonLobby");
+		Play.Press("ButtonYes");
+		Assert.True(UnityHost.RunUntil(() => Application.loadedLevelName == "Battle", 10f), Play.Screen());
+		return Play.Wait<Menu_Lobby>();
 	}
 
 	[Fact]
@@ -251,7 +251,7 @@ public class CoopTests
 		using (var host = new Host()) {
 			ChooseAndStart(Lobby(), host);
 
-			Assert.True(UnityHost.RunUntil(() => QuestPlay.Requests.Any(r => r.StartsWith("coop/battle myIndexes=0,1 partnerIndexes=0,1 token=1")), 5f), QuestPlay.Screen());
+			Assert.True(UnityHost.RunUntil(() => Play.Requests().Any(r => r.StartsWith("coop/battle myIndexes=0,1 partnerIndexes=0,1 token=1")), 5f), Play.Screen());
 			var choice = host.Received.Last(p => (int)p["c"] == (int)PACKET_TYPE.PLAYER_SELECT);
 			Assert.True((bool)choice["sc"]);
 			Assert.Equal("[0,1]", choice["cids"].ToJson());
@@ -264,7 +264,7 @@ public class CoopTests
 		EX2D_Button button = null;
 		Assert.True(UnityHost.RunUntil(() => (button = UnityEngine.Object.FindObjectsOfType(typeof(EX2D_Button)).Cast<EX2D_Button>().FirstOrDefault(b =>
 			b.name == name && b.gameObject.activeInHierarchy && b.ButtonEnable && b.CallBackClass != null &&
-			b.CallBackClass.GetComponent<EX2D_GUIController>().ControllerEnabled)) != null, 10f), name + " cannot be pressed; " + QuestPlay.Screen());
+			b.CallBackClass.GetComponent<EX2D_GUIController>().ControllerEnabled)) != null, 10f), name + " cannot be pressed; " + Play.Screen());
 		button.OnButtonPressedCallBack();
 		UnityHost.RunFor(1f);
 	}
@@ -282,7 +282,7 @@ public class CoopTests
 			Play.Field<EX2D_Button>(character, "selectButton").OnButtonPressedCallBack();
 			UnityHost.RunFor(0.5f);
 		}
-		QuestPlay.Tap("ButtonReady");
+		Play.Press("ButtonReady");
 		QuestTests.Says("LOBBY_CHARA_SELECTE_COMPLETE");
 		Press("ForwardButton");
 	}
@@ -293,19 +293,19 @@ public class CoopTests
 		Play.Server();
 		using (var host = new Host()) {
 			ChooseAndStart(Lobby(), host);
-			Assert.True(UnityHost.RunUntil(() => StageObjectManager.I != null && StageObjectManager.I.Players.Count() == 4, 20f), QuestPlay.Screen());
+			Assert.True(UnityHost.RunUntil(() => StageObjectManager.I != null && StageObjectManager.I.Players.Count() == 4, 20f), Play.Screen());
 			host.Dispose();
 			// The turn's sync waits 15 s for the host before it gives the host up.
 			UnityHost.RunUntil(() => GUIManager.GetMenu<Menu_ActionDialog>().CurrentState == EX2D_GUIController.State.Opened, 30f);
 			QuestTests.Says("AI_NOTIFICATE_DESCRIPTION");
-			QuestPlay.Tap("ForwardButton");
+			Play.Press("ForwardButton");
 			Assert.True(CoopManager.I.IsAI);
 			Assert.All(StageObjectManager.I.Players.Where(p => PlayerConstants.HostPlayerIds.Contains(p.Id)),
 				p => Assert.Contains(p.GetComponents<MonoBehaviour>(), m => m is ICharacterAI));
 			foreach (var c in StageObjectUtils.Enemies(StageObjectManager.I.Characters).ToArray())
 				c.Operator.ExecuteOperations(new Operation[] { new PercentDamageOperation { percent = 100f } });
-			Assert.True(UnityHost.RunUntil(() => QuestPlay.Requests.Any(r => r.StartsWith("coop/result ")), 40f), QuestPlay.Screen());
-			Assert.Contains(" ai=1", QuestPlay.Requests.Single(r => r.StartsWith("coop/result ")));
+			Assert.True(UnityHost.RunUntil(() => Play.Requests().Any(r => r.StartsWith("coop/result ")), 40f), Play.Screen());
+			Assert.Contains(" ai=1", Play.Requests().Single(r => r.StartsWith("coop/result ")));
 		}
 	}
 
@@ -315,7 +315,7 @@ public class CoopTests
 		Play.Server();
 		using (var host = new Host()) {
 			ChooseAndStart(Lobby(), host);
-			Assert.True(UnityHost.RunUntil(() => StageObjectManager.I != null && StageObjectManager.I.Players.Count() == 4, 20f), QuestPlay.Screen());
+			Assert.True(UnityHost.RunUntil(() => StageObjectManager.I != null && StageObjectManager.I.Players.Count() == 4, 20f), Play.Screen());
 			host.SetUpTurn(PlayerConstants.FirstPlayerId);
 			var player = StageObjectManager.I.GetPlayer(PlayerConstants.FirstPlayerId);
 			var start = player.CacheTrans.position;
@@ -323,7 +323,7 @@ public class CoopTests
 				new CharacterStateOperation { State = Logic_Character_State.STATE.ATTACK_HOLD },
 				new PlayerRubberStateOperation { RubberState = RUBBER_STATE.PULL, Direction = Vector3.forward, Power = 1f },
 				new PlayerRubberStateOperation { RubberState = RUBBER_STATE.RELEASE, Direction = Vector3.forward, Power = 1f });
-			Assert.True(UnityHost.RunUntil(() => Vector3.Distance(player.CacheTrans.position, start) > 1f, 5f), player.State.Current + QuestPlay.Screen());
+			Assert.True(UnityHost.RunUntil(() => Vector3.Distance(player.CacheTrans.position, start) > 1f, 5f), player.State.Current + Play.Screen());
 			host.Operate(player.Id, new FinishTurnOperation());
 
 			host.SetUpTurn(PlayerConstants.SecondPlayerId);
@@ -344,8 +344,8 @@ public class CoopTests
 
 			QuestTests.Says("LOBBY_OWNER_CANCLED");
 			Press("ForwardButton");
-			Assert.True(UnityHost.RunUntil(() => Application.loadedLevelName == "UIScene", 10f), QuestPlay.Screen());
-			QuestPlay.Wait<Menu_LobbySelect>();
+			Assert.True(UnityHost.RunUntil(() => Application.loadedLevelName == "UIScene", 10f), Play.Screen());
+			Play.Wait<Menu_LobbySelect>();
 		}
 	}
 }

@@ -11,17 +11,17 @@ public class EquipmentTests
 	internal static void Hub(System.Action prepare = null)
 	{
 		Equip.Home(prepare);
-		Equip.Tap("SoubiButton");
-		Assert.True(UnityHost.RunUntil(() => Play.IsOpen<Menu_Equipment>() && GUIManager.GetMenu<Menu_Equipment>().ControllerEnabled, 10f), Equip.Screen());
+		Play.Press("SoubiButton");
+		Assert.True(UnityHost.RunUntil(() => Play.IsOpen<Menu_Equipment>() && GUIManager.GetMenu<Menu_Equipment>().ControllerEnabled, 10f), Play.Screen());
 	}
 
 	/// <summary>In the hub, taps the weapon plate and, in the list of weapons that opens, the piece with that id.</summary>
 	static void PickWeapon(int id)
 	{
 		var plate = GameObject.Find("_weaponSelectionPlateLocator").transform;
-		Equip.Tap("ListItemEquipment(Clone)", b => b.transform.IsChildOf(plate));
-		Assert.True(UnityHost.RunUntil(() => Play.IsOpen<Menu_EquipmentChangeList>(), 10f), Equip.Screen());
-		Equip.Tap("ListItemEquipment(Clone)", b => b.transform.parent.name == "ScrollViewContent" && b.GetComponent<ListItemEquipment>().equipment.id == id);
+		Play.Press("ListItemEquipment(Clone)", b => b.transform.IsChildOf(plate));
+		Assert.True(UnityHost.RunUntil(() => Play.IsOpen<Menu_EquipmentChangeList>(), 10f), Play.Screen());
+		Play.Press("ListItemEquipment(Clone)", b => b.transform.parent.name == "ScrollViewContent" && b.GetComponent<ListItemEquipment>().equipment.id == id);
 		Assert.Equal(id, GUIManager.GetMenu<Menu_EquipmentChangeList>().CurrentSelectedEquipment.id);
 	}
 
@@ -30,10 +30,10 @@ public class EquipmentTests
 	{
 		Hub();
 		PickWeapon(5);
-		Equip.Tap("ButtonOk");
+		Play.Press("ButtonOk");
 
-		Assert.True(UnityHost.RunUntil(() => !Play.IsOpen<Menu_EquipmentChangeList>() && GUIManager.GetMenu<Menu_Equipment>().ControllerEnabled, 10f), Equip.Screen());
-		Assert.Contains(Equip.Lines, l => l.Contains("api   /chara/changeequipment: 0"));
+		Assert.True(UnityHost.RunUntil(() => !Play.IsOpen<Menu_EquipmentChangeList>() && GUIManager.GetMenu<Menu_Equipment>().ControllerEnabled, 10f), Play.Screen());
+		Assert.Contains(Play.Lines, l => l.Contains("api   /chara/changeequipment: 0"));
 		Assert.Equal(5, Singleton<LocalCacheManager>.I.UserChara.GetClone().charas[0].weapon.id);
 		var plate = GameObject.Find("_weaponSelectionPlateLocator").GetComponentInChildren<ListItemEquipment>();
 		Assert.Equal(5, plate.equipment.id);
@@ -47,10 +47,10 @@ public class EquipmentTests
 			Play.Edit("user/my", "\"maxCost\": 30", "\"maxCost\": 7");
 		});
 		PickWeapon(5);
-		Equip.Tap("ButtonOk");
+		Play.Press("ButtonOk");
 
-		Assert.True(UnityHost.RunUntil(() => Play.DialogText().Contains("COST_OVER"), 10f), Equip.Screen());
-		Assert.DoesNotContain(Equip.Lines, l => l.Contains("/chara/changeequipment"));
+		Assert.True(UnityHost.RunUntil(() => Play.DialogText().Contains("COST_OVER"), 10f), Play.Screen());
+		Assert.DoesNotContain(Play.Lines, l => l.Contains("/chara/changeequipment"));
 		Assert.Equal(1, Singleton<LocalCacheManager>.I.UserChara.GetClone().charas[0].weapon.id);
 	}
 
@@ -71,10 +71,10 @@ public class EquipmentTests
 	static void AvatarChange()
 	{
 		Equip.Home("user/myext", "{\"myExt\": {\"gold\": 100}}");
-		Equip.Tap("ShopButton");
-		Equip.Tap("ButtonCharacterChange");
-		Equip.Tap("ButtonOk", b => b.CallBackClass.name.StartsWith("Menu_SelectCharacterList"));
-		Assert.True(UnityHost.RunUntil(() => Play.IsOpen<Menu_EquipmentChange>() && GUIManager.GetMenu<Menu_EquipmentChange>().ControllerEnabled, 10f), Equip.Screen());
+		Play.Press("ShopButton");
+		Play.Press("ButtonCharacterChange");
+		Play.Press("ButtonOk", b => b.CallBackClass.name.StartsWith("Menu_SelectCharacterList"));
+		Assert.True(UnityHost.RunUntil(() => Play.IsOpen<Menu_EquipmentChange>() && GUIManager.GetMenu<Menu_EquipmentChange>().ControllerEnabled, 10f), Play.Screen());
 	}
 
 	/// <summary>The character the avatar change shows.</summary>
@@ -89,12 +89,12 @@ public class EquipmentTests
 		AvatarChange();
 		// Its body ("b_%s_000" of a man) and head, merged into one mesh.
 		Assert.Equal(2, Shown().CacheGenerator.MeshRenderer.sharedMaterials.Length);
-		Equip.Tap("Next", b => b.AliasName == "eye");
-		Equip.Tap("ButtonCharaOK");
-		Equip.Answer("CHARACTER_CHANGE_SAME_GENDER", "ButtonYes");
-		Equip.Answer("SUBMIT_CHANGE_CHARA", "ButtonYes");
+		Play.Press("Next", b => b.AliasName == "eye");
+		Play.Press("ButtonCharaOK");
+		Play.Reply("CHARACTER_CHANGE_SAME_GENDER", "ButtonYes");
+		Play.Reply("SUBMIT_CHANGE_CHARA", "ButtonYes");
 
-		Assert.True(UnityHost.RunUntil(() => Play.DialogText().Replace(" ", "").Contains("CHARACTER_CHANGE_RESULT"), 10f), Equip.Screen());
+		Assert.True(UnityHost.RunUntil(() => Play.DialogText().Replace(" ", "").Contains("CHARACTER_CHANGE_RESULT"), 10f), Play.Screen());
 		Assert.Contains(Play.Requests(), l => l.Contains("chara/changeavatar") && l.Contains("eye=2") && l.Contains("face=m1"));
 		Assert.Equal(2, Singleton<LocalCacheManager>.I.UserChara.GetClone().charas[0].avatar.eye);
 		Assert.Equal(100 - MyExtModel.COST_TO_CHANGEC_CHARACTER, Singleton<LocalCacheManager>.I.MyExt.GetClone().myExt.gold);
@@ -104,14 +104,13 @@ public class EquipmentTests
 	public void ChangingTheGenderPutsOnTheOtherGendersHeadOfTheFaceAndSendsIt()
 	{
 		AvatarChange();
-		Equip.Tap("Next", b => b.AliasName == "face");
-		Equip.Tap("Next", b => b.AliasName == "gender");
+		Play.Press("Next", b => b.AliasName == "face");
+		Play.Press("Next", b => b.AliasName == "gender");
 		Assert.Equal("f2", Shown().CacheGenerator.FaceId);
-		Equip.Tap("ButtonCharaOK");
-		Equip.Answer("CHARACTER_CHANGE_SAME_GENDER", "ButtonYes");
-		Equip.Answer("SUBMIT_CHANGE_CHARA", "ButtonYes");
+		Play.Press("ButtonCharaOK");
+		Play.Reply("SUBMIT_CHANGE_CHARA", "ButtonYes");
 
-		Assert.True(UnityHost.RunUntil(() => Play.DialogText().Replace(" ", "").Contains("CHARACTER_CHANGE_RESULT"), 10f), Equip.Screen());
+		Assert.True(UnityHost.RunUntil(() => Play.DialogText().Replace(" ", "").Contains("CHARACTER_CHANGE_RESULT"), 10f), Play.Screen());
 		Assert.Contains(Play.Requests(), l => l.Contains("chara/changeavatar") && l.Contains("face=f2"));
 	}
 
@@ -119,9 +118,9 @@ public class EquipmentTests
 	public void AnAvatarLeftAsItWasIsNotSent()
 	{
 		AvatarChange();
-		Equip.Tap("ButtonCharaOK");
+		Play.Press("ButtonCharaOK");
 
-		Assert.True(UnityHost.RunUntil(() => Play.DialogText().Replace(" ", "").Contains("CHARACTER_CHANGE_NOT_MODIFIED"), 10f), Equip.Screen());
+		Assert.True(UnityHost.RunUntil(() => Play.DialogText().Replace(" ", "").Contains("CHARACTER_CHANGE_NOT_MODIFIED"), 10f), Play.Screen());
 		Assert.DoesNotContain(Play.Requests(), l => l.Contains("chara/changeavatar"));
 	}
 
@@ -139,12 +138,12 @@ public class EquipmentTests
 	public void TheListShowsEveryPieceAndAPieceOpensItsDetail()
 	{
 		Hub();
-		Equip.Tap("ButtonEquipmentList");
-		Assert.True(UnityHost.RunUntil(() => Play.IsOpen<Menu_EquipmentList>() && Listed().Length == 5, 10f), Equip.Screen());
+		Play.Press("ButtonEquipmentList");
+		Assert.True(UnityHost.RunUntil(() => Play.IsOpen<Menu_EquipmentList>() && Listed().Length == 5, 10f), Play.Screen());
 		Assert.Equal(new[] { 6, 5, 1, 2, 3 }, Listed());
 
-		Equip.Tap("ListItemEquipment(Clone)", b => b.transform.parent.name == "ScrollViewContent" && b.GetComponent<ListItemEquipment>().equipment.id == 5);
-		Assert.True(UnityHost.RunUntil(() => Play.IsOpen<Menu_EquipmentDetail>(), 10f), Equip.Screen());
+		Play.Press("ListItemEquipment(Clone)", b => b.transform.parent.name == "ScrollViewContent" && b.GetComponent<ListItemEquipment>().equipment.id == 5);
+		Assert.True(UnityHost.RunUntil(() => Play.IsOpen<Menu_EquipmentDetail>(), 10f), Play.Screen());
 		var detail = GUIManager.GetMenu<Menu_EquipmentDetail>();
 		Assert.Equal("Star Sling", detail.GetComponentInChildren<EquipmentDetailWindowCaption>().GetComponentInChildren<TextMesh>().text);
 		Assert.True(Play.Field<EX2D_Button>(detail, "buttonKyoka").collider.enabled);
@@ -155,13 +154,13 @@ public class EquipmentTests
 	public void TheFilterKeepsOnlyWeaponsAndTheSortButtonOrdersThemByRarity()
 	{
 		Hub();
-		Equip.Tap("ButtonEquipmentList");
-		Assert.True(UnityHost.RunUntil(() => Play.IsOpen<Menu_EquipmentList>() && Listed().Length == 5, 10f), Equip.Screen());
+		Play.Press("ButtonEquipmentList");
+		Assert.True(UnityHost.RunUntil(() => Play.IsOpen<Menu_EquipmentList>() && Listed().Length == 5, 10f), Play.Screen());
 
-		Equip.Tap(Equip_ScrollView.CONDITION_BUTTON_NAME);
+		Play.Press(Equip_ScrollView.CONDITION_BUTTON_NAME);
 		UnityHost.RunFrames(2);
 		Assert.Equal(new[] { 6, 5, 1 }, Listed());
-		Equip.Tap(Equip_ScrollView.SORT_BUTTON_NAME);
+		Play.Press(Equip_ScrollView.SORT_BUTTON_NAME);
 		UnityHost.RunFrames(2);
 		Assert.Equal(new[] { 5, 6, 1 }, Listed());
 	}

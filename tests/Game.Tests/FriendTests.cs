@@ -10,10 +10,10 @@ public class FriendTests
 	/// <summary>Home → header menu → Pub (the friends hub).</summary>
 	static Menu_Pub Pub()
 	{
-		ShopPlay.Home();
-		ShopPlay.Press("MenuOpenButton");
-		ShopPlay.Press("PubButton");
-		return ShopPlay.Wait<Menu_Pub>();
+		Play.Home();
+		Play.Press("MenuOpenButton");
+		Play.Press("PubButton");
+		return Play.Wait<Menu_Pub>();
 	}
 
 	static string Text(object o, string field)
@@ -34,14 +34,14 @@ public class FriendTests
 		Play.Server();
 		var pub = Pub();
 		Assert.Equal("AB12CD", Text(pub, "inviteCode"));
-		ShopPlay.Press("ButtonFriendList");
-		ShopPlay.Wait<Menu_FriendFollowingList>();
-		ShopPlay.Press("ButtonSelect");
-		var detail = ShopPlay.Wait<Menu_FriendDetail>();
+		Play.Press("ButtonFriendList");
+		Play.Wait<Menu_FriendFollowingList>();
+		Play.Press("ButtonSelect");
+		var detail = Play.Wait<Menu_FriendDetail>();
 		Assert.Equal("Rin", Text(detail, "textCharacterName"));
 		Assert.True(Shows(detail, "buttonSendMessage") && Shows(detail, "buttonUnfollow") && !Shows(detail, "buttonFollow"));
 
-		ShopPlay.Press("ButtonUnfollow");
+		Play.Press("ButtonUnfollow");
 
 		Assert.Contains("friend/list page=0 apv=1.0.0", ShopPlay.After("friend/unfollow id=7"));
 		Assert.Equal(EX2D_GUIController.State.Closed, detail.CurrentState);
@@ -52,13 +52,13 @@ public class FriendTests
 	{
 		Play.Server();
 		Pub();
-		ShopPlay.Press("ButtonFollowerList");
-		ShopPlay.Wait<Menu_FriendFollowerList>();
-		ShopPlay.Press("ButtonSelect");
-		var detail = ShopPlay.Wait<Menu_FriendDetail>();
+		Play.Press("ButtonFollowerList");
+		Play.Wait<Menu_FriendFollowerList>();
+		Play.Press("ButtonSelect");
+		var detail = Play.Wait<Menu_FriendDetail>();
 		Assert.True(Shows(detail, "buttonFollow") && !Shows(detail, "buttonSendMessage"));
 
-		ShopPlay.Press("ButtonFollow");
+		Play.Press("ButtonFollow");
 
 		Assert.Contains("friend/follow id=8", Play.Requests());
 		Assert.True(Shows(detail, "buttonSendMessage") && Shows(detail, "buttonUnfollow") && !Shows(detail, "buttonFollow"));
@@ -71,13 +71,13 @@ public class FriendTests
 	{
 		Play.Server();
 		Pub();
-		ShopPlay.Press("ButtonSearchFriend");
-		ShopPlay.Shown("FRIEND_INPUT_INVITE_CODE");
-		ShopPlay.Type("KeyboardInput", "XY99");
-		ShopPlay.Press("ButtonYesEx");
+		Play.Press("ButtonSearchFriend");
+		Play.Shown("FRIEND_INPUT_INVITE_CODE");
+		Play.Type("KeyboardInput", "XY99");
+		Play.Press("ButtonYesEx");
 
 		Assert.Contains("friend/search code=XY99", Play.Requests());
-		ShopPlay.Wait<Menu_FriendSearch>();
+		Play.Wait<Menu_FriendSearch>();
 		UnityHost.RunFor(1f);
 		var row = (ListItemFriend)Object.FindObjectOfType(typeof(ListItemFriend));
 		Assert.Equal("Mio", row.GetFriendInfo().name);
@@ -90,11 +90,11 @@ public class FriendTests
 	{
 		Play.Server();
 		Pub();
-		ShopPlay.Press("ButtonSearchFriend");
-		ShopPlay.Type("KeyboardInput", "AB12CD");
-		ShopPlay.Press("ButtonYesEx");
+		Play.Press("ButtonSearchFriend");
+		Play.Type("KeyboardInput", "AB12CD");
+		Play.Press("ButtonYesEx");
 
-		ShopPlay.Shown("FRIEND_CANT_SEARCH_ONESELF");
+		Play.Shown("FRIEND_CANT_SEARCH_ONESELF");
 		Assert.DoesNotContain(Play.Requests(), r => r.StartsWith("friend/search"));
 	}
 
@@ -104,9 +104,9 @@ public class FriendTests
 		Play.Server();
 		Play.Answer("user/updatecomment", "{\"my\": {\"id\": 1, \"name\": \"Player\", \"lv\": 1, \"action\": 10, \"maxAction\": 10, \"recoveryMin\": 5, \"appeal\": \"See you\"}}");
 		var pub = Pub();
-		ShopPlay.Type("KeyboardMessage", "See you");
-		ShopPlay.Shown("PROFILE_COMMENT_CONF");
-		ShopPlay.Press("ButtonYes");
+		Play.Type("KeyboardMessage", "See you");
+		Play.Shown("PROFILE_COMMENT_CONF");
+		Play.Press("ButtonYes");
 
 		Assert.Contains("user/updatecomment comment=See you", Play.Requests());
 		Assert.Equal("See you", Text(pub, "appealComment"));
@@ -118,19 +118,19 @@ public class FriendTests
 	{
 		Play.Server();
 		Pub();
-		ShopPlay.Press("ButtonMessage");
-		ShopPlay.Wait<Menu_FriendMutualList>();
-		ShopPlay.Press("ButtonSelect");
-		ShopPlay.Wait<Menu_ChatRoom>();
+		Play.Press("ButtonMessage");
+		Play.Wait<Menu_FriendMutualList>();
+		Play.Press("ButtonSelect");
+		Play.Wait<Menu_ChatRoom>();
 		UnityHost.RunFor(1f);
 		Assert.Contains("message/list page=0 toUserId=7", Play.Requests());
 		var balloon = (ListItemMessageBalloon)Object.FindObjectOfType(typeof(ListItemMessageBalloon));
 		Assert.Equal("Rin", Text(balloon, "textUserName"));
 
-		ShopPlay.Type("ButtonOpenKeyboard", "Hi there");
-		ShopPlay.Press("ButtonSend");
-		ShopPlay.Shown("FRIEND_MESSAGE_CONF");
-		ShopPlay.Press("ButtonYes");
+		Play.Type("ButtonOpenKeyboard", "Hi there");
+		Play.Press("ButtonSend");
+		Play.Shown("FRIEND_MESSAGE_CONF");
+		Play.Press("ButtonYes");
 
 		Assert.Contains("message/list page=0 toUserId=7", ShopPlay.After("message/post toUserId=7 message=Hi there"));
 	}
@@ -141,9 +141,9 @@ public class FriendTests
 		Play.Server();
 		Play.Answer("user/myext", "{\"myExt\": {\"inviteCode\": \"AB12CD\", \"isAgeAuthenticated\": true, \"is13thOver\": false}}");
 		Pub();
-		ShopPlay.Press("ButtonMessage");
+		Play.Press("ButtonMessage");
 
-		ShopPlay.Shown("AGELIMIT_INPUT_MSG");
+		Play.Shown("AGELIMIT_INPUT_MSG");
 		Assert.DoesNotContain(Play.Requests(), r => r.StartsWith("friend/mutuallist"));
 	}
 
@@ -152,15 +152,15 @@ public class FriendTests
 	{
 		Play.Server();
 		Pub();
-		ShopPlay.Press("ButtonInvitation");
-		var invitation = ShopPlay.Wait<Menu_Invitation>();
+		Play.Press("ButtonInvitation");
+		var invitation = Play.Wait<Menu_Invitation>();
 		Assert.Equal("AB12CD", Text(invitation, "m_LabelInviteCode"));
-		ShopPlay.Press("ButtonSettingCode");
-		ShopPlay.Type("KeyboardInput", "mycode");
-		ShopPlay.Press("ButtonYesEx");
+		Play.Press("ButtonSettingCode");
+		Play.Type("KeyboardInput", "mycode");
+		Play.Press("ButtonYesEx");
 
 		Assert.Contains("user/createcode code=MYCODE", Play.Requests());
-		ShopPlay.Shown("CUSTOM_INVITE_CHANGE");
+		Play.Shown("CUSTOM_INVITE_CHANGE");
 		Assert.Equal("MYCODE", Text(invitation, "m_LabelInviteCode"));
 		Assert.Equal("MYCODE", LocalCacheManager.I.MyExt.GetClone().myExt.customInviteCode);
 	}
@@ -170,11 +170,11 @@ public class FriendTests
 	{
 		Play.Server();
 		Pub();
-		ShopPlay.Press("ButtonInvitation");
-		ShopPlay.Wait<Menu_Invitation>();
-		ShopPlay.Press("ButtonLine");
+		Play.Press("ButtonInvitation");
+		Play.Wait<Menu_Invitation>();
+		Play.Press("ButtonLine");
 
 		Assert.Contains("Line Post FRIEND", Native.Calls);
-		ShopPlay.Shown("No app on this device can share to Line.");
+		Play.Shown("No app on this device can share to Line.");
 	}
 }

@@ -12,8 +12,8 @@ public class GachaTests
 	static void Gacha(int gold)
 	{
 		Equip.Home("user/myext", "{\"myExt\": {\"gold\": " + gold + "}}");
-		Equip.Tap("GachaButton");
-		Assert.True(UnityHost.RunUntil(() => Play.IsOpen<Menu_Gacha>() && GUIManager.GetMenu<Menu_Gacha>().ControllerEnabled, 10f), Equip.Screen());
+		Play.Press("GachaButton");
+		Assert.True(UnityHost.RunUntil(() => Play.IsOpen<Menu_Gacha>() && GUIManager.GetMenu<Menu_Gacha>().ControllerEnabled, 10f), Play.Screen());
 	}
 
 	static int Gold() { return Singleton<LocalCacheManager>.I.MyExt.GetClone().myExt.gold; }
@@ -22,11 +22,11 @@ public class GachaTests
 	public void AGoldDrawTakesThePriceAndRevealsThePieceInTheGachaScene()
 	{
 		Gacha(1000);
-		Equip.Tap("ButtonCosmoGacha");
-		Equip.Answer("CONFIRM_COSMO_GACHA", "ButtonYes");
-		Assert.True(UnityHost.RunUntil(() => Play.IsOpen<Menu_GachaEquipmentDetail>(), 20f), Equip.Screen());
+		Play.Press("ButtonCosmoGacha");
+		Play.Reply("CONFIRM_COSMO_GACHA", "ButtonYes");
+		Assert.True(UnityHost.RunUntil(() => Play.IsOpen<Menu_GachaEquipmentDetail>(), 20f), Play.Screen());
 
-		Assert.Contains(Equip.Lines, l => l.EndsWith("scene Gacha"));
+		Assert.Contains(Play.Lines, l => l.EndsWith("scene Gacha"));
 		Assert.Equal(700, Gold());
 		Assert.Contains(Singleton<LocalCacheManager>.I.Equipments.GetClone().equipments, e => e.id == 11);
 		var stand = GameObject.Find("GachaRoot/gacha_background/loc_root/stand_loc/gacha_weapon_anim");
@@ -37,24 +37,25 @@ public class GachaTests
 	public void TooLittleGoldOffersTheShopAndDrawsNothing()
 	{
 		Gacha(100);
-		Equip.Tap("ButtonCosmoGacha");
-		Equip.Answer("QUEST_RECOVER_ACTION", "ButtonYes");
+		Play.Press("ButtonCosmoGacha");
+		Play.Reply("QUEST_RECOVER_ACTION", "ButtonYes");
 
-		Assert.True(UnityHost.RunUntil(() => Play.IsOpen<Menu_Shop>(), 10f), Equip.Screen());
-		Assert.DoesNotContain(Equip.Lines, l => l.Contains("/shop/get"));
+		Assert.True(UnityHost.RunUntil(() => Play.IsOpen<Menu_Shop>(), 10f), Play.Screen());
+		Assert.DoesNotContain(Play.Lines, l => l.Contains("/shop/get"));
 	}
 
 	[Fact]
 	public void APresentRaisesTheBoxCountInsteadOfJoiningTheList()
 	{
 		Gacha(1000);
+		int presents = Singleton<LocalCacheManager>.I.UserHome.GetClone().count;
 		Play.Edit("shop/get", "\"isPresent\": false", "\"isPresent\": true");
-		Equip.Tap("ButtonCosmoGacha");
-		Equip.Answer("CONFIRM_COSMO_GACHA", "ButtonYes");
-		Assert.True(UnityHost.RunUntil(() => Play.IsOpen<Menu_GachaEquipmentDetail>(), 20f), Equip.Screen());
+		Play.Press("ButtonCosmoGacha");
+		Play.Reply("CONFIRM_COSMO_GACHA", "ButtonYes");
+		Assert.True(UnityHost.RunUntil(() => Play.IsOpen<Menu_GachaEquipmentDetail>(), 20f), Play.Screen());
 
 		Assert.DoesNotContain(Singleton<LocalCacheManager>.I.Equipments.GetClone().equipments, e => e.id == 11);
-		Assert.Equal(1, Singleton<LocalCacheManager>.I.UserHome.GetClone().count);
+		Assert.Equal(presents + 1, Singleton<LocalCacheManager>.I.UserHome.GetClone().count);
 	}
 
 	[Fact]
@@ -62,23 +63,20 @@ public class GachaTests
 	{
 		Gacha(1000);
 		Play.Answer("shop/get", "{\"error\": [\"" + (int)ErrorCode.ERR_GOLD_LACK_GOLD + "\", \"lack\"]}");
-		Equip.Tap("ButtonCosmoGacha");
-		Equip.Answer("CONFIRM_COSMO_GACHA", "ButtonYes");
+		Play.Press("ButtonCosmoGacha");
+		Play.Reply("CONFIRM_COSMO_GACHA", "ButtonYes");
 
-		Assert.True(UnityHost.RunUntil(() => Play.DialogText() != "", 10f), Equip.Screen());
+		Assert.True(UnityHost.RunUntil(() => Play.DialogText() != "", 10f), Play.Screen());
 		Assert.Equal(1000, Gold());
-		Equip.Tap("ButtonOK");
-		Assert.True(UnityHost.RunUntil(() => !GUIManager.GetMenu<Menu_Gacha>().gameObject.activeSelf, 10f), Equip.Screen());
+		Play.Press("ButtonOK");
+		Assert.True(UnityHost.RunUntil(() => !GUIManager.GetMenu<Menu_Gacha>().gameObject.activeSelf, 10f), Play.Screen());
 		Assert.False(Play.IsOpen<Menu_GachaEquipmentDetail>());
 	}
 }
 
-/// <summary>The start and a finger for the equipment group's tests.</summary>
+/// <summary>The start for the equipment group's tests.</summary>
 static class Equip
 {
-	/// <summary>What the start printed (scene loads, panels, taps, API answers).</summary>
-	internal static List<string> Lines = new List<string>();
-
 	/// <summary>Starts the server (answers: api, json, ...) and runs a returning player's start to the home screen.</summary>
 	internal static void Home(params string[] answers)
 	{
@@ -89,14 +87,10 @@ static class Equip
 	internal static void Home(Action prepare, params string[] answers)
 	{
 		Play.Server();
-		Play.Record();
 		if (prepare != null) prepare();
 		for (int i = 0; i < answers.Length; i += 2)
 			Play.Answer(answers[i], answers[i + 1]);
-		Lines = new List<string>();
-		bool home = Program.Run(new[] { "60", "--returning", "--press", "ButtonNo", "--press-start", "--press", "Close", "--until", "Menu_Home" }, Lines.Add);
-		Assert.True(home, string.Join("\n", Lines));
-		UnityHost.RunFor(1f);
+		Play.Home();
 	}
 
 	/// <summary>Taps the middle of the screen, where no button is; then runs a second.</summary>
@@ -106,55 +100,10 @@ static class Equip
 		UnityHost.RunFor(1f);
 	}
 
-	/// <summary>Taps, as a finger does through the GUI camera, the button of that name (the first where match holds)
-	/// once its panel takes input; then runs a second of game time.</summary>
-	internal static void Tap(string name, Func<EX2D_Button, bool> match = null)
-	{
-		EX2D_Button button = null;
-		Assert.True(UnityHost.RunUntil(() => (button = Pressable(name, match)) != null, 10f), name + " cannot be pressed: " + Screen());
-		var camera = button.CallBackClass.GetComponent<EX2D_GUIController>().GUICamera;
-		Vector3 p = camera.WorldToScreenPoint(button.transform.position);
-		UnityHost.Tap(new Vector2(p.x, p.y));
-		UnityHost.RunFor(1f);
-	}
-
-	static EX2D_Button Pressable(string name, Func<EX2D_Button, bool> match)
-	{
-		foreach (EX2D_Button b in UnityEngine.Object.FindObjectsOfType(typeof(EX2D_Button))) {
-			var c = b.name == name && b.gameObject.activeInHierarchy && b.ButtonEnable && b.collider != null && b.collider.enabled &&
-				b.CallBackClass != null && (match == null || match(b)) ? b.CallBackClass.GetComponent<EX2D_GUIController>() : null;
-			if (c != null && c.ControllerEnabled && c.CurrentState == EX2D_GUIController.State.Opened && !Singleton<GUIBgManager>.I.IsFading)
-				return b;
-		}
-		return null;
-	}
-
-	/// <summary>Runs until the common dialog says text (a message key), then taps button on it.</summary>
-	internal static void Answer(string text, string button)
-	{
-		Assert.True(UnityHost.RunUntil(() => Play.DialogText().Replace(" ", "").Contains(text), 10f), "no dialog " + text + ": " + Screen());
-		Tap(button);
-	}
-
 	/// <summary>The error code the open common dialog shows ("" when none).</summary>
 	internal static string DialogCode()
 	{
 		var dialog = Dialog.sInstance;
 		return dialog == null || !dialog.gameObject.activeInHierarchy ? "" : Play.Field<TextMesh>(dialog, "m_ErrorCode").text;
 	}
-
-	/// <summary>The open panels, the dialog's text and the buttons that can be seen, for a failure's message.</summary>
-	internal static string Screen()
-	{
-		var text = "";
-		foreach (var kv in GUIManager.I.MenuDict)
-			if (kv.Value != null && kv.Value.gameObject.activeInHierarchy)
-				text += kv.Key + (kv.Value.ControllerEnabled ? "" : "(off)") + " ";
-		text += "[" + Play.DialogText() + " " + DialogCode() + "] buttons:";
-		foreach (EX2D_Button b in UnityEngine.Object.FindObjectsOfType(typeof(EX2D_Button)))
-			if (b.gameObject.activeInHierarchy)
-				text += " " + b.name;
-		return text + "\n" + string.Join("\n", Lines);
-	}
-
 }

@@ -10,14 +10,14 @@ public class ItemTests
 	/// <summary>Home → equipment → the item list; then taps the cell of the item with that id.</summary>
 	static Menu_ItemDetail OpenItem(int id)
 	{
-		ShopPlay.Home();
-		ShopPlay.Press("SoubiButton");
-		ShopPlay.Press("ButtonItemList");
-		ShopPlay.Wait<Menu_ItemList>();
+		Play.Home();
+		Play.Press("SoubiButton");
+		Play.Press("ButtonItemList");
+		Play.Wait<Menu_ItemList>();
 		UnityHost.RunFor(0.5f);
 		var cell = Object.FindObjectsOfType(typeof(ListItemEquipment)).Cast<ListItemEquipment>().First(c => c.item != null && c.item.id == id);
-		ShopPlay.Tap(cell.GetComponent<EX2D_Button>());
-		return ShopPlay.Wait<Menu_ItemDetail>();
+		Play.Press(cell.name, b => b == cell.GetComponent<EX2D_Button>());
+		return Play.Wait<Menu_ItemDetail>();
 	}
 
 	[Fact]
@@ -26,13 +26,13 @@ public class ItemTests
 		Play.Server();
 		var detail = OpenItem(501);
 		Assert.Equal("5", Play.Field<TextMesh>(detail, "textItemCountValue").text);
-		ShopPlay.Press("ButtonItemCountPlus");
-		ShopPlay.Press("ButtonItemCountPlus");
-		ShopPlay.Press("ButtonSell");
+		Play.Press("ButtonItemCountPlus");
+		Play.Press("ButtonItemCountPlus");
+		Play.Press("ButtonSell");
 
 		var sale = Play.Requests().Find(r => r.StartsWith("item/sell items=501:2 token="));
 		Assert.NotNull(sale);
-		ShopPlay.Shown("MESSAGE_ITEM_SELL_RESULT");
+		Play.Shown("MESSAGE_ITEM_SELL_RESULT");
 		Assert.Equal(1040, LocalCacheManager.I.My.GetClone().my.money);
 		// Reloaded from the server after the sale.
 		Assert.Contains("item/list apv=1.0.0", ShopPlay.After(sale));
@@ -43,10 +43,10 @@ public class ItemTests
 	{
 		Play.Server();
 		OpenItem(503);
-		ShopPlay.Press("ButtonItemCountPlus");
-		ShopPlay.Press("ButtonSell");
-		ShopPlay.Shown("MESSAGE_ITEM_SELL_RARE");
-		ShopPlay.Press("ButtonNo");
+		Play.Press("ButtonItemCountPlus");
+		Play.Press("ButtonSell");
+		Play.Shown("MESSAGE_ITEM_SELL_RARE");
+		Play.Press("ButtonNo");
 
 		Assert.DoesNotContain(Play.Requests(), r => r.StartsWith("item/sell"));
 	}
@@ -56,7 +56,7 @@ public class ItemTests
 	{
 		Play.Server();
 		OpenItem(501);
-		ShopPlay.Press("ButtonSell");
+		Play.Press("ButtonSell");
 
 		Assert.DoesNotContain(Play.Requests(), r => r.StartsWith("item/sell"));
 	}
@@ -68,10 +68,10 @@ public class ItemTests
 		Play.Answer("item/sell", "{\"error\": [\"8003\", \"already sold\"]}");
 		OpenItem(501);
 		int money = LocalCacheManager.I.My.GetClone().my.money;
-		ShopPlay.Press("ButtonItemCountPlus");
-		ShopPlay.Press("ButtonSell");
+		Play.Press("ButtonItemCountPlus");
+		Play.Press("ButtonSell");
 
-		ShopPlay.Shown("already sold");
+		Play.Shown("already sold");
 		Assert.Equal(5, LocalCacheManager.I.Items.GetClone().items.First(i => i.id == 501).count);
 		Assert.Equal(money, LocalCacheManager.I.My.GetClone().my.money);
 	}
@@ -80,10 +80,10 @@ public class ItemTests
 	public void TheRecipeListShowsEachStoneWithItsPieces()
 	{
 		Play.Server();
-		ShopPlay.Home();
-		ShopPlay.Press("SoubiButton");
-		ShopPlay.Press("ButtonRecipe");
-		ShopPlay.Wait<Menu_Recipe>();
+		Play.Home();
+		Play.Press("SoubiButton");
+		Play.Press("ButtonRecipe");
+		Play.Wait<Menu_Recipe>();
 		UnityHost.RunFor(0.5f);
 
 		var rows = Object.FindObjectsOfType(typeof(ListItemRecipe)).Cast<ListItemRecipe>().OrderBy(r => r.recipe.id).ToList();
@@ -98,15 +98,15 @@ public class ItemTests
 	public void ARecipesDetailShowsTheOwnedPiecesAndItsHintOnATap()
 	{
 		Play.Server();
-		ShopPlay.Home();
-		ShopPlay.Press("SoubiButton");
-		ShopPlay.Press("ButtonRecipe");
-		ShopPlay.Wait<Menu_Recipe>();
+		Play.Home();
+		Play.Press("SoubiButton");
+		Play.Press("ButtonRecipe");
+		Play.Wait<Menu_Recipe>();
 		UnityHost.RunFor(0.5f);
 		// As the quest map opens a dungeon's recipe, with the recipe the server sent.
 		var recipe = Object.FindObjectsOfType(typeof(ListItemRecipe)).Cast<ListItemRecipe>().First(r => r.recipe.id == 1).recipe;
 		GUIManager.GetMenu<Menu_RecipeDetail>().init(recipe, null);
-		var detail = ShopPlay.Wait<Menu_RecipeDetail>();
+		var detail = Play.Wait<Menu_RecipeDetail>();
 
 		var pieces = Play.Field<GameObject>(detail, "m_PiecesModel").transform;
 		Assert.Equal(new[] { true, true, false, false }, Enumerable.Range(0, 4).Select(i => pieces.GetChild(i).renderer.enabled));

@@ -12,19 +12,18 @@ public class QuestTests
 	/// <summary>A player with a party of three, on the quest map (after the test's own answers).</summary>
 	static Menu_Quest QuestMap()
 	{
-		QuestPlay.Party();
-		QuestPlay.Home();
-		QuestPlay.Tap("QuestButton");
-		return QuestPlay.Wait<Menu_Quest>();
+		Play.Home();
+		Play.Press("QuestButton");
+		return Play.Wait<Menu_Quest>();
 	}
 
 	/// <summary>Walks into the town, opens its balloon and picks its quest: the party confirm page.</summary>
 	static Menu_Quest Confirm()
 	{
 		var quest = QuestMap();
-		QuestPlay.Tap("ButtonDungeon");
-		QuestPlay.Tap("ButtonBalloon");
-		QuestPlay.Tap("ButtonQuest");
+		Play.Press("ButtonDungeon");
+		Play.Press("ButtonBalloon");
+		Play.Press("ButtonQuest");
 		Assert.True(UnityHost.RunUntil(() => quest.CurrentPage == Menu_Quest.Page.CONFIRM, 5f), quest.CurrentPage.ToString());
 		return quest;
 	}
@@ -34,11 +33,11 @@ public class QuestTests
 	{
 		Play.Server();
 		Confirm();
-		QuestPlay.Tap("Player3");
-		QuestPlay.Tap("ButtonQuestStart");
+		Play.Press("Player3");
+		Play.Press("ButtonQuestStart");
 
-		Assert.True(UnityHost.RunUntil(() => Application.loadedLevelName == "Battle", 20f), QuestPlay.Screen());
-		Assert.Contains(QuestPlay.Requests, r => r.StartsWith("quest/battle token=1") && r.EndsWith(" questId=101 partnerId=0"));
+		Assert.True(UnityHost.RunUntil(() => Application.loadedLevelName == "Battle", 20f), Play.Screen());
+		Assert.Contains(Play.Requests(), r => r.StartsWith("quest/battle token=1") && r.EndsWith(" questId=101 partnerId=0"));
 		Assert.Equal(new[] { 3, 1, 2 }, DataTransferManager.I.BattleData.deck.Select(c => c.charaId));
 		Assert.Equal(3, UserSettings.I.FirstCharacterId);
 		Assert.NotNull(SerializeHelper.Deserialize<CheckBattleExistSaveModel>(SerializeHelper.CHECK_BATTLE_EXIST_SAVE_DATA));
@@ -50,30 +49,28 @@ public class QuestTests
 		Play.Server();
 		Play.Edit("quest/normallist", "\"requiredAction\": 3", "\"requiredAction\": 11");
 		Confirm();
-		QuestPlay.Tap("ButtonQuestStart");
+		Play.Press("ButtonQuestStart");
 
-		QuestPlay.Shown("QUEST_OVER_MAX_ACTION");
-		Assert.DoesNotContain(QuestPlay.Requests, r => r.StartsWith("quest/battle"));
+		Play.Shown("QUEST_OVER_MAX_ACTION");
+		Assert.DoesNotContain(Play.Requests(), r => r.StartsWith("quest/battle"));
 	}
 
 	[Fact]
 	public void TooLittleStaminaIsRefilledWithGoldBeforeTheBattle()
 	{
 		Play.Server();
-		Play.Edit("user/my", "\"action\": 10", "\"action\": 1, \"refActionAt\": " + DateTimeOffset.UtcNow.ToUnixTimeSeconds());
-		Play.Answer("user/myext", "{\"myExt\": {\"gold\": 5}}");
-		Play.Answer("gold/use", "{\"my\": {\"name\": \"Player\", \"action\": 10, \"maxAction\": 10, \"recoveryMin\": 5}, \"myext\": {\"gold\": 4}}");
+		Play.Edit("user/my", "\"action\": 9", "\"action\": 1, \"refActionAt\": " + DateTimeOffset.UtcNow.ToUnixTimeSeconds());
 		Confirm();
-		QuestPlay.Tap("ButtonQuestStart");
-		QuestPlay.Shown("CONFIRM_COSMO_REFRESH");
-		Assert.DoesNotContain(QuestPlay.Requests, r => r.StartsWith("quest/battle"));
+		Play.Press("ButtonQuestStart");
+		Play.Shown("CONFIRM_COSMO_REFRESH");
+		Assert.DoesNotContain(Play.Requests(), r => r.StartsWith("quest/battle"));
 
-		QuestPlay.Tap("ButtonYes");
-		QuestPlay.Shown("RESULT_LVUP_CHARGE");
-		QuestPlay.Tap("ButtonOK");
+		Play.Press("ButtonYes");
+		Play.Shown("RESULT_LVUP_CHARGE");
+		Play.Press("ButtonOK");
 
-		Assert.Contains(QuestPlay.Requests, r => r.StartsWith("gold/use type=action token="));
-		Assert.True(UnityHost.RunUntil(() => QuestPlay.Requests.Any(r => r.StartsWith("quest/battle")), 5f), QuestPlay.Screen());
+		Assert.Contains(Play.Requests(), r => r.StartsWith("gold/use type=action token="));
+		Assert.True(UnityHost.RunUntil(() => Play.Requests().Any(r => r.StartsWith("quest/battle")), 5f), Play.Screen());
 	}
 
 	[Fact]
@@ -82,10 +79,10 @@ public class QuestTests
 		Play.Server();
 		Play.Edit("user/my", "\"boxCount\": 100", "\"boxCount\": 0");
 		Confirm();
-		QuestPlay.Tap("ButtonQuestStart");
+		Play.Press("ButtonQuestStart");
 
-		QuestPlay.Wait<Menu_BoxFullDialog>();
-		Assert.DoesNotContain(QuestPlay.Requests, r => r.StartsWith("quest/battle"));
+		Play.Wait<Menu_BoxFullDialog>();
+		Assert.DoesNotContain(Play.Requests(), r => r.StartsWith("quest/battle"));
 	}
 
 	[Fact]
@@ -94,11 +91,11 @@ public class QuestTests
 		Play.Server();
 		Play.Edit("quest/normallist", "\"enableFlag\": true", "\"enableFlag\": false");
 		QuestMap();
-		QuestPlay.Tap("ButtonDungeon");
-		QuestPlay.Tap("ButtonBalloon");
-		QuestPlay.Tap("ButtonQuest");
+		Play.Press("ButtonDungeon");
+		Play.Press("ButtonBalloon");
+		Play.Press("ButtonQuest");
 
-		QuestPlay.Shown("QUEST_VERSION_NOT_AVAILABLE");
+		Play.Shown("QUEST_VERSION_NOT_AVAILABLE");
 		Assert.Equal(Menu_Quest.Page.QUESTSELECT, GUIManager.GetMenu<Menu_Quest>().CurrentPage);
 	}
 
@@ -108,9 +105,9 @@ public class QuestTests
 		Play.Server();
 		Play.Edit("quest/battle", "\"pretalkevent\": 0", "\"pretalkevent\": 1");
 		Confirm();
-		QuestPlay.Tap("ButtonQuestStart");
+		Play.Press("ButtonQuestStart");
 
-		var talk = QuestPlay.Wait<Menu_Talk>();
+		var talk = Play.Wait<Menu_Talk>();
 		Assert.Equal(Menu_Talk.NEXT_MENU.BATTLE, talk.NextMenu);
 		Assert.Equal("UIScene", Application.loadedLevelName);
 	}
@@ -120,16 +117,14 @@ public class QuestTests
 	{
 		Play.Server();
 		Play.Answer("quest/battle", "{\"error\": [\"" + (int)ErrorCode.ERR_QUEST_LACK_ACTION + "\", \"lack\"]}");
-		Play.Answer("user/myext", "{\"myExt\": {\"gold\": 5}}");
-		Play.Answer("gold/use", "{\"my\": {\"name\": \"Player\", \"action\": 10, \"maxAction\": 10, \"recoveryMin\": 5}, \"myext\": {\"gold\": 4}}");
 		Confirm();
-		QuestPlay.Tap("ButtonQuestStart");
-		QuestPlay.Shown("CONFIRM_COSMO_REFRESH");
-		QuestPlay.Tap("ButtonYes");
-		QuestPlay.Tap("ButtonOK");
+		Play.Press("ButtonQuestStart");
+		Play.Shown("CONFIRM_COSMO_REFRESH");
+		Play.Press("ButtonYes");
+		Play.Press("ButtonOK");
 
-		Assert.True(UnityHost.RunUntil(() => QuestPlay.Requests.Count(r => r.StartsWith("quest/battle")) == 2, 5f), QuestPlay.Screen());
-		var tokens = QuestPlay.Requests.Where(r => r.StartsWith("quest/battle")).Distinct();
+		Assert.True(UnityHost.RunUntil(() => Play.Requests().Count(r => r.StartsWith("quest/battle")) == 2, 5f), Play.Screen());
+		var tokens = Play.Requests().Where(r => r.StartsWith("quest/battle")).Distinct();
 		Assert.Single(tokens);
 	}
 
@@ -138,14 +133,14 @@ public class QuestTests
 	{
 		Play.Server();
 		var quest = QuestMap();
-		QuestPlay.Tap("SpecialQuestStart");
-		QuestPlay.Tap("ButtonSpecialDungeon");
+		Play.Press("SpecialQuestStart");
+		Play.Press("ButtonSpecialDungeon");
 		Assert.Equal(Menu_Quest.Mode.SPECIAL, quest.CurrentMode);
-		QuestPlay.Tap("ButtonQuest");
+		Play.Press("ButtonQuest");
 
 		Assert.True(UnityHost.RunUntil(() => quest.CurrentPage == Menu_Quest.Page.CONFIRM, 5f), quest.CurrentPage.ToString());
 		Assert.Equal(301, quest.SelectedDungeonInfo.quest_id);
-		Assert.Contains("quest/speciallist apv=1.0.0", QuestPlay.Requests);
+		Assert.Contains("quest/speciallist apv=1.0.0", Play.Requests());
 	}
 
 	[Fact]
@@ -153,19 +148,19 @@ public class QuestTests
 	{
 		Play.Server();
 		QuestMap();
-		QuestPlay.Tap("MapFriend");
-		var friend = QuestPlay.Wait<Menu_MapFriend>();
-		Assert.Contains("quest/assignuserwatch order=3", QuestPlay.Requests);
+		Play.Press("MapFriend");
+		var friend = Play.Wait<Menu_MapFriend>();
+		Assert.Contains("quest/assignuserwatch order=3", Play.Requests());
 		Assert.Equal(EX2D_GUIController.State.Opened, GUIManager.GetMenu<Menu_FriendDetail>().CurrentState);
 
-		QuestPlay.Tap("ButtonUnfollow", friend);
-		QuestPlay.Shown("FRIEND_FOLLOW_DELETE_SUCCESS");
-		QuestPlay.Tap("ButtonOK");
-		Assert.Contains("friend/unfollow id=3", QuestPlay.Requests);
-		QuestPlay.Tap("ButtonFollow", friend);
-		QuestPlay.Shown("FRIEND_FOLLOW_SUCCESS");
-		QuestPlay.Tap("ButtonOK");
-		Assert.Contains("friend/follow id=3", QuestPlay.Requests);
+		Play.Press("ButtonUnfollow", b => b.CallBackClass.GetComponent<EX2D_GUIController>() == friend);
+		Play.Shown("FRIEND_FOLLOW_DELETE_SUCCESS");
+		Play.Press("ButtonOK");
+		Assert.Contains("friend/unfollow id=3", Play.Requests());
+		Play.Press("ButtonFollow", b => b.CallBackClass.GetComponent<EX2D_GUIController>() == friend);
+		Play.Shown("FRIEND_FOLLOW_SUCCESS");
+		Play.Press("ButtonOK");
+		Assert.Contains("friend/follow id=3", Play.Requests());
 		Assert.False(Play.Field<GameObject>(friend, "m_ButtonFollow").activeSelf);
 	}
 
@@ -175,12 +170,12 @@ public class QuestTests
 		Play.Server();
 		Play.Answer("friend/unfollow", "{\"error\": [\"" + (int)ErrorCode.ERR_UNKNOWN + "\", \"no\"]}");
 		QuestMap();
-		QuestPlay.Tap("MapFriend");
-		var friend = QuestPlay.Wait<Menu_MapFriend>();
-		QuestPlay.Tap("ButtonUnfollow", friend);
+		Play.Press("MapFriend");
+		var friend = Play.Wait<Menu_MapFriend>();
+		Play.Press("ButtonUnfollow", b => b.CallBackClass.GetComponent<EX2D_GUIController>() == friend);
 
 		Assert.True(UnityHost.RunUntil(() => Dialog.sInstance != null && Dialog.sInstance.gameObject.activeInHierarchy, 5f));
-		Assert.DoesNotContain(QuestPlay.Lines, l => l.Contains("FRIEND_FOLLOW_DELETE_SUCCESS"));
+		Assert.DoesNotContain(Play.Lines, l => l.Contains("FRIEND_FOLLOW_DELETE_SUCCESS"));
 		Assert.True(Play.Field<GameObject>(friend, "m_ButtonUnfollow").activeSelf);
 	}
 
@@ -190,8 +185,8 @@ public class QuestTests
 	static BattleManager QuestBattle()
 	{
 		Confirm();
-		QuestPlay.Tap("ButtonQuestStart");
-		Assert.True(UnityHost.RunUntil(() => AtTurn() != null, 40f), QuestPlay.Screen());
+		Play.Press("ButtonQuestStart");
+		Assert.True(UnityHost.RunUntil(() => AtTurn() != null, 40f), Play.Screen());
 		return BattleManager.I;
 	}
 
@@ -226,7 +221,7 @@ public class QuestTests
 	/// <summary>Taps a button of the battle's menus as a finger would.</summary>
 	internal static void PressInBattle(string name)
 	{
-		QuestPlay.Tap(name);
+		Play.Press(name);
 	}
 
 	/// <summary>Runs until the battle's dialog says text (a message key).</summary>
@@ -234,15 +229,15 @@ public class QuestTests
 	{
 		var dialog = GUIManager.GetMenu<Menu_ActionDialog>();
 		Assert.True(UnityHost.RunUntil(() => dialog.CurrentState == EX2D_GUIController.State.Opened && dialog.ControllerEnabled &&
-			Play.Field<TextMesh>(dialog, "descText").text.Replace("\n", "").StartsWith(text), 20f), "no battle dialog says " + text + " (" + Play.Field<TextMesh>(dialog, "descText").text + "); " + QuestPlay.Screen());
+			Play.Field<TextMesh>(dialog, "descText").text.Replace("\n", "").StartsWith(text), 20f), "no battle dialog says " + text + " (" + Play.Field<TextMesh>(dialog, "descText").text + "); " + Play.Screen());
 	}
 
 	/// <summary>The result parameter the server got, decrypted with the user key the battle's answer gave.</summary>
 	static string ResultParam()
 	{
-		string request = QuestPlay.Requests.Single(r => r.StartsWith("quest/result "));
+		string request = Play.Requests().Single(r => r.StartsWith("quest/result "));
 		string param = request.Substring("quest/result resultParam=".Length).Split(' ')[0];
-		return AES.Decrypt(param, (string)JsonMapper.ToObject(QuestPlay.Read("quest/battle"))["uhkey"]);
+		return AES.Decrypt(param, (string)JsonMapper.ToObject(Play.Read("quest/battle"))["uhkey"]);
 	}
 
 	static bool BackOnTheMap()
@@ -259,7 +254,7 @@ public class QuestTests
 		Shoot();
 
 		var levelUp = GUIManager.GetMenu<Menu_LevelUpDetailDialog>();
-		Assert.True(UnityHost.RunUntil(() => levelUp.CurrentState == EX2D_GUIController.State.Opened, 30f), QuestPlay.Screen());
+		Assert.True(UnityHost.RunUntil(() => levelUp.CurrentState == EX2D_GUIController.State.Opened, 30f), Play.Screen());
 		Assert.StartsWith("clear,", ResultParam());
 		Assert.Equal("LEVELUP_DETAILLEVELUP_DETAIL_STAMINALEVELUP_DETAIL_COST", Play.Field<TextMesh>(levelUp, "descText").text);
 		int level = 0;
@@ -269,7 +264,7 @@ public class QuestTests
 		Assert.Equal("10", Play.Field<TextMesh>(GUIManager.GetMenu<Menu_ResultInGame>(), "moneyNumText").text);
 		PressInBattle("ButtonOK");
 
-		Assert.True(BackOnTheMap(), QuestPlay.Screen());
+		Assert.True(BackOnTheMap(), Play.Screen());
 	}
 
 	[Fact]
@@ -287,9 +282,9 @@ public class QuestTests
 		Says("FRIEND_FOLLOW_CONF");
 		PressInBattle("ForwardButton");
 		Says("FRIEND_FOLLOW_SUCCESS");
-		Assert.Contains("friend/follow id=3", QuestPlay.Requests);
+		Assert.Contains("friend/follow id=3", Play.Requests());
 		PressInBattle("ForwardButton");
-		Assert.True(BackOnTheMap(), QuestPlay.Screen());
+		Assert.True(BackOnTheMap(), Play.Screen());
 	}
 
 	[Fact]
@@ -303,7 +298,7 @@ public class QuestTests
 		Says("RETIRE_MENU_STR2");
 		PressInBattle("ForwardButton");
 
-		Assert.True(BackOnTheMap(), QuestPlay.Screen());
+		Assert.True(BackOnTheMap(), Play.Screen());
 		Assert.StartsWith("fail,", ResultParam());
 		Assert.Null(SerializeHelper.Deserialize<CheckBattleExistSaveModel>(SerializeHelper.CHECK_BATTLE_EXIST_SAVE_DATA));
 	}
@@ -323,7 +318,7 @@ public class QuestTests
 		Says("NETWORK_ERROR_IMAGE");
 		PressInBattle("ForwardButton");
 
-		Assert.True(UnityHost.RunUntil(() => QuestPlay.Lines.Any(l => l.EndsWith("scene Splash")), 10f), QuestPlay.Screen());
+		Assert.True(UnityHost.RunUntil(() => Play.Lines.Any(l => l.EndsWith("scene Splash")), 10f), Play.Screen());
 	}
 
 	/// <summary>The quest's battle lost: the party struck down falls through its death motions, then the turn is ended
@@ -333,7 +328,7 @@ public class QuestTests
 		QuestBattle();
 		var players = StageObjectManager.I.Players.ToArray();
 		StrikeDown(players, DAMAGE_FLAGS.CHANGE_INTO_DAMAGE_STATE);
-		Assert.True(UnityHost.RunUntil(() => players.All(p => p.IsDead && !p.gameObject.activeInHierarchy), 10f), QuestPlay.Screen());
+		Assert.True(UnityHost.RunUntil(() => players.All(p => p.IsDead && !p.gameObject.activeInHierarchy), 10f), Play.Screen());
 		BattleManager.I.CurrentCharacter.Operator.ExecuteOperations(new CharacterStateOperation(), new FinishTurnOperation());
 		Says("CONTINUE_BODY");
 	}
@@ -342,12 +337,11 @@ public class QuestTests
 	public void ALostBattleIsContinuedWithGoldAndThePartyRevives()
 	{
 		Play.Server();
-		Play.Answer("user/myext", "{\"myExt\": {\"gold\": 5}}");
 		Lose();
 		PressInBattle("ForwardButton");
 
-		Assert.True(UnityHost.RunUntil(() => AtTurn() != null, 30f), QuestPlay.Screen());
-		Assert.Contains(QuestPlay.Requests, r => r.StartsWith("quest/continue token=1"));
+		Assert.True(UnityHost.RunUntil(() => AtTurn() != null, 30f), Play.Screen());
+		Assert.Contains(Play.Requests(), r => r.StartsWith("quest/continue token=1"));
 		Assert.All(StageObjectManager.I.Players, p => Assert.False(p.IsDead));
 		Assert.Equal(4, BattleManager.I.BattleData.PrevMyExt.myExt.gold);
 	}
@@ -356,6 +350,8 @@ public class QuestTests
 	public void WithoutGoldTheContinueOpensTheBattleShopWhoseStoreLeavesItUnpaid()
 	{
 		Play.Server();
+		Play.Edit("user/login", "\"gold\": 1000", "\"gold\": 0");
+		Play.Answer("user/myext", "{\"myExt\": {\"gold\": 0}}");
 		Play.Edit("gold/purchaseitemlist", "\"gold\": 5", "\"gold\": 0");
 		Native.Calls.Clear();
 		Lose();
@@ -363,98 +359,12 @@ public class QuestTests
 		Says("CONTINUE_PURCHASE_BODY");
 		PressInBattle("ForwardButton");
 		var shop = GUIManager.GetMenu<Menu_ShopInGame>();
-		Assert.True(UnityHost.RunUntil(() => shop.CurrentState == EX2D_GUIController.State.Opened, 10f), QuestPlay.Screen());
+		Assert.True(UnityHost.RunUntil(() => shop.CurrentState == EX2D_GUIController.State.Opened, 10f), Play.Screen());
 		PressInBattle("BuyButton");
 
 		Assert.True(UnityHost.RunUntil(() => Native.Calls.Contains("RequestPurchase gold100"), 10f), string.Join(", ", Native.Calls));
-		Assert.DoesNotContain(QuestPlay.Requests, r => r.StartsWith("quest/continue"));
+		Assert.DoesNotContain(Play.Requests(), r => r.StartsWith("quest/continue"));
 		PressInBattle("CloseButton");
 		Says("CONTINUE_PURCHASE_BODY");
-	}
-}
-
-/// <summary>Runs the start to the home screen of a returning player against the server stand-in, taps as a finger
-/// would (also on the quest map's globe, whose controller is not a panel), and keeps what the server was asked.</summary>
-static class QuestPlay
-{
-	/// <summary>What the start printed (scene loads, panels, dialogs with their text, API answers), still growing.</summary>
-	public static List<string> Lines;
-
-	/// <summary>The API requests the server served since Home: "api field=value ...".</summary>
-	public static List<string> Requests { get { return Play.Requests(); } }
-
-	/// <summary>Gives the player the three characters of a party (the quest battle's deck).</summary>
-	public static void Party()
-	{
-		var deck = JsonMapper.ToObject(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data/quest/battle.json")))["deck"];
-		var login = JsonMapper.ToObject(Read("user/login"));
-		login["charas"] = deck;
-		Play.Answer("user/login", login.ToJson());
-		var list = new JsonData();
-		list["charas"] = deck;
-		Play.Answer("chara/list", list.ToJson());
-	}
-
-	/// <summary>Runs the start to the home screen (after Play.Server and the test's own answers).</summary>
-	public static void Home()
-	{
-		Lines = Play.Start("60", "--returning", "--press", "ButtonNo", "--press-start", "--press", "Close", "--until", "Menu_Home");
-		Assert.True(Lines.Last().EndsWith("Menu_Home opened"), string.Join("\n", Lines));
-		Play.Record();
-	}
-
-	public static string Read(string api)
-	{
-		return File.ReadAllText(Path.Combine(GameServer.DataFolder, api + ".json"));
-	}
-
-	/// <summary>Taps the button of that name (or alias), in menu when given, once its controller takes input; then
-	/// runs a second of game time.</summary>
-	public static void Tap(string name, EX2D_GUIController menu = null)
-	{
-		EX2D_Button button = null;
-		Assert.True(UnityHost.RunUntil(() => (button = Pressable(name, menu)) != null, 10f), name + " cannot be pressed; " + Screen());
-		// A user takes a moment to see the button (and a tween to bring it in).
-		UnityHost.RunFor(0.5f);
-		var camera = button.CallBackClass.GetComponent<EX2D_GUIController>().GUICamera;
-		Vector3 p = camera.WorldToScreenPoint(button.transform.position);
-		UnityHost.Tap(new Vector2(p.x, p.y));
-		UnityHost.RunFor(1f);
-	}
-
-	/// <summary>Runs until the menu T has opened.</summary>
-	public static T Wait<T>() where T : EX2D_GUIController
-	{
-		var menu = GUIManager.GetMenu<T>();
-		Assert.True(UnityHost.RunUntil(() => menu.CurrentState == EX2D_GUIController.State.Opened, 15f), typeof(T).Name + " did not open; " + Screen());
-		return menu;
-	}
-
-	/// <summary>Asserts that a dialog opens whose text holds that (the dialog's line breaks left out).</summary>
-	public static void Shown(string text)
-	{
-		Assert.True(UnityHost.RunUntil(() => Lines.Any(l => l.Contains("open  Dialog: ") && l.Replace(" ", "").Contains(text)), 10f),
-			"no dialog says " + text + "; " + Screen());
-	}
-
-	/// <summary>The open panels and the last lines printed, for a failure's message.</summary>
-	public static string Screen()
-	{
-		var open = GUIManager.I == null ? new string[0] : GUIManager.I.MenuDict.Where(kv => kv.Value.gameObject.activeInHierarchy).Select(kv => kv.Key);
-		return "open: " + string.Join(" ", open) + "\n" + string.Join("\n", Lines.Skip(Math.Max(0, Lines.Count - 15)));
-	}
-
-	static EX2D_Button Pressable(string name, EX2D_GUIController menu)
-	{
-		foreach (EX2D_Button b in UnityEngine.Object.FindObjectsOfType(typeof(EX2D_Button))) {
-			var c = (b.name == name || b.GetAliasNameOrObjectName() == name) && b.gameObject.activeInHierarchy && b.ButtonEnable &&
-				b.collider != null && b.collider.enabled && b.CallBackClass != null ? b.CallBackClass.GetComponent<EX2D_GUIController>() : null;
-			// A panel takes taps once it has opened; the globe's controller, which is no panel, while it is enabled.
-			if (c != null && c.ControllerEnabled && (menu == null || c == menu) && c.GUICamera != null &&
-					(c.CurrentState == EX2D_GUIController.State.Opened || !GUIManager.I.MenuDict.ContainsValue(c)) &&
-					(!Singleton<GUIBgManager>.I.IsFading || c.gameObject.layer == Scenes.DialogLayer))
-				return b;
-		}
-		return null;
 	}
 }

@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
 using Xunit;
-using static HomeTests;
+using static Play;
 
 // The screens nothing in the game opens, the debug tools a release build keeps shut, the loading tips and the
 // turn of the phone, each from the home screen the start reaches.
@@ -18,7 +18,7 @@ public class ScreensTests
 			typeof(Menu_Disintegration), typeof(Menu_RetireResult), typeof(Menu_PauseDialog), typeof(Menu_NoCoinDialog),
 			typeof(Menu_CoinUseDialog), typeof(Menu_Dialog) };
 		foreach (var type in types) {
-			var menu = (EX2D_GUIController)typeof(GUIManager).GetMethod("GetMenu", Type.EmptyTypes).MakeGenericMethod(type).Invoke(null, null);
+			var menu = (EX2D_GUIController)typeof(GUIManager).GetMethod("GetMenu", System.Type.EmptyTypes).MakeGenericMethod(type).Invoke(null, null);
 			Assert.True(menu != null, type.Name);
 
 			GUIManager.Open(type.Name, "None");

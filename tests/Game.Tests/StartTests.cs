@@ -59,12 +59,7 @@ public class StartTests
 	[Fact]
 	public void AnEnglishDeviceStartsWithTheEnglishTables()
 	{
-		UnityHost.SystemLanguage = SystemLanguage.English;
-		try {
-			Assert.True(Program.Run(new[] { "60", "--until", "Menu_Opening" }, l => { }));
-		} finally {
-			UnityHost.SystemLanguage = SystemLanguage.Japanese;
-		}
+		Assert.True(Program.Run(new[] { "60", "--language", "English", "--until", "Menu_Opening" }, l => { }));
 
 		var strings = Singleton<GameString>.I;
 		Assert.Equal(new[] { "Common_en.msg", "Ingame_en.msg", "error_en.msg", "ErrorCode_en.msg" },

@@ -11,9 +11,9 @@ public class SynthesisTests
 	static Menu_Kyoka Kyoka(Action prepare = null)
 	{
 		EquipmentTests.Hub(prepare);
-		Equip.Tap("ButtonKyoka");
+		Play.Press("ButtonKyoka");
 		var kyoka = GUIManager.GetMenu<Menu_Kyoka>();
-		Assert.True(UnityHost.RunUntil(() => Play.IsOpen<Menu_Kyoka>() && kyoka.ControllerEnabled, 10f), Equip.Screen());
+		Assert.True(UnityHost.RunUntil(() => Play.IsOpen<Menu_Kyoka>() && kyoka.ControllerEnabled, 10f), Play.Screen());
 		return kyoka;
 	}
 
@@ -21,14 +21,14 @@ public class SynthesisTests
 	static void PickBase(int id)
 	{
 		var window = GameObject.Find("SingleEquipmentSelectionWindow(Clone)").transform;
-		Equip.Tap("ListItemEquipment(Clone)", b => b.transform.IsChildOf(window));
-		Equip.Tap("ListItemEquipment(Clone)", b => b.transform.parent.name == "ScrollViewContent" && b.GetComponent<ListItemEquipment>().equipment.id == id);
+		Play.Press("ListItemEquipment(Clone)", b => b.transform.IsChildOf(window));
+		Play.Press("ListItemEquipment(Clone)", b => b.transform.parent.name == "ScrollViewContent" && b.GetComponent<ListItemEquipment>().equipment.id == id);
 	}
 
 	/// <summary>Taps the material with that id in the list of materials.</summary>
 	static void PutMaterial(int id)
 	{
-		Equip.Tap("ListItemItem(Clone)", b => b.GetComponent<ListItemItem>().GetItemInfo().id == id);
+		Play.Press("ListItemItem(Clone)", b => b.GetComponent<ListItemItem>().GetItemInfo().id == id);
 	}
 
 	static string Text(Component window, string field) { return Play.Field<TextMesh>(window, field).text; }
@@ -49,11 +49,11 @@ public class SynthesisTests
 		Kyoka();
 		PickBase(5);
 		PutMaterial(501);
-		Equip.Tap("ButtonStartKyoka");
+		Play.Press("ButtonStartKyoka");
 
-		Assert.True(UnityHost.RunUntil(() => Play.IsOpen<Menu_GouseiShaker>(), 10f), Equip.Screen());
+		Assert.True(UnityHost.RunUntil(() => Play.IsOpen<Menu_GouseiShaker>(), 10f), Play.Screen());
 		var main = GUIManager.GetMenu<Menu_GouseiMain>();
-		Assert.True(UnityHost.RunUntil(() => Play.IsOpen<Menu_GouseiMain>() && main.GoseiResult.activeSelf, 20f), Equip.Screen());
+		Assert.True(UnityHost.RunUntil(() => Play.IsOpen<Menu_GouseiMain>() && main.GoseiResult.activeSelf, 20f), Play.Screen());
 		Assert.Contains(Play.Requests(), l => l.Contains("equipment/compo") && l.Contains("baseId=5") && l.Contains("items=501:1"));
 		Equip.TapScreen();
 		Assert.Equal("4", main.GoseiResult_Level.transform.Find("LevelNum").GetComponent<exSpriteFont>().text);
@@ -82,16 +82,16 @@ public class SynthesisTests
 	{
 		EquipmentTests.Hub();
 		GUIManager.GetMenu<Menu_Kyoka>().InitialEquipmentModel = Singleton<LocalCacheManager>.I.Equipments.GetClone().equipments.Find(e => e.id == 6);
-		Equip.Tap("ButtonKyoka");
+		Play.Press("ButtonKyoka");
 		var kyoka = GUIManager.GetMenu<Menu_Kyoka>();
-		Assert.True(UnityHost.RunUntil(() => Play.IsOpen<Menu_Kyoka>() && kyoka.ControllerEnabled, 10f), Equip.Screen());
+		Assert.True(UnityHost.RunUntil(() => Play.IsOpen<Menu_Kyoka>() && kyoka.ControllerEnabled, 10f), Play.Screen());
 		var start = Play.Field<EX2D_Button>(kyoka, "buttonStartKyoka");
 
 		kyoka.OnButtonPressed(start);
-		Equip.Answer("MSG_UNSELECT_COMPO_ITEM", "ButtonOK");
+		Play.Reply("MSG_UNSELECT_COMPO_ITEM", "ButtonOK");
 		PutMaterial(501);
 		kyoka.OnButtonPressed(start);
-		Equip.Answer("MSG_COMPO_LEVEL_MAX", "ButtonOK");
+		Play.Reply("MSG_COMPO_LEVEL_MAX", "ButtonOK");
 		Assert.DoesNotContain(Play.Requests(), l => l.Contains("equipment/compo"));
 	}
 
@@ -108,7 +108,7 @@ public class SynthesisTests
 		Assert.False(start.collider.enabled);
 
 		kyoka.OnButtonPressed(start);
-		Assert.True(UnityHost.RunUntil(() => Play.DialogText().Contains("LACK_MONEY"), 10f), Equip.Screen());
+		Assert.True(UnityHost.RunUntil(() => Play.DialogText().Contains("LACK_MONEY"), 10f), Play.Screen());
 		Assert.DoesNotContain(Play.Requests(), l => l.Contains("equipment/compo"));
 	}
 
@@ -116,10 +116,10 @@ public class SynthesisTests
 	static Menu_Shinka Shinka(Action prepare = null)
 	{
 		EquipmentTests.Hub(prepare);
-		Equip.Tap("ButtonShinka");
+		Play.Press("ButtonShinka");
 		var shinka = GUIManager.GetMenu<Menu_Shinka>();
-		Assert.True(UnityHost.RunUntil(() => Play.IsOpen<Menu_Shinka>() && shinka.ControllerEnabled, 10f), Equip.Screen());
-		Equip.Tap("ListItemShinkaEquipment(Clone)", b => b.GetComponent<ListItemShinkaEquipment>().GetBaseEquipmentInfo().id == 6);
+		Assert.True(UnityHost.RunUntil(() => Play.IsOpen<Menu_Shinka>() && shinka.ControllerEnabled, 10f), Play.Screen());
+		Play.Press("ListItemShinkaEquipment(Clone)", b => b.GetComponent<ListItemShinkaEquipment>().GetBaseEquipmentInfo().id == 6);
 		return shinka;
 	}
 
@@ -127,16 +127,16 @@ public class SynthesisTests
 	public void EvolvingSendsTheBaseAndShowsTheEvolvedPiece()
 	{
 		Shinka();
-		Equip.Tap("ButtonStartShinka");
+		Play.Press("ButtonStartShinka");
 		// The start's pieces have no mesh: each gets one, for the crossfade to fade.
 		Transform stand = null;
 		Assert.True(UnityHost.RunUntil(() => Singleton<GUIBgManager>.I.GetGachaController() != null &&
-			(stand = Singleton<GUIBgManager>.I.GetGachaController().GetStandLocator()).GetComponentsInChildren<UIPlayer>().Length == 2, 20f), Equip.Screen());
+			(stand = Singleton<GUIBgManager>.I.GetGachaController().GetStandLocator()).GetComponentsInChildren<UIPlayer>().Length == 2, 20f), Play.Screen());
 		foreach (var piece in stand.GetComponentsInChildren<UIPlayer>())
 			piece.gameObject.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Diffuse"));
 
 		var main = GUIManager.GetMenu<Menu_GouseiMain>();
-		Assert.True(UnityHost.RunUntil(() => main.EvolvedDestName.text == "Great Sling", 20f), Equip.Screen());
+		Assert.True(UnityHost.RunUntil(() => main.EvolvedDestName.text == "Great Sling", 20f), Play.Screen());
 		Assert.Equal("Old Sling", main.EvolvedSrcName.text);
 		// The base piece has faded out, the evolved one in.
 		Assert.Equal(new[] { 0f, 1f }, stand.GetComponentsInChildren<MeshRenderer>(true).Select(r => Mathf.Round(r.material.color.a)));
@@ -153,14 +153,14 @@ public class SynthesisTests
 		var start = Play.Field<EX2D_Button>(shinka, "buttonStartShinka");
 		Assert.False(start.collider.enabled);
 		shinka.OnButtonPressed(start);
-		Equip.Answer("MSG_EVOLVE_LEVEL_SHORT", "ButtonOK");
+		Play.Reply("MSG_EVOLVE_LEVEL_SHORT", "ButtonOK");
 
 		shinka = Shinka(() => {
 			Play.Edit("user/login", "\"money\": 1000", "\"money\": 50");
 			Play.Edit("user/my", "\"money\": 1000", "\"money\": 50");
 		});
 		shinka.OnButtonPressed(Play.Field<EX2D_Button>(shinka, "buttonStartShinka"));
-		Equip.Answer("MSG_EVOLVE_COST_SHORT", "ButtonOK");
+		Play.Reply("MSG_EVOLVE_COST_SHORT", "ButtonOK");
 		Assert.DoesNotContain(Play.Requests(), l => l.Contains("equipment/evolve"));
 	}
 
@@ -168,11 +168,11 @@ public class SynthesisTests
 	static Menu_DisintMulti Disint()
 	{
 		EquipmentTests.Hub();
-		Equip.Tap("ButtonDisintegration");
+		Play.Press("ButtonDisintegration");
 		var disint = GUIManager.GetMenu<Menu_DisintMulti>();
-		Assert.True(UnityHost.RunUntil(() => Play.IsOpen<Menu_DisintMulti>() && disint.ControllerEnabled, 10f), Equip.Screen());
-		Equip.Tap("ListItemLocators");
-		Assert.True(UnityHost.RunUntil(() => Play.Field<Transform>(disint, "m_SelectGrp").gameObject.activeSelf && disint.ControllerEnabled, 10f), Equip.Screen());
+		Assert.True(UnityHost.RunUntil(() => Play.IsOpen<Menu_DisintMulti>() && disint.ControllerEnabled, 10f), Play.Screen());
+		Play.Press("ListItemLocators");
+		Assert.True(UnityHost.RunUntil(() => Play.Field<Transform>(disint, "m_SelectGrp").gameObject.activeSelf && disint.ControllerEnabled, 10f), Play.Screen());
 		return disint;
 	}
 
@@ -185,12 +185,12 @@ public class SynthesisTests
 	public void DisintegratingThePiecesChosenRemovesThemAndAddsTheirItems()
 	{
 		var disint = Disint();
-		Equip.Tap("ListItemEquipment(Clone)", b => b.transform.parent.name == "ScrollViewContent" && b.GetComponent<ListItemEquipment>().equipment.id == 5);
-		Equip.Tap("ButtonOk");
-		Equip.Tap("ButtonStart");
-		Equip.Answer("DISINT_MSG_START", "ButtonYes");
+		Play.Press("ListItemEquipment(Clone)", b => b.transform.parent.name == "ScrollViewContent" && b.GetComponent<ListItemEquipment>().equipment.id == 5);
+		Play.Press("ButtonOk");
+		Play.Press("ButtonStart");
+		Play.Reply("DISINT_MSG_START", "ButtonYes");
 
-		Assert.True(UnityHost.RunUntil(() => Play.DialogText().Replace(" ", "").Contains("MESSAGE_REDUCE_COMPLETE"), 10f), Equip.Screen());
+		Assert.True(UnityHost.RunUntil(() => Play.DialogText().Replace(" ", "").Contains("MESSAGE_REDUCE_COMPLETE"), 10f), Play.Screen());
 		Assert.Contains(Play.Requests(), l => l.Contains("equipment/reduce") && l.Contains("ids=5"));
 		Assert.DoesNotContain(Singleton<LocalCacheManager>.I.Equipments.GetClone().equipments, e => e.id == 5);
 		Assert.Equal(7, Singleton<LocalCacheManager>.I.Items.GetClone().items.Find(i => i.id == 501).count);
