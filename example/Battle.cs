@@ -197,8 +197,17 @@ public static partial class Scenes
 		}, true);
 		Menu<Menu_ResultInGame>((g, m) => {
 			Refs(m, "offsetAnchor", "levelUpAnim", "expBorder", "dungeonNameText", "questNameText", "moneyNumText", "expNumText", "requireExpNumText");
-			Set(m, "button", Button(g, "ButtonOK").gameObject);
+			Set(m, "button", Button(g, "ButtonOK").gameObject, "listItemRewardRecipePrefab", Prefab("(prefab)/ListItemRewardRecipe"));
 		}, true);
+		// The recipe piece among the rewards: its frame and background patterns (by rarity), its picture and the indicator.
+		Asset("(prefab)/ListItemRewardRecipe", () => {
+			var item = Refs(Add<ListItemReward>(Obj("ListItemRewardRecipe")), "texture", "border", "borderPattern", "bg", "bgPattern", "itemCountBadge", "indicator");
+			foreach (var pattern in new[] { "borderPattern", "bgPattern" })
+				Get<exSpriteAnimation>(item, pattern).defaultAnimation = ScriptableObject.CreateInstance<exSpriteAnimClip>();
+			return item.gameObject;
+		});
+		// After the result, the reveal of the recipe piece a won quest brought (the recipe list's detail).
+		Panel<Menu_RecipeDetail>(RecipeDetail, inGame: true);
 		Menu<Menu_EmoteSelect>((g, m) => {
 			Set(m, "openCloseButton", Button(g, "OpenCloseButton", true), "emoteButtons", new EX2D_Button[0], "emoteTexts", new TextMesh[0]);
 			Refs(m, "anchor", "titleText");

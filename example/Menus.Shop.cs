@@ -53,30 +53,7 @@ public static partial class Scenes
 			Refs(Add<ListItemRecipe>(g), "TextTitle", "TextInfo", "m_ImgComplete", "m_RecipeLocator");
 			return g;
 		});
-		Panel<Menu_RecipeDetail>((g, m) => {
-			foreach (var type in new[] { "m_rootTypeNormal", "m_rootTypeEffect" }) {
-				var root = Obj(type, g);
-				var title = Obj("TitleLocator", Obj("Background", root));
-				Add<TextMesh>(Obj("TextTitle", title));
-				Add<TextMesh>(Obj("TextEquip", title));
-				Button(root, "ButtonClose");
-				var info = Obj("CompleteInfo", root);
-				Obj("Img", info);
-				var text = Obj("text", info);
-				if (type == "m_rootTypeNormal") Add<TextMesh>(text);
-				else foreach (var name in new[] { "TotalText", "UpText" }) Add<TextMesh>(Obj(name, text));
-				Set(m, type, root);
-			}
-			// The advice window shows the hint; a tap on its locator (which the code puts at its parent's place) toggles it.
-			var place = Obj("AdviceWindow", g);
-			place.transform.localPosition = new Vector3(0f, -250f, 100f);
-			var advice = Locator(place, "(prefab)/UIAdviceCharacterWindow");
-			advice.name = "UIAdviceWindowLocator";
-			Add<BoxCollider>(advice.gameObject, "size", new Vector3(300f, 100f, 10f));
-			Add<ScaleOrientationHandler>(advice.gameObject);
-			Set(m, "_uIAdviceCharacterWindowLocator", advice);
-			Refs(m, "bgMask", "m_CompDialog", "m_RecipeLocator", "m_RecipeAnmLocator", "m_EquipModelLocator");
-		});
+		Panel<Menu_RecipeDetail>(RecipeDetail);
 		// The recipe stone of four pieces, each piece a child the detail shows when owned.
 		Asset("Prefabs/UI/Recipe/base_box", () => Obj("base_box"));
 		Asset("Prefabs/UI/Recipe/parts_04", () => {
@@ -86,6 +63,17 @@ public static partial class Scenes
 				Add<MeshRenderer>(Obj(Menu_RecipeDetail.PIECE_HEADER + i.ToString("D2"), g)).sharedMaterial = material;
 			return g;
 		});
+		// A piece as the reveal after a won quest brings it in (its animation, its skinned mesh beside the stone's), and
+		// the reveal's effect, which holds no particles and so ends at once.
+		for (int i = 0; i < 4; i++) {
+			string piece = "parts_04_" + i.ToString("D2");
+			Asset("Prefabs/UI/Recipe/" + piece, () => {
+				var g = Add<Animation>(Obj(piece)).gameObject;
+				Add<SkinnedMeshRenderer>(Obj(Menu_RecipeDetail.PIECE_HEADER + piece, g)).sharedMaterial = new Material(Shader.Find("Diffuse")) { name = "parts00_u" };
+				return g;
+			});
+		}
+		Asset("Prefabs/UI/Recipe/Effect/re_effect_set00", () => Obj("re_effect_set00"));
 
 		// The shop: its category menu and the gold product list with the terms links.
 		Panel<Menu_ShopCategory>((g, m) => {
@@ -220,15 +208,42 @@ public static partial class Scenes
 			"_uIAdviceCharacterWindowLocator", Locator(g, "(prefab)/UIAdviceCharacterWindow")));
 	}
 
+	/// <summary>A recipe's detail: the recipe list's (UIScene) and the piece reveal after a won quest (Battle).</summary>
+	static void RecipeDetail(GameObject g, Menu_RecipeDetail m)
+	{
+		foreach (var type in new[] { "m_rootTypeNormal", "m_rootTypeEffect" }) {
+			var root = Obj(type, g);
+			var title = Obj("TitleLocator", Obj("Background", root));
+			Add<TextMesh>(Obj("TextTitle", title));
+			Add<TextMesh>(Obj("TextEquip", title));
+			Button(root, "ButtonClose");
+			var info = Obj("CompleteInfo", root);
+			Obj("Img", info);
+			var text = Obj("text", info);
+			if (type == "m_rootTypeNormal") Add<TextMesh>(text);
+			else foreach (var name in new[] { "TotalText", "UpText" }) Add<TextMesh>(Obj(name, text));
+			Set(m, type, root);
+		}
+		// The advice window shows the hint; a tap on its locator (which the code puts at its parent's place) toggles it.
+		var place = Obj("AdviceWindow", g);
+		place.transform.localPosition = new Vector3(0f, -250f, 100f);
+		var advice = Locator(place, "(prefab)/UIAdviceCharacterWindow");
+		advice.name = "UIAdviceWindowLocator";
+		Add<BoxCollider>(advice.gameObject, "size", new Vector3(300f, 100f, 10f));
+		Add<ScaleOrientationHandler>(advice.gameObject);
+		Set(m, "_uIAdviceCharacterWindowLocator", advice);
+		Refs(m, "bgMask", "m_CompDialog", "m_RecipeLocator", "m_RecipeAnmLocator", "m_EquipModelLocator");
+	}
+
 	/// <summary>A menu of this group: its buttons stand in front of those of the footer, and a popup's (which opens
 	/// over another menu) in front of that menu's.</summary>
-	static void Panel<T>(System.Action<GameObject, T> fill, bool popup = false) where T : EX2D_GUIController
+	static void Panel<T>(System.Action<GameObject, T> fill, bool popup = false, bool inGame = false) where T : EX2D_GUIController
 	{
 		Menu<T>((g, m) => {
 			fill(g, m);
 			foreach (var b in g.GetComponentsInChildren<EX2D_Button>(true))
 				b.transform.localPosition = new Vector3(b.transform.localPosition.x, b.transform.localPosition.y, popup ? 80f : 90f);
-		});
+		}, inGame);
 	}
 
 	/// <summary>A vertical scroll view on g (with the helper and collider it requires), one row of w by h a line.</summary>

@@ -267,6 +267,10 @@ public class QuestTests
 		Assert.Equal(2, level);
 		PressInBattle("ForwardButton");
 		Assert.Equal("10", Play.Field<TextMesh>(GUIManager.GetMenu<Menu_ResultInGame>(), "moneyNumText").text);
+		// The recipe piece the quest brought is revealed, its stone's count going up to 3, before OK comes back.
+		var reveal = QuestPlay.Wait<Menu_RecipeDetail>();
+		PressInBattle("ButtonClose");
+		Assert.Equal("3", Play.Field<TextMesh>(reveal, "m_UpTextInfo").text);
 		PressInBattle("ButtonOK");
 
 		Assert.True(BackOnTheMap(), QuestPlay.Screen());
@@ -282,6 +286,7 @@ public class QuestTests
 		Shoot();
 		Assert.True(UnityHost.RunUntil(() => GUIManager.GetMenu<Menu_LevelUpDetailDialog>().CurrentState == EX2D_GUIController.State.Opened, 30f));
 		PressInBattle("ForwardButton");
+		PressInBattle("ButtonClose");
 		PressInBattle("ButtonOK");
 
 		Says("FRIEND_FOLLOW_CONF");
