@@ -191,6 +191,11 @@ public static partial class Scenes
 			Set(m, "forwardButton", Button(g, "ForwardButton"), "backButton", Button(g, "BackButton"));
 			Refs(m, "titleText", "descText", "bg");
 		}, true);
+		// The co-op continue: the partner's wait and the host's own choice.
+		Menu<Menu_MultiContinueDialog>((g, m) => {
+			Set(m, "forwardButton", Button(g, "ForwardButton"), "backButton", Button(g, "BackButton"));
+			Refs(m, "titleText", "descText", "frame", "loadingAnimation", "icon");
+		}, true);
 		Menu<Menu_SkillSelect>((g, m) => {
 			Set(m, "slingSkillButton", Button(g, "SlingSkillButton"), "cancelButton", Button(g, "CancelButton"));
 			Refs(m, "slingSkillTitle", "skillNameBg", "autoNewLineText", "notenoughSling");

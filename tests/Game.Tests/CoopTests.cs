@@ -198,15 +198,17 @@ public class CoopTests
 			Send(JSONSerializer.Serialize(packet, packet.GetType()));
 		}
 
-		/// <summary>Answers the guest's turn setup as the host: every character's status, then whose turn it is.</summary>
-		public void SetUpTurn(int activePlayerId)
+		/// <summary>Answers the guest's turn setup as the host: every character's status, then whose turn it is (or the
+		/// judge that ends the phase).</summary>
+		public void SetUpTurn(int activePlayerId, JUDGE judge = JUDGE.CONTINUE)
 		{
 			Assert.True(UnityHost.RunUntil(() => BattleManager.I.State.CurrentStateNo == BATTLE_STATE.TURN_SETUP, 20f), BattleManager.I.State.CurrentStateNo + QuestPlay.Screen());
 			var status = new Coop_Model_Status();
 			foreach (var c in StageObjectManager.I.Characters.Select(c => c.GetComponent<Logic_Character_Sync>()).Where(c => c != null))
 				status.status_list.Add(c.CreateSyncStatus());
 			Send(status);
-			Send(new Coop_Model_BattleChange(activePlayerId, JUDGE.CONTINUE) { turn_no = BattleManager.I.TurnNo });
+			Send(new Coop_Model_BattleChange(activePlayerId, judge) { turn_no = BattleManager.I.TurnNo });
+			if (judge != JUDGE.CONTINUE) return;
 			Assert.True(UnityHost.RunUntil(() => BattleManager.I.State.CurrentStateNo == BATTLE_STATE.TURN_MAIN, 20f), BattleManager.I.State.CurrentStateNo + QuestPlay.Screen());
 			Assert.Equal(activePlayerId, BattleManager.I.ActivePlayerId);
 		}
@@ -304,6 +306,36 @@ public class CoopTests
 				c.Operator.ExecuteOperations(new Operation[] { new PercentDamageOperation { percent = 100f } });
 			Assert.True(UnityHost.RunUntil(() => QuestPlay.Requests.Any(r => r.StartsWith("coop/result ")), 40f), QuestPlay.Screen());
 			Assert.Contains(" ai=1", QuestPlay.Requests.Single(r => r.StartsWith("coop/result ")));
+		}
+	}
+
+	[Fact]
+	public void ALostCoopBattleWhoseHostLeavesInsteadOfChoosingIsContinuedWithGoldAndThePartyRevives()
+	{
+		Play.Server();
+		Play.Answer("user/myext", "{\"myExt\": {\"gold\": 5}}");
+		using (var host = new Host()) {
+			ChooseAndStart(Lobby(), host);
+			Assert.True(UnityHost.RunUntil(() => StageObjectManager.I != null && StageObjectManager.I.Players.Count() == 4, 20f), QuestPlay.Screen());
+			var players = StageObjectManager.I.Players.ToArray();
+			foreach (var p in players)
+				p.Operator.ExecuteOperations(new Operation[] { new PercentDamageOperation { percent = 100f, damage_flags = DAMAGE_FLAGS.CHANGE_INTO_DAMAGE_STATE } });
+			Assert.True(UnityHost.RunUntil(() => players.All(p => p.IsDead && !p.gameObject.activeInHierarchy), 10f), QuestPlay.Screen());
+			host.SetUpTurn(PlayerConstants.FirstPlayerId, JUDGE.PHASE_END);
+			var wait = GUIManager.GetMenu<Menu_MultiContinueDialog>();
+			Assert.True(UnityHost.RunUntil(() => wait.CurrentState == EX2D_GUIController.State.Opened, 20f), QuestPlay.Screen());
+			Assert.StartsWith("COOP_CONTINUE_PARTNER_BODY", Play.Field<TextMesh>(wait, "descText").text);
+			host.Dispose();
+			// The guest waits 60 s for the host's choice.
+			UnityHost.RunFor(60f);
+			QuestTests.Says("COOP_CONTINUE_TIMEOUT");
+			Press("ForwardButton");
+			QuestTests.Says("CONTINUE_BODY");
+			Press("ForwardButton");
+
+			Assert.True(UnityHost.RunUntil(() => players.All(p => !p.IsDead), 30f), QuestPlay.Screen());
+			Assert.Contains(QuestPlay.Requests, r => r.StartsWith("coop/continue token=") && r.Contains(" ai=1"));
+			Assert.Equal(4, BattleManager.I.BattleData.PrevMyExt.myExt.gold);
 		}
 	}
 
