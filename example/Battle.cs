@@ -191,14 +191,28 @@ public static partial class Scenes
 			Set(m, "forwardButton", Button(g, "ForwardButton"), "backButton", Button(g, "BackButton"));
 			Refs(m, "titleText", "descText", "bg");
 		}, true);
+		// The co-op continue: the partner's wait and the host's own choice.
+		Menu<Menu_MultiContinueDialog>((g, m) => {
+			Set(m, "forwardButton", Button(g, "ForwardButton"), "backButton", Button(g, "BackButton"));
+			Refs(m, "titleText", "descText", "frame", "loadingAnimation", "icon");
+		}, true);
 		Menu<Menu_SkillSelect>((g, m) => {
 			Set(m, "slingSkillButton", Button(g, "SlingSkillButton"), "cancelButton", Button(g, "CancelButton"));
 			Refs(m, "slingSkillTitle", "skillNameBg", "autoNewLineText", "notenoughSling");
 		}, true);
 		Menu<Menu_ResultInGame>((g, m) => {
 			Refs(m, "offsetAnchor", "levelUpAnim", "expBorder", "dungeonNameText", "questNameText", "moneyNumText", "expNumText", "requireExpNumText");
-			Set(m, "button", Button(g, "ButtonOK").gameObject);
+			Set(m, "button", Button(g, "ButtonOK").gameObject, "listItemRewardRecipePrefab", Prefab("(prefab)/ListItemRewardRecipe"));
 		}, true);
+		// The recipe piece among the rewards: its frame and background patterns (by rarity), its picture and the indicator.
+		Asset("(prefab)/ListItemRewardRecipe", () => {
+			var item = Refs(Add<ListItemReward>(Obj("ListItemRewardRecipe")), "texture", "border", "borderPattern", "bg", "bgPattern", "itemCountBadge", "indicator");
+			foreach (var pattern in new[] { "borderPattern", "bgPattern" })
+				Get<exSpriteAnimation>(item, pattern).defaultAnimation = ScriptableObject.CreateInstance<exSpriteAnimClip>();
+			return item.gameObject;
+		});
+		// After the result, the reveal of the recipe piece a won quest brought (the recipe list's detail).
+		Panel<Menu_RecipeDetail>(RecipeDetail, inGame: true);
 		Menu<Menu_EmoteSelect>((g, m) => {
 			Set(m, "openCloseButton", Button(g, "OpenCloseButton", true), "emoteButtons", new EX2D_Button[0], "emoteTexts", new TextMesh[0]);
 			Refs(m, "anchor", "titleText");
