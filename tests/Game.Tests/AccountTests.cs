@@ -169,7 +169,10 @@ public class AccountTests : IDisposable
 	public void AnInterruptedBattleResumesAfterLoginWithTheCharactersStillOwned()
 	{
 		// Character 2 of the saved deck is no longer the player's.
-		StartWithABattleSave(() => Play.Edit("chara/list", "{\"charaId\": 2, ", "{\"charaId\": 4, "));
+		StartWithABattleSave(() => {
+			Play.Edit("user/login", "{\"charaId\": 2, ", "{\"charaId\": 4, ");
+			Play.Edit("chara/list", "{\"charaId\": 2, ", "{\"charaId\": 4, ");
+		});
 
 		Assert.True(UnityHost.RunUntil(() => Application.loadedLevelName == "Battle", 20f), Run());
 		Assert.True(Served("/ajax/quest/battle token=token-1 questId=101"), Run());
