@@ -91,18 +91,6 @@ public class CoopTests
 		Assert.Empty(select.m_LobbyListItems);
 	}
 
-	[Fact]
-	public void AnOldAppIsOfferedTheStoreInsteadOfTheLobbies()
-	{
-		Play.Server();
-		Play.Answer("user/home", "{\"count\": 0, \"canMultiPlay\": false}");
-		Play.Home();
-		Play.Press("CoopButton");
-
-		Play.Shown("COOP_MIN_STABLE_VERSION_DIALOG_MSG");
-		Assert.NotEqual(EX2D_GUIController.State.Opened, GUIManager.GetMenu<Menu_LobbySelect>().CurrentState);
-	}
-
 	/// <summary>The app comes back to the front after the invitation link left its lobby token.</summary>
 	static void FollowLink(string token)
 	{

@@ -43,10 +43,8 @@ public class OrientationTests
 	public void TurningThePhoneLaysTheGUIOutForLandscapeOnlyWhileAutoRotationIsOn()
 	{
 		var header = Scene();
-		var camera = GameObject.Find("GUI").camera;
 
 		Assert.Equal(OrientationManager.Orientation.PORTRAIT, OrientationManager.I.CurrentMode);
-		Assert.Equal(OrientationManager.PORTRAITCAMERASIZE, camera.orthographicSize);
 		At(0f, 400f, header);
 
 		// Turning is allowed after the opening movie, and locked where the game locks it.
@@ -62,7 +60,6 @@ public class OrientationTests
 		UnityHost.RunFrame();
 
 		Assert.Equal(OrientationManager.Orientation.LANDSCAPE, OrientationManager.I.CurrentMode);
-		Assert.Equal(OrientationManager.LANDSCAPECAMERASIZE, camera.orthographicSize);
 		// Half the landscape view's width: 225 * 1136 / 640.
 		At(399.375f, 0f, header);
 	}

@@ -357,7 +357,7 @@ public class QuestTests
 		Play.Server();
 		Play.Edit("user/login", "\"gold\": 1000", "\"gold\": 0");
 		Play.Answer("user/myext", "{\"myExt\": {\"gold\": 0}}");
-		Play.Edit("gold/purchaseitemlist", "\"gold\": 5", "\"gold\": 0");
+		Play.Edit("gold/purchaseitemlist", "\"gold\": 1000", "\"gold\": 0");
 		Native.Calls.Clear();
 		Lose();
 		PressInBattle("ForwardButton");

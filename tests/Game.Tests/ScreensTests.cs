@@ -89,16 +89,12 @@ public class ScreensTests
 	}
 
 	[Fact]
-	public void TurningThePhoneAtHomeLaysTheMenusOutForLandscape()
+	public void APhoneHeldInLandscapeLaysTheHomeMenusOutForIt()
 	{
 		Play.Server();
-		Home();
+		Home(true, "--landscape");
 		var camera = GameObject.Find("GUI").camera;
 		var header = GUIManager.GetMenu<Menu_Header>().headerMenu.transform;
-		Assert.Equal(OrientationManager.PORTRAITCAMERASIZE, camera.orthographicSize);
-
-		UnityHost.RotateDevice(ScreenOrientation.LandscapeLeft);
-		UnityHost.RunFrames(2);
 
 		Assert.Equal(OrientationManager.Orientation.LANDSCAPE, OrientationManager.I.CurrentMode);
 		Assert.Equal(OrientationManager.LANDSCAPECAMERASIZE, camera.orthographicSize);

@@ -28,8 +28,23 @@ public class ShopJobTests
 		Assert.Contains("gold/canpurchase productionId=jp.brarovik.slingshot.gold100 safetyLockPassword=", Play.Requests());
 		Assert.Contains("RequestPurchase gold100", Native.Calls);
 		// Unpaid: the gold the list left in the cache stays, and the shop stays open.
-		Assert.Equal(5, LocalCacheManager.I.MyExt.GetClone().myExt.gold);
+		Assert.Equal(1000, LocalCacheManager.I.MyExt.GetClone().myExt.gold);
 		Assert.Equal(EX2D_GUIController.State.Opened, GUIManager.GetMenu<Menu_Shop>().CurrentState);
+	}
+
+	[Fact]
+	public void APaidPurchaseDropsTheCachedGoldSoThatTheStatusAsksForTheNewTotal()
+	{
+		Play.Server();
+		OpenGoldList();
+		Native.ApprovePurchases = true;
+		try {
+			Play.Press("BuyButton");
+		} finally {
+			Native.ApprovePurchases = false;
+		}
+
+		Assert.Contains(ShopPlay.After("gold/canpurchase productionId=jp.brarovik.slingshot.gold100 safetyLockPassword="), r => r.StartsWith("user/myext"));
 	}
 
 	[Fact]

@@ -7,19 +7,6 @@ using Xunit;
 public class StartTests
 {
 	[Fact]
-	public void TitleOpensAfterSplash()
-	{
-		var lines = new List<string>();
-		bool opened = Program.Run(new[] { "60", "--until", "Menu_Opening" }, lines.Add);
-		string run = string.Join("\n", lines);
-		Assert.True(opened, run);
-		int splash = lines.FindIndex(l => l.EndsWith("scene Splash"));
-		int ui = lines.FindIndex(l => l.EndsWith("scene UIScene"));
-		int title = lines.FindIndex(l => l.EndsWith("open  Menu_Opening"));
-		Assert.True(splash >= 0 && ui > splash && title > ui, run);
-	}
-
-	[Fact]
 	public void TheSplashShowsTheCameraOfTheDevicesOrientationSizedToTheScreen()
 	{
 		UnityHost.Reset();
@@ -44,7 +31,8 @@ public class StartTests
 	{
 		Native.Calls.Clear();
 		var lines = Play.Start("60", "--until", "Menu_Opening");
-		Assert.Contains(lines, l => l.EndsWith("open  Menu_Movie"));
+		int splash = lines.FindIndex(l => l.EndsWith("scene Splash")), ui = lines.FindIndex(l => l.EndsWith("scene UIScene"));
+		Assert.True(splash >= 0 && ui > splash && lines.FindIndex(l => l.EndsWith("open  Menu_Movie")) > ui, string.Join("\n", lines));
 		Assert.Contains("TrackPageView " + Native.PAGE_OP + " E", Native.Calls);
 		Assert.True(GUIManager.GetMenu<Menu_Opening>().ButtonAdvancedLogin.activeSelf);
 
