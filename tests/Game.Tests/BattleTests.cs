@@ -7,57 +7,27 @@ using Xunit;
 // battle of the Battle scene, where a finger pulls the sling of each player at turn.
 public class BattleTests
 {
-	/// <summary>The tutorial battle at its first turn, reached from the title as a new device does.</summary>
-	static BattleManager FirstTurn()
+	/// <summary>The tutorial battle at its first turn, reached from the title as a new device does; the start's finger
+	/// pulls the slings when told to.</summary>
+	static BattleManager FirstTurn(bool sling = false)
 	{
 		Play.Server();
-		Play.Start("60", "--press-start", "--until", "Menu_FirstEvent");
-		Assert.True(UnityHost.RunUntil(() => AtTurn() != null, 30f), "no first turn");
+		Play.Start(new[] { "60", "--press-start", "--until", "Menu_FirstEvent" }.Concat(sling ? new[] { "--sling" } : new string[0]).ToArray());
+		Assert.True(UnityHost.RunUntil(() => Monitor.AtTurn() != null, 30f), "no first turn");
 		return BattleManager.I;
-	}
-
-	/// <summary>The player whose sling waits for the finger, else null.</summary>
-	static Player AtTurn()
-	{
-		var battle = BattleManager.I;
-		if (battle == null || battle.State == null || battle.State.CurrentStateNo != BATTLE_STATE.TURN_MAIN) return null;
-		var player = battle.CurrentPlayer;
-		return player != null && player.State.Current == Logic_Character_State.STATE.ATTACK_HOLD ? player : null;
-	}
-
-	/// <summary>A finger on the player pulls the sling 2 units (power 0.8) straight away from the nearest monster
-	/// and lets go.</summary>
-	static void Shoot(Player player)
-	{
-		var target = StageObjectUtils.NearestOpponent(player).CacheTrans.position;
-		var at = player.CacheTrans.position;
-		var away = at - target;
-		away.y = 0f;
-		var camera = BattleManager.I.BattleCamera.camera;
-		Vector2 from = camera.WorldToScreenPoint(at), to = camera.WorldToScreenPoint(at + away.normalized * 2f);
-		UnityHost.TouchDown(from);
-		for (int i = 1; i <= 4; i++)
-			UnityHost.TouchMove(Vector2.Lerp(from, to, i / 4f));
-		UnityHost.TouchUp();
 	}
 
 	[Fact]
 	public void TheTutorialBattleIsPlayedWithTheSlingUntilItsSixthTurnEndsItAndTheStoryGoesOn()
 	{
-		var battle = FirstTurn();
-		var first = AtTurn();
+		var battle = FirstTurn(sling: true);
+		var first = Monitor.AtTurn();
 		var start = first.CacheTrans.position;
 		var turns = new List<string>();
-		int shotAt = 0;
 
 		bool ended = UnityHost.RunUntil(() => {
 			if (battle.State.CurrentStateNo == BATTLE_STATE.TURN_MAIN && turns.Count < battle.TurnNo - 1)
 				turns.Add(battle.CurrentCharacter is Player ? battle.CurrentCharacter.name : battle.CurrentCharacter.GetType().Name);
-			var player = AtTurn();
-			if (player != null && shotAt != battle.TurnNo) {
-				shotAt = battle.TurnNo;
-				Shoot(player);
-			}
 			return battle.State.CurrentStateNo == BATTLE_STATE.BATTLE_END;
 		}, 120f);
 
@@ -86,9 +56,9 @@ public class BattleTests
 		second.Operator.ExecuteOperations(new ToBePosionStatusOperation { type = (int)POISON_DAMAGE_TYPE.ABSOLUTE, damage = 7, turn_count = 2 });
 		second.Operator.ExecuteOperations(new ToBePosionStatusOperation { type = (int)POISON_DAMAGE_TYPE.ABSOLUTE, damage = 9, turn_count = 1 });
 
-		Shoot(AtTurn());
+		Monitor.Pull(Monitor.AtTurn());
 
-		Assert.True(UnityHost.RunUntil(() => AtTurn() == second, 30f), "no second turn");
+		Assert.True(UnityHost.RunUntil(() => Monitor.AtTurn() == second, 30f), "no second turn");
 		Assert.Equal(550, reserve.Status.HP);
 		Assert.Equal(991, second.Status.HP);
 		Assert.Equal(2, second.GetComponent<PoisonStatus>().PoisonTurnCount);

@@ -186,29 +186,8 @@ public class QuestTests
 	{
 		Confirm();
 		Play.Press("ButtonQuestStart");
-		Assert.True(UnityHost.RunUntil(() => AtTurn() != null, 40f), Play.Screen());
+		Assert.True(UnityHost.RunUntil(() => Monitor.AtTurn() != null, 40f), Play.Screen());
 		return BattleManager.I;
-	}
-
-	/// <summary>The player whose sling waits for the finger, else null.</summary>
-	static Player AtTurn()
-	{
-		var battle = BattleManager.I;
-		if (battle == null || battle.State == null || battle.State.CurrentStateNo != BATTLE_STATE.TURN_MAIN) return null;
-		var player = battle.CurrentPlayer;
-		return player != null && player.State.Current == Logic_Character_State.STATE.ATTACK_HOLD ? player : null;
-	}
-
-	/// <summary>A finger pulls the sling of the player at turn 2 units toward the camera and lets go.</summary>
-	static void Shoot()
-	{
-		var at = AtTurn().CacheTrans.position;
-		var camera = BattleManager.I.BattleCamera.camera;
-		Vector2 from = camera.WorldToScreenPoint(at), to = camera.WorldToScreenPoint(at + Vector3.back * 2f);
-		UnityHost.TouchDown(from);
-		for (int i = 1; i <= 4; i++)
-			UnityHost.TouchMove(Vector2.Lerp(from, to, i / 4f));
-		UnityHost.TouchUp();
 	}
 
 	/// <summary>Takes all the HP of each character, through its operator as a hit of the battle does.</summary>
@@ -251,7 +230,7 @@ public class QuestTests
 		Play.Server();
 		var battle = QuestBattle();
 		StrikeDown(StageObjectUtils.Enemies(StageObjectManager.I.Characters));
-		Shoot();
+		Monitor.Pull(Monitor.AtTurn());
 
 		var levelUp = GUIManager.GetMenu<Menu_LevelUpDetailDialog>();
 		Assert.True(UnityHost.RunUntil(() => levelUp.CurrentState == EX2D_GUIController.State.Opened, 30f), Play.Screen());
@@ -278,7 +257,7 @@ public class QuestTests
 		Play.Edit("quest/result", "\"canFollow\": false", "\"canFollow\": true, \"partner\": {\"id\": 3, \"name\": \"Helper\"}");
 		QuestBattle();
 		StrikeDown(StageObjectUtils.Enemies(StageObjectManager.I.Characters));
-		Shoot();
+		Monitor.Pull(Monitor.AtTurn());
 		Assert.True(UnityHost.RunUntil(() => GUIManager.GetMenu<Menu_LevelUpDetailDialog>().CurrentState == EX2D_GUIController.State.Opened, 30f));
 		PressInBattle("ForwardButton");
 		PressInBattle("ButtonClose");
@@ -345,7 +324,7 @@ public class QuestTests
 		Lose();
 		PressInBattle("ForwardButton");
 
-		Assert.True(UnityHost.RunUntil(() => AtTurn() != null, 30f), Play.Screen());
+		Assert.True(UnityHost.RunUntil(() => Monitor.AtTurn() != null, 30f), Play.Screen());
 		Assert.Contains(Play.Requests(), r => r.StartsWith("quest/continue token=1"));
 		Assert.All(StageObjectManager.I.Players, p => Assert.False(p.IsDead));
 		Assert.Equal(4, BattleManager.I.BattleData.PrevMyExt.myExt.gold);
