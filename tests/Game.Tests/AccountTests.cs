@@ -170,8 +170,7 @@ public class AccountTests : IDisposable
 	{
 		// Character 2 of the saved deck is no longer the player's.
 		StartWithABattleSave(() => {
-			Play.Edit("user/login", "{\"charaId\": 2, ", "{\"charaId\": 4, ");
-			Play.Edit("chara/list", "{\"charaId\": 2, ", "{\"charaId\": 4, ");
+			Play.EditPlayer("chara/list", "{\"charaId\": 2, ", "{\"charaId\": 4, ");
 		});
 
 		Assert.True(UnityHost.RunUntil(() => Application.loadedLevelName == "Battle", 20f), Run());

@@ -303,7 +303,6 @@ public class CoopTests
 	public void ALostCoopBattleWhoseHostLeavesInsteadOfChoosingIsContinuedWithGoldAndThePartyRevives()
 	{
 		Play.Server();
-		Play.Answer("user/myext", "{\"myExt\": {\"gold\": 5}}");
 		using (var host = new Host()) {
 			ChooseAndStart(Lobby(), host);
 			Assert.True(UnityHost.RunUntil(() => StageObjectManager.I != null && StageObjectManager.I.Players.Count() == 4, 20f), Play.Screen());

@@ -43,8 +43,7 @@ public class EquipmentTests
 	public void AChangeOverTheCostLimitIsRefusedBeforeAskingTheServer()
 	{
 		Hub(() => {
-			Play.Edit("user/login", "\"maxCost\": 30", "\"maxCost\": 7");
-			Play.Edit("user/my", "\"maxCost\": 30", "\"maxCost\": 7");
+			Play.EditPlayer("user/my", "\"maxCost\": 30", "\"maxCost\": 7");
 		});
 		PickWeapon(5);
 		Play.Press("ButtonOk");
@@ -67,10 +66,10 @@ public class EquipmentTests
 		Assert.Equal(14, charas.CalculateTotalCost(bsWeapon, 2));
 	}
 
-	/// <summary>At home with gold, then in the avatar change of the first character, reached through the shop.</summary>
+	/// <summary>At home, then in the avatar change of the first character, reached through the shop.</summary>
 	static void AvatarChange()
 	{
-		Equip.Home("user/myext", "{\"myExt\": {\"gold\": 100}}");
+		Equip.Home();
 		Play.Press("ShopButton");
 		Play.Press("ButtonCharacterChange");
 		Play.Press("ButtonOk", b => b.CallBackClass.name.StartsWith("Menu_SelectCharacterList"));
@@ -97,7 +96,7 @@ public class EquipmentTests
 		Assert.True(UnityHost.RunUntil(() => Play.DialogText().Replace(" ", "").Contains("CHARACTER_CHANGE_RESULT"), 10f), Play.Screen());
 		Assert.Contains(Play.Requests(), l => l.Contains("chara/changeavatar") && l.Contains("eye=2") && l.Contains("face=m1"));
 		Assert.Equal(2, Singleton<LocalCacheManager>.I.UserChara.GetClone().charas[0].avatar.eye);
-		Assert.Equal(100 - MyExtModel.COST_TO_CHANGEC_CHARACTER, Singleton<LocalCacheManager>.I.MyExt.GetClone().myExt.gold);
+		Assert.Equal(1000 - MyExtModel.COST_TO_CHANGEC_CHARACTER, Singleton<LocalCacheManager>.I.MyExt.GetClone().myExt.gold);
 	}
 
 	[Fact]

@@ -139,7 +139,7 @@ public class FriendTests
 	public void MessagesAreClosedToAPlayerUnderThirteen()
 	{
 		Play.Server();
-		Play.Answer("user/myext", "{\"myExt\": {\"inviteCode\": \"AB12CD\", \"isAgeAuthenticated\": true, \"is13thOver\": false}}");
+		Play.EditPlayer("user/myext", "\"is13thOver\": true", "\"is13thOver\": false");
 		Pub();
 		Play.Press("ButtonMessage");
 

@@ -11,7 +11,7 @@ public class GachaTests
 	/// <summary>A returning player with gold at home, then in the gacha with its lineup shown.</summary>
 	static void Gacha(int gold)
 	{
-		Equip.Home("user/myext", "{\"myExt\": {\"gold\": " + gold + "}}");
+		Equip.Home(() => Play.EditPlayer("user/myext", "\"gold\": 1000", "\"gold\": " + gold));
 		Play.Press("GachaButton");
 		Assert.True(UnityHost.RunUntil(() => Play.IsOpen<Menu_Gacha>() && GUIManager.GetMenu<Menu_Gacha>().ControllerEnabled, 10f), Play.Screen());
 	}

@@ -59,7 +59,7 @@ public class QuestTests
 	public void TooLittleStaminaIsRefilledWithGoldBeforeTheBattle()
 	{
 		Play.Server();
-		Play.Edit("user/my", "\"action\": 9", "\"action\": 1, \"refActionAt\": " + DateTimeOffset.UtcNow.ToUnixTimeSeconds());
+		Play.EditPlayer("user/my", "\"action\": 9", "\"action\": 1, \"refActionAt\": " + DateTimeOffset.UtcNow.ToUnixTimeSeconds());
 		Confirm();
 		Play.Press("ButtonQuestStart");
 		Play.Shown("CONFIRM_COSMO_REFRESH");
@@ -77,7 +77,7 @@ public class QuestTests
 	public void AFullItemBoxOpensTheBoxDialogInsteadOfTheBattle()
 	{
 		Play.Server();
-		Play.Edit("user/my", "\"boxCount\": 100", "\"boxCount\": 0");
+		Play.EditPlayer("user/my", "\"boxCount\": 100", "\"boxCount\": 0");
 		Confirm();
 		Play.Press("ButtonQuestStart");
 
@@ -334,8 +334,7 @@ public class QuestTests
 	public void WithoutGoldTheContinueOpensTheBattleShopWhoseStoreLeavesItUnpaid()
 	{
 		Play.Server();
-		Play.Edit("user/login", "\"gold\": 1000", "\"gold\": 0");
-		Play.Answer("user/myext", "{\"myExt\": {\"gold\": 0}}");
+		Play.EditPlayer("user/myext", "\"gold\": 1000", "\"gold\": 0");
 		Play.Edit("gold/purchaseitemlist", "\"gold\": 1000", "\"gold\": 0");
 		Native.Calls.Clear();
 		Lose();

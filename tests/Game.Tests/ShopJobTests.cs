@@ -98,7 +98,7 @@ public class ShopJobTests
 	public void TheSafetyLockAsksForThePasswordItSends()
 	{
 		Play.Server();
-		Play.Answer("usersetting/my", "{\"setting\": {\"safety\": \"on\"}, \"password\": true}");
+		Play.EditPlayer("usersetting/my", "\"safety\": \"off\"", "\"safety\": \"on\"");
 		OpenGoldList();
 		Play.Press("BuyButton");
 		Play.Shown("SAFETY_TITLE");

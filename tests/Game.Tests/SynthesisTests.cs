@@ -99,8 +99,7 @@ public class SynthesisTests
 	public void TooLittleMoneyTurnsTheStartOffAndIsRefused()
 	{
 		var kyoka = Kyoka(() => {
-			Play.Edit("user/login", "\"money\": 1000", "\"money\": 5");
-			Play.Edit("user/my", "\"money\": 1000", "\"money\": 5");
+			Play.EditPlayer("user/my", "\"money\": 1000", "\"money\": 5");
 		});
 		PickBase(5);
 		PutMaterial(501);
@@ -149,15 +148,14 @@ public class SynthesisTests
 	[Fact]
 	public void EvolutionIsRefusedBelowMaxLevelAndWithoutTheMoney()
 	{
-		var shinka = Shinka(() => Play.Edit("equipment/list", "\"level\": 10, \"maxLevel\": 10, \"cost\": 6", "\"level\": 9, \"maxLevel\": 10, \"cost\": 6"));
+		var shinka = Shinka(() => Play.EditPlayer("equipment/list", "\"level\": 10, \"maxLevel\": 10, \"cost\": 6", "\"level\": 9, \"maxLevel\": 10, \"cost\": 6"));
 		var start = Play.Field<EX2D_Button>(shinka, "buttonStartShinka");
 		Assert.False(start.collider.enabled);
 		shinka.OnButtonPressed(start);
 		Play.Reply("MSG_EVOLVE_LEVEL_SHORT", "ButtonOK");
 
 		shinka = Shinka(() => {
-			Play.Edit("user/login", "\"money\": 1000", "\"money\": 50");
-			Play.Edit("user/my", "\"money\": 1000", "\"money\": 50");
+			Play.EditPlayer("user/my", "\"money\": 1000", "\"money\": 50");
 		});
 		shinka.OnButtonPressed(Play.Field<EX2D_Button>(shinka, "buttonStartShinka"));
 		Play.Reply("MSG_EVOLVE_COST_SHORT", "ButtonOK");
