@@ -185,6 +185,8 @@ public static partial class Scenes
 				Asset(head, () => Part(head));
 		// A woman's body, beside the man's of Menus.cs ("b_%s_000" with the gender).
 		Asset("b_f_000", () => Part("b_f_000"));
+		// The plain weapon that a weapon taken off leaves in the hand.
+		Asset("w_b_1000", () => Obj("w_b_1000"));
 		Asset("(equip)/EquipmentDetailModel", () => {
 			var g = Obj("EquipmentDetailModel");
 			return Add<EquipmentDetailModel>(g, "_uiPlayerLocator", Locator(g, CharacterGenerator.UIPlayerPrefabPath)).gameObject;

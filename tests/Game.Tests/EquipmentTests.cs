@@ -28,7 +28,8 @@ public class EquipmentTests
 	[Fact]
 	public void ChangingTheWeaponSendsTheNewSetAndTheHubShowsIt()
 	{
-		Hub();
+		Hub(() => Play.Edit("chara/changeequipment", "\"id\": 7, \"equipmentId\": 10000, \"name\": \"Wood Sling\", \"model\": \"w_b_1000\"",
+			"\"id\": 5, \"equipmentId\": 10002, \"name\": \"Star Sling\", \"model\": \"w_b_000\""));
 		PickWeapon(5);
 		Play.Press("ButtonOk");
 
