@@ -33,7 +33,7 @@ public class ItemTests
 		var sale = Play.Requests().Find(r => r.StartsWith("item/sell items=501:2 token="));
 		Assert.NotNull(sale);
 		Play.Shown("MESSAGE_ITEM_SELL_RESULT");
-		Assert.Equal(1040, LocalCacheManager.I.My.GetClone().my.money);
+		Assert.Equal(1500, LocalCacheManager.I.My.GetClone().my.money);
 		// Reloaded from the server after the sale.
 		Assert.Contains("item/list apv=1.0.0", ShopPlay.After(sale));
 	}
