@@ -16,7 +16,10 @@ public static partial class Scenes
 			Refs(m, "m_QuestSelect", "m_HelpSelect", "m_LabelSpriteClear", "bgMask", "m_Pinch");
 			// The quest list dialog opens in the quest tab.
 			Set(m, "m_QuestListDialogLocator", Obj("QuestListDialogLocator", Get<GameObject>(m, "m_QuestSelect")).transform);
-			Set(m, "m_QuestTitle", QuestCaptionAt(g, "QuestTitle"), "m_SpecialQuestTitle", QuestCaptionAt(g, "SpecialQuestTitle"),
+			// The town's title, with the button that shows the recipe of its dungeon.
+			var title = QuestCaptionAt(g, "QuestTitle");
+			Button(title.gameObject, "ButtonRecipe");
+			Set(m, "m_QuestTitle", title, "m_SpecialQuestTitle", QuestCaptionAt(g, "SpecialQuestTitle"),
 				"m_SpecialButton", Button(g, "SpecialQuestStart").gameObject,
 				"m_HelpScrollViewHelper", QuestScroll(Get<GameObject>(m, "m_HelpSelect"), "HelpScrollView"),
 				"m_ListItemQuestPrefab", Prefab("(prefab)/ListItemQuest"), "m_ListItemDungeonPrefab", Prefab("(prefab)/ListItemDungeon"),

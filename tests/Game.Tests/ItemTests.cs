@@ -99,13 +99,10 @@ public class ItemTests
 	{
 		Play.Server();
 		Play.Home();
-		Play.Press("SoubiButton");
+		// The quest map's town shows its dungeon's recipe.
+		Play.Press("QuestButton");
+		Play.Press("ButtonDungeon");
 		Play.Press("ButtonRecipe");
-		Play.Wait<Menu_Recipe>();
-		UnityHost.RunFor(0.5f);
-		// As the quest map opens a dungeon's recipe, with the recipe the server sent.
-		var recipe = Object.FindObjectsOfType(typeof(ListItemRecipe)).Cast<ListItemRecipe>().First(r => r.recipe.id == 1).recipe;
-		GUIManager.GetMenu<Menu_RecipeDetail>().init(recipe, null);
 		var detail = Play.Wait<Menu_RecipeDetail>();
 
 		var pieces = Play.Field<GameObject>(detail, "m_PiecesModel").transform;
