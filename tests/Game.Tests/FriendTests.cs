@@ -81,8 +81,8 @@ public class FriendTests
 		UnityHost.RunFor(1f);
 		var row = (ListItemFriend)Object.FindObjectOfType(typeof(ListItemFriend));
 		Assert.Equal("Mio", row.GetFriendInfo().name);
-		// One this player follows, who does not follow back.
-		Assert.Equal((int)FOLLOW_STATUS.SINGLE_FOLLOW, row.GetFriendInfo().followStatus);
+		// One this player does not follow yet, who does not follow it either.
+		Assert.Equal((int)FOLLOW_STATUS.NONE_FOLLOW, row.GetFriendInfo().followStatus);
 	}
 
 	[Fact]
