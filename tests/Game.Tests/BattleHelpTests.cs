@@ -9,7 +9,7 @@ public class BattleHelpTests
 	public void TheBattleOfQuestTwoShowsTheComboHelpUntilATapThatMarksItSeen()
 	{
 		Play.Server();
-		Play.Edit("quest/normallist", "\"id\": 101", "\"id\": 2");
+		Play.Edit("quest/normallist", "\"quests\": [{\"id\": 1,", "\"quests\": [{\"id\": 2,");
 		Play.Home();
 		Play.Press("QuestButton");
 		var quest = Play.Wait<Menu_Quest>();

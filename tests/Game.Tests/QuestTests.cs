@@ -37,7 +37,7 @@ public class QuestTests
 		Play.Press("ButtonQuestStart");
 
 		Assert.True(UnityHost.RunUntil(() => Application.loadedLevelName == "Battle", 20f), Play.Screen());
-		Assert.Contains(Play.Requests(), r => r.StartsWith("quest/battle token=1") && r.EndsWith(" questId=101 partnerId=0"));
+		Assert.Contains(Play.Requests(), r => r.StartsWith("quest/battle token=1") && r.EndsWith(" questId=1 partnerId=0"));
 		Assert.Equal(new[] { 3, 1, 2 }, DataTransferManager.I.BattleData.deck.Select(c => c.charaId));
 		Assert.Equal(3, UserSettings.I.FirstCharacterId);
 		Assert.NotNull(SerializeHelper.Deserialize<CheckBattleExistSaveModel>(SerializeHelper.CHECK_BATTLE_EXIST_SAVE_DATA));
@@ -185,6 +185,8 @@ public class QuestTests
 	static BattleManager QuestBattle()
 	{
 		Confirm();
+		// The device has seen quest 1's help before.
+		PlayerPrefs.SetString(TutorialManager.QuestHelpImg_Skill, string.Empty);
 		Play.Press("ButtonQuestStart");
 		Assert.True(UnityHost.RunUntil(() => Monitor.AtTurn() != null, 40f), Play.Screen());
 		return BattleManager.I;
