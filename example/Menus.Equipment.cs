@@ -167,10 +167,12 @@ public static partial class Scenes
 			Places(model.gameObject, "Show");
 			Refs(m, "CharacterChangeGroup", "TextEye", "TextFace", "TextGender", "TextCharaName");
 			Set(m, "_equipmentDetailModelLocator", model);
+			// Each row's arrows under an object named after it ("gender/Next").
 			float y = 250f;
 			foreach (var alias in new[] { "eye", "face", "gender" }) {
-				Set(EquipAt(Button(g, "Prev"), -150f, y), "AliasName", alias);
-				Set(EquipAt(Button(g, "Next"), 150f, y), "AliasName", alias);
+				var row = Obj(alias, g);
+				Set(EquipAt(Button(row, "Prev"), -150f, y), "AliasName", alias);
+				Set(EquipAt(Button(row, "Next"), 150f, y), "AliasName", alias);
 				y -= 80f;
 			}
 			var plate = EquipAt(Button(g, "NamePlate"), 0f, 330f);
