@@ -1,6 +1,7 @@
 // Plain stand-in of the game's API server and of its co-op WebSocket relay, on localhost.
 // POST /ajax/<api> answers with the JSON file data/<api>.json of its data folder (the player's state
-// on the server); user/create and user/login set the session cookie; the web pages are plain HTML;
+// on the server); user/create and user/login set the session cookie; the session that created a lobby
+// gets the lobbies of its answers as their owner; the web pages are plain HTML;
 // /relay relays co-op frames between the two players of a lobby. It prints each request it serves.
 // Usage: mono GameServer.exe [port (8103)] [data folder (data/ beside the program)]
 using System;
@@ -10,11 +11,14 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
+using LitJson;
 
 public static class GameServer
 {
 	public static int Port = 8103;
 	public static string DataFolder;
+	/// <summary>The session of the player who created the last lobby (coop/create).</summary>
+	static string owner;
 
 	public static void Main(string[] args)
 	{
@@ -64,14 +68,16 @@ public static class GameServer
 					Relay.Serve(stream, headers["Sec-WebSocket-Key"]);
 					return;
 				}
-				Answer(stream, request[0], path, Form(query + "&" + Encoding.UTF8.GetString(body)));
+				string session;
+				headers.TryGetValue("Cookie", out session);
+				Answer(stream, request[0], path, Form(query + "&" + Encoding.UTF8.GetString(body)), session);
 			} catch (Exception e) {
 				Console.WriteLine("GameServer: " + e.Message);
 			}
 		}
 	}
 
-	static void Answer(Stream stream, string method, string path, Dictionary<string, string> form)
+	static void Answer(Stream stream, string method, string path, Dictionary<string, string> form, string session)
 	{
 		var fields = new List<string>();
 		foreach (var f in form)
@@ -96,11 +102,31 @@ public static class GameServer
 			text = "[]";
 		else
 			text = "{\"error\":[\"1001\",\"no data for " + api + "\"]}";
+		if (api == "coop/create")
+			owner = session;
+		else if (session != null && session == owner && text.Contains("\"userLobby\""))
+			text = AsOwner(text);
 		string cookie = null;
 		if (api == "user/create" || api == "user/login")
 			cookie = "slingshotpt=" + Guid.NewGuid().ToString("N") + "; expires=" +
 				DateTime.UtcNow.AddDays(30).ToString("R") + "; path=/; domain=localhost";
 		Send(stream, "200 OK", "application/json; charset=utf-8", Encoding.UTF8.GetBytes(text), cookie);
+	}
+
+	/// <summary>The answer with its lobby as the player who created it sees it where the data file holds it as the guest
+	/// sees it (both ask coop/charas): the game's server tells the two by their session.</summary>
+	static string AsOwner(string text)
+	{
+		JsonData answer = JsonMapper.ToObject(text), lobby = answer["userLobby"];
+		if ((bool)lobby["isOwner"])
+			return text;
+		JsonData f = lobby["f"], userId = lobby["userId"];
+		lobby["isOwner"] = true;
+		lobby["f"] = lobby["t"];
+		lobby["t"] = f;
+		lobby["userId"] = lobby["partnerUserId"];
+		lobby["partnerUserId"] = userId;
+		return answer.ToJson();
 	}
 
 	static string DataPath(string relative)

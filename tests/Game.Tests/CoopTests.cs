@@ -62,7 +62,7 @@ public class CoopTests
 		Play.Shown("LOBBY_LOCATION_PERMISSION");
 		Play.Press("ButtonYes");
 
-		Assert.True(InCoopBattle("owner-1"), Play.Screen());
+		Assert.True(InCoopBattle("owner-2"), Play.Screen());
 		string lat = 35.5f.ToString(), lon = 139.25f.ToString();
 		Assert.Contains(Play.Requests(), r => r.StartsWith("coop/create questId=201 token=1") &&
 			r.Contains(" wf=0 lat=" + lat + " lon=" + lon + " hash=" + Hash(lat + lon) + " near=1 tid="));
