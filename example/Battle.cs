@@ -46,7 +46,7 @@ public static partial class Scenes
 		Add<LightMapController>(stage);
 		Add<Stage>(stage);
 		Singletons(typeof(EffectManager), typeof(SkillManager), typeof(TutorialManager), typeof(DropItemManager),
-			typeof(PlayerEmoteHandler));
+			typeof(PlayerEmoteHandler), typeof(CoopOperationQueue));
 		var players = new List<PlayerParameter>();
 		for (int i = 0; i < 3; i++)
 			players.Add((PlayerParameter)Resources.Load("Data/Character/Player/TutorialPlayer_" + i, typeof(PlayerParameter)));
@@ -187,8 +187,9 @@ public static partial class Scenes
 			Add<TextMesh>(Get<SpeechText>(m, "speech").gameObject);
 			Add<TwoTypePositionOrientationHandler>(Get<Transform>(m, "talkFrame").gameObject);
 		}, true);
+		// Over the co-op lobby.
 		Menu<Menu_ActionDialog>((g, m) => {
-			Set(m, "forwardButton", Button(g, "ForwardButton"), "backButton", Button(g, "BackButton"));
+			Set(m, "forwardButton", Front(Button(g, "ForwardButton")), "backButton", Front(Button(g, "BackButton")));
 			Refs(m, "titleText", "descText", "bg");
 		}, true);
 		// The co-op continue: the partner's wait and the host's own choice.

@@ -92,13 +92,14 @@ public static partial class Scenes
 		}, true);
 		// The battle's GUIManager also has the web view, where the shop's terms open.
 		InGameNames.Add(typeof(Menu_WebView).Name);
-		// The co-op lobby in the Battle scene: the player's windows above the partner's (the landscape ones aside).
+		// The co-op lobby in the Battle scene: the player's windows above the partner's (the landscape ones aside), each
+		// between two rows of the menu's buttons and behind them, so that a touch on either finds it alone.
 		Menu<Menu_Lobby>((g, m) => {
 			var windows = new[] { "_playerRegularSelectWindowLocatorPortrait", "_partnerRegularSelectWindowLocatorPortrait",
 				"_playerRegularSelectWindowLocatorLandscape", "_partnerRegularSelectWindowLocatorLandscape" };
 			for (int i = 0; i < windows.Length; i++) {
 				var window = Locator(g, "(prefab)/LobbyRegularSelectWindow");
-				window.transform.localPosition = new Vector3(i < 2 ? 0f : 2000f, i % 2 == 0 ? 250f : -100f, 0f);
+				window.transform.localPosition = new Vector3(i < 2 ? 0f : 2000f, i % 2 == 0 ? 245f : -105f, 10f);
 				Set(m, windows[i], window);
 			}
 			foreach (var tween in new[] { "waitingPartnerWindowTween", "snsInvitationWindowTween" }) {
@@ -118,9 +119,11 @@ public static partial class Scenes
 		Asset("(prefab)/LobbyRegularSelectWindow", () => {
 			var g = Obj("LobbyRegularSelectWindow");
 			g.layer = GUILayer;
+			// Its slots are named Character1 to 3, so that a press can name one.
 			var buttons = new PrefabLocator[3];
 			for (int i = 0; i < 3; i++) {
 				buttons[i] = Locator(g, "(prefab)/LobbyCharacterSelectButton");
+				buttons[i].name = "Character" + (i + 1);
 				buttons[i].transform.localPosition = new Vector3(-150f + 150f * i, 0f, 100f);
 			}
 			var window = Add<LobbyRegularSelectWindow>(g, "_characterSelectButtonLocators", buttons,
