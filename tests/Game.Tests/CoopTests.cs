@@ -248,17 +248,6 @@ public class CoopTests
 		}
 	}
 
-	/// <summary>Presses a button of the battle's dialogs through its own callback, which a finished tap calls.</summary>
-	static void Press(string name)
-	{
-		EX2D_Button button = null;
-		Assert.True(UnityHost.RunUntil(() => (button = UnityEngine.Object.FindObjectsOfType(typeof(EX2D_Button)).Cast<EX2D_Button>().FirstOrDefault(b =>
-			b.name == name && b.gameObject.activeInHierarchy && b.ButtonEnable && b.CallBackClass != null &&
-			b.CallBackClass.GetComponent<EX2D_GUIController>().ControllerEnabled)) != null, 10f), name + " cannot be pressed; " + Play.Screen());
-		button.OnButtonPressedCallBack();
-		UnityHost.RunFor(1f);
-	}
-
 	/// <summary>The guest picks its first two characters and starts the battle with the host's choice.</summary>
 	static void ChooseAndStart(Menu_Lobby lobby, Host host)
 	{
@@ -274,7 +263,7 @@ public class CoopTests
 		}
 		Play.Press("ButtonReady");
 		QuestTests.Says("LOBBY_CHARA_SELECTE_COMPLETE");
-		Press("ForwardButton");
+		Play.Press("ForwardButton");
 	}
 
 	[Fact]
@@ -318,9 +307,9 @@ public class CoopTests
 			// The guest waits 60 s for the host's choice.
 			UnityHost.RunFor(60f);
 			QuestTests.Says("COOP_CONTINUE_TIMEOUT");
-			Press("ForwardButton");
+			Play.Press("ForwardButton");
 			QuestTests.Says("CONTINUE_BODY");
-			Press("ForwardButton");
+			Play.Press("ForwardButton");
 
 			Assert.True(UnityHost.RunUntil(() => players.All(p => !p.IsDead), 30f), Play.Screen());
 			Assert.Contains(Play.Requests(), r => r.StartsWith("coop/continue token=") && r.Contains(" ai=1"));
@@ -362,7 +351,7 @@ public class CoopTests
 			host.Select(false, true);
 
 			QuestTests.Says("LOBBY_OWNER_CANCLED");
-			Press("ForwardButton");
+			Play.Press("ForwardButton");
 			Assert.True(UnityHost.RunUntil(() => Application.loadedLevelName == "UIScene", 10f), Play.Screen());
 			Play.Wait<Menu_LobbySelect>();
 		}
