@@ -228,14 +228,7 @@ public static partial class Scenes
 				"m_ScrollViewSorterLocator", Locator(g, "(equip)/EquipmentScrollViewSorter"));
 			return g;
 		});
-		Asset("(equip)/EquipmentScrollViewSorter", () => {
-			var g = UI("EquipmentScrollViewSorter");
-			var sorter = EquipParts(Add<EquipmentScrollViewSorter>(g,
-				"buttonFilter", EquipAt(Button(g, Equip_ScrollView.CONDITION_BUTTON_NAME), -150f, -380f, 0f),
-				"buttonSort", EquipAt(Button(g, Equip_ScrollView.SORT_BUTTON_NAME), 0f, -380f, 0f)), "textFilterType", "textSortType", "backgroundSprite");
-			Add<exSprite>(Get<GameObject>(sorter, "backgroundSprite"));
-			return g;
-		});
+		Sorter<EquipmentScrollViewSorter>(-380f);
 	}
 
 	/// <summary>The enhancement (Kyoka): its menu, the base's window, the scale the materials go on, the list of
@@ -429,14 +422,7 @@ public static partial class Scenes
 			return Add<ShinkaEquipmentScrollView>(g, "scrollView", view, "listItemCreator", creator, "_scrollViewSorterLocator", Locator(g, "(equip)/ShinkaEquipmentScrollViewSorter"),
 				"listItemShinkaEquipmentPrefab", Prefab("(equip)/ListItemShinkaEquipment").GetComponent<ListItemShinkaEquipment>()).gameObject;
 		});
-		Asset("(equip)/ShinkaEquipmentScrollViewSorter", () => {
-			var g = UI("ShinkaEquipmentScrollViewSorter");
-			var sorter = EquipParts(Add<ShinkaEquipmentScrollViewSorter>(g,
-				"buttonFilter", EquipAt(Button(g, Equip_ScrollView.CONDITION_BUTTON_NAME), -150f, -200f, 0f),
-				"buttonSort", EquipAt(Button(g, Equip_ScrollView.SORT_BUTTON_NAME), 0f, -200f, 0f)), "textFilterType", "textSortType", "backgroundSprite");
-			Add<exSprite>(Get<GameObject>(sorter, "backgroundSprite"));
-			return g;
-		});
+		Sorter<ShinkaEquipmentScrollViewSorter>(-200f);
 		Asset("(equip)/ListItemShinkaEquipment", () => {
 			var g = UI("ListItemShinkaEquipment");
 			Add<BoxCollider>(g, "size", new Vector3(400f, 100f, 10f), "center", new Vector3(0f, 0f, -5f));
@@ -515,6 +501,19 @@ public static partial class Scenes
 
 	/// <summary>c's object placed at (x, y) in its parent: a part of a menu in front of the GUI camera, a part of a
 	/// part (z 0) where that part is.</summary>
+	/// <summary>The sorter prefab of a scroll view (its filter and sort buttons at height y, their captions, its background).</summary>
+	static void Sorter<T>(float y) where T : Component
+	{
+		Asset("(equip)/" + typeof(T).Name, () => {
+			var g = UI(typeof(T).Name);
+			var sorter = EquipParts(Add<T>(g,
+				"buttonFilter", EquipAt(Button(g, Equip_ScrollView.CONDITION_BUTTON_NAME), -150f, y, 0f),
+				"buttonSort", EquipAt(Button(g, Equip_ScrollView.SORT_BUTTON_NAME), 0f, y, 0f)), "textFilterType", "textSortType", "backgroundSprite");
+			Add<exSprite>(Get<GameObject>(sorter, "backgroundSprite"));
+			return g;
+		});
+	}
+
 	static T EquipAt<T>(T c, float x, float y, float z = 100f) where T : Component
 	{
 		c.transform.localPosition = new Vector3(x, y, z);

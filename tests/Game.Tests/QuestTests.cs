@@ -199,12 +199,6 @@ public class QuestTests
 			c.Operator.ExecuteOperations(new Operation[] { new PercentDamageOperation { percent = 100f, damage_flags = flags } });
 	}
 
-	/// <summary>Taps a button of the battle's menus as a finger would.</summary>
-	internal static void PressInBattle(string name)
-	{
-		Play.Press(name);
-	}
-
 	/// <summary>Runs until the battle's dialog says text (a message key).</summary>
 	internal static void Says(string text)
 	{
@@ -241,13 +235,13 @@ public class QuestTests
 		int level = 0;
 		LocalCacheManager.I.My.get(m => level = m.my.lv, null);
 		Assert.Equal(2, level);
-		PressInBattle("ForwardButton");
+		Play.Press("ForwardButton");
 		Assert.Equal("10", Play.Field<TextMesh>(GUIManager.GetMenu<Menu_ResultInGame>(), "moneyNumText").text);
 		// The recipe piece the quest brought is revealed, its stone's count going up to 3, before OK comes back.
 		var reveal = Play.Wait<Menu_RecipeDetail>();
-		PressInBattle("ButtonClose");
+		Play.Press("ButtonClose");
 		Assert.Equal("3", Play.Field<TextMesh>(reveal, "m_UpTextInfo").text);
-		PressInBattle("ButtonOK");
+		Play.Press("ButtonOK");
 
 		Assert.True(BackOnTheMap(), Play.Screen());
 	}
@@ -261,15 +255,15 @@ public class QuestTests
 		StrikeDown(StageObjectUtils.Enemies(StageObjectManager.I.Characters));
 		Monitor.Pull(Monitor.AtTurn());
 		Assert.True(UnityHost.RunUntil(() => GUIManager.GetMenu<Menu_LevelUpDetailDialog>().CurrentState == EX2D_GUIController.State.Opened, 30f));
-		PressInBattle("ForwardButton");
-		PressInBattle("ButtonClose");
-		PressInBattle("ButtonOK");
+		Play.Press("ForwardButton");
+		Play.Press("ButtonClose");
+		Play.Press("ButtonOK");
 
 		Says("FRIEND_FOLLOW_CONF");
-		PressInBattle("ForwardButton");
+		Play.Press("ForwardButton");
 		Says("FRIEND_FOLLOW_SUCCESS");
 		Assert.Contains("friend/follow id=3", Play.Requests());
-		PressInBattle("ForwardButton");
+		Play.Press("ForwardButton");
 		Assert.True(BackOnTheMap(), Play.Screen());
 	}
 
@@ -278,11 +272,11 @@ public class QuestTests
 	{
 		Play.Server();
 		QuestBattle();
-		PressInBattle("RetireButton");
+		Play.Press("RetireButton");
 		Says("RETIRE_MENU_STR1");
-		PressInBattle("ForwardButton");
+		Play.Press("ForwardButton");
 		Says("RETIRE_MENU_STR2");
-		PressInBattle("ForwardButton");
+		Play.Press("ForwardButton");
 
 		Assert.True(BackOnTheMap(), Play.Screen());
 		Assert.StartsWith("fail,", ResultParam());
@@ -295,14 +289,14 @@ public class QuestTests
 		Play.Server();
 		Play.Answer("quest/result", "{\"error\": [\"" + (int)ErrorCode.ERR_UNKNOWN + "\", \"down\"]}");
 		QuestBattle();
-		PressInBattle("RetireButton");
-		PressInBattle("ForwardButton");
+		Play.Press("RetireButton");
+		Play.Press("ForwardButton");
 		Says("RETIRE_MENU_STR2");
-		PressInBattle("ForwardButton");
+		Play.Press("ForwardButton");
 		Says("NETWORK_ERROR_YESNO");
-		PressInBattle("BackButton");
+		Play.Press("BackButton");
 		Says("NETWORK_ERROR_IMAGE");
-		PressInBattle("ForwardButton");
+		Play.Press("ForwardButton");
 
 		Assert.True(UnityHost.RunUntil(() => Play.Lines.Any(l => l.EndsWith("scene Splash")), 10f), Play.Screen());
 	}
@@ -324,7 +318,7 @@ public class QuestTests
 	{
 		Play.Server();
 		Lose();
-		PressInBattle("ForwardButton");
+		Play.Press("ForwardButton");
 
 		Assert.True(UnityHost.RunUntil(() => Monitor.AtTurn() != null, 30f), Play.Screen());
 		Assert.Contains(Play.Requests(), r => r.StartsWith("quest/continue token=1"));
@@ -340,16 +334,16 @@ public class QuestTests
 		Play.Edit("gold/purchaseitemlist", "\"gold\": 1000", "\"gold\": 0");
 		Native.Calls.Clear();
 		Lose();
-		PressInBattle("ForwardButton");
+		Play.Press("ForwardButton");
 		Says("CONTINUE_PURCHASE_BODY");
-		PressInBattle("ForwardButton");
+		Play.Press("ForwardButton");
 		var shop = GUIManager.GetMenu<Menu_ShopInGame>();
 		Assert.True(UnityHost.RunUntil(() => shop.CurrentState == EX2D_GUIController.State.Opened, 10f), Play.Screen());
-		PressInBattle("BuyButton");
+		Play.Press("BuyButton");
 
 		Assert.True(UnityHost.RunUntil(() => Native.Calls.Contains("RequestPurchase gold100"), 10f), string.Join(", ", Native.Calls));
 		Assert.DoesNotContain(Play.Requests(), r => r.StartsWith("quest/continue"));
-		PressInBattle("CloseButton");
+		Play.Press("CloseButton");
 		Says("CONTINUE_PURCHASE_BODY");
 	}
 }
