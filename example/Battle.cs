@@ -225,10 +225,8 @@ public static partial class Scenes
 	{
 		var ring = Refs(Add<StatusRingController>(Obj("StatusRing" + i, parent)), "gauge", "weaponIcon", "thumbnail", "orientationHandler");
 		Refs(Get<UIGaugeController>(ring, "gauge"), "hpGauge", "skillGauge");
-		var clip = ScriptableObject.CreateInstance<exSpriteAnimClip>();
+		var clip = Clip(Enum.GetValues(typeof(WeaponParameter.TYPE)).Length);
 		clip.name = "WeaponIcon";
-		foreach (WeaponParameter.TYPE t in Enum.GetValues(typeof(WeaponParameter.TYPE)))
-			clip.frameInfos.Add(new exSpriteAnimClip.FrameInfo());
 		Get<exSpriteAnimation>(ring, "weaponIcon").defaultAnimation = clip;
 		var thumbnail = Get<GameObject>(ring, "thumbnail");
 		Add<MeshFilter>(thumbnail).mesh = new Mesh();

@@ -28,12 +28,8 @@ public static partial class Scenes
 			Add<exSpriteBorder>(Get<Component>(m, "m_MaskControll").gameObject);
 			Set(m, "_iconWeaponTypeLocator", Locator(g, "(prefab)/IconWeaponType"));
 		});
-		Asset("(prefab)/IconWeaponType", () => {
-			var clip = ScriptableObject.CreateInstance<exSpriteAnimClip>();
-			foreach (WeaponParameter.TYPE t in Enum.GetValues(typeof(WeaponParameter.TYPE)))
-				clip.frameInfos.Add(new exSpriteAnimClip.FrameInfo());
-			return Add<IconWeaponType>(Add<exSprite>(Obj("IconWeaponType")).gameObject, "ToggleClip", clip).gameObject;
-		});
+		Asset("(prefab)/IconWeaponType", () => Add<IconWeaponType>(Add<exSprite>(Obj("IconWeaponType")).gameObject, "ToggleClip",
+			Clip(Enum.GetValues(typeof(WeaponParameter.TYPE)).Length)).gameObject);
 		foreach (var info in Menu_InitialWeaponSelect.weaponInfoDefinitions) {
 			string name = info.model_name;
 			Asset("Model/Weapon/" + name, () => Obj(name));

@@ -247,7 +247,7 @@ public static partial class Scenes
 			Set(selecter, "_countSelectSliderLocator", Locator(selecter.gameObject, "(equip)/CountSelectSlider"));
 			Add<PunchScaleTween>(Get<Component>(selecter, "textItemCount").gameObject);
 			Add<PunchScaleTween>(Get<Component>(selecter, "rarityIcon").gameObject);
-			Set(Get<Component>(selecter, "rarityIcon"), "ToggleClip", EquipClip(12));
+			Set(Get<Component>(selecter, "rarityIcon"), "ToggleClip", Clip(12));
 			var bonus = Refs(Get<GouseiSynergyBonus>(m, "gouseiSynergyBonus"), "textBonusString", "textBonusValue");
 			Set(bonus, "appearAnimation", Add<PunchScaleTween>(bonus.gameObject));
 			var start = EquipAt(Button(g, "ButtonStartKyoka"), 150f, 330f);
@@ -482,8 +482,8 @@ public static partial class Scenes
 			"m_IconWeaponType", "m_MaterialSynergyEffect", "m_Mask", "m_selectedMark", "m_MaskUnderFrame", "m_EquipedMark", "m_SelectedNum",
 			"m_SelectedNumLabel", "m_ItemCountBadge", "m_ItemCountBadgeLabel", "m_LoadingAnimation", "m_UnequipButton");
 		foreach (var toggle in new[] { "m_Gender", "m_Material", "m_IconWeaponType" })
-			Set(Get<ToggleImage>(item, toggle), "ToggleClip", EquipClip(12));
-		Set(item, "BorderPattern", EquipClip(7), "BackgroundPattern", EquipClip(7), "m_BoxCollider", g.GetComponent<BoxCollider>(),
+			Set(Get<ToggleImage>(item, toggle), "ToggleClip", Clip(12));
+		Set(item, "BorderPattern", Clip(7), "BackgroundPattern", Clip(7), "m_BoxCollider", g.GetComponent<BoxCollider>(),
 			"_parameterIconTextLocator", Locator(g, "(prefab)/EquipmentStatusIconText"));
 		return g;
 	}
@@ -493,7 +493,7 @@ public static partial class Scenes
 	{
 		Asset("(equip)/" + type.Name, () => {
 			var g = UI(type.Name);
-			Set(Add(g, type), "ToggleClip", EquipClip(12));
+			Set(Add(g, type), "ToggleClip", Clip(12));
 			Add<ShaderChanger>(g);
 			return g;
 		});
@@ -539,12 +539,4 @@ public static partial class Scenes
 		return c;
 	}
 
-	/// <summary>A sprite animation clip of n frames, for the code that picks a frame by index.</summary>
-	static exSpriteAnimClip EquipClip(int n)
-	{
-		var clip = ScriptableObject.CreateInstance<exSpriteAnimClip>();
-		for (int i = 0; i < n; i++)
-			clip.frameInfos.Add(new exSpriteAnimClip.FrameInfo());
-		return clip;
-	}
 }

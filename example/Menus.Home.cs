@@ -23,7 +23,7 @@ public static partial class Scenes
 
 		// The present box: a scroll list of presents, each with its receive button, a pager and "receive all".
 		Menu<Menu_Present>((g, m) => {
-			Set(m, "_presentScrollViewLocator", Locator(g, "(home)/PresentScrollView"), "_pagingOperatorLocator", Locator(g, "(home)/UIPagingOperator"),
+			Set(m, "_presentScrollViewLocator", Locator(g, "(home)/PresentScrollView"), "_pagingOperatorLocator", Locator(g, "(prefab)/UIPagingOperator"),
 				"_uIAdviceCharacterWindowLocator", Locator(g, "(home)/UIAdviceCharacterWindow"), "buttonReceiveAll", Apart(g, "ButtonReceiveAll"));
 			Refs(m, "noPresentMessage");
 		});
@@ -65,13 +65,8 @@ public static partial class Scenes
 		Asset("(home)/UIPresentIcon", () => {
 			var g = UI("UIPresentIcon");
 			Add<exSprite>(g);
-			Set(Add<ToggleImage>(g), "ToggleClip", HomeClip(Enum.GetValues(typeof(PresentIconType)).Length));
+			Set(Add<ToggleImage>(g), "ToggleClip", Clip(Enum.GetValues(typeof(PresentIconType)).Length));
 			Add<UIPresentIcon>(g);
-			return g;
-		});
-		Asset("(home)/UIPagingOperator", () => {
-			var g = UI("UIPagingOperator");
-			Refs(Add<UIPagingOperator>(g, "leftArrow", Button(g, "LeftArrow"), "rightArrow", Button(g, "RightArrow")), "textCurrentPage", "textMaxPage");
 			return g;
 		});
 		// The config screen: an on/off pair of buttons a setting, and the cache, account transfer and serial buttons.
@@ -111,7 +106,7 @@ public static partial class Scenes
 			for (int i = 0; i < indicators.Length; i++) {
 				indicators[i] = Obj("PagingIndicator" + i, g);
 				Add<exSprite>(indicators[i]);
-				Set(Add<ToggleImage>(indicators[i]), "ToggleClip", HomeClip(2));
+				Set(Add<ToggleImage>(indicators[i]), "ToggleClip", Clip(2));
 			}
 			Set(m, "Scroll", HomeScroll("Scroll", g).GetComponent<EX2D_ScrollView>(), "PagingIndicators", indicators,
 				"PrevPageButton", Button(g, "PagePrev").gameObject, "NextPageButton", Button(g, "PageNext").gameObject);
@@ -253,12 +248,4 @@ public static partial class Scenes
 		return g;
 	}
 
-	/// <summary>A sprite animation clip with n frames, for a ToggleImage that shows one of n pictures.</summary>
-	static exSpriteAnimClip HomeClip(int n)
-	{
-		var clip = ScriptableObject.CreateInstance<exSpriteAnimClip>();
-		for (int i = 0; i < n; i++)
-			clip.frameInfos.Add(new exSpriteAnimClip.FrameInfo());
-		return clip;
-	}
 }

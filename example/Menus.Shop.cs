@@ -91,10 +91,7 @@ public static partial class Scenes
 			Add<TextMesh>(message.gameObject);
 			message.IsDynamic = true;
 			// The pack icons, one frame a row.
-			var icons = ScriptableObject.CreateInstance<exSpriteAnimClip>();
-			for (int i = 0; i < 3; i++)
-				icons.frameInfos.Add(new exSpriteAnimClip.FrameInfo());
-			Set(Get<ToggleImage>(item, "m_Icon"), "ToggleClip", icons);
+			Set(Get<ToggleImage>(item, "m_Icon"), "ToggleClip", Clip(3));
 			return g;
 		});
 		Asset("(prefab)/UIAdviceCharacterWindow", () => {
