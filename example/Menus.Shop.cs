@@ -272,7 +272,6 @@ public static partial class Scenes
 		return button;
 	}
 
-	/// <summary>The root of a part of a menu, in the GUI layer as the menus are (its children take its layer).</summary>
 	/// <summary>A shop's three product rows and its terms links (Menu_Shop, Menu_ShopInGame), with other fields of m.</summary>
 	static void ShopRows(GameObject g, Component m, params object[] fields)
 	{
@@ -288,6 +287,7 @@ public static partial class Scenes
 		Set(m, fields);
 	}
 
+	/// <summary>The root of a part of a menu, in the GUI layer as the menus are (its children take its layer).</summary>
 	static GameObject UI(string name)
 	{
 		var g = Obj(name);
