@@ -337,7 +337,7 @@ public static partial class Scenes
 			Refs(m, "perspectiveCamera", "bottleDummyTransform", "textTapMe");
 			var camera = Get<Camera>(m, "perspectiveCamera").gameObject;
 			Places(camera, "Initial", "Normal");
-			Add<GouseiBottleCameraDolly>(camera);
+			Add<GouseiBottleCameraDolly>(camera, "target", bottle.transform);
 			Set(m, "itemShakeBottleLocator", bottle);
 		});
 		Asset("(equip)/GouseiItemShakeBottle", () => {
@@ -355,6 +355,7 @@ public static partial class Scenes
 		Asset("(equip)/GouseiMagicalPowder", () => {
 			var g = UI("GouseiMagicalPowder");
 			Add<Rigidbody>(g);
+			Add<SphereCollider>(g, "isTrigger", true);
 			return Add<GouseiMagicalPowder>(g, "powderSprite", Add<exSprite>(Obj("Sprite", g))).gameObject;
 		});
 		Menu<Menu_GouseiPowderSpawn>((g, m) => {

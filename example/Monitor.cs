@@ -1,7 +1,8 @@
 // The start's eyes and finger: a hidden object that prints the panels of the scene's GUIManager as they open and
 // close and the API answers as they come (with their error code), taps the buttons it was asked to press, as a
-// device's touch screen would, once each can be pressed, types on the keyboard a tap opens, and pulls the sling of
-// the battle's player when it waits for the finger.
+// device's touch screen would, once each can be pressed, types on the keyboard a tap opens, taps links of the open
+// web view's page, pulls the sling of the battle's player when it waits for the finger and shakes the enhancement's
+// bottle.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -21,11 +22,15 @@ public class Monitor : MonoBehaviour
 	static readonly ConcurrentQueue<string> s_Posted = new ConcurrentQueue<string>();
 	static readonly Queue<KeyValuePair<string, string>> s_Presses = new Queue<KeyValuePair<string, string>>();
 	static readonly HashSet<string> s_Opened = new HashSet<string>();
-	static bool s_Sling;
+	static bool s_Sling, s_Shake;
 	static string s_Typing;
 	static float s_PressedAt;
 	static readonly Dictionary<EX2D_GUIController, string> s_Shown = new Dictionary<EX2D_GUIController, string>();
 	float readySince = -1f, aimSince = -1f, pulledAt = -1f;
+	int drags = -1;
+
+	/// <summary>The text of a press that taps the link of that address or text on the open web view's page.</summary>
+	public const string Link = "\u0001link";
 
 	static Monitor()
 	{
@@ -33,14 +38,16 @@ public class Monitor : MonoBehaviour
 	}
 
 	/// <summary>Starts watching (after UnityHost.Reset): lines go to print, presses are button names to tap in turn,
-	/// each with the text to type on the keyboard its tap opens (null: none); sling pulls the sling at each turn.</summary>
-	public static void Begin(Action<string> print, IEnumerable<KeyValuePair<string, string>> presses, bool sling)
+	/// each with the text to type on the keyboard its tap opens (null: none; Link: a link to tap instead); sling pulls
+	/// the sling at each turn, shake shakes the bottle while it is shown.</summary>
+	public static void Begin(Action<string> print, IEnumerable<KeyValuePair<string, string>> presses, bool sling, bool shake)
 	{
 		s_Print = print;
 		s_Opened.Clear();
 		s_Presses.Clear();
 		foreach (var p in presses) s_Presses.Enqueue(p);
 		s_Sling = sling;
+		s_Shake = shake;
 		s_Typing = null;
 		s_Shown.Clear();
 		s_PressedAt = 0f;
@@ -73,6 +80,7 @@ public class Monitor : MonoBehaviour
 		WatchPanels();
 		Press();
 		if (s_Sling) Sling();
+		if (s_Shake) Shake();
 	}
 
 	void LateUpdate()
@@ -120,15 +128,20 @@ public class Monitor : MonoBehaviour
 			if (Type(s_Typing)) s_Typing = null;
 			return;
 		}
-		var button = s_Presses.Count > 0 ? Pressable(s_Presses.Peek().Key) : null;
-		if (button == null) { readySince = -1f; return; }
-		// A user takes a moment to see the button.
+		bool link = s_Presses.Count > 0 && s_Presses.Peek().Value == Link;
+		var page = link ? Page() : null;
+		var button = s_Presses.Count > 0 && !link ? Pressable(s_Presses.Peek().Key) : null;
+		if (button == null && page == null) { readySince = -1f; return; }
+		// A user takes a moment to see the button or the page.
 		if (readySince < 0f) readySince = Time.realtimeSinceStartup;
-		if (Time.realtimeSinceStartup - readySince < 2f) return;
-		Vector2 p = Tap(button);
+		if (Time.realtimeSinceStartup - readySince < 2f || link && !page.Click(s_Presses.Peek().Key)) return;
 		var press = s_Presses.Dequeue();
-		Line("tap   " + press.Key + " at " + (int)p.x + "," + (int)p.y);
-		s_Typing = press.Value;
+		if (link) Line("tap   link " + press.Key);
+		else {
+			Vector2 p = Tap(button);
+			Line("tap   " + press.Key + " at " + (int)p.x + "," + (int)p.y);
+			s_Typing = press.Value;
+		}
 		s_Opened.Clear();
 		s_PressedAt = Time.realtimeSinceStartup;
 		readySince = -1f;
@@ -149,6 +162,36 @@ public class Monitor : MonoBehaviour
 		Vector2 p = camera.WorldToScreenPoint(button.transform.position);
 		UnityHost.Tap(p);
 		return p;
+	}
+
+	/// <summary>The page of the open web view, if any.</summary>
+	static WebViewObject Page()
+	{
+		foreach (var c in s_Shown.Keys) {
+			var view = c as Menu_WebView;
+			if (view != null && view.webViewObject != null) return view.webViewObject;
+		}
+		return null;
+	}
+
+	/// <summary>While the enhancement's bottle is shown, a finger on the middle of the screen drags 60 pixels to and fro
+	/// each frame; it lets go when the bottle is gone.</summary>
+	void Shake()
+	{
+		bool bottle = false;
+		foreach (var c in s_Shown.Keys) bottle |= c is Menu_GouseiShaker;
+		if (!bottle) {
+			if (drags >= 0) {
+				UnityHost.TouchUp();
+				Line("lift  after " + drags + " drags");
+			}
+			drags = -1;
+			return;
+		}
+		var middle = new Vector2(Screen.width / 2f, Screen.height / 2f);
+		if (drags < 0) UnityHost.TouchDown(middle);
+		else UnityHost.TouchMove(middle + new Vector2(drags % 2 == 0 ? 30f : -30f, 0f));
+		drags++;
 	}
 
 	void Sling()

@@ -46,15 +46,22 @@ public class SynthesisTests
 	[Fact]
 	public void EnhancingSendsTheMaterialsShakesTheBottleAndShowsTheNewLevel()
 	{
-		Kyoka();
+		Play.Server();
+		Play.Home(true, "--shake");
+		Play.Press("SoubiButton");
+		Play.Press("ButtonKyoka");
 		PickBase(5);
 		PutMaterial(501);
 		Play.Press("ButtonStartKyoka");
 
-		Assert.True(UnityHost.RunUntil(() => Play.IsOpen<Menu_GouseiShaker>(), 10f), Play.Screen());
+		// The finger's drags light the bottle up fully before its own timeout would end the shaking.
+		var shaker = Play.Wait<Menu_GouseiShaker>();
+		Assert.True(UnityHost.RunUntil(() => Play.Field<bool>(shaker, "goingToResult"), 10f), Play.Screen());
+		Assert.True(Play.Field<float>(shaker, "currentLightIntensity") >= 1f);
 		var main = GUIManager.GetMenu<Menu_GouseiMain>();
 		Assert.True(UnityHost.RunUntil(() => Play.IsOpen<Menu_GouseiMain>() && main.GoseiResult.activeSelf, 20f), Play.Screen());
-		Assert.Contains(Play.Requests(), l => l.Contains("equipment/compo") && l.Contains("baseId=5") && l.Contains("items=501:1"));
+		Assert.Contains(Play.Requests(), l => l.Contains("equipment/compo") && l.Contains("baseId=5") && l.Contains("items=501:1") &&
+			System.Text.RegularExpressions.Regex.IsMatch(l, "shakeCt=[1-9]"));
 		Equip.TapScreen();
 		Assert.Equal("4", main.GoseiResult_Level.transform.Find("LevelNum").GetComponent<exSpriteFont>().text);
 		Assert.Equal("23", main._endValueText.text);
