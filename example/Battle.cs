@@ -192,6 +192,11 @@ public static partial class Scenes
 			Set(m, "forwardButton", Front(Button(g, "ForwardButton")), "backButton", Front(Button(g, "BackButton")));
 			Refs(m, "titleText", "descText", "bg");
 		}, true);
+		// A reserve taking a player's place: the manual change's confirm and the notice of a change made.
+		Menu<Menu_ChangeCharacterDialog>((g, m) => {
+			Set(m, "forwardButton", Front(Button(g, "ForwardButton")), "backButton", Front(Button(g, "BackButton")));
+			Refs(m, "titleText", "descText", "bg", "frame");
+		}, true);
 		// The co-op continue: the partner's wait and the host's own choice.
 		Menu<Menu_MultiContinueDialog>((g, m) => {
 			Set(m, "forwardButton", Button(g, "ForwardButton"), "backButton", Button(g, "BackButton"));
@@ -232,6 +237,8 @@ public static partial class Scenes
 		Add<MeshFilter>(thumbnail).mesh = new Mesh();
 		Add<MeshRenderer>(thumbnail).sharedMaterial = new Material(Shader.Find("Diffuse"));
 		Set(ring, "thumbMat", new Material(Shader.Find("Diffuse")));
+		// The button that calls this ring's reserve in (its name, ReserveButton0..3, follows the ring's player).
+		ring.reserveButton = Button(ring.gameObject, "ReserveButton");
 		return ring;
 	}
 

@@ -301,6 +301,34 @@ public class QuestTests
 		Assert.True(UnityHost.RunUntil(() => Play.Lines.Any(l => l.EndsWith("scene Splash")), 10f), Play.Screen());
 	}
 
+	[Fact]
+	public void AReserveIsCalledInByItsRingInThePlayersTurnAndTakesItOver()
+	{
+		Play.Server();
+		var battle = QuestBattle();
+		Play.Press("ReserveButton2");
+		var dialog = GUIManager.GetMenu<Menu_ChangeCharacterDialog>();
+		Assert.Equal("CHANGE_CHARACTER_BODY", Play.Field<TextMesh>(dialog, "descText").text);
+		Play.Press("ForwardButton");
+
+		Assert.Equal(2, battle.CurrentPlayer.Id);
+		Assert.False(StageObjectManager.I.GetPlayer(0).gameObject.activeInHierarchy);
+		Assert.Equal("CHARACTER_CHANGED", Play.Field<TextMesh>(dialog, "descText").text);
+	}
+
+	[Fact]
+	public void APlayerTheMonstersKillIsReplacedByItsReserve()
+	{
+		Play.Server();
+		Play.Edit("quest/battle", "\"hp\": 100", "\"hp\": 1", "\"atk\": 100", "\"atk\": 1");
+		Play.Start("120", "--returning", "--press", "ButtonNo", "--press-start", "--press", "Close", "--press", "ButtonOK", "--press", "QuestButton",
+			"--press", "ButtonDungeon", "--press", "ButtonBalloon", "--press", "ButtonQuest", "--press", "ButtonQuestStart", "--sling",
+			"--until", "Menu_ChangeCharacterDialog");
+
+		Assert.Equal("FORCE_CHANGE_CHARACTER", Play.Field<TextMesh>(GUIManager.GetMenu<Menu_ChangeCharacterDialog>(), "descText").text);
+		Assert.True(StageObjectManager.I.ReservePlayers.Single().IsDead, Play.Screen());
+	}
+
 	/// <summary>The quest's battle lost: the party struck down falls through its death motions, then the turn is ended
 	/// as its timeout ends it, and the battle's own states judge the phase lost.</summary>
 	static void Lose()
