@@ -210,6 +210,8 @@ public static partial class Scenes
 			Refs(m, "offsetAnchor", "levelUpAnim", "expBorder", "dungeonNameText", "questNameText", "moneyNumText", "expNumText", "requireExpNumText");
 			Set(m, "button", Button(g, "ButtonOK").gameObject, "listItemRewardRecipePrefab", Prefab("(prefab)/ListItemRewardRecipe"));
 		}, true);
+		// A reward of the event the quest belongs to, announced after the result's counts.
+		Menu<Menu_EventRewardDialog>((g, m) => Set(Refs(m, "effect", "title", "titleShadow", "descText", "bg"), "forwardButton", Button(g, "ForwardButton")), true);
 		// The recipe piece among the rewards: its frame and background patterns (by rarity), its picture and the indicator.
 		Asset("(prefab)/ListItemRewardRecipe", () => {
 			var item = Refs(Add<ListItemReward>(Obj("ListItemRewardRecipe")), "texture", "border", "borderPattern", "bg", "bgPattern", "itemCountBadge", "indicator");

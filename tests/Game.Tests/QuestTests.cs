@@ -237,6 +237,10 @@ public class QuestTests
 		Assert.Equal(2, level);
 		Play.Press("ForwardButton");
 		Assert.Equal("10", Play.Field<TextMesh>(GUIManager.GetMenu<Menu_ResultInGame>(), "moneyNumText").text);
+		// The reward of the quest's event is announced.
+		var eventReward = Play.Wait<Menu_EventRewardDialog>();
+		Assert.Equal("A festival medal\nwas sent to your presents.", Play.Field<TextMesh>(eventReward, "descText").text);
+		Play.Press("ForwardButton");
 		// The recipe piece the quest brought is revealed, its stone's count going up to 3, before OK comes back.
 		var reveal = Play.Wait<Menu_RecipeDetail>();
 		Play.Press("ButtonClose");
@@ -255,6 +259,7 @@ public class QuestTests
 		StrikeDown(StageObjectUtils.Enemies(StageObjectManager.I.Characters));
 		Monitor.Pull(Monitor.AtTurn());
 		Assert.True(UnityHost.RunUntil(() => GUIManager.GetMenu<Menu_LevelUpDetailDialog>().CurrentState == EX2D_GUIController.State.Opened, 30f));
+		Play.Press("ForwardButton");
 		Play.Press("ForwardButton");
 		Play.Press("ButtonClose");
 		Play.Press("ButtonOK");
