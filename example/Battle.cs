@@ -192,6 +192,11 @@ public static partial class Scenes
 			Set(m, "forwardButton", Front(Button(g, "ForwardButton")), "backButton", Front(Button(g, "BackButton")));
 			Refs(m, "titleText", "descText", "bg");
 		}, true);
+		// A reserve taking a player's place: the manual change's confirm and the notice of a change made.
+		Menu<Menu_ChangeCharacterDialog>((g, m) => {
+			Set(m, "forwardButton", Front(Button(g, "ForwardButton")), "backButton", Front(Button(g, "BackButton")));
+			Refs(m, "titleText", "descText", "bg", "frame");
+		}, true);
 		// The co-op continue: the partner's wait and the host's own choice.
 		Menu<Menu_MultiContinueDialog>((g, m) => {
 			Set(m, "forwardButton", Button(g, "ForwardButton"), "backButton", Button(g, "BackButton"));
@@ -205,6 +210,8 @@ public static partial class Scenes
 			Refs(m, "offsetAnchor", "levelUpAnim", "expBorder", "dungeonNameText", "questNameText", "moneyNumText", "expNumText", "requireExpNumText");
 			Set(m, "button", Button(g, "ButtonOK").gameObject, "listItemRewardRecipePrefab", Prefab("(prefab)/ListItemRewardRecipe"));
 		}, true);
+		// A reward of the event the quest belongs to, announced after the result's counts.
+		Menu<Menu_EventRewardDialog>((g, m) => Set(Refs(m, "effect", "title", "titleShadow", "descText", "bg"), "forwardButton", Button(g, "ForwardButton")), true);
 		// The recipe piece among the rewards: its frame and background patterns (by rarity), its picture and the indicator.
 		Asset("(prefab)/ListItemRewardRecipe", () => {
 			var item = Refs(Add<ListItemReward>(Obj("ListItemRewardRecipe")), "texture", "border", "borderPattern", "bg", "bgPattern", "itemCountBadge", "indicator");
@@ -232,6 +239,8 @@ public static partial class Scenes
 		Add<MeshFilter>(thumbnail).mesh = new Mesh();
 		Add<MeshRenderer>(thumbnail).sharedMaterial = new Material(Shader.Find("Diffuse"));
 		Set(ring, "thumbMat", new Material(Shader.Find("Diffuse")));
+		// The button that calls this ring's reserve in (its name, ReserveButton0..3, follows the ring's player).
+		ring.reserveButton = Button(ring.gameObject, "ReserveButton");
 		return ring;
 	}
 

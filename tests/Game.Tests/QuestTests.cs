@@ -237,6 +237,10 @@ public class QuestTests
 		Assert.Equal(2, level);
 		Play.Press("ForwardButton");
 		Assert.Equal("10", Play.Field<TextMesh>(GUIManager.GetMenu<Menu_ResultInGame>(), "moneyNumText").text);
+		// The reward of the quest's event is announced.
+		var eventReward = Play.Wait<Menu_EventRewardDialog>();
+		Assert.Equal("A festival medal\nwas sent to your presents.", Play.Field<TextMesh>(eventReward, "descText").text);
+		Play.Press("ForwardButton");
 		// The recipe piece the quest brought is revealed, its stone's count going up to 3, before OK comes back.
 		var reveal = Play.Wait<Menu_RecipeDetail>();
 		Play.Press("ButtonClose");
@@ -255,6 +259,7 @@ public class QuestTests
 		StrikeDown(StageObjectUtils.Enemies(StageObjectManager.I.Characters));
 		Monitor.Pull(Monitor.AtTurn());
 		Assert.True(UnityHost.RunUntil(() => GUIManager.GetMenu<Menu_LevelUpDetailDialog>().CurrentState == EX2D_GUIController.State.Opened, 30f));
+		Play.Press("ForwardButton");
 		Play.Press("ForwardButton");
 		Play.Press("ButtonClose");
 		Play.Press("ButtonOK");
@@ -299,6 +304,34 @@ public class QuestTests
 		Play.Press("ForwardButton");
 
 		Assert.True(UnityHost.RunUntil(() => Play.Lines.Any(l => l.EndsWith("scene Splash")), 10f), Play.Screen());
+	}
+
+	[Fact]
+	public void AReserveIsCalledInByItsRingInThePlayersTurnAndTakesItOver()
+	{
+		Play.Server();
+		var battle = QuestBattle();
+		Play.Press("ReserveButton2");
+		var dialog = GUIManager.GetMenu<Menu_ChangeCharacterDialog>();
+		Assert.Equal("CHANGE_CHARACTER_BODY", Play.Field<TextMesh>(dialog, "descText").text);
+		Play.Press("ForwardButton");
+
+		Assert.Equal(2, battle.CurrentPlayer.Id);
+		Assert.False(StageObjectManager.I.GetPlayer(0).gameObject.activeInHierarchy);
+		Assert.Equal("CHARACTER_CHANGED", Play.Field<TextMesh>(dialog, "descText").text);
+	}
+
+	[Fact]
+	public void APlayerTheMonstersKillIsReplacedByItsReserve()
+	{
+		Play.Server();
+		Play.Edit("quest/battle", "\"hp\": 100", "\"hp\": 1", "\"atk\": 100", "\"atk\": 1");
+		Play.Start("120", "--returning", "--press", "ButtonNo", "--press-start", "--press", "Close", "--press", "ButtonOK", "--press", "QuestButton",
+			"--press", "ButtonDungeon", "--press", "ButtonBalloon", "--press", "ButtonQuest", "--press", "ButtonQuestStart", "--sling",
+			"--until", "Menu_ChangeCharacterDialog");
+
+		Assert.Equal("FORCE_CHANGE_CHARACTER", Play.Field<TextMesh>(GUIManager.GetMenu<Menu_ChangeCharacterDialog>(), "descText").text);
+		Assert.True(StageObjectManager.I.ReservePlayers.Single().IsDead, Play.Screen());
 	}
 
 	/// <summary>The quest's battle lost: the party struck down falls through its death motions, then the turn is ended
