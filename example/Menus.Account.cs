@@ -102,7 +102,23 @@ public static partial class Scenes
 				Button(questions, "ButtonQuestion" + i);
 			Obj("ButtonSelectGoogleAccount", Obj("GroupGoogleAccountSelect", g));
 			Refs(m, "m_ChangePasword", "m_ChangeSecret", "m_GoogleAccountSetPassword", "m_MailChangeSelect", "m_GoogleAccount",
-				"m_GoogleChangePasword", "m_QuestionChangeText", "m_MailMessage", "m_GoogleMessage");
+				"m_GoogleChangePasword", "m_MailMessage", "m_GoogleMessage");
+			// The registered screens: the choice of change, the forms (the new password in InputPassword and
+			// InputPassword2, the question picked as on the set-up's form) and their buttons, apart from the footer's.
+			Apart(Get<GameObject>(m, "m_MailChangeSelect"), "ChangePasswordButton");
+			Apart(Get<GameObject>(m, "m_MailChangeSelect"), "ChangeSecretButton");
+			Apart(Get<GameObject>(m, "m_GoogleAccount"), "GoogleChangePasswordButton");
+			foreach (var form in new[] { "m_ChangePasword", "m_GoogleChangePasword", "m_GoogleAccountSetPassword" }) {
+				var group = Get<GameObject>(m, form);
+				var fields = form == "m_GoogleAccountSetPassword" ? new[] { "InputPassword", "InputPassword2" } : new[] { "InputCurrentPassword", "InputPassword", "InputPassword2" };
+				foreach (var name in fields)
+					Keys(Apart(group, name), 64);
+				Apart(group, form == "m_ChangePasword" ? "MailChangePasswordButton" : "GoogleChangePasswordExecButton");
+			}
+			var secret = Get<GameObject>(m, "m_ChangeSecret");
+			Set(m, "m_QuestionChangeText", Add<TextMesh>(Obj("Text", Apart(secret, "InputQuestion").gameObject)));
+			Keys(Apart(secret, "InputQuestionAnswer"), 64);
+			Apart(secret, "MailChangeSecretButton");
 		});
 		// Transfer login: by mail or by a Google account, and the form that writes a mail to the support when the
 		// password is forgotten (a window for each orientation; the landscape one scrolls).

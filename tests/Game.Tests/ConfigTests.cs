@@ -109,6 +109,31 @@ public class ConfigTests
 	}
 
 	[Fact]
+	public void ARegisteredPlayerChangesTheTransferPasswordAndTheSecretQuestion()
+	{
+		Play.Server();
+		Play.EditPlayer("user/myext", "{\"gold\"", "{\"isAdvancedUser\": true, \"advancedUserMail\": \"player@example.com\", \"gold\"");
+		Config();
+
+		Press("ButtonAdvance");
+		Press("ChangePasswordButton");
+		Type("InputCurrentPassword", "secret1");
+		Type("InputPassword", "secret2");
+		Type("InputPassword2", "secret2");
+		Press("MailChangePasswordButton");
+		Reply("SAFETY_SUB", "ButtonOK");
+		Press("ChangeSecretButton");
+		Press("InputQuestion");
+		Press("ButtonQuestion3");
+		Type("InputQuestionAnswer", "Mike");
+		Press("MailChangeSecretButton");
+
+		Until(() => Play.DialogText() == "SAFETY_SUB", 5f);
+		Assert.Contains("/ajax/advanced/changepassword currentPassword=secret1 newPassword=secret2 newPasswordConfirm=secret2", Play.Printed());
+		Assert.Contains("/ajax/advanced/changesecretquestion secretQuestionType=3 secretQuestionAnswer=Mike", Play.Printed());
+	}
+
+	[Fact]
 	public void DeletingTheCacheEmptiesTheImageAndShaderFolders()
 	{
 		Play.Server();
