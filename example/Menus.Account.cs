@@ -100,7 +100,7 @@ public static partial class Scenes
 			var questions = Obj("GroupQuestionSelect", g);
 			for (int i = 1; i <= 4; i++)
 				Button(questions, "ButtonQuestion" + i);
-			Obj("ButtonSelectGoogleAccount", Obj("GroupGoogleAccountSelect", g));
+			Picker(Obj("GroupGoogleAccountSelect", g), "ButtonSelectGoogleAccount");
 			Refs(m, "m_ChangePasword", "m_ChangeSecret", "m_GoogleAccountSetPassword", "m_MailChangeSelect", "m_GoogleAccount",
 				"m_GoogleChangePasword", "m_MailMessage", "m_GoogleMessage");
 			// The registered screens: the choice of change, the forms (the new password in InputPassword and
@@ -132,7 +132,7 @@ public static partial class Scenes
 			var mail = Get<GameObject>(m, "m_MailAdvancedGroup");
 			Keys(Button(mail, "InputMail"), 64);
 			Keys(Button(mail, "InputPassword"), 64);
-			Obj("ButtonSelectGoogleAccount", Get<GameObject>(m, "m_GoogleAccountGroup"));
+			Picker(Get<GameObject>(m, "m_GoogleAccountGroup"), "ButtonSelectGoogleAccount");
 			var forget = Get<GameObject>(m, "m_ForgetGroup");
 			var scroll = Obj("ForgetScrollLandscape", forget);
 			Add<BoxCollider>(scroll);
@@ -151,14 +151,19 @@ public static partial class Scenes
 		var window = Add<ForgetWindow>(g);
 		foreach (var field in new[] { "Name", "Level", "Mail", "A" })
 			Set(window, "m_Input" + (field == "A" ? "Answer" : field), Keys(Button(g, "Input" + field + "_F"), 64).GetComponent<Keyboard>());
-		foreach (var field in new[] { "AcountKind", "Domain", "Question" }) {
-			var button = Button(g, "ButtonSelect" + (field == "AcountKind" ? "Account" : field == "Question" ? "Q" : field) + "_F");
-			Add<exSpriteBorder>(button.gameObject);
-			var picker = Refs(Add<EX2D_Select>(button.gameObject, "ListItem", Prefab("(home)/SelectItem")), "Caption");
-			// The picker's items sit under a group named after it: the menu routes an item by its parent's name.
-			Set(picker, "ListGroup", Obj(button.name + "Items", button.gameObject));
-			Set(window, "m_Select" + field, picker);
-		}
+		foreach (var field in new[] { "AcountKind", "Domain", "Question" })
+			Set(window, "m_Select" + field, Picker(g, "ButtonSelect" + (field == "AcountKind" ? "Account" : field == "Question" ? "Q" : field) + "_F"));
 		return window;
+	}
+
+	/// <summary>A picker's button: its caption and, under a group named after it (the menus route an item by its
+	/// parent's name), the SelectItem list it opens.</summary>
+	static EX2D_Select Picker(GameObject parent, string name)
+	{
+		var button = Button(parent, name);
+		Add<exSpriteBorder>(button.gameObject);
+		var picker = Refs(Add<EX2D_Select>(button.gameObject, "ListItem", Prefab("(home)/SelectItem")), "Caption");
+		Set(picker, "ListGroup", Obj(name + "Items", button.gameObject));
+		return picker;
 	}
 }

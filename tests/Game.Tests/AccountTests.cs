@@ -276,6 +276,30 @@ public class AccountTests : IDisposable
 	}
 
 	[Fact]
+	public void TheDevicesGoogleAccountIsSetUpGivenAPasswordAndLoggedInToFromANewDevice()
+	{
+		Start("Menu_Advanced", "--returning", "--press", "ButtonYes", "--press", "Close");
+		Play.Press("ButtonOK");
+		Play.Press("ButtonGoogleAccount");
+		Play.Press("ButtonSelectGoogleAccount");
+		Play.Press("SelectItem_1");
+		Play.Press("ButtonOK");
+		Play.Reply("ADVANCED_OK", "ButtonOK");
+		Play.Press("GoogleChangePasswordButton");
+		Play.Type("InputPassword", "secret1");
+		Play.Type("InputPassword2", "secret1");
+		Play.Press("GoogleChangePasswordExecButton");
+
+		Play.Shown("SAFETY_SUB");
+		Assert.True(Served("/ajax/register/creategoogleaccount account=player@gmail.com accountKey=standin-google-key-0001"), Run());
+		Assert.True(Served("/ajax/advanced/setgooglepassword type=first currentPassword= newPassword=secret1 newPasswordConfirm=secret1"), Run());
+		Play.Start("60", "--press", "ButtonAdvancedLogin", "--press", "ButtonGoogleAccount", "--press", "ButtonSelectGoogleAccount",
+			"--press", "SelectItem_1", "--press", "ButtonOK", "--press", "ButtonOK", "--until", "Menu_Home");
+		Assert.True(Served("/ajax/register/authgoogle account=player@gmail.com accountKey=standin-google-key-0001 uniqueId=standin-device-0001"), Run());
+		Assert.True(Play.Lines.Last().EndsWith("Menu_Home opened"), Run());
+	}
+
+	[Fact]
 	public void TheForgottenPasswordFormWritesToTheSupportOnlyWhenComplete()
 	{
 		Start("Menu_Opening");
