@@ -203,14 +203,20 @@ public static partial class Scenes
 		}, true);
 		Menu<Menu_ResultInGame>((g, m) => {
 			Refs(m, "offsetAnchor", "levelUpAnim", "expBorder", "dungeonNameText", "questNameText", "moneyNumText", "expNumText", "requireExpNumText");
-			Set(m, "button", Button(g, "ButtonOK").gameObject, "listItemRewardRecipePrefab", Prefab("(prefab)/ListItemRewardRecipe"));
+			Set(m, "button", Button(g, "ButtonOK").gameObject, "listItemRewardPrefab", Prefab("(prefab)/ListItemReward"),
+				"listItemTreasureBoxPrefab", Prefab("(prefab)/ListItemTreasureBox"), "listItemRewardRecipePrefab", Prefab("(prefab)/ListItemRewardRecipe"));
 		}, true);
-		// The recipe piece among the rewards: its frame and background patterns (by rarity), its picture and the indicator.
-		Asset("(prefab)/ListItemRewardRecipe", () => {
-			var item = Refs(Add<ListItemReward>(Obj("ListItemRewardRecipe")), "texture", "border", "borderPattern", "bg", "bgPattern", "itemCountBadge", "indicator");
-			foreach (var pattern in new[] { "borderPattern", "bgPattern" })
-				Get<exSpriteAnimation>(item, pattern).defaultAnimation = ScriptableObject.CreateInstance<exSpriteAnimClip>();
-			return item.gameObject;
+		// The rewards: an item, the recipe piece, and an equipment in a box that opens to pop its picture out.
+		foreach (var reward in new[] { "ListItemReward", "ListItemRewardRecipe" }) {
+			string name = reward;
+			Asset("(prefab)/" + name, () => Reward<ListItemReward>(name).gameObject);
+		}
+		Asset("(prefab)/ListItemTreasureBox", () => {
+			var box = Refs(Reward<ListItemTreasureBox>("ListItemTreasureBox"), "box", "boxAnim", "auraEffect", "icon", "boxBottom", "boxTop");
+			var icon = Get<GameObject>(box, "icon");
+			Get<exSprite>(box, "texture").transform.parent = icon.transform;
+			icon.transform.localScale = Vector3.zero;
+			return box.gameObject;
 		});
 		// After the result, the reveal of the recipe piece a won quest brought (the recipe list's detail).
 		Panel<Menu_RecipeDetail>(RecipeDetail, inGame: true);
@@ -218,6 +224,15 @@ public static partial class Scenes
 			Set(m, "openCloseButton", Button(g, "OpenCloseButton", true), "emoteButtons", new EX2D_Button[0], "emoteTexts", new TextMesh[0]);
 			Refs(m, "anchor", "titleText");
 		}, true);
+	}
+
+	/// <summary>A reward of the result: its frame and background patterns (by rarity), its picture, count and indicator.</summary>
+	static T Reward<T>(string name) where T : ListItemReward
+	{
+		var item = Refs(Add<T>(Obj(name)), "texture", "border", "borderPattern", "bg", "bgPattern", "itemCountBadge", "itemCount", "indicator");
+		foreach (var pattern in new[] { "borderPattern", "bgPattern" })
+			Get<exSpriteAnimation>(item, pattern).defaultAnimation = ScriptableObject.CreateInstance<exSpriteAnimClip>();
+		return item;
 	}
 
 	/// <summary>A player's status ring on the in-game face: gauges, weapon icon and portrait.</summary>

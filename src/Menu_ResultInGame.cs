@@ -240,6 +240,33 @@ public class Menu_ResultInGame : EX2D_GUIController
     }
 
     /// <summary>
+    /// 報酬を一つずつ出現させる演出. 宝箱は開けて中身を見せる.
+    /// </summary>
+    /// <returns></returns>
+    IEnumerator ListItemAnimation()
+    {
+        float interval = 0.2f;
+
+        foreach (GameObject reward in listItemRewards)
+        {
+            Sounds.I.PlayBattleSE(Sounds.I.SEParameter.Result_PopItemIcon);
+            iTween.ScaleTo(reward, iTween.Hash("scale", Vector3.one, "easetype", iTween.EaseType.easeOutBack, "time", interval));
+            yield return StartCoroutine(Wait(interval, ()=> {
+                iTween.Stop(reward);
+                reward.transform.localScale = Vector3.one;
+            }));
+
+            // The box's own animation takes 0.5 s, or 1.4 s with the aura of a first get, before its icon pops.
+            ListItemTreasureBox box = reward.GetComponent<ListItemTreasureBox>();
+            if (box != null)
+            {
+                box.PlayBoxAnim();
+                yield return StartCoroutine(Wait((box.IsFirstGet ? 1.4f : 0.5f) + interval, box.SkipBoxAnim));
+            }
+        }
+    }
+
+    /// <summary>
     /// レベルアップ演出.
     /// </summary>
     /// <returns></returns>

@@ -246,16 +246,35 @@ public class QuestTests
 		Assert.True(BackOnTheMap(), Play.Screen());
 	}
 
-	[Fact]
-	public void AWonQuestOffersToFollowThePartnerItWasPlayedWith()
+	/// <summary>The quest's battle won at its first pull, up to the result past its level-up.</summary>
+	static Menu_ResultInGame Win()
 	{
-		Play.Server();
-		Play.Edit("quest/result", "\"canFollow\": false", "\"canFollow\": true, \"partner\": {\"id\": 3, \"name\": \"Helper\"}");
 		QuestBattle();
 		StrikeDown(StageObjectUtils.Enemies(StageObjectManager.I.Characters));
 		Monitor.Pull(Monitor.AtTurn());
 		Assert.True(UnityHost.RunUntil(() => GUIManager.GetMenu<Menu_LevelUpDetailDialog>().CurrentState == EX2D_GUIController.State.Opened, 30f));
 		Play.Press("ForwardButton");
+		return GUIManager.GetMenu<Menu_ResultInGame>();
+	}
+
+	[Fact]
+	public void TheResultsRewardsPopInOneByOneAndTheEquipmentsBoxOpens()
+	{
+		Play.Server();
+		var rewards = Play.Field<List<GameObject>>(Win(), "listItemRewards");
+		Assert.Equal(new[] { "RewardEquipment", "RewardItem", "RewardRecipe" }, rewards.Select(r => r.name));
+		Play.Wait<Menu_RecipeDetail>();
+
+		Assert.All(rewards, r => Assert.Equal(Vector3.one, r.transform.localScale));
+		Assert.False(Play.Field<GameObject>(rewards[0].GetComponent<ListItemTreasureBox>(), "box").activeSelf);
+	}
+
+	[Fact]
+	public void AWonQuestOffersToFollowThePartnerItWasPlayedWith()
+	{
+		Play.Server();
+		Play.Edit("quest/result", "\"canFollow\": false", "\"canFollow\": true, \"partner\": {\"id\": 3, \"name\": \"Helper\"}");
+		Win();
 		Play.Press("ButtonClose");
 		Play.Press("ButtonOK");
 
