@@ -188,10 +188,7 @@ public static partial class Scenes
 			Add<TwoTypePositionOrientationHandler>(Get<Transform>(m, "talkFrame").gameObject);
 		}, true);
 		// Over the co-op lobby.
-		Menu<Menu_ActionDialog>((g, m) => {
-			Set(m, "forwardButton", Front(Button(g, "ForwardButton")), "backButton", Front(Button(g, "BackButton")));
-			Refs(m, "titleText", "descText", "bg");
-		}, true);
+		Menu<Menu_ActionDialog>(ActionDialog, true);
 		// The co-op continue: the partner's wait and the host's own choice.
 		Menu<Menu_MultiContinueDialog>((g, m) => {
 			Set(m, "forwardButton", Button(g, "ForwardButton"), "backButton", Button(g, "BackButton"));
@@ -233,6 +230,13 @@ public static partial class Scenes
 		foreach (var pattern in new[] { "borderPattern", "bgPattern" })
 			Get<exSpriteAnimation>(item, pattern).defaultAnimation = ScriptableObject.CreateInstance<exSpriteAnimClip>();
 		return item;
+	}
+
+	/// <summary>An action dialog's buttons and texts.</summary>
+	static void ActionDialog(GameObject g, Menu_ActionDialog m)
+	{
+		Set(m, "forwardButton", Front(Button(g, "ForwardButton")), "backButton", Front(Button(g, "BackButton")));
+		Refs(m, "titleText", "descText", "bg");
 	}
 
 	/// <summary>A player's status ring on the in-game face: gauges, weapon icon and portrait.</summary>

@@ -73,7 +73,11 @@ public static partial class Scenes
 				return g;
 			});
 		}
-		Asset("Prefabs/UI/Recipe/Effect/re_effect_set00", () => Obj("re_effect_set00"));
+		// set00 for a piece; a completed recipe shows set02, then set01, whose end the reveal waits for.
+		foreach (var effect in new[] { "re_effect_set00", "re_effect_set01", "re_effect_set02" }) {
+			string name = effect;
+			Asset("Prefabs/UI/Recipe/Effect/" + name, () => Obj(name));
+		}
 
 		// The shop: its category menu and the gold product list with the terms links.
 		Panel<Menu_ShopCategory>((g, m) => {
@@ -230,6 +234,15 @@ public static partial class Scenes
 		Add<ScaleOrientationHandler>(advice.gameObject);
 		Set(m, "_uIAdviceCharacterWindowLocator", advice);
 		Refs(m, "bgMask", "m_CompDialog", "m_RecipeLocator", "m_RecipeAnmLocator", "m_EquipModelLocator");
+		// A completed recipe's message (RECIPE_COMP_MSG), in an action dialog of the detail's own, which takes its taps
+		// through a camera of the detail's posed as the GUI camera (a prefab holds no reference to the scene's).
+		var camera = Ortho(Add<Camera>(Obj("CompDialogCamera", g)));
+		camera.enabled = false;
+		var comp = Get<GameObject>(m, "m_CompDialog");
+		var dialog = Add<RecipeCompDialog>(comp, "GUICamera", camera, "GUILayerMask", (LayerMask)(1 << GUILayer));
+		ActionDialog(comp, dialog);
+		// Its OK, which the dialog centres, stands above the detail's buttons.
+		Get<EX2D_Button>(dialog, "forwardButton").transform.localPosition = new Vector3(0f, 385f, 0f);
 	}
 
 	/// <summary>A menu of this group: its buttons stand in front of those of the footer, and a popup's (which opens

@@ -270,6 +270,22 @@ public class QuestTests
 	}
 
 	[Fact]
+	public void ThePieceThatCompletesItsRecipeRevealsTheRecipesEquipment()
+	{
+		Play.Server();
+		Play.Edit("quest/result", "\"isCompleted\": false", "\"isCompleted\": true", "\"no\": 3, \"isHaving\": false", "\"no\": 3, \"isHaving\": true");
+		Win();
+		var reveal = Play.Wait<Menu_RecipeDetail>();
+		var completed = Play.Field<GameObject>(reveal, "m_CompDialog").GetComponent<RecipeCompDialog>();
+		Play.Press("ForwardButton");
+
+		Assert.True(Play.Field<GameObject>(reveal, "m_EquipModel").activeSelf);
+		Assert.Equal("RECIPE_COMP_MSG", Play.Field<TextMesh>(completed, "titleText").text);
+		Play.Press("ButtonClose");
+		Assert.True(UnityHost.RunUntil(() => !Play.IsOpen<Menu_RecipeDetail>(), 5f), Play.Screen());
+	}
+
+	[Fact]
 	public void AWonQuestOffersToFollowThePartnerItWasPlayedWith()
 	{
 		Play.Server();
