@@ -76,6 +76,14 @@ public static partial class Scenes
 				string name = f.Name;
 				Asset("Effects/Battle/" + name, () => Effect(name));
 			}
+		// The emote balloon, whose atlas holds the balloons PlayerEmoteHandler names.
+		Asset("Effects/Battle/EmotionBalloon", () => {
+			var g = Effect("EmotionBalloon");
+			var atlas = ScriptableObject.CreateInstance<exAtlas>();
+			atlas.elements = Array.ConvertAll(new[] { "fukidasih_01", "fukidasih_02", "fukidasih_03", "fukidasih_04" }, n => new exAtlas.Element { name = n });
+			Set(g.GetComponent<EmotionBalloon>(), "atlas", atlas);
+			return g;
+		});
 		Asset("Prefabs/Battle/UI/HpRing", () => {
 			var g = Obj("HpRing");
 			var ring = Refs(Add<HPRing>(g), "m_RingObject", "frameSprite");
@@ -170,6 +178,8 @@ public static partial class Scenes
 			var yourTurn = Refs(Get<YourTurn>(m, "yourTurn"), "skillOkLabel", "yourTurnTween", "yourTurnAnimation");
 			Places(Get<Component>(yourTurn, "yourTurnTween").gameObject, "Right", "Center", "RightCoop", "CenterCoop");
 			Refs(Add<ComboNumbersHelper>(g), "numRoot", "label");
+			// Where the emote balloons of this device's player and of the partner's show.
+			Refs(m, "playerBalloonHelper", "partnerBalloonHelper");
 		}, true);
 		Menu<Menu_PhaseDialog>((g, m) => Refs(m, "questTitle", "phaeIconLine"), true);
 		Menu<Menu_MonsterList>((g, m) => Set(Refs(m, "bg"), "listItemPrefab", Prefab("(prefab)/MonsterListItem")), true);
@@ -218,7 +228,14 @@ public static partial class Scenes
 		// After the result, the reveal of the recipe piece a won quest brought (the recipe list's detail).
 		Panel<Menu_RecipeDetail>(RecipeDetail, inGame: true);
 		Menu<Menu_EmoteSelect>((g, m) => {
-			Set(m, "openCloseButton", Button(g, "OpenCloseButton", true), "emoteButtons", new EX2D_Button[0], "emoteTexts", new TextMesh[0]);
+			// The twelve emotes in the order of EMOTION_01 to EMOTION_12, each button with its text.
+			var buttons = new EX2D_Button[12];
+			var texts = new TextMesh[buttons.Length];
+			for (int i = 0; i < buttons.Length; i++) {
+				buttons[i] = Button(g, "EmoteButton" + (i + 1).ToString("D2"));
+				texts[i] = Add<TextMesh>(Obj("Text", buttons[i].gameObject));
+			}
+			Set(m, "openCloseButton", Button(g, "OpenCloseButton", true), "emoteButtons", buttons, "emoteTexts", texts);
 			Refs(m, "anchor", "titleText");
 		}, true);
 	}
@@ -323,7 +340,7 @@ public static partial class Scenes
 		{ "Common_DamageNumbers", typeof(DamageNumbers) }, { "Common_ComboNumbers", typeof(ComboNumbers) },
 		{ "Common_ComboLinkLabel", typeof(ComboLinkLabelEffect) }, { "Common_Weakness", typeof(WeaknessEffect) },
 		{ "Common_ComboDamageEffect", typeof(ComboDamageEffect) }, { "SlingSkill_TrajectoryPoint", typeof(TrajectoryPoint) },
-		{ "SlingSkill_ImpactPoint", typeof(TrajectoryPoint) } };
+		{ "SlingSkill_ImpactPoint", typeof(TrajectoryPoint) }, { "EmotionBalloon", typeof(EmotionBalloon) } };
 
 	/// <summary>An effect (Effects/Battle/field of EffectParameter): its EffectBase, or the kind its code reads with the
 	/// parts that kind shows, and a Chaser for effects that follow a character.</summary>

@@ -342,6 +342,22 @@ public class CoopTests
 	}
 
 	[Fact]
+	public void AnEmotePressedGoesToThePartnerOverTheRelayAndThePartnersShowsInItsBalloon()
+	{
+		Play.Server();
+		using (var host = new Host()) {
+			ChooseAndStart(Lobby(), host);
+			Play.Press("EmoteButton04");
+			Assert.True(UnityHost.RunUntil(() => host.Received.Any(p => (int)p["c"] == (int)PACKET_TYPE.EMOTION && (int)p["mn"] == 3), 5f), Play.Screen());
+
+			host.Send(new Coop_Model_PlayerEmote(5));
+			var balloon = GUIManager.GetMenu<Menu_FaceInGame>().partnerBalloonHelper;
+			Assert.True(UnityHost.RunUntil(() => balloon.NumOfShowingEffects == 1, 5f), Play.Screen());
+			Assert.Contains(UnityEngine.Object.FindObjectsOfType(typeof(EmotionBalloon)), b => Play.Field<TextMesh>(b, "text").text == "EMOTION_06");
+		}
+	}
+
+	[Fact]
 	public void AHostThatLeavesTheLobbySendsTheGuestBackToTheLobbyList()
 	{
 		Play.Server();
