@@ -76,6 +76,14 @@ public static partial class Scenes
 				string name = f.Name;
 				Asset("Effects/Battle/" + name, () => Effect(name));
 			}
+		// The emote balloon, whose atlas holds the balloons PlayerEmoteHandler names.
+		Asset("Effects/Battle/EmotionBalloon", () => {
+			var g = Effect("EmotionBalloon");
+			var atlas = ScriptableObject.CreateInstance<exAtlas>();
+			atlas.elements = Array.ConvertAll(new[] { "fukidasih_01", "fukidasih_02", "fukidasih_03", "fukidasih_04" }, n => new exAtlas.Element { name = n });
+			Set(g.GetComponent<EmotionBalloon>(), "atlas", atlas);
+			return g;
+		});
 		Asset("Prefabs/Battle/UI/HpRing", () => {
 			var g = Obj("HpRing");
 			var ring = Refs(Add<HPRing>(g), "m_RingObject", "frameSprite");
@@ -170,6 +178,8 @@ public static partial class Scenes
 			var yourTurn = Refs(Get<YourTurn>(m, "yourTurn"), "skillOkLabel", "yourTurnTween", "yourTurnAnimation");
 			Places(Get<Component>(yourTurn, "yourTurnTween").gameObject, "Right", "Center", "RightCoop", "CenterCoop");
 			Refs(Add<ComboNumbersHelper>(g), "numRoot", "label");
+			// Where the emote balloons of this device's player and of the partner's show.
+			Refs(m, "playerBalloonHelper", "partnerBalloonHelper");
 		}, true);
 		Menu<Menu_PhaseDialog>((g, m) => Refs(m, "questTitle", "phaeIconLine"), true);
 		Menu<Menu_MonsterList>((g, m) => Set(Refs(m, "bg"), "listItemPrefab", Prefab("(prefab)/MonsterListItem")), true);
@@ -188,15 +198,9 @@ public static partial class Scenes
 			Add<TwoTypePositionOrientationHandler>(Get<Transform>(m, "talkFrame").gameObject);
 		}, true);
 		// Over the co-op lobby.
-		Menu<Menu_ActionDialog>((g, m) => {
-			Set(m, "forwardButton", Front(Button(g, "ForwardButton")), "backButton", Front(Button(g, "BackButton")));
-			Refs(m, "titleText", "descText", "bg");
-		}, true);
+		Menu<Menu_ActionDialog>((g, m) => ActionDialog(g, m), true);
 		// A reserve taking a player's place: the manual change's confirm and the notice of a change made.
-		Menu<Menu_ChangeCharacterDialog>((g, m) => {
-			Set(m, "forwardButton", Front(Button(g, "ForwardButton")), "backButton", Front(Button(g, "BackButton")));
-			Refs(m, "titleText", "descText", "bg", "frame");
-		}, true);
+		Menu<Menu_ChangeCharacterDialog>((g, m) => Refs(ActionDialog(g, m), "frame"), true);
 		// The co-op continue: the partner's wait and the host's own choice.
 		Menu<Menu_MultiContinueDialog>((g, m) => {
 			Set(m, "forwardButton", Button(g, "ForwardButton"), "backButton", Button(g, "BackButton"));
@@ -208,23 +212,52 @@ public static partial class Scenes
 		}, true);
 		Menu<Menu_ResultInGame>((g, m) => {
 			Refs(m, "offsetAnchor", "levelUpAnim", "expBorder", "dungeonNameText", "questNameText", "moneyNumText", "expNumText", "requireExpNumText");
-			Set(m, "button", Button(g, "ButtonOK").gameObject, "listItemRewardRecipePrefab", Prefab("(prefab)/ListItemRewardRecipe"));
+			Set(m, "button", Button(g, "ButtonOK").gameObject, "listItemRewardPrefab", Prefab("(prefab)/ListItemReward"),
+				"listItemTreasureBoxPrefab", Prefab("(prefab)/ListItemTreasureBox"), "listItemRewardRecipePrefab", Prefab("(prefab)/ListItemRewardRecipe"));
 		}, true);
 		// A reward of the event the quest belongs to, announced after the result's counts.
 		Menu<Menu_EventRewardDialog>((g, m) => Set(Refs(m, "effect", "title", "titleShadow", "descText", "bg"), "forwardButton", Button(g, "ForwardButton")), true);
-		// The recipe piece among the rewards: its frame and background patterns (by rarity), its picture and the indicator.
-		Asset("(prefab)/ListItemRewardRecipe", () => {
-			var item = Refs(Add<ListItemReward>(Obj("ListItemRewardRecipe")), "texture", "border", "borderPattern", "bg", "bgPattern", "itemCountBadge", "indicator");
-			foreach (var pattern in new[] { "borderPattern", "bgPattern" })
-				Get<exSpriteAnimation>(item, pattern).defaultAnimation = ScriptableObject.CreateInstance<exSpriteAnimClip>();
-			return item.gameObject;
+		// The rewards: an item, the recipe piece, and an equipment in a box that opens to pop its picture out.
+		foreach (var reward in new[] { "ListItemReward", "ListItemRewardRecipe" }) {
+			string name = reward;
+			Asset("(prefab)/" + name, () => Reward<ListItemReward>(name).gameObject);
+		}
+		Asset("(prefab)/ListItemTreasureBox", () => {
+			var box = Refs(Reward<ListItemTreasureBox>("ListItemTreasureBox"), "box", "boxAnim", "auraEffect", "icon", "boxBottom", "boxTop");
+			var icon = Get<GameObject>(box, "icon");
+			Get<exSprite>(box, "texture").transform.parent = icon.transform;
+			icon.transform.localScale = Vector3.zero;
+			return box.gameObject;
 		});
 		// After the result, the reveal of the recipe piece a won quest brought (the recipe list's detail).
 		Panel<Menu_RecipeDetail>(RecipeDetail, inGame: true);
 		Menu<Menu_EmoteSelect>((g, m) => {
-			Set(m, "openCloseButton", Button(g, "OpenCloseButton", true), "emoteButtons", new EX2D_Button[0], "emoteTexts", new TextMesh[0]);
+			// The twelve emotes in the order of EMOTION_01 to EMOTION_12, each button with its text.
+			var buttons = new EX2D_Button[12];
+			var texts = new TextMesh[buttons.Length];
+			for (int i = 0; i < buttons.Length; i++) {
+				buttons[i] = Button(g, "EmoteButton" + (i + 1).ToString("D2"));
+				texts[i] = Add<TextMesh>(Obj("Text", buttons[i].gameObject));
+			}
+			Set(m, "openCloseButton", Button(g, "OpenCloseButton", true), "emoteButtons", buttons, "emoteTexts", texts);
 			Refs(m, "anchor", "titleText");
 		}, true);
+	}
+
+	/// <summary>A reward of the result: its frame and background patterns (by rarity), its picture, count and indicator.</summary>
+	static T Reward<T>(string name) where T : ListItemReward
+	{
+		var item = Refs(Add<T>(Obj(name)), "texture", "border", "borderPattern", "bg", "bgPattern", "itemCountBadge", "itemCount", "indicator");
+		foreach (var pattern in new[] { "borderPattern", "bgPattern" })
+			Get<exSpriteAnimation>(item, pattern).defaultAnimation = ScriptableObject.CreateInstance<exSpriteAnimClip>();
+		return item;
+	}
+
+	/// <summary>An action dialog's buttons and texts (Menu_ActionDialog's, or those of a dialog with the same fields).</summary>
+	static T ActionDialog<T>(GameObject g, T m) where T : EX2D_GUIController
+	{
+		Set(m, "forwardButton", Front(Button(g, "ForwardButton")), "backButton", Front(Button(g, "BackButton")));
+		return Refs(m, "titleText", "descText", "bg");
 	}
 
 	/// <summary>A player's status ring on the in-game face: gauges, weapon icon and portrait.</summary>
@@ -313,7 +346,7 @@ public static partial class Scenes
 		{ "Common_DamageNumbers", typeof(DamageNumbers) }, { "Common_ComboNumbers", typeof(ComboNumbers) },
 		{ "Common_ComboLinkLabel", typeof(ComboLinkLabelEffect) }, { "Common_Weakness", typeof(WeaknessEffect) },
 		{ "Common_ComboDamageEffect", typeof(ComboDamageEffect) }, { "SlingSkill_TrajectoryPoint", typeof(TrajectoryPoint) },
-		{ "SlingSkill_ImpactPoint", typeof(TrajectoryPoint) } };
+		{ "SlingSkill_ImpactPoint", typeof(TrajectoryPoint) }, { "EmotionBalloon", typeof(EmotionBalloon) } };
 
 	/// <summary>An effect (Effects/Battle/field of EffectParameter): its EffectBase, or the kind its code reads with the
 	/// parts that kind shows, and a Chaser for effects that follow a character.</summary>

@@ -250,17 +250,53 @@ public class QuestTests
 		Assert.True(BackOnTheMap(), Play.Screen());
 	}
 
-	[Fact]
-	public void AWonQuestOffersToFollowThePartnerItWasPlayedWith()
+	/// <summary>The quest's battle won at its first pull, up to the result past its level-up and its event's reward.</summary>
+	static Menu_ResultInGame Win()
 	{
-		Play.Server();
-		Play.Edit("quest/result", "\"canFollow\": false", "\"canFollow\": true, \"partner\": {\"id\": 3, \"name\": \"Helper\"}");
 		QuestBattle();
 		StrikeDown(StageObjectUtils.Enemies(StageObjectManager.I.Characters));
 		Monitor.Pull(Monitor.AtTurn());
 		Assert.True(UnityHost.RunUntil(() => GUIManager.GetMenu<Menu_LevelUpDetailDialog>().CurrentState == EX2D_GUIController.State.Opened, 30f));
 		Play.Press("ForwardButton");
+		// The reward of the quest's event.
 		Play.Press("ForwardButton");
+		return GUIManager.GetMenu<Menu_ResultInGame>();
+	}
+
+	[Fact]
+	public void TheResultsRewardsPopInOneByOneAndTheEquipmentsBoxOpens()
+	{
+		Play.Server();
+		var rewards = Play.Field<List<GameObject>>(Win(), "listItemRewards");
+		Assert.Equal(new[] { "RewardEquipment", "RewardItem", "RewardRecipe" }, rewards.Select(r => r.name));
+		Play.Wait<Menu_RecipeDetail>();
+
+		Assert.All(rewards, r => Assert.Equal(Vector3.one, r.transform.localScale));
+		Assert.False(Play.Field<GameObject>(rewards[0].GetComponent<ListItemTreasureBox>(), "box").activeSelf);
+	}
+
+	[Fact]
+	public void ThePieceThatCompletesItsRecipeRevealsTheRecipesEquipment()
+	{
+		Play.Server();
+		Play.Edit("quest/result", "\"isCompleted\": false", "\"isCompleted\": true", "\"no\": 3, \"isHaving\": false", "\"no\": 3, \"isHaving\": true");
+		Win();
+		var reveal = Play.Wait<Menu_RecipeDetail>();
+		var completed = Play.Field<GameObject>(reveal, "m_CompDialog").GetComponent<RecipeCompDialog>();
+		Play.Press("ForwardButton");
+
+		Assert.True(Play.Field<GameObject>(reveal, "m_EquipModel").activeSelf);
+		Assert.Equal("RECIPE_COMP_MSG", Play.Field<TextMesh>(completed, "titleText").text);
+		Play.Press("ButtonClose");
+		Assert.True(UnityHost.RunUntil(() => !Play.IsOpen<Menu_RecipeDetail>(), 5f), Play.Screen());
+	}
+
+	[Fact]
+	public void AWonQuestOffersToFollowThePartnerItWasPlayedWith()
+	{
+		Play.Server();
+		Play.Edit("quest/result", "\"canFollow\": false", "\"canFollow\": true, \"partner\": {\"id\": 3, \"name\": \"Helper\"}");
+		Win();
 		Play.Press("ButtonClose");
 		Play.Press("ButtonOK");
 
