@@ -45,7 +45,15 @@ public static partial class Scenes
 			Refs(Add<GachaShowCase>(g), "displayObjectsRoot", "infoPaneWith1Item", "infoPaneWith2Item", "gachaDisplayCarLocator", "showCaseCenterPosition");
 			return g;
 		});
-		Asset("shop/GachaDisplayCar", () => Add<GachaDisplayCar>(Obj("GachaDisplayCar")).gameObject);
+		Asset("shop/GachaDisplayCar", () => {
+			var g = Obj("GachaDisplayCar");
+			// The car and the camera node that the first visit's opening animates.
+			Add<Animation>(Obj("gacha_car00(Clone)", g));
+			Add<Animation>(Obj("UI_car_camera(Clone)", g));
+			return Add<GachaDisplayCar>(g).gameObject;
+		});
+		// The opening's music (first visit), whose length times the switch to the menu's.
+		UnityHost.RegisterAsset("BGM_GachaOp_DL", () => AudioClip.Create("BGM_GachaOp_DL", 44100, 1, 44100, false, false));
 		Asset("shop/GachaSlimeHige", () => {
 			var g = Obj("GachaSlimeHige");
 			Add<Animation>(Obj("gacha_treasurebox00(Clone)", g));

@@ -34,6 +34,19 @@ public class GachaTests
 	}
 
 	[Fact]
+	public void TheFirstVisitTellsTheServerAndPlaysTheOpeningUpToTheGacha()
+	{
+		Equip.Home(() => Play.Edit("shop/items", "\"ft\": false", "\"ft\": true"));
+		Play.Press("GachaButton");
+		Play.Press("ButtonCosmoGacha");
+
+		Play.Shown("CONFIRM_COSMO_GACHA");
+		Assert.Contains("shop/watch sId=1", Play.Requests());
+		// The opening played the car's camera take to its end, which lets the camera node go.
+		Assert.Null(GameObject.Find("UI_car_camera(Clone)").transform.parent);
+	}
+
+	[Fact]
 	public void TooLittleGoldOffersTheShopAndDrawsNothing()
 	{
 		Gacha(100);
