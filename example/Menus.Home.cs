@@ -12,7 +12,12 @@ public static partial class Scenes
 		// What the login bonus loads (its menu is built by LoginBonus): the logo, the base, the motions, the rewards.
 		foreach (var name in new[] { "BonusLogo", "BonusBase", "BonusMotions" })
 			Asset("Prefabs/UI/" + name, () => Obj(name));
-		foreach (var name in new[] { "ItemGold", "ItemMate", "ItemJem" })
+		var rewards = new List<string> { "ItemGold", "ItemMate", "ItemJem" };
+		// An item's model is named by its kind and the material the kind's tens digit gives, as the code names it.
+		foreach (BONUS_KIND kind in Enum.GetValues(typeof(BONUS_KIND)))
+			if (kind >= BONUS_KIND.ITEM_MAT_ICE_S)
+				rewards.Add(string.Format("ItemMat_{0:D3}_{1}", (int)kind, (BONUS_MATERIAL)((int)kind / 10 % 10)));
+		foreach (var name in rewards)
 			Asset("Prefabs/UI/" + name, () => Add<BonusItem>(Obj(name)).gameObject);
 		Asset("Effects/UI_Eff/BonusGet", () => Obj("BonusGet"));
 		foreach (var sex in new[] { "m", "f" })
