@@ -141,17 +141,21 @@ public class CoopTests
 		Assert.Equal("", LoginManager.GetPartnerLobbyToken());
 	}
 
-	/// <summary>The lobby's host: the other device, a client of the relay that registers with its token.</summary>
+	/// <summary>The lobby's host (or, given the tokens turned round, its guest): the other device, a client of the relay
+	/// that registers with its token.</summary>
 	sealed class Host : IDisposable
 	{
 		readonly ClientWebSocket socket = new ClientWebSocket();
 		readonly List<JsonData> received = new List<JsonData>();
+		readonly string me, partner;
 		int sequence = 100;
 
-		public Host()
+		public Host(string me = "owner-2", string partner = "guest-1")
 		{
+			this.me = me;
+			this.partner = partner;
 			socket.ConnectAsync(new Uri("ws://localhost:8103/relay"), CancellationToken.None).Wait();
-			Send("{\"c\": 1, \"f\": \"owner-2\"}");
+			Send("{\"c\": 1, \"f\": \"" + me + "\"}");
 			new Thread(() => {
 				var buffer = new byte[65536];
 				try {
@@ -173,15 +177,15 @@ public class CoopTests
 		/// <summary>Sends the guest a character choice packet (PLAYER_SELECT).</summary>
 		public void Select(bool complete, bool cancelled, params int[] indexes)
 		{
-			Send("{\"f\": \"owner-2\", \"t\": \"guest-1\", \"id\": 1000, \"c\": " + (int)PACKET_TYPE.PLAYER_SELECT + ", \"s\": 1, \"sc\": " +
+			Send("{\"f\": \"" + me + "\", \"t\": \"" + partner + "\", \"id\": 1000, \"c\": " + (int)PACKET_TYPE.PLAYER_SELECT + ", \"s\": 1, \"sc\": " +
 				(complete ? "true" : "false") + ", \"pc\": " + (cancelled ? "true" : "false") + ", \"cids\": [" + string.Join(", ", indexes) + "]}");
 		}
 
 		/// <summary>Sends the guest a packet of the host's own model, stamped as the host's relay client stamps it.</summary>
 		public void Send(Coop_Model_Base packet)
 		{
-			packet.f = "owner-2";
-			packet.t = "guest-1";
+			packet.f = me;
+			packet.t = partner;
 			packet.s = sequence++;
 			Send(JSONSerializer.Serialize(packet, packet.GetType()));
 		}
@@ -339,6 +343,35 @@ public class CoopTests
 			mine.GetComponent<Sling>().ShootAutomatically(Vector3.forward, 1f, 0.5f);
 			Assert.True(UnityHost.RunUntil(() => host.Received.Any(p => (int)p["c"] == (int)PACKET_TYPE.PLAYER_RUBBER_STATE && (int)p["id"] == mine.Id), 5f));
 		}
+	}
+
+	/// <summary>A guest joins the lobby this device hosts: the host answers with its choice.</summary>
+	static void Join(Host guest)
+	{
+		Assert.True(UnityHost.RunUntil(() => CoopManager.I.Current() == COOP_STATE.INIT && ValnetixWebSocket.I.IsConnected(), 10f), Play.Screen());
+		guest.Send(new Coop_Model_Init());
+		Assert.True(UnityHost.RunUntil(() => guest.Received.Any(p => (int)p["c"] == (int)PACKET_TYPE.PLAYER_SELECT), 5f), Play.Screen());
+	}
+
+	[Fact]
+	public void AGuestLeavingTheHostsLobbyIsDroppedAndTheLobbyStaysOpenForTheNext()
+	{
+		Play.Server();
+		Lobbies();
+		Play.Press("ButtonCreateLobby");
+		Play.Press("ButtonCreateLobbyNonLocation");
+		Play.Wait<Menu_Lobby>();
+		using (var guest = new Host("guest-1", "owner-2")) {
+			Join(guest);
+			guest.Select(false, true);
+			QuestTests.Says("LOBBY_PARTNER_CANCEL");
+			Play.Press("ForwardButton");
+		}
+		Assert.Contains(Play.Requests(), r => r.StartsWith("coop/cancelguest"));
+
+		using (var next = new Host("guest-1", "owner-2"))
+			Join(next);
+		Assert.True(Play.IsOpen<Menu_Lobby>(), Play.Screen());
 	}
 
 	[Fact]
