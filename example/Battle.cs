@@ -76,6 +76,17 @@ public static partial class Scenes
 				string name = f.Name;
 				Asset("Effects/Battle/" + name, () => Effect(name));
 			}
+		// The sling skills' worlds (EFFECT_WORLD_PATH), which stand for the stage while a skill lasts, with the ground the
+		// touches are cast on; and the bullet the blade's skill throws.
+		foreach (var world in new[] { "cosmo_01", "fire_01", "lance_01", "Snowstorm_01", "wind_01" }) {
+			string name = "background_" + world;
+			Asset("Effects/Sling_Skill/prefab/back_ground/" + name, () => {
+				var g = Obj(name);
+				Floor(g);
+				return g;
+			});
+		}
+		Asset("Effects/bullet/new_bullet/bullet_01", () => Add<SlingSkillBullet>(Effect("bullet_01")).gameObject);
 		Asset("Prefabs/Battle/UI/HpRing", () => {
 			var g = Obj("HpRing");
 			var ring = Refs(Add<HPRing>(g), "m_RingObject", "frameSprite");
@@ -137,10 +148,7 @@ public static partial class Scenes
 			look.nodes.AddRange(new[] { Vector3.zero, Vector3.zero });
 			Add<MapParameter>(map, "cameraMovePaths", new List<iTweenPath> { move }, "cameraLookPaths", new List<iTweenPath> { look });
 			// The ground the touches are cast on, and the walls around the 20 x 20 arena.
-			var floor = Obj("Floor", map);
-			floor.layer = FloorLayer;
-			floor.transform.localPosition = Vector3.down * 0.5f;
-			Add<BoxCollider>(floor, "size", new Vector3(20f, 1f, 20f));
+			Floor(map);
 			for (int i = 0; i < 4; i++) {
 				var wall = Obj("Wall" + i, map);
 				wall.layer = WallLayer;
@@ -200,7 +208,11 @@ public static partial class Scenes
 		Menu<Menu_SkillSelect>((g, m) => {
 			Set(m, "slingSkillButton", Button(g, "SlingSkillButton"), "cancelButton", Button(g, "CancelButton"));
 			Refs(m, "slingSkillTitle", "skillNameBg", "autoNewLineText", "notenoughSling");
+			var text = Get<AutoNewLineTextMesh>(m, "autoNewLineText");
+			Set(text, "textMesh", text.GetComponent<TextMesh>(), "width", 300f);
 		}, true);
+		// While a sling skill lasts: how to launch it, and the charge gauge of the skills that charge.
+		Menu<Menu_SkillLaunchHelper>((g, m) => Refs(m, "instructText", "gauge", "chargeBorder"), true);
 		Menu<Menu_ResultInGame>((g, m) => {
 			Refs(m, "offsetAnchor", "levelUpAnim", "expBorder", "dungeonNameText", "questNameText", "moneyNumText", "expNumText", "requireExpNumText");
 			Set(m, "button", Button(g, "ButtonOK").gameObject, "listItemRewardRecipePrefab", Prefab("(prefab)/ListItemRewardRecipe"));
@@ -220,10 +232,20 @@ public static partial class Scenes
 		}, true);
 	}
 
+	/// <summary>The ground of the 20 x 20 arena that the touches are cast on.</summary>
+	static void Floor(GameObject parent)
+	{
+		var floor = Obj("Floor", parent);
+		floor.layer = FloorLayer;
+		floor.transform.localPosition = Vector3.down * 0.5f;
+		Add<BoxCollider>(floor, "size", new Vector3(20f, 1f, 20f));
+	}
+
 	/// <summary>A player's status ring on the in-game face: gauges, weapon icon and portrait.</summary>
 	static StatusRingController Ring(GameObject parent, int i)
 	{
 		var ring = Refs(Add<StatusRingController>(Obj("StatusRing" + i, parent)), "gauge", "weaponIcon", "thumbnail", "orientationHandler");
+		ring.skillButton = Button(ring.gameObject, "SkillButton");	// renamed SkillButton0..3 by the ring's player
 		Refs(Get<UIGaugeController>(ring, "gauge"), "hpGauge", "skillGauge");
 		var clip = Clip(Enum.GetValues(typeof(WeaponParameter.TYPE)).Length);
 		clip.name = "WeaponIcon";
@@ -270,17 +292,19 @@ public static partial class Scenes
 	}
 
 	/// <summary>An animator controller with the states whose tags and ends the battle's states wait on: attacks
-	/// (ATTACK, and ATTACK1-3 by AttackType), damage (DAMAGE_WAIT), death (DEAD) and the skill cut-in (CUT_IN).</summary>
+	/// (ATTACK, and ATTACK1-3 by AttackType), damage (DAMAGE_WAIT), death (DEAD), the skill cut-in (CUT_IN), and the
+	/// sling skill's hold (SlingHold), where its shots are taken.</summary>
 	public static RuntimeAnimatorController Motions(string name)
 	{
 		var c = UnityHost.AnimatorController(name).AddState("Idle", "IDLE", loop: true);
-		foreach (var back in new[] { "Attack=0", "NormalDamage=0", "CutIn=0" })
+		foreach (var back in new[] { "Attack=0", "NormalDamage=0", "CutIn=0", "SlingWait=0" })
 			c.AddState("Idle", "IDLE", loop: true, when: back);
 		c.AddState("Attack", "ATTACK", 0.6f, when: "Attack&AttackType=0");
 		for (int i = 1; i <= 3; i++)
 			c.AddState("Attack" + i, "ATTACK" + i, 0.5f, when: "Attack&AttackType=" + i);
 		return c.AddState("Damage", "DAMAGE", 0.3f, when: "NormalDamage", next: "DamageWait").AddState("DamageWait", "DAMAGE_WAIT", loop: true)
-			.AddState("Dead", "DEAD", when: "Dead").AddState("CutIn", "CUT_IN", when: "CutIn", next: "Idle");
+			.AddState("Dead", "DEAD", when: "Dead").AddState("CutIn", "CUT_IN", when: "CutIn", next: "Idle")
+			.AddState("SlingHold", loop: true, when: "SlingWait");
 	}
 
 	/// <summary>A character's root: its body (rigidbody and sphere) on the character layer with the logic parts every

@@ -166,7 +166,11 @@ public class Monitor : MonoBehaviour
 			return;
 		}
 		var player = AtTurn();
-		if (player == null) { aimSince = pulledAt = -1f; return; }
+		// A user makes the presses asked for first: no pull while the next button can be pressed or the last tap's panel opens.
+		if (player == null || Time.realtimeSinceStartup - s_PressedAt < 1f || s_Presses.Count > 0 && Pressable(s_Presses.Peek().Key) != null) {
+			aimSince = pulledAt = -1f;
+			return;
+		}
 		// A user takes a moment to aim; a pull the battle did not take (its input still locked) is made again.
 		if (aimSince < 0f) aimSince = Time.realtimeSinceStartup;
 		if (Time.realtimeSinceStartup - aimSince < 1f || pulledAt >= 0f && Time.realtimeSinceStartup - pulledAt < 5f) return;
@@ -183,7 +187,8 @@ public class Monitor : MonoBehaviour
 		// In co-op the partner's player is moved by the partner's finger.
 		if (CoopManager.I != null && CoopManager.I.IsCoop && CoopManager.I.CurrentNetworkMode != COOP_NETWORK_MODE.SENDER) return null;
 		var player = battle.CurrentPlayer;
-		return player != null && player.State.Current == Logic_Character_State.STATE.ATTACK_HOLD ? player : null;
+		return player != null && (player.State.Current == Logic_Character_State.STATE.ATTACK_HOLD ||
+			player.State.Current == Logic_Character_State.STATE.SLING_HOLD) ? player : null;
 	}
 
 	/// <summary>A finger on the player pulls the sling 2 units (power 0.8) straight away from the nearest monster (with

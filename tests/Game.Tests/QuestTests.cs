@@ -268,6 +268,27 @@ public class QuestTests
 	}
 
 	[Fact]
+	public void AFullGaugeLaunchesTheWeaponsSlingSkillWhosePulledShotsHitUntilItsTimeEndsTheTurn()
+	{
+		Play.Server();
+		QuestBattle();
+		var player = Monitor.AtTurn();
+		var slimes = StageObjectUtils.Enemies(StageObjectManager.I.Characters).ToArray();
+		int hp = slimes.Sum(s => s.Status.HP);
+		Play.Press("SkillButton0");
+		Assert.Equal("Star Burst", Play.Field<TextMesh>(GUIManager.GetMenu<Menu_SkillSelect>(), "slingSkillTitle").text);
+		Play.Press("SlingSkillButton");
+		Play.Wait<Menu_SkillLaunchHelper>();
+		Assert.IsType<SlingSkill_Blade>(player.GetComponent<SlingSkillBase>());
+
+		Monitor.Pull(player);
+		Assert.True(UnityHost.RunUntil(() => slimes.Sum(s => s.Status.HP) < hp, 5f), "the skill's shot hit no slime");
+		Assert.True(UnityHost.RunUntil(() => Monitor.AtTurn() != null && Monitor.AtTurn() != player, 30f), Play.Screen());
+		Assert.False(Play.IsOpen<Menu_SkillLaunchHelper>());
+		Assert.Null(player.GetComponent<SlingSkillBase>());
+	}
+
+	[Fact]
 	public void ARetiredQuestSendsAFailedResultAndReturnsToTheMap()
 	{
 		Play.Server();
