@@ -86,7 +86,15 @@ public static partial class Scenes
 				return g;
 			});
 		}
-		Asset("Effects/bullet/new_bullet/bullet_01", () => Add<SlingSkillBullet>(Effect("bullet_01")).gameObject);
+		foreach (var path in SlingSkillEffects) {
+			string name = path.Substring(path.LastIndexOf('/') + 1);
+			Asset("Effects/" + path, () => {
+				var g = Add<SlingSkillBullet>(Effect(name)).gameObject;
+				Action<GameObject> parts;
+				if (SlingSkillParts.TryGetValue(name, out parts)) parts(g);
+				return g;
+			});
+		}
 		Asset("Prefabs/Battle/UI/HpRing", () => {
 			var g = Obj("HpRing");
 			var ring = Refs(Add<HPRing>(g), "m_RingObject", "frameSprite");
@@ -322,6 +330,25 @@ public static partial class Scenes
 			Add(g, t);
 		return g;
 	}
+
+	// The effects and bullets the sling skills (SlingSkill_*) load, under Effects/.
+	static readonly string[] SlingSkillEffects = {
+		"Sling_Skill/prefab/BladeFireArrow", "Sling_Skill/prefab/Blade_skilltrail", "Sling_Skill/prefab/Boomerang",
+		"Sling_Skill/prefab/ClawComboBase", "Sling_Skill/prefab/CureMissileBase", "Sling_Skill/prefab/Fence_gate",
+		"Sling_Skill/prefab/Hand_Base", "Sling_Skill/prefab/ICE_road", "Sling_Skill/prefab/Lance_BigBang", "Sling_Skill/prefab/Lance_gate",
+		"Sling_Skill/prefab/Lance_skilltrail", "Sling_Skill/prefab/Lightning_BigBang", "Sling_Skill/prefab/Lightning_cross",
+		"Sling_Skill/prefab/Shining_arrow", "Sling_Skill/prefab/Shuriken_01", "Sling_Skill/prefab/SpiralAir", "Sling_Skill/prefab/Throw_Lance",
+		"Sling_Skill/prefab/WindBase", "Sling_Skill/prefab/arcaneMissileBase", "Sling_Skill/prefab/fire_Meteor_big",
+		"Sling_Skill/prefab/fire_bird", "Sling_Skill/prefab/lightningBoltBase", "Sling_Skill/prefab/sacredGround_01",
+		"Sling_Skill/prefab/sacredGround_02", "Sling_Skill/prefab/sacredGround_03", "Sling_Skill/prefab/sacredGround_04",
+		"Sling_Skill/prefab/sacredGround_05", "Sling_Skill/prefab/skill_dragon", "Sling_Skill/prefab/skill_hand",
+		"bullet/new_bullet/bullet_01", "bullet/new_bullet/bullet_02", "bullet/new_bullet/bullet_fire" };
+
+	// What the sling skills' code reads of some of their effects beside the bullet.
+	static readonly Dictionary<string, Action<GameObject>> SlingSkillParts = new Dictionary<string, Action<GameObject>> {
+		{ "BladeFireArrow", g => Obj("bladeRain", g) }, { "arcaneMissileBase", g => Add<HomingBullet>(g) },
+		{ "skill_hand", g => Add<SkinnedMeshRenderer>(Obj("mesh", g)).sharedMaterial = new Material(Shader.Find("Diffuse")) },
+		{ "bullet_02", g => { Add<Rigidbody>(g); Add<StickyBomb>(g); } } };
 
 	// The effects whose code reads more than an EffectBase, by their EffectParameter field.
 	static readonly Dictionary<string, Type> EffectKinds = new Dictionary<string, Type> {
