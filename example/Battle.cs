@@ -77,7 +77,7 @@ public static partial class Scenes
 				Asset("Effects/Battle/" + name, () => Effect(name));
 			}
 		// The sling skills' worlds (EFFECT_WORLD_PATH), which stand for the stage while a skill lasts, with the ground the
-		// touches are cast on; and the bullet the blade's skill throws.
+		// touches are cast on; and the effects and bullets the skills load.
 		foreach (var world in new[] { "cosmo_01", "fire_01", "lance_01", "Snowstorm_01", "wind_01" }) {
 			string name = "background_" + world;
 			Asset("Effects/Sling_Skill/prefab/back_ground/" + name, () => {
