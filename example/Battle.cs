@@ -84,6 +84,25 @@ public static partial class Scenes
 			Set(g.GetComponent<EmotionBalloon>(), "atlas", atlas);
 			return g;
 		});
+		// The sling skills' worlds (EFFECT_WORLD_PATH), which stand for the stage while a skill lasts, with the ground the
+		// touches are cast on; and the effects and bullets the skills load.
+		foreach (var world in new[] { "cosmo_01", "fire_01", "lance_01", "Snowstorm_01", "wind_01" }) {
+			string name = "background_" + world;
+			Asset("Effects/Sling_Skill/prefab/back_ground/" + name, () => {
+				var g = Obj(name);
+				Floor(g);
+				return g;
+			});
+		}
+		foreach (var path in SlingSkillEffects) {
+			string name = path.Substring(path.LastIndexOf('/') + 1);
+			Asset("Effects/" + path, () => {
+				var g = Add<SlingSkillBullet>(Effect(name)).gameObject;
+				Action<GameObject> parts;
+				if (SlingSkillParts.TryGetValue(name, out parts)) parts(g);
+				return g;
+			});
+		}
 		Asset("Prefabs/Battle/UI/HpRing", () => {
 			var g = Obj("HpRing");
 			var ring = Refs(Add<HPRing>(g), "m_RingObject", "frameSprite");
@@ -145,10 +164,7 @@ public static partial class Scenes
 			look.nodes.AddRange(new[] { Vector3.zero, Vector3.zero });
 			Add<MapParameter>(map, "cameraMovePaths", new List<iTweenPath> { move }, "cameraLookPaths", new List<iTweenPath> { look });
 			// The ground the touches are cast on, and the walls around the 20 x 20 arena.
-			var floor = Obj("Floor", map);
-			floor.layer = FloorLayer;
-			floor.transform.localPosition = Vector3.down * 0.5f;
-			Add<BoxCollider>(floor, "size", new Vector3(20f, 1f, 20f));
+			Floor(map);
 			for (int i = 0; i < 4; i++) {
 				var wall = Obj("Wall" + i, map);
 				wall.layer = WallLayer;
@@ -209,7 +225,11 @@ public static partial class Scenes
 		Menu<Menu_SkillSelect>((g, m) => {
 			Set(m, "slingSkillButton", Button(g, "SlingSkillButton"), "cancelButton", Button(g, "CancelButton"));
 			Refs(m, "slingSkillTitle", "skillNameBg", "autoNewLineText", "notenoughSling");
+			var text = Get<AutoNewLineTextMesh>(m, "autoNewLineText");
+			Set(text, "textMesh", text.GetComponent<TextMesh>(), "width", 300f);
 		}, true);
+		// While a sling skill lasts: how to launch it, and the charge gauge of the skills that charge.
+		Menu<Menu_SkillLaunchHelper>((g, m) => Refs(m, "instructText", "gauge", "chargeBorder"), true);
 		Menu<Menu_ResultInGame>((g, m) => {
 			Refs(m, "offsetAnchor", "levelUpAnim", "expBorder", "dungeonNameText", "questNameText", "moneyNumText", "expNumText", "requireExpNumText");
 			Set(m, "button", Button(g, "ButtonOK").gameObject, "listItemRewardPrefab", Prefab("(prefab)/ListItemReward"),
@@ -260,10 +280,20 @@ public static partial class Scenes
 		return Refs(m, "titleText", "descText", "bg");
 	}
 
+	/// <summary>The ground of the 20 x 20 arena that the touches are cast on.</summary>
+	static void Floor(GameObject parent)
+	{
+		var floor = Obj("Floor", parent);
+		floor.layer = FloorLayer;
+		floor.transform.localPosition = Vector3.down * 0.5f;
+		Add<BoxCollider>(floor, "size", new Vector3(20f, 1f, 20f));
+	}
+
 	/// <summary>A player's status ring on the in-game face: gauges, weapon icon and portrait.</summary>
 	static StatusRingController Ring(GameObject parent, int i)
 	{
 		var ring = Refs(Add<StatusRingController>(Obj("StatusRing" + i, parent)), "gauge", "weaponIcon", "thumbnail", "orientationHandler");
+		ring.skillButton = Button(ring.gameObject, "SkillButton");	// renamed SkillButton0..3 by the ring's player
 		Refs(Get<UIGaugeController>(ring, "gauge"), "hpGauge", "skillGauge");
 		var clip = Clip(Enum.GetValues(typeof(WeaponParameter.TYPE)).Length);
 		clip.name = "WeaponIcon";
@@ -312,17 +342,19 @@ public static partial class Scenes
 	}
 
 	/// <summary>An animator controller with the states whose tags and ends the battle's states wait on: attacks
-	/// (ATTACK, and ATTACK1-3 by AttackType), damage (DAMAGE_WAIT), death (DEAD) and the skill cut-in (CUT_IN).</summary>
+	/// (ATTACK, and ATTACK1-3 by AttackType), damage (DAMAGE_WAIT), death (DEAD), the skill cut-in (CUT_IN), and the
+	/// sling skill's hold (SlingHold), where its shots are taken.</summary>
 	public static RuntimeAnimatorController Motions(string name)
 	{
 		var c = UnityHost.AnimatorController(name).AddState("Idle", "IDLE", loop: true);
-		foreach (var back in new[] { "Attack=0", "NormalDamage=0", "CutIn=0" })
+		foreach (var back in new[] { "Attack=0", "NormalDamage=0", "CutIn=0", "SlingWait=0" })
 			c.AddState("Idle", "IDLE", loop: true, when: back);
 		c.AddState("Attack", "ATTACK", 0.6f, when: "Attack&AttackType=0");
 		for (int i = 1; i <= 3; i++)
 			c.AddState("Attack" + i, "ATTACK" + i, 0.5f, when: "Attack&AttackType=" + i);
 		return c.AddState("Damage", "DAMAGE", 0.3f, when: "NormalDamage", next: "DamageWait").AddState("DamageWait", "DAMAGE_WAIT", loop: true)
-			.AddState("Dead", "DEAD", when: "Dead").AddState("CutIn", "CUT_IN", when: "CutIn", next: "Idle");
+			.AddState("Dead", "DEAD", when: "Dead").AddState("CutIn", "CUT_IN", when: "CutIn", next: "Idle")
+			.AddState("SlingHold", loop: true, when: "SlingWait");
 	}
 
 	/// <summary>A character's root: its body (rigidbody and sphere) on the character layer with the logic parts every
@@ -340,6 +372,25 @@ public static partial class Scenes
 			Add(g, t);
 		return g;
 	}
+
+	// The effects and bullets the sling skills (SlingSkill_*) load, under Effects/.
+	static readonly string[] SlingSkillEffects = {
+		"Sling_Skill/prefab/BladeFireArrow", "Sling_Skill/prefab/Blade_skilltrail", "Sling_Skill/prefab/Boomerang",
+		"Sling_Skill/prefab/ClawComboBase", "Sling_Skill/prefab/CureMissileBase", "Sling_Skill/prefab/Fence_gate",
+		"Sling_Skill/prefab/Hand_Base", "Sling_Skill/prefab/ICE_road", "Sling_Skill/prefab/Lance_BigBang", "Sling_Skill/prefab/Lance_gate",
+		"Sling_Skill/prefab/Lance_skilltrail", "Sling_Skill/prefab/Lightning_BigBang", "Sling_Skill/prefab/Lightning_cross",
+		"Sling_Skill/prefab/Shining_arrow", "Sling_Skill/prefab/Shuriken_01", "Sling_Skill/prefab/SpiralAir", "Sling_Skill/prefab/Throw_Lance",
+		"Sling_Skill/prefab/WindBase", "Sling_Skill/prefab/arcaneMissileBase", "Sling_Skill/prefab/fire_Meteor_big",
+		"Sling_Skill/prefab/fire_bird", "Sling_Skill/prefab/lightningBoltBase", "Sling_Skill/prefab/sacredGround_01",
+		"Sling_Skill/prefab/sacredGround_02", "Sling_Skill/prefab/sacredGround_03", "Sling_Skill/prefab/sacredGround_04",
+		"Sling_Skill/prefab/sacredGround_05", "Sling_Skill/prefab/skill_dragon", "Sling_Skill/prefab/skill_hand",
+		"bullet/new_bullet/bullet_01", "bullet/new_bullet/bullet_02", "bullet/new_bullet/bullet_fire" };
+
+	// What the sling skills' code reads of some of their effects beside the bullet.
+	static readonly Dictionary<string, Action<GameObject>> SlingSkillParts = new Dictionary<string, Action<GameObject>> {
+		{ "BladeFireArrow", g => Obj("bladeRain", g) }, { "arcaneMissileBase", g => Add<HomingBullet>(g) },
+		{ "skill_hand", g => Add<SkinnedMeshRenderer>(Obj("mesh", g)).sharedMaterial = new Material(Shader.Find("Diffuse")) },
+		{ "bullet_02", g => { Add<Rigidbody>(g); Add<StickyBomb>(g); } } };
 
 	// The effects whose code reads more than an EffectBase, by their EffectParameter field.
 	static readonly Dictionary<string, Type> EffectKinds = new Dictionary<string, Type> {
