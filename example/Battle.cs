@@ -76,14 +76,6 @@ public static partial class Scenes
 				string name = f.Name;
 				Asset("Effects/Battle/" + name, () => Effect(name));
 			}
-		// The emote balloon, whose atlas holds the balloons PlayerEmoteHandler names.
-		Asset("Effects/Battle/EmotionBalloon", () => {
-			var g = Effect("EmotionBalloon");
-			var atlas = ScriptableObject.CreateInstance<exAtlas>();
-			atlas.elements = Array.ConvertAll(new[] { "fukidasih_01", "fukidasih_02", "fukidasih_03", "fukidasih_04" }, n => new exAtlas.Element { name = n });
-			Set(g.GetComponent<EmotionBalloon>(), "atlas", atlas);
-			return g;
-		});
 		// The sling skills' worlds (EFFECT_WORLD_PATH), which stand for the stage while a skill lasts, with the ground the
 		// touches are cast on; and the effects and bullets the skills load.
 		foreach (var world in new[] { "cosmo_01", "fire_01", "lance_01", "Snowstorm_01", "wind_01" }) {
@@ -96,12 +88,7 @@ public static partial class Scenes
 		}
 		foreach (var path in SlingSkillEffects) {
 			string name = path.Substring(path.LastIndexOf('/') + 1);
-			Asset("Effects/" + path, () => {
-				var g = Add<SlingSkillBullet>(Effect(name)).gameObject;
-				Action<GameObject> parts;
-				if (SlingSkillParts.TryGetValue(name, out parts)) parts(g);
-				return g;
-			});
+			Asset("Effects/" + path, () => Add<SlingSkillBullet>(Effect(name)).gameObject);
 		}
 		Asset("Prefabs/Battle/UI/HpRing", () => {
 			var g = Obj("HpRing");
@@ -386,11 +373,17 @@ public static partial class Scenes
 		"Sling_Skill/prefab/sacredGround_05", "Sling_Skill/prefab/skill_dragon", "Sling_Skill/prefab/skill_hand",
 		"bullet/new_bullet/bullet_01", "bullet/new_bullet/bullet_02", "bullet/new_bullet/bullet_fire" };
 
-	// What the sling skills' code reads of some of their effects beside the bullet.
-	static readonly Dictionary<string, Action<GameObject>> SlingSkillParts = new Dictionary<string, Action<GameObject>> {
+	// What the code reads of some effects beside their kind: the sling skills' parts and the emote balloon's atlas, which
+	// holds the balloons PlayerEmoteHandler names.
+	static readonly Dictionary<string, Action<GameObject>> EffectParts = new Dictionary<string, Action<GameObject>> {
 		{ "BladeFireArrow", g => Obj("bladeRain", g) }, { "arcaneMissileBase", g => Add<HomingBullet>(g) },
 		{ "skill_hand", g => Add<SkinnedMeshRenderer>(Obj("mesh", g)).sharedMaterial = new Material(Shader.Find("Diffuse")) },
-		{ "bullet_02", g => { Add<Rigidbody>(g); Add<StickyBomb>(g); } } };
+		{ "bullet_02", g => { Add<Rigidbody>(g); Add<StickyBomb>(g); } },
+		{ "EmotionBalloon", g => {
+			var atlas = ScriptableObject.CreateInstance<exAtlas>();
+			atlas.elements = Array.ConvertAll(new[] { "fukidasih_01", "fukidasih_02", "fukidasih_03", "fukidasih_04" }, n => new exAtlas.Element { name = n });
+			Set(g.GetComponent<EmotionBalloon>(), "atlas", atlas);
+		} } };
 
 	// The effects whose code reads more than an EffectBase, by their EffectParameter field.
 	static readonly Dictionary<string, Type> EffectKinds = new Dictionary<string, Type> {
@@ -400,7 +393,7 @@ public static partial class Scenes
 		{ "SlingSkill_ImpactPoint", typeof(TrajectoryPoint) }, { "EmotionBalloon", typeof(EmotionBalloon) } };
 
 	/// <summary>An effect (Effects/Battle/field of EffectParameter): its EffectBase, or the kind its code reads with the
-	/// parts that kind shows, and a Chaser for effects that follow a character.</summary>
+	/// parts that kind shows, a Chaser for effects that follow a character, and the parts EffectParts names.</summary>
 	static GameObject Effect(string name)
 	{
 		var g = Obj(name);
@@ -415,6 +408,8 @@ public static partial class Scenes
 		if (g.GetComponent<EffectBase>() == null)
 			Add<EffectBase>(g);
 		Add<Chaser>(g);
+		Action<GameObject> parts;
+		if (EffectParts.TryGetValue(name, out parts)) parts(g);
 		return g;
 	}
 }
