@@ -28,6 +28,7 @@ public class Monitor : MonoBehaviour
 	static readonly Dictionary<EX2D_GUIController, string> s_Shown = new Dictionary<EX2D_GUIController, string>();
 	float readySince = -1f, aimSince = -1f, pulledAt = -1f;
 	int drags = -1;
+	EX2D_Button next;	// the button of the next press while it can be pressed (Press looks for it each frame)
 
 	/// <summary>The text of a press that taps the link of that address or text on the open web view's page.</summary>
 	public const string Link = "\u0001link";
@@ -125,12 +126,13 @@ public class Monitor : MonoBehaviour
 	{
 		// The keyboard the last tap opened takes the text.
 		if (s_Typing != null) {
+			next = null;
 			if (Type(s_Typing)) s_Typing = null;
 			return;
 		}
 		bool link = s_Presses.Count > 0 && s_Presses.Peek().Value == Link;
 		var page = link ? Page() : null;
-		var button = s_Presses.Count > 0 && !link ? Pressable(s_Presses.Peek().Key) : null;
+		var button = next = s_Presses.Count > 0 && !link ? Pressable(s_Presses.Peek().Key) : null;
 		if (button == null && page == null) { readySince = -1f; return; }
 		// A user takes a moment to see the button or the page.
 		if (readySince < 0f) readySince = Time.realtimeSinceStartup;
@@ -210,7 +212,7 @@ public class Monitor : MonoBehaviour
 		}
 		var player = AtTurn();
 		// A user makes the presses asked for first: no pull while the next button can be pressed or the last tap's panel opens.
-		if (player == null || Time.realtimeSinceStartup - s_PressedAt < 1f || s_Presses.Count > 0 && Pressable(s_Presses.Peek().Key) != null) {
+		if (player == null || Time.realtimeSinceStartup - s_PressedAt < 1f || next != null) {
 			aimSince = pulledAt = -1f;
 			return;
 		}
