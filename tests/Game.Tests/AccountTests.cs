@@ -254,7 +254,11 @@ public class AccountTests : IDisposable
 			"secretQuestionType=2 secretQuestionAnswer=Tama"), Run());
 		Play.Press("ButtonOK");
 		Assert.True(Singleton<UserSettings>.I.IsAdvanced);
-		Assert.True(Singleton<LocalCacheManager>.I.MyExt.GetClone().myExt.isAdvancedUser);
+		var myExt = Singleton<LocalCacheManager>.I.MyExt.GetClone().myExt;
+		Assert.True(myExt.isAdvancedUser);
+		// The server answers with the player's whole extension, which the cache keeps.
+		Assert.Equal(1000, myExt.gold);
+		Assert.Equal("AB12CD", myExt.inviteCode);
 	}
 
 	[Fact]
