@@ -209,8 +209,9 @@ public static partial class Scenes
 			Set(m, "forwardButton", Button(g, "ForwardButton"), "backButton", Button(g, "BackButton"));
 			Refs(m, "titleText", "descText", "frame", "loadingAnimation", "icon");
 		}, true);
+		// Over Menu_FaceInGame: its buttons stand in front of the face's.
 		Menu<Menu_SkillSelect>((g, m) => {
-			Set(m, "slingSkillButton", Button(g, "SlingSkillButton"), "cancelButton", Button(g, "CancelButton"));
+			Set(m, "slingSkillButton", Front(Button(g, "SlingSkillButton")), "cancelButton", Front(Button(g, "CancelButton")));
 			Refs(m, "slingSkillTitle", "skillNameBg", "autoNewLineText", "notenoughSling");
 			var text = Get<AutoNewLineTextMesh>(m, "autoNewLineText");
 			Set(text, "textMesh", text.GetComponent<TextMesh>(), "width", 300f);
