@@ -19,20 +19,50 @@ public static partial class Scenes
 		var gui = GUIRoot(InGameNames);
 		// The in-game menus take taps only while a GUIBgManager is not fading, as under UIScene's GUI.
 		Add<GUIBgManager>(Obj("GUIBGManager", gui));
+		// The co-op all-sling skill: the cameras of its cut-in and title, and its UI.
+		var cameras = Obj("Camera");
+		Add<Camera>(Obj("CutInOverlayCamera", cameras));
+		foreach (var cutInCamera in new[] { "UpperCutInCameraController", "LowerCutInCameraController" }) {
+			var controller = Obj(cutInCamera, cameras);
+			Add<Animator>(controller);
+			Add<CutInCameraController>(controller);
+			Add<Camera>(Obj("CutInCamera", controller));
+		}
 		var allSling = Obj("AllSlingUI", gui);
 		var upper = Refs(Add<AllSlingUpperUI>(Obj("UpperUI", allSling)), "Text", "HandshakeGem");
 		Add<GUIAnchor>(upper.HandshakeGem);
+		upper.TimeBar = Add<AllSlingTimeBar>(Add<MeshRenderer>(Obj("TimeBar", upper.gameObject)).gameObject);
 		var lower = Refs(Add<AllSlingLowerUI>(Obj("LowerUI", allSling)), "Bar1", "Bar2", "StartButton");
 		// The co-op point bars (a co-op turn's status sync refreshes them): borders stretched between two anchors.
 		foreach (var bar in new[] { lower.Bar1, lower.Bar2 }) {
 			Add<exSpriteBorder>(bar.gameObject);
 			Refs(Add<FlexibleSpriteBorder>(bar.gameObject), "leftAnchor", "rightAnchor");
 		}
-		Add<AllSlingUI>(allSling, "UpperUI", upper, "LowerUI", lower);
+		// The start button, shown once the bars are full: a collider in the GUI layer in front of the GUI camera, at the
+		// top of the screen above the buttons' places, that GUIClicker finds under a press.
+		var start = lower.StartButton.gameObject;
+		start.layer = GUILayer;
+		start.transform.localPosition = new Vector3(0f, 390f, 100f);
+		Add<BoxCollider>(start, "size", new Vector3(140f, 60f, 10f));
+		start.SetActive(false);
+		Add<GUIClicker>(gui);
+		// The skill's title (the logo and the backgrounds of each orientation), shown by the players' cut-in.
+		var logo = Add<MeshRenderer>(Obj("Logo", allSling)).gameObject;
+		Add<GUIEmissionFader>(logo);
+		Add<GUIColorFader>(logo);
+		logo.SetActive(false);
+		var backgrounds = Add<OrientationSwitch>(Obj("Background", allSling));
+		foreach (var orientation in new[] { "Portrait", "Landscape" }) {
+			var background = Obj(orientation, backgrounds.gameObject);
+			Add<GUIAnchor>(background);
+			Set(backgrounds, orientation, Add<AllSlingBackground>(background).gameObject);
+		}
+		backgrounds.gameObject.SetActive(false);
+		Add<AllSlingUI>(allSling, "UpperUI", upper, "LowerUI", lower, "Logo", Add<AllSlingLogo>(logo), "BackgroundSwitch", backgrounds);
 		// The co-op turn's countdown (TimeoutTurnSkip).
 		var countDown = Refs(Add<CountDownUI>(Obj("CountDownUI", gui)), "indicator", "num");
 		Set(Get<CircularIndicator>(countDown, "indicator"), "IndicatorMat", new Material(Shader.Find("Diffuse")));
-		var black = Add<Camera>(Obj("BlackCamera", Obj("Camera")));
+		var black = Add<Camera>(Obj("BlackCamera", cameras));
 		Obj("BuffUIRoot");
 		Add<MonsterThumbnailHelper>(Obj("MonsterThumbnailHelper"), "thumbnailList", ScriptableObject.CreateInstance<MonsterThumbnails>());
 		var motions = Motions("PlayerAnimatorController");
@@ -137,6 +167,11 @@ public static partial class Scenes
 			look.nodes.AddRange(new[] { Vector3.zero, Vector3.zero });
 			return Add<EffectCamera>(g, "paths", new List<iTweenPath> { move }, "targetPaths", new List<iTweenPath> { look }).gameObject;
 		});
+		// The cut-in cameras' motions, one a weapon type, each a single state that CutInCameraController plays.
+		foreach (CutInCameraMoitonType motion in Enum.GetValues(typeof(CutInCameraMoitonType))) {
+			string name = motion + "CutInCameraAnimatorController";
+			UnityHost.RegisterAsset("Model/CutIn/" + name, () => UnityHost.AnimatorController(name).AddState("New State", loop: true));
+		}
 		Asset("Prefabs/Camera/LoadingCamera", () => Add<LoadingCamera>(Add<Camera>(Obj("LoadingCamera")).gameObject).gameObject);
 		Asset("Prefabs/Camera/SkillCamera", () => Add<SkillCamera>(Add<Camera>(Obj("SkillCamera")).gameObject).gameObject);
 		Asset("Prefabs/Effect/VictoryAnim", () => Add<SmoothMove>(Obj("VictoryAnim")).gameObject);

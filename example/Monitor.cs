@@ -1,8 +1,8 @@
 // The start's eyes and finger: a hidden object that prints the panels of the scene's GUIManager as they open and
-// close and the API answers as they come (with their error code), taps the buttons it was asked to press, as a
-// device's touch screen would, once each can be pressed, types on the keyboard a tap opens, taps links of the open
-// web view's page, pulls the sling of the battle's player when it waits for the finger and shakes the enhancement's
-// bottle.
+// close, the API answers as they come (with their error code) and a co-op battle's bars as they fill, taps the
+// buttons it was asked to press, as a device's touch screen would, once each can be pressed, types on the keyboard a
+// tap opens, taps links of the open web view's page, pulls the sling of the battle's player when it waits for the
+// finger and shakes the enhancement's bottle.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -28,7 +28,8 @@ public class Monitor : MonoBehaviour
 	static readonly Dictionary<EX2D_GUIController, string> s_Shown = new Dictionary<EX2D_GUIController, string>();
 	float readySince = -1f, aimSince = -1f, pulledAt = -1f;
 	int drags = -1;
-	EX2D_Button next;	// the button of the next press while it can be pressed (Press looks for it each frame)
+	float coopPoints;	// the co-op bars' points last printed
+	Component next;	// the button of the next press while it can be pressed (Press looks for it each frame)
 
 	/// <summary>The text of a press that taps the link of that address or text on the open web view's page.</summary>
 	public const string Link = "\u0001link";
@@ -79,6 +80,7 @@ public class Monitor : MonoBehaviour
 		string text;
 		while (s_Posted.TryDequeue(out text)) Line(text);
 		WatchPanels();
+		WatchBars();
 		Press();
 		if (s_Sling) Sling();
 		if (s_Shake) Shake();
@@ -111,6 +113,15 @@ public class Monitor : MonoBehaviour
 		}
 	}
 
+	/// <summary>Prints the co-op bars' points (this device's and the partner's) as they fill or empty.</summary>
+	void WatchBars()
+	{
+		var manager = BattleManager.I != null && CoopManager.I != null && CoopManager.I.IsCoop ? AllSlingSkillManager.I : null;
+		if (manager == null || manager.CoopPoints == coopPoints) return;
+		coopPoints = manager.CoopPoints;
+		Line("bars  " + manager.MainCoopPoints + " + " + manager.SubCoopPoints);
+	}
+
 	/// <summary>What a dialog says (its description and error code).</summary>
 	static string DialogText(Dialog dialog)
 	{
@@ -132,7 +143,7 @@ public class Monitor : MonoBehaviour
 		}
 		bool link = s_Presses.Count > 0 && s_Presses.Peek().Value == Link;
 		var page = link ? Page() : null;
-		var button = next = s_Presses.Count > 0 && !link ? Pressable(s_Presses.Peek().Key) : null;
+		var button = next = s_Presses.Count > 0 && !link ? (Component)Pressable(s_Presses.Peek().Key) ?? Clickable(s_Presses.Peek().Key) : null;
 		if (button == null && page == null) { readySince = -1f; return; }
 		// A user takes a moment to see the button or the page.
 		if (readySince < 0f) readySince = Time.realtimeSinceStartup;
@@ -157,10 +168,12 @@ public class Monitor : MonoBehaviour
 		return true;
 	}
 
-	/// <summary>Taps the button as a finger does: a touch where the GUI camera of its panel shows it. Returns the point.</summary>
-	public static Vector2 Tap(EX2D_Button button)
+	/// <summary>Taps the button (or what GUIClicker clicks) as a finger does: a touch where the GUI camera of its panel
+	/// (or the GUI camera) shows it. Returns the point.</summary>
+	public static Vector2 Tap(Component button)
 	{
-		var camera = button.CallBackClass.GetComponent<EX2D_GUIController>().GUICamera;
+		var panel = button is EX2D_Button ? ((EX2D_Button)button).CallBackClass.GetComponent<EX2D_GUIController>() : null;
+		var camera = panel != null ? panel.GUICamera : GameObject.Find("GUI").camera;
 		Vector2 p = camera.WorldToScreenPoint(button.transform.position);
 		UnityHost.Tap(p);
 		return p;
@@ -229,7 +242,11 @@ public class Monitor : MonoBehaviour
 	{
 		var battle = BattleManager.I;
 		if (battle == null || battle.State == null || battle.State.CurrentStateNo != BATTLE_STATE.TURN_MAIN) return null;
-		// In co-op the partner's player is moved by the partner's finger.
+		// In co-op the partner's player is moved by the partner's finger, also in the all-sling skill, where each device's
+		// own player waits for its finger.
+		if (CoopManager.I != null && CoopManager.I.IsCoop)
+			foreach (var own in StageObjectManager.I.Players)
+				if (own.State.Current == Logic_Character_State.STATE.ALL_SLING_SKILL && CoopManager.I.IsControllablePlayer(own.Id)) return own;
 		if (CoopManager.I != null && CoopManager.I.IsCoop && CoopManager.I.CurrentNetworkMode != COOP_NETWORK_MODE.SENDER) return null;
 		var player = battle.CurrentPlayer;
 		return player != null && (player.State.Current == Logic_Character_State.STATE.ATTACK_HOLD ||
@@ -258,6 +275,13 @@ public class Monitor : MonoBehaviour
 	{
 		return Pressable(b => (b.name == name || b.GetAliasNameOrObjectName() == name || b.transform.parent != null && b.transform.parent.name + "/" + b.name == name) &&
 			(match == null || match(b)));
+	}
+
+	/// <summary>The active object of that name in the GUI layer, while a GUIClicker sends a press on it OnGUIClick.</summary>
+	static Collider Clickable(string name)
+	{
+		var g = FindObjectOfType(typeof(GUIClicker)) != null ? GameObject.Find(name) : null;
+		return g != null && g.layer == LayerMask.NameToLayer("GUI") ? g.collider : null;
 	}
 
 	/// <summary>The active button where match holds whose panel takes input now, if any; a dialog's first, as it is in front.</summary>

@@ -28,6 +28,20 @@ public class ComboCounter : MonoBehaviour
 		// MaxComboNum is given the current count on every add, even when the new count is lower
 		// than an earlier one.
 		Singleton<BattleManager>.I.achievementParams.MaxComboNum = _comboCount;
+
+		// A player's hit earns the skill points of its weapon's table at the new combo count (past the end, the last
+		// entry) and, in co-op, as many co-op points. The player's operator runs them on the device that controls the
+		// player, whose packets carry them to the partner.
+		var player = GetComponent<Player>();
+		if (player) {
+			float[] table = player.Parameter.GetSkillPoints(player.WeaponControl.Parameter.GetWeaponType());
+			float points = table[Math.Min(_comboCount, table.Length - 1)];
+			var addSkillPoints = new PlayerAddSkillPointsOperation { SkillPoints = points };
+			if (Singleton<CoopManager>.I.IsCoop)
+				player.Operator.ExecuteOperations(addSkillPoints, new PlayerAddCoopPointsOperation { CoopPoints = points });
+			else
+				player.Operator.ExecuteOperations(addSkillPoints);
+		}
 	}
 
 	public void ClearComboCount()

@@ -45,7 +45,8 @@ namespace UnityEngine
 
 	// Everything the host feeds is queued and applied at the start of a later frame (EngineLoop.BeforeFrame), at
 	// most one event per finger and per key and frame, so Began and Ended are each seen on a frame of their own.
-	// The host feeds no mouse: no button is ever held and mousePosition stays at zero.
+	// As on a device (simulateMouseWithTouches, on by default), the first touch is also mouse button 0, and
+	// mousePosition is where it is or was last.
 	public sealed class Input
 	{
 		struct Pending { public int id; public int kind; public Vector2? pos; }	// touches: kind is a TouchPhase
@@ -56,6 +57,7 @@ namespace UnityEngine
 		static LocationService s_Location = new LocationService();
 		internal static bool s_LocationEnabled = true;
 		internal static LocationInfo s_Fix;
+		static Vector3 s_MousePosition;
 
 		static Input()
 		{
@@ -66,10 +68,11 @@ namespace UnityEngine
 		public static int touchCount { get { return s_Touches.Count; } }
 		public static Touch GetTouch(int index) { return s_Touches[index]; }
 		public static Touch[] touches { get { return s_Touches.ToArray(); } }
-		public static Vector3 mousePosition { get { return Vector3.zero; } }
-		public static bool GetMouseButton(int button) { return false; }
-		public static bool GetMouseButtonDown(int button) { return false; }
-		public static bool GetMouseButtonUp(int button) { return false; }
+		public static Vector3 mousePosition { get { return s_MousePosition; } }
+		public static bool GetMouseButton(int button) { return button == 0 && s_Touches.Count > 0 && !Lifted(s_Touches[0]); }
+		public static bool GetMouseButtonDown(int button) { return button == 0 && s_Touches.Count > 0 && s_Touches[0].m_Phase == TouchPhase.Began; }
+		public static bool GetMouseButtonUp(int button) { return button == 0 && s_Touches.Count > 0 && Lifted(s_Touches[0]); }
+		static bool Lifted(Touch t) { return t.m_Phase == TouchPhase.Ended || t.m_Phase == TouchPhase.Canceled; }
 		public static bool GetKeyDown(KeyCode key) { return s_KeysDown.Contains(key); }
 		public static LocationService location { get { return s_Location; } }
 
@@ -94,7 +97,7 @@ namespace UnityEngine
 
 		static void Advance()
 		{
-			s_Touches.RemoveAll(t => t.m_Phase == TouchPhase.Ended || t.m_Phase == TouchPhase.Canceled);
+			s_Touches.RemoveAll(Lifted);
 			for (int i = 0; i < s_Touches.Count; i++) {
 				Touch t = s_Touches[i];
 				t.m_Phase = TouchPhase.Stationary;
@@ -114,6 +117,7 @@ namespace UnityEngine
 				touch.m_Phase = (TouchPhase)p.kind;
 				if (i < 0) s_Touches.Add(touch); else s_Touches[i] = touch;
 			}
+			if (s_Touches.Count > 0) s_MousePosition = s_Touches[0].m_Position;
 
 			s_KeysDown.Clear();
 			s_KeysDown.AddRange(s_KeyQueue);
@@ -131,6 +135,7 @@ namespace UnityEngine
 			s_TouchQueue.Clear();
 			s_KeyQueue.Clear();
 			s_KeysDown.Clear();
+			s_MousePosition = Vector3.zero;
 			s_Location = new LocationService();
 		}
 	}

@@ -190,15 +190,25 @@ public class CoopTests
 			Send(JSONSerializer.Serialize(packet, packet.GetType()));
 		}
 
-		/// <summary>Answers the guest's turn setup as the host: every character's status, then whose turn it is (or the
-		/// judge that ends the phase).</summary>
-		public void SetUpTurn(int activePlayerId, JUDGE judge = JUDGE.CONTINUE)
+		/// <summary>Answers the guest's turn setup as the host: every character's status (after the guest's own turn, the
+		/// sync point that answers the guest's status), then whose turn it is (or the judge that ends the phase).</summary>
+		public void SetUpTurn(int activePlayerId, JUDGE judge = JUDGE.CONTINUE, bool afterGuestsTurn = false)
 		{
 			Assert.True(UnityHost.RunUntil(() => BattleManager.I.State.CurrentStateNo == BATTLE_STATE.TURN_SETUP, 20f), BattleManager.I.State.CurrentStateNo + Play.Screen());
-			var status = new Coop_Model_Status();
-			foreach (var c in StageObjectManager.I.Characters.Select(c => c.GetComponent<Logic_Character_Sync>()).Where(c => c != null))
-				status.status_list.Add(c.CreateSyncStatus());
-			Send(status);
+			if (afterGuestsTurn) {
+				JsonData sent = null;
+				Assert.True(UnityHost.RunUntil(() => (sent = Received.LastOrDefault(p => (int)p["c"] == (int)PACKET_TYPE.SYNC_STATUS)) != null, 10f), Play.Screen());
+				var sync = PacketUtils.CreatePacketAddressedToCoopManager<Coop_Model_SyncPoint>(PACKET_TYPE.SYNC_POINT);
+				sync.sync_no = (int)sent["s"];
+				sync.time = float.Parse(sent["tt"].ToString(), System.Globalization.CultureInfo.InvariantCulture);
+				Send(sync);
+			} else {
+				// The host's bars are the guest's: each device's points reach the other in their packets.
+				var status = new Coop_Model_Status { host_coop_points = AllSlingSkillManager.I.HostCoopPoints, guest_coop_points = AllSlingSkillManager.I.GuestCoopPoints };
+				foreach (var c in StageObjectManager.I.Characters.Select(c => c.GetComponent<Logic_Character_Sync>()).Where(c => c != null))
+					status.status_list.Add(c.CreateSyncStatus());
+				Send(status);
+			}
 			Send(new Coop_Model_BattleChange(activePlayerId, judge) { turn_no = BattleManager.I.TurnNo });
 			if (judge != JUDGE.CONTINUE) return;
 			Assert.True(UnityHost.RunUntil(() => BattleManager.I.State.CurrentStateNo == BATTLE_STATE.TURN_MAIN, 20f), BattleManager.I.State.CurrentStateNo + Play.Screen());
@@ -342,6 +352,68 @@ public class CoopTests
 			var mine = StageObjectManager.I.GetPlayer(PlayerConstants.SecondPlayerId);
 			mine.GetComponent<Sling>().ShootAutomatically(Vector3.forward, 1f, 0.5f);
 			Assert.True(UnityHost.RunUntil(() => host.Received.Any(p => (int)p["c"] == (int)PACKET_TYPE.PLAYER_RUBBER_STATE && (int)p["id"] == mine.Id), 5f));
+		}
+	}
+
+	/// <summary>The co-op battle on the guest's device, up to the guest's first turn (the host's first turn sends the
+	/// operations given).</summary>
+	static Player GuestsTurn(Host host, params Operation[] hostsTurn)
+	{
+		ChooseAndStart(Lobby(), host);
+		Assert.True(UnityHost.RunUntil(() => StageObjectManager.I != null && StageObjectManager.I.Players.Count() == 4, 20f), Play.Screen());
+		host.SetUpTurn(PlayerConstants.FirstPlayerId);
+		host.Operate(PlayerConstants.FirstPlayerId, hostsTurn.Concat(new[] { new FinishTurnOperation() }).ToArray());
+		host.SetUpTurn(PlayerConstants.SecondPlayerId);
+		return StageObjectManager.I.GetPlayer(PlayerConstants.SecondPlayerId);
+	}
+
+	[Fact]
+	public void TheGuestsSlingSkillStartsOverTheFaceAndIsSentToTheHost()
+	{
+		Play.Server();
+		using (var host = new Host()) {
+			var mine = GuestsTurn(host);
+			Play.Press("SkillButton1");
+			Play.Press("SlingSkillButton");
+
+			Play.Wait<Menu_SkillLaunchHelper>();
+			Assert.NotNull(mine.GetComponent<SlingSkillBase>());
+			Assert.True(UnityHost.RunUntil(() => host.Received.Any(p => (int)p["c"] == (int)PACKET_TYPE.SLING_SKILL_START), 5f), Play.Screen());
+		}
+	}
+
+	[Fact]
+	public void ACombosPointsFillTheCoopBarsOfBothDevicesAndTheAllSlingSkillBeginsAndEnds()
+	{
+		Play.Server();
+		using (var host = new Host()) {
+			// The host's combo brought 75 points; the guest's hit, the first of its combo, brings its weapon's 25.
+			var mine = GuestsTurn(host, new PlayerAddCoopPointsOperation { CoopPoints = 75f });
+			Assert.Equal(75f, AllSlingSkillManager.I.HostCoopPoints);
+			Assert.False(AllSlingUI.I.LowerUI.StartButton.gameObject.activeSelf);
+			Monitor.Pull(mine);
+			Assert.True(UnityHost.RunUntil(() => host.Received.Any(p => (int)p["c"] == (int)PACKET_TYPE.PLAYER_ADD_COOP_POINTS), 10f), Play.Screen());
+			Assert.Equal("25", host.Received.First(p => (int)p["c"] == (int)PACKET_TYPE.PLAYER_ADD_COOP_POINTS)["cp"].ToString());
+			Assert.Contains(host.Received, p => (int)p["c"] == (int)PACKET_TYPE.PLAYER_ADD_SKILL_POINTS && p["sp"].ToString() == "25");
+			Assert.Equal(25f, AllSlingSkillManager.I.GuestCoopPoints);
+
+			// In the guest's next turn the full bars show the start button, which a tap presses.
+			host.SetUpTurn(PlayerConstants.SecondPlayerId, afterGuestsTurn: true);
+			var status = host.Received.Last(p => (int)p["c"] == (int)PACKET_TYPE.SYNC_STATUS);
+			Assert.Equal("75 25", status["hcp"] + " " + status["gcp"]);
+			var start = AllSlingUI.I.LowerUI.StartButton;
+			Assert.True(UnityHost.RunUntil(() => start.gameObject.activeInHierarchy, 5f), Play.Screen());
+			UnityHost.RunFor(1f);
+			Monitor.Tap(start);
+			Assert.True(UnityHost.RunUntil(() => host.Received.Any(p => (int)p["c"] == (int)PACKET_TYPE.ALL_SLING_SKILL_BEGIN), 5f), Play.Screen());
+			Assert.Equal(0f, AllSlingSkillManager.I.CoopPoints);
+			Assert.True(UnityHost.RunUntil(() => mine.State.Current == Logic_Character_State.STATE.ALL_SLING_SKILL, 5f), mine.State.Current + Play.Screen());
+
+			// The lobby's owner ends it; the turn ends.
+			host.Send(PacketUtils.CreatePacketAddressedToCoopManager<Coop_Model_Base>(PACKET_TYPE.ALL_SLING_SKILL_END));
+			Assert.True(UnityHost.RunUntil(() => BattleManager.I.State.CurrentStateNo == BATTLE_STATE.TURN_SETUP, 10f), Play.Screen());
+			Assert.Equal(Logic_Character_State.STATE.WAIT, mine.State.Current);
+			Assert.True(Play.IsOpen<Menu_FaceInGame>(), Play.Screen());
 		}
 	}
 

@@ -330,6 +330,23 @@ public class QuestTests
 	}
 
 	[Fact]
+	public void AHitEarnsTheSkillPointsOfItsComboCountPastTheTablesEndItsLastEntryAndAloneNoCoopPoints()
+	{
+		Play.Server();
+		QuestBattle();
+		var player = Monitor.AtTurn();
+		player.Status.ConsumeSkillPoint(100f);
+		var combo = player.GetComponent<ComboCounter>();
+
+		combo.AddComboCount(1);
+		Assert.Equal(25, player.Status.SkillPoint);
+		combo.SetComboCount(9);
+		combo.AddComboCount(1);
+		Assert.Equal(65, player.Status.SkillPoint);
+		Assert.Equal(0f, AllSlingSkillManager.I.CoopPoints);
+	}
+
+	[Fact]
 	public void ARetiredQuestSendsAFailedResultAndReturnsToTheMap()
 	{
 		Play.Server();
