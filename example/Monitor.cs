@@ -277,11 +277,15 @@ public class Monitor : MonoBehaviour
 			(match == null || match(b)));
 	}
 
-	/// <summary>The active object of that name in the GUI layer, while a GUIClicker sends a press on it OnGUIClick.</summary>
+	/// <summary>The active object of that name in the GUI layer that takes OnGUIClick, which a GUIClicker sends it on a
+	/// press.</summary>
 	static Collider Clickable(string name)
 	{
 		var g = FindObjectOfType(typeof(GUIClicker)) != null ? GameObject.Find(name) : null;
-		return g != null && g.layer == LayerMask.NameToLayer("GUI") ? g.collider : null;
+		if (g == null || g.layer != LayerMask.NameToLayer("GUI")) return null;
+		foreach (var c in g.GetComponents<MonoBehaviour>())
+			if (c.GetType().GetMethod("OnGUIClick", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) != null) return g.collider;
+		return null;
 	}
 
 	/// <summary>The active button where match holds whose panel takes input now, if any; a dialog's first, as it is in front.</summary>
