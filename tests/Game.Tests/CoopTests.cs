@@ -280,13 +280,19 @@ public class CoopTests
 		Play.Press("ForwardButton");
 	}
 
+	/// <summary>The co-op battle on the guest's device, once its four players are on the field.</summary>
+	static void CoopBattle(Host host)
+	{
+		ChooseAndStart(Lobby(), host);
+		Assert.True(UnityHost.RunUntil(() => StageObjectManager.I != null && StageObjectManager.I.Players.Count() == 4, 20f), Play.Screen());
+	}
+
 	[Fact]
 	public void AHostLeavingTheCoopBattleIsPlayedByTheAIUpToTheResult()
 	{
 		Play.Server();
 		using (var host = new Host()) {
-			ChooseAndStart(Lobby(), host);
-			Assert.True(UnityHost.RunUntil(() => StageObjectManager.I != null && StageObjectManager.I.Players.Count() == 4, 20f), Play.Screen());
+			CoopBattle(host);
 			host.Dispose();
 			// The turn's sync waits 15 s for the host before it gives the host up.
 			UnityHost.RunUntil(() => GUIManager.GetMenu<Menu_ActionDialog>().CurrentState == EX2D_GUIController.State.Opened, 30f);
@@ -307,8 +313,7 @@ public class CoopTests
 	{
 		Play.Server();
 		using (var host = new Host()) {
-			ChooseAndStart(Lobby(), host);
-			Assert.True(UnityHost.RunUntil(() => StageObjectManager.I != null && StageObjectManager.I.Players.Count() == 4, 20f), Play.Screen());
+			CoopBattle(host);
 			var players = StageObjectManager.I.Players.ToArray();
 			foreach (var p in players)
 				p.Operator.ExecuteOperations(new Operation[] { new PercentDamageOperation { percent = 100f, damage_flags = DAMAGE_FLAGS.CHANGE_INTO_DAMAGE_STATE } });
@@ -336,8 +341,7 @@ public class CoopTests
 	{
 		Play.Server();
 		using (var host = new Host()) {
-			ChooseAndStart(Lobby(), host);
-			Assert.True(UnityHost.RunUntil(() => StageObjectManager.I != null && StageObjectManager.I.Players.Count() == 4, 20f), Play.Screen());
+			CoopBattle(host);
 			host.SetUpTurn(PlayerConstants.FirstPlayerId);
 			var player = StageObjectManager.I.GetPlayer(PlayerConstants.FirstPlayerId);
 			var start = player.CacheTrans.position;
@@ -359,8 +363,7 @@ public class CoopTests
 	/// operations given).</summary>
 	static Player GuestsTurn(Host host, params Operation[] hostsTurn)
 	{
-		ChooseAndStart(Lobby(), host);
-		Assert.True(UnityHost.RunUntil(() => StageObjectManager.I != null && StageObjectManager.I.Players.Count() == 4, 20f), Play.Screen());
+		CoopBattle(host);
 		host.SetUpTurn(PlayerConstants.FirstPlayerId);
 		host.Operate(PlayerConstants.FirstPlayerId, hostsTurn.Concat(new[] { new FinishTurnOperation() }).ToArray());
 		host.SetUpTurn(PlayerConstants.SecondPlayerId);
