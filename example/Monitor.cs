@@ -244,10 +244,11 @@ public class Monitor : MonoBehaviour
 		if (battle == null || battle.State == null || battle.State.CurrentStateNo != BATTLE_STATE.TURN_MAIN) return null;
 		// In co-op the partner's player is moved by the partner's finger, also in the all-sling skill, where each device's
 		// own player waits for its finger.
-		if (CoopManager.I != null && CoopManager.I.IsCoop)
+		if (CoopManager.I != null && CoopManager.I.IsCoop) {
 			foreach (var own in StageObjectManager.I.Players)
 				if (own.State.Current == Logic_Character_State.STATE.ALL_SLING_SKILL && CoopManager.I.IsControllablePlayer(own.Id)) return own;
-		if (CoopManager.I != null && CoopManager.I.IsCoop && CoopManager.I.CurrentNetworkMode != COOP_NETWORK_MODE.SENDER) return null;
+			if (CoopManager.I.CurrentNetworkMode != COOP_NETWORK_MODE.SENDER) return null;
+		}
 		var player = battle.CurrentPlayer;
 		return player != null && (player.State.Current == Logic_Character_State.STATE.ATTACK_HOLD ||
 			player.State.Current == Logic_Character_State.STATE.SLING_HOLD) ? player : null;
