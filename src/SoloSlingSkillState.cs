@@ -17,6 +17,14 @@ public class SoloSlingSkillState : SlingSkillStateBase {
 		get { return true; }
 	}
 
+	/// <summary>
+	/// The launch spends the gauge, once its points have become the skill's time.
+	/// </summary>
+	public override void OnEnter() {
+		base.OnEnter();
+		Owner.Status.ConsumeSkillPoint(Logic_Player_Status.MIN_REQUIRE_SLINGSKILL_POINT);
+	}
+
 	protected override void TickTimer() {
 		Owner.Status.TickSkillTime();
 	}

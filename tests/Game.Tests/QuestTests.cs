@@ -321,6 +321,8 @@ public class QuestTests
 		Play.Press("SlingSkillButton");
 		Play.Wait<Menu_SkillLaunchHelper>();
 		Assert.IsType<SlingSkill_Blade>(player.GetComponent<SlingSkillBase>());
+		Assert.Equal(0, player.Status.SkillPoint);
+		Assert.InRange(player.Status.SkillTime, 9f, 10f);
 
 		Monitor.Pull(player);
 		Assert.True(UnityHost.RunUntil(() => slimes.Sum(s => s.Status.HP) < hp, 5f), "the skill's shot hit no slime");
