@@ -283,7 +283,7 @@ public class Monitor : MonoBehaviour
 	static Collider Clickable(string name)
 	{
 		var g = FindObjectOfType(typeof(GUIClicker)) != null ? GameObject.Find(name) : null;
-		if (g == null || g.layer != LayerMask.NameToLayer("GUI")) return null;
+		if (g == null || g.layer != Scenes.GUILayer) return null;
 		foreach (var c in g.GetComponents<MonoBehaviour>())
 			if (c.GetType().GetMethod("OnGUIClick", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) != null) return g.collider;
 		return null;
