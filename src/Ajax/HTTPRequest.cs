@@ -85,6 +85,7 @@ namespace Ajax
 			do {
 				Status = RequestStatus.CONNECTING;
 				progress = 0;
+				time = 0f;
 				
 				Hashtable requestHeaders = new Hashtable();
 				requestHeaders.Add("Cookie", CookieManager.GetCookie());
