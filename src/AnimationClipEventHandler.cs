@@ -10,9 +10,14 @@ public class AnimationClipEventHandler : MonoBehaviour
     /// </summary>
     public event System.Action<Animation> AnimationFinished;
 
+    // Clips that already carry the event: it is on the shared clip, so it is added once a clip.
+    static readonly System.Collections.Generic.HashSet<AnimationClip> hookedClips = new System.Collections.Generic.HashSet<AnimationClip>();
 
     void Start()
     {
+        if (!hookedClips.Add(animation.clip)) {
+            return;
+        }
         AnimationEvent evt = new AnimationEvent();
         // Adds an event at the end of the default clip, so the finish callback fires on every
         // play.
