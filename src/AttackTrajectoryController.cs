@@ -58,6 +58,11 @@ public class AttackTrajectoryController : MonoBehaviour
 						.ToArray();
 				}
 
+				if (!orderedHits.Any())
+				{
+					return;
+				}
+
 				// The nearest remaining hit is the first bounce.
 				var hit = orderedHits.OrderBy(h => (h.point - ray.origin).sqrMagnitude).First();
 
