@@ -633,9 +633,10 @@ public class BattleManager : Singleton<BattleManager>
     /// <param name="camera">切り替え先のカメラ</param>
     public void ChangeCamera(CAMERA camera)
     {
-        // The skill camera is not turned off here, so one switched on by a cross-fade stays
-        // active.
+        // Every camera, the skill camera included, is turned off before the chosen one is
+        // switched on.
         BattleCamera.gameObject.SetActive(false);
+        SkillCamera.gameObject.SetActive(false);
         EffectCamera.gameObject.SetActive(false);
         LoadingCamera.gameObject.SetActive(false);
         BlackCamera.gameObject.SetActive(false);
