@@ -144,7 +144,7 @@ public class BuffIcon: MonoBehaviour
 		return null;
 	}
 
-	private void Destroy()
+	private void OnDestroy()
 	{
 		Destroy(_mat);
 	}

@@ -58,6 +58,8 @@ public class BuffUI : MonoBehaviour
 		foreach (BuffIcon icon in Icons)
 		{
 			icon.FadeOut();
+			// Destroyed once FadeOut's 0.3 s tween has run.
+			Destroy(icon.gameObject, 0.3f);
 		}
 
 		Icons.Clear();
