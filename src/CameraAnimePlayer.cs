@@ -78,6 +78,7 @@ class CameraAnimePlayer : MonoBehaviour{
             // Events are taken from the cut that was just created, so they stay matched with the
             // playing object.
             m_currentCutEventList = _cut.m_eventList;
+            m_playTimeOld = 0;
             return _current;
         }
         return null;
@@ -166,8 +167,7 @@ class CameraAnimePlayer : MonoBehaviour{
                 }
             }
 
-            // Not reset between cuts, so the first frame of the next cut can see a lower time and
-            // skip its events.
+            // Reset to 0 whenever a new cut object is created.
             m_playTimeOld = playTime;
 
             // 終了
