@@ -99,6 +99,7 @@ public class CharacterGenerator : MonoBehaviour
 		}
 		// 摧毁老骨骼
 		if( m_SkeletonClone != null ) {
+			m_SkeletonClone.transform.parent = null;
 			Destroy( m_SkeletonClone );
 			m_SkeletonClone = null;
 		}
