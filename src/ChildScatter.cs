@@ -51,7 +51,8 @@ public abstract class ChildScatter : MonoBehaviour {
         var i = 0;
         Coroutine lastThrowing = null;
         
-        while (i < ChildrenPerOnShot) {
+        // At most ten tries a child, so a sector blocked all round ends with fewer children.
+        for (var tries = 0; i < ChildrenPerOnShot && tries < ChildrenPerOnShot * 10; tries++) {
             var range = Random.Range(MinRange, MaxRange);
             var origin = transform.position;
             
@@ -63,8 +64,7 @@ public abstract class ChildScatter : MonoBehaviour {
             angle = angle * Mathf.Deg2Rad;
             var direction = new Vector3(Mathf.Cos(angle), 0, Mathf.Sin(angle));
             if (Physics.Raycast(origin, direction, range, 1 << Layers.GetLayer("Wall"))) {
-                // A blocked direction is retried without counting; if every direction is blocked
-                // the loop never ends.
+                // A blocked direction is retried; the limit on tries ends a sector blocked all round.
                 continue;
             }
 
