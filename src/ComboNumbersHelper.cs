@@ -34,11 +34,10 @@ public class ComboNumbersHelper : MonoBehaviour {
     if (Numbers.Count == 0) {
       ShowLabel();
       this.numbers.Add(numbers);
-    } else {
-      this.numbers.Add(numbers);
-      // Hides the counter with the smallest Number, which may be the one just added; re-adding a
-      // counter already present still hides one.
-      Numbers.OrderBy(n => n.Number).First().HideImmediately();
+    } else if (this.numbers.Add(numbers)) {
+      // Hides the counter with the smallest Number other than the one just added; re-adding a
+      // counter already present hides none.
+      Numbers.Where(n => n != numbers).OrderBy(n => n.Number).First().HideImmediately();
     }
   }
 
