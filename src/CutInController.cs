@@ -52,6 +52,8 @@ public class CutInController : Singleton<CutInController> {
             // speed back to 1.
             target.CacheAnimator.speed = 0f;
             SetupCutInTarget(target, target.CharacterGenerator.Head, target.CharacterGenerator.Head);
+        } else if (onComplete != null) {
+            onComplete();
         }
 
     }
