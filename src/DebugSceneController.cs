@@ -149,7 +149,7 @@ public class DebugSceneController
 				setData.MainMonster = phase.Phase.MainMonster;
 				setData.PlaceType = phase.Phase.Difficulty;
 				setData.PlaceNo = phase.Phase.No;
-				setData.MonsterLevel = phase.Phase.MonsterLevel;
+				setData.MonsterLevel = phase.MonsterLevel;
 
 				phases.Add( setData );
 			}
