@@ -846,6 +846,9 @@ public class Dialog : EX2D_GUILayer
 		case EX2D_DialogType.AGE_INPUT:
 			// default nothing
 			return;
+		default:
+			m_LastPushedButton = null;
+			break;
 		}
 
 		ClosePanel("ScaleOut");
