@@ -69,10 +69,12 @@ public class EX2D_Draggable : MonoBehaviour
     }
 
     public void OrinetationChange(OrientationManager.Orientation orientation) {
+        Vector3 init_position = this.m_InitPosition;
         this.Reset();
+        this.m_InitPosition = init_position;
 
         if (Application.isPlaying) {
-            // Time 0 snaps the panel back to where it was when Reset ran.
+            // Time 0 snaps the panel back to its start position.
             this.MoveAuto( m_InitPosition, 0, iTween.EaseType.linear);
         }
     }
