@@ -183,11 +183,11 @@ public static class EX2D_GUITransition
 
     public static void ScaleHeightOut(GameObject aObject)
     {
-        // This collapses z as well as y, and on completion it sends OnOpened rather than OnClosed.
+        // This collapses z as well as y, and on completion it sends OnClosed.
         var args = iTween.Hash("scale", new Vector3(1, 0, 0),
                                "time", 0.5f,
                                "easetype", EaseType,
-                               "oncomplete", OnOpened);
+                               "oncomplete", OnClosed);
         iTween.ScaleTo(aObject, args);
     }
 
