@@ -152,8 +152,21 @@ public class EX2D_Ring : EX2D_Button
             return;
         }
 
+        if (this.m_transforms.Count == 0)
+        {
+            this.m_IsTapped = false;
+            return;
+        }
+
         // 角度の差に 180 以上の差が出ていたら回りくどい角度のため補正する
-        float diff = transform.localRotation.eulerAngles.y - this.CalculateRotationForIndex(this.m_SelectedIndex).eulerAngles.y;
+        Quaternion delta = Quaternion.Inverse(this.CalculateRotationForIndex(this.m_SelectedIndex)) * transform.localRotation;
+        float diff;
+        Vector3 deltaAxis;
+        delta.ToAngleAxis(out diff, out deltaAxis);
+        if (Vector3.Dot(deltaAxis, this.Axis) < 0)
+        {
+            diff = -diff;
+        }
         if (diff >= 180)
         {
             diff -= 360.0f;
@@ -219,10 +232,10 @@ public class EX2D_Ring : EX2D_Button
 
     public void Next()
     {
-        // Wraps past the last item to 0; with no items the index still moves to 1.
+        // Wraps past the last item to 0, also from an index left beyond a shorter list.
         this.m_SelectedIndex++;
 
-        if (this.m_SelectedIndex == m_transforms.Count)
+        if (this.m_SelectedIndex >= m_transforms.Count)
         {
             this.m_SelectedIndex = 0;
         }

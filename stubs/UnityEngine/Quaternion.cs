@@ -19,6 +19,13 @@ namespace UnityEngine
 			return new Quaternion(axis.x * s, axis.y * s, axis.z * s, Mathf.Cos(h));
 		}
 
+		public void ToAngleAxis(out float angle, out Vector3 axis)
+		{
+			float w = Mathf.Clamp(this.w, -1f, 1f), s = Mathf.Sqrt(1f - w * w);
+			angle = 2f * Mathf.Acos(w) * Mathf.Rad2Deg;
+			axis = s > 0.0001f ? new Vector3(x / s, y / s, z / s) : Vector3.right;
+		}
+
 		public static Quaternion Euler(float x, float y, float z)
 		{
 			return AngleAxis(y, Vector3.up) * AngleAxis(x, Vector3.right) * AngleAxis(z, Vector3.forward);
