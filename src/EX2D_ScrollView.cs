@@ -571,9 +571,9 @@ public class EX2D_ScrollView : MonoBehaviour
                         }
                     } else if (mLocatorTransform.transform.localPosition.y < 0.0f) {
                         if (CallbackPrevPaging != null) {
-                            // The previous callback fires while the overshoot above the top is
-                            // smaller than PagingLimit, not larger.
-                            if (Mathf.Abs(mLocatorTransform.transform.localPosition.y) < PagingLimit) {
+                            // The previous callback fires while the overshoot above the top
+                            // exceeds PagingLimit, like the next-page case.
+                            if (PagingLimit < Mathf.Abs(mLocatorTransform.transform.localPosition.y)) {
                                 CallbackPrevPaging.Invoke();
                             }
                         }
