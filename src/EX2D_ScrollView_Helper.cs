@@ -230,9 +230,9 @@ public class EX2D_ScrollView_Helper : MonoBehaviour
 				float itemFitScaleVert = ScrollView.ScrollViewSize.y / ( m_ItemHeight * m_Line );
 				itemFitScaleVert = Mathf.Min( itemFitScaleVert, 1f );
 
-				// In horizontal mode the column step uses the flat index, not the row index l, so
-				// every item advances one step along x.
-				x = -m_StartPosition.x + ( m_HeadMargin + ( m_ItemWidth + m_MarginWidth ) * index * itemFitScaleVert ) + m_ScrollItemOffset.x;
+				// In horizontal mode the column step uses the column index l, so items sharing a
+				// column share an x position.
+				x = -m_StartPosition.x + ( m_HeadMargin + ( m_ItemWidth + m_MarginWidth ) * l * itemFitScaleVert ) + m_ScrollItemOffset.x;
 				y = m_StartPosition.y - ( m_ItemHeight + m_MarginHeight ) * p + m_ScrollItemOffset.y;
 				return new Vector3( x, y, l * m_ZStep + m_ScrollItemOffset.z - 1 );
 			}
@@ -246,7 +246,7 @@ public class EX2D_ScrollView_Helper : MonoBehaviour
 			{
 				// Horizontal lists start at -m_StartPosition.x, the left edge, and grow rightward;
 				// vertical lists start at +m_StartPosition.y and grow downward.
-				x = -m_StartPosition.x + ( m_HeadMargin + ( m_ItemWidth + m_MarginWidth ) * index ) + m_ScrollItemOffset.x;
+				x = -m_StartPosition.x + ( m_HeadMargin + ( m_ItemWidth + m_MarginWidth ) * l ) + m_ScrollItemOffset.x;
 				y = m_StartPosition.y - ( m_ItemHeight + m_MarginHeight ) * p + m_ScrollItemOffset.y;
 			}
 		}
@@ -354,7 +354,7 @@ public class EX2D_ScrollView_Helper : MonoBehaviour
 		{
 			// Scroll amount that brings the item's slot up to the top edge, with the head margin
 			// kept above it.
-			scroll = -items.y - m_StartPosition.y + m_HeadMargin;
+			scroll = -items.y + m_StartPosition.y - m_HeadMargin;
 		}
 		else
 		{
