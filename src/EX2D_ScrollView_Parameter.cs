@@ -40,10 +40,10 @@ public class EX2D_ScrollView_Parameter
     {
         m_ItemWidth = width;
         m_ItemHeight = height;
-        // The constructor assigns margin_height to m_MarginWidth and margin_width to
-        // m_MarginHeight, so Tab_DefaultParam ends with width margin 10 and height margin 25.
-        m_MarginWidth = margin_height;
-        m_MarginHeight = margin_width;
+        // The constructor assigns margin_width to m_MarginWidth and margin_height to
+        // m_MarginHeight, so Tab_DefaultParam ends with width margin 25 and height margin 10.
+        m_MarginWidth = margin_width;
+        m_MarginHeight = margin_height;
         m_HeadMargin = head_margin;
         m_TailMargin = tail_margin;
         m_Line = line;
