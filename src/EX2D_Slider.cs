@@ -162,6 +162,7 @@ public class EX2D_Slider : MonoBehaviour
             return;
 
         beingTouched = false;
+        isDrag = false;
 
         // On release, forceSnap moves the stored value onto a step so the knob settles there.
         if (forceSnap)
