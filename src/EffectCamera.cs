@@ -83,6 +83,10 @@ public class EffectCamera : MonoBehaviour {
         // An iTween already on the camera means a move is running, so the call is ignored. Field
         // of view and OnComplete are set before this check, even when the move is skipped.
         if (!gameObject.camera.GetComponent<iTween>()) {
+            if (orbitAnchor != null) {
+                effectCamera.transform.parent = null;
+                Destroy(orbitAnchor);
+            }
             ChangeCamera(crossFade);
 
             iTweenPath path1 = paths[0];
