@@ -135,7 +135,7 @@ public class EmotionBalloon : EffectBase {
 		
 		// Spread grows with the number of balloons already on this helper, so one alone gets no
 		// offset.
-		this.randomPos = (UnityEngine.Random.onUnitSphere * 1f) * Singleton<BattleManager>.I.BattleCamera.Distance * this.helper.NumOfShowingEffects;
+		this.randomPos = (UnityEngine.Random.onUnitSphere * 1f) * Singleton<BattleManager>.I.BattleCamera.Distance * (this.helper.NumOfShowingEffects - 1);
 
 		this.text.color = Color.black;
 		this.balloon.color = Color.white;
