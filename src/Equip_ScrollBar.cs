@@ -52,9 +52,9 @@ public class Equip_ScrollBar : MonoBehaviour
         }
         else
         {
-            // Travel is background height minus bar length, scaled; the horizontal branch still
-            // reads height and divides by the scale.
-            m_ScrollLength = m_BgBorder.height;
+            // Travel is background length along the scroll axis minus bar length, scaled; the
+            // horizontal branch divides by the scale.
+            m_ScrollLength = (m_ScrollView.direction == EX2D_ScrollView_Direction.Vertical) ? m_BgBorder.height : m_BgBorder.width;
 
             if (m_ScrollView.direction == EX2D_ScrollView_Direction.Vertical)
             {
