@@ -61,6 +61,7 @@ public class EquipmentDetailWindowCaption : MonoBehaviour {
 
 		rarityIcon.SetRarityIconIndex( equipmentModel.GetRarity() );
 		rarityIcon.GetComponent<ShaderChanger>().Change();
+		iconMaterial.gameObject.SetActive( true );
 		iconMaterial.SetMaterialIconIndex( equipmentModel.GetMaterialType() );
 		SetName( equipmentModel.name );
 	}
