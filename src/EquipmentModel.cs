@@ -96,7 +96,8 @@ public class EquipmentModel
 		bodyModel.name = name;
 		bodyModel.model = model;
 		bodyModel.material = material;
-		bodyModel.model = model;
+		bodyModel.def = def;
+		bodyModel.equipmentId = equipmentId;
 		bodyModel.rarity = (int)GetRarity ();
 		bodyModel.cost = cost;
 		return bodyModel;
@@ -109,7 +110,8 @@ public class EquipmentModel
 		accessoryModel.name = name;
 		accessoryModel.model = model;
 		accessoryModel.material = material;
-		accessoryModel.model = model;
+		accessoryModel.def = def;
+		accessoryModel.equipmentId = equipmentId;
 		accessoryModel.rarity = (int)GetRarity ();
 		accessoryModel.cost = cost;
 		return accessoryModel;
