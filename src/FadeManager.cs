@@ -257,8 +257,8 @@ public class FadeManager : Singleton<FadeManager> {
 			m_WhiteFilter = white.AddComponent<PlaneFilter>();
 			m_WhiteFilter.transform.parent = this.transform;
 			m_WhiteFilter.TexColor = new Color(1f, 1f, 1f, 0f);
-            // The white filter is created with IsDraw off, and nothing here turns it on.
-            m_WhiteFilter.IsDraw = false;
+            // The white filter is created with IsDraw on, like the black filter.
+            m_WhiteFilter.IsDraw = true;
 			DontDestroyOnLoad(m_WhiteFilter);
 		}
 	}
