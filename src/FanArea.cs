@@ -169,7 +169,7 @@ public class FanArea : TargetArea
 	            if (distance >= fanRadius && Vector3.Angle(forward, relative) > halfOfAngle)
 	            {
 	                // 球の中心が扇形外部の場合
-	                var edge = Quaternion.AngleAxis(halfOfAngle*side, Vector3.up)*forward*fanRadius;
+	                var edge = origin + Quaternion.AngleAxis(halfOfAngle*side, Vector3.up)*forward*fanRadius;
 
 	                if (!sphere.Contains(edge))
 	                {
