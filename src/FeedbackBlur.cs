@@ -61,6 +61,6 @@ public class FeedbackBlur : ImageEffectBase {
     // Redraw the rendered image on the screen
     Graphics.Blit(source, destination);
     // The result is kept as next frame's accumulation.
-    Graphics.Blit(destination, accumTexture);
+    Graphics.Blit(source, accumTexture);
   }
 }
