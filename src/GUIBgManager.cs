@@ -355,9 +355,10 @@ public class GUIBgManager : Singleton<GUIBgManager> {
 	/// </summary>
 	public void FadeIn(Action complete = null) {
 		IsFading = true;
+		Color baseColor = Foreground.color;
 		iTween.ValueTo(gameObject, iTween.Hash(
-			"from", Color.black,
-			"to", new Color(0.0f, 0.0f, 0.0f, 0),
+			"from", new Color(baseColor.r, baseColor.g, baseColor.b, 1.0f),
+			"to", new Color(baseColor.r, baseColor.g, baseColor.b, 0),
 			"time", 0.5F,
 			"onupdate", (Action<Color>)(colorOut => {
 				Foreground.color = colorOut;
