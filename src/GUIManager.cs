@@ -361,7 +361,7 @@ public class GUIManager : Singleton<GUIManager>
         {
             if (pair.Value.GetType() == typeof(T))
             {
-                menuName = pair.Value.gameObject.name;
+                menuName = pair.Key;
                 currentOpened = menuName;
                 pair.Value.Open(animationName);
                 break;
