@@ -78,6 +78,8 @@ public class GachaShowCase : MonoBehaviour
     {
         this.adDefinitions = AdDefinition.CreateDefinitionsFromEquipments(equipmentModels);
         this.charaModels = charaModels;
+        this.currentAdDefinitionIndex = 0;
+        this.currentAdEquipmentIndex = 0;
     }
 
     /// <summary>
