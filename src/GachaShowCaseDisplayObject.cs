@@ -193,6 +193,7 @@ public class GachaShowCaseDisplayObject : MonoBehaviour
         if (!this.isTransformCached)
         {
             this.CacheTransforms();
+            this.isTransformCached = true;
         }
 
         if (withTween)
