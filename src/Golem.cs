@@ -354,7 +354,7 @@ public class Golem : Monster , ICharacterStatusObserver , IAttackAttributeEffect
             m_AttackRanges.Add( attackRange );
         }
         Hashtable values = new Hashtable();
-        values[ "from"] = 0;
+        values[ "from"] = 0f;
         values[ "to"  ] = 1.0f;
         values[ "time"] = 0.5f;
         values[ "onupdate" ] = (Action<float>)( t => {
@@ -367,6 +367,7 @@ public class Golem : Monster , ICharacterStatusObserver , IAttackAttributeEffect
                                          {
             if(onComplete != null) onComplete();
         });
+        iTween.ValueTo(gameObject, values);
     }
     /// <summary>
     /// Y stays zero so markers stay flat.
