@@ -18,8 +18,14 @@ public class GolemAI : MonoBehaviour, ICharacterAI
         GolemExhaustTrigger.ExhaustTriggered += GolemExhaustTriggered;
     }
     
+    void OnDestroy()
+    {
+        GolemExhaustTrigger.ExhaustTriggered -= GolemExhaustTriggered;
+    }
+    
     void GolemExhaustTriggered(object sender, EventArgs e)
     {
+        if( !ReferenceEquals(sender, Trigger) ) return;
         // Raised priority lets the golem act soon after being worn out.
         _owner.SpeedCounter.Priority = 10;
         _exausted = true;
