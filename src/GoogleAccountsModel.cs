@@ -7,6 +7,7 @@ public class GoogleAccountsModel
     public string deviceId;
 }
 
+[System.Serializable]
 public class GoogleAccountModel
 {
     public string name;
