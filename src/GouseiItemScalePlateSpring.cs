@@ -50,12 +50,12 @@ public class GouseiItemScalePlateSpring : MonoBehaviour
 		// so the center sinks by up to maxDistance.
 		var progress = (float)count / maxModelCount * ((float)count / maxModelCount - 2.0f);
 
-		oscillator.center = progress * maxDistance;
+		oscillator.center = defaultCenter + progress * maxDistance;
 
 		var diff = oscillator.center - prevCenter;
 
-		if (0.1f < diff && diff < 0.0f)
-			Punch(diff);
+		if (0.1f < Mathf.Abs(diff))
+			Punch(Mathf.Abs(diff));
 	}
 
 	private void OnValueUpdated (float value)
