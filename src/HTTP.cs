@@ -173,7 +173,7 @@ public class HTTP : Singleton<HTTP>
 	private IEnumerator CheckNodeStatus()
 	{
 		while (RequestList.Count > 0) {
-			RequestList.RemoveAll(r => r.Status == RequestStatus.SUCCEEDED);
+			RequestList.RemoveAll(r => r.Status == RequestStatus.SUCCEEDED || r.Status == RequestStatus.ERROR || r.Status == RequestStatus.TIMED_OUT);
 			yield return new WaitForEndOfFrame();
 		}
 	}
@@ -194,7 +194,7 @@ public class HTTP : Singleton<HTTP>
 
 		while (MultiRequestList.Count > 0) {
 			if (MultiRequestList.Any(r => r.Status == RequestStatus.ERROR)) {
-				StopAllCoroutines();
+				errorRequests.AddRange(MultiRequestList);
 				MultiRequestList.Clear();
 				
 				if (wwwFatalHandler != null) {
