@@ -187,11 +187,11 @@ public class ItemMaterial : MonoBehaviour {
 			}
 		}
 
-		foreach ( Transform child in m_Locator )
+		for ( int i = m_Locator.childCount - 1; i >= 0; i-- )
 		{
 			// DestroyImmediate is used so the old children are gone before Commit adds new ones in
 			// the same frame.
-			DestroyImmediate( child.gameObject );
+			DestroyImmediate( m_Locator.GetChild( i ).gameObject );
 		}
 
 		m_ModelInstance = null;
@@ -281,9 +281,9 @@ public class ItemMaterial : MonoBehaviour {
 				m_ModelInstance.transform.localScale = UnityEngine.Vector3.one;
 				m_ModelInstance.transform.localRotation = Quaternion.identity;
 
-				// Setting the shader on sharedMaterial changes every object that uses this
-				// material, not only this instance.
-				m_ModelInstance.renderer.sharedMaterial.shader = shader;
+				// Setting the shader on material gives this instance its own copy, so other
+				// objects using the same material are not changed.
+				m_ModelInstance.renderer.material.shader = shader;
 			}
 		}
 
