@@ -168,6 +168,11 @@ public class ItemSelectionTray : MonoBehaviour {
 		itemMaterialInstance.MaterialType = itemModel.GetMaterialType();
 		itemMaterialInstance.Rarity = itemModel.GetRarity();
 		itemMaterialInstance.RegistLayer(LayerMaskDef.GUIModel);
+		this.isAnimationPlaying = false;
+		if (onAnimationFinished != null)
+		{
+			onAnimationFinished();
+		}
 	}
 
 	private GouseiItemModelContainer GetSameItemContainer(ItemModel itemModel)
