@@ -246,6 +246,7 @@ public class ItemsScrollView : MonoBehaviour
 
     // The item list is filled over several frames, so the empty message and the arrows set below
     // come from the raw model count before the filtered list exists.
+    StopAllCoroutines();
     StartCoroutine(SetItemsImpl(itemModels, controller, onItemSelected, onLoadCompleted));
 
     // This counts every model, including ones SetItemsImpl later skips, so a list of only skipped
