@@ -101,7 +101,7 @@ public class LanceAttackState : WeaponAttackState
 		// The sweep can miss an ally the owner already overlaps, so fall back to a static overlap
 		// test when no ally was swept.
 		if( hitObjects.Count( c=>c.PlayerType==Owner.PlayerType ) == 0) {
-			hitObjects = this.Owner.GetSphere().StageObjectsIntersectsWith().Alive().ToArray();
+			hitObjects = hitObjects.Union(this.Owner.GetSphere().StageObjectsIntersectsWith().Alive()).ToArray();
 		}
 		var allies = hitObjects.Where( c=>c.PlayerType==Owner.PlayerType );
 		// Any ally in contact takes precedence: enemies in the same frame are not damaged and the
