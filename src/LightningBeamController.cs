@@ -26,7 +26,7 @@ public class LightningBeamController : MonoBehaviour {
 
     void SetBeamScale(float s) {
         foreach(var beam in beams) {
-            beam.localScale = new Vector3(1f, s, 1f);
+            if(beam!=null) beam.localScale = new Vector3(1f, s, 1f);
         }
     }
 
