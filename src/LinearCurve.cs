@@ -39,7 +39,7 @@ public class LinearCurve : ICurve
             // 1.0.
             position += distance / totalDistance;
 
-            if (t <= position)
+            if (t <= position || (i == Points.Length - 2 && t <= 1.0f && totalDistance > 0f))
             {
                 // A zero-length segment divides by zero; if every point is the same, the total is
                 // zero too.
