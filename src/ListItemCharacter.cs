@@ -149,7 +149,13 @@ public class ListItemCharacter : MonoBehaviour
 			m_ButtonControll.CallBackClass = callback_calss.gameObject;
 		}
 
-        // Each call spawns a new preview; a previous one is not destroyed here.
+        // Each call spawns a new preview; a previous one is destroyed first.
+        StopCoroutine("ShowObject");
+        if (m_UICharacter != null)
+        {
+            Destroy(m_UICharacter.gameObject);
+            m_UICharacter = null;
+        }
         GameObject _instance =
             Instantiate(Resources.Load("Prefabs/UI/UIPlayer")) as GameObject;
 
