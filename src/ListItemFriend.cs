@@ -58,7 +58,7 @@ public class ListItemFriend : MonoBehaviour
 
 	/// <summary>
 	/// Callers must pass a non-null friendModel. A friend with no chara skips the preview setup,
-	/// but the preview's active state is left over from a previous binding.
+	/// and the preview is hidden.
 	/// </summary>
 	public void SetFriendInfo(FriendModel friendModel, bool isMutual, Action<FriendModel> onButtonSelectPressed)
 	{
@@ -75,6 +75,10 @@ public class ListItemFriend : MonoBehaviour
 			// MaskedObject is attached to each loaded object so the head model clips within the
 			// list.
 			this.friendDetailModel.StartLoad(EQUIPMENT_TYPE.HEAD, LayerMaskDef.GUIClip, (GameObject obj) => obj.AddComponent<MaskedObject>());
+		}
+		else
+		{
+			((Component)this.friendDetailModel).gameObject.SetActive(false);
 		}
 		((Component)this.iconMutual).gameObject.SetActive(isMutual);
 		// The handler is rebound on every call, so only the latest friend is delivered.
