@@ -186,6 +186,7 @@ public class ListItemItem : MonoBehaviour
 		{
 			return;
 		}
+		base.StopAllCoroutines();
 		base.StartCoroutine(this.LongPressedCoroutine());
 		this.longPressing = true;
 	}
