@@ -167,6 +167,11 @@ public class ListItemLobby : MonoBehaviour
 		}
 
 		//キャラクター生成
+		if (m_UICharacter != null)
+		{
+			Destroy(m_UICharacter.gameObject) ;
+			m_UICharacter = null;
+		}
 		GameObject template =  GameObject.Instantiate(Resources.Load("Prefabs/UI/UIPlayer")) as GameObject;
 		// If the prefab is missing, the texts and icons stay set but no preview or loading
 		// indicator is shown.
@@ -192,7 +197,7 @@ public class ListItemLobby : MonoBehaviour
 		// locator's origin.
 		m_UICharacter.transform.ClearLocal();
 
-		ShowObject();
+		StartCoroutine(ShowObject());
 	}
 
 	/// <summary>
