@@ -31,14 +31,13 @@ public class LocalizeSprite : MonoBehaviour {
 		{
 			// 現在表示されているSpriteの名前を取得.
 			string name = m_CachedSprite.atlas.elements[m_CachedSprite.index].name;
-			// The first displayed name is kept as the base, although the atlas lookup below uses
-			// the current name.
+			// The first displayed name is kept as the base, and the atlas lookup below uses it.
 			if( string.IsNullOrEmpty(m_CachedBaseName) ) m_CachedBaseName = name;
 			
 			// ローカライズされたTextureを取得.
 			exAtlas atlas = Singleton<LocalizationManager>.I.GetLocalizedAtlas();
 			// The localized element is named by the base sprite name plus the language suffix.
-			int index = atlas.GetIndexByName( name + Singleton<LocalizationManager>.I.TextureNameSuffixList[(int)language] );
+			int index = atlas.GetIndexByName( m_CachedBaseName + Singleton<LocalizationManager>.I.TextureNameSuffixList[(int)language] );
 			
 			// 取得出来たら差し替え.
 			if( 0 <= index && atlas.elements.Length > index ) 
@@ -80,6 +79,7 @@ public class LocalizeSprite : MonoBehaviour {
 					if( texture != null )
 					{
 						material.mainTexture = texture;
+						gameObject.renderer.sharedMaterial = material;
 
                         m_CachedSprite.customSize = true;
                         m_CachedSprite.width = texture.width;
