@@ -24,7 +24,9 @@ public abstract class Logic_Character_Shield : Logic_Character_Base, ICharacterS
 	/// </summary>
 	public void OnRestored() {
 		if (IsUnfolded) {
-			Unfold();
+			var hp = _hp;
+			UnfoldImpl();
+			HP = hp;
 		} else {
 			Fold();
 		}
@@ -118,6 +120,7 @@ public abstract class Logic_Character_Shield : Logic_Character_Base, ICharacterS
 	protected virtual void FoldImpl() {
 		_unfolded = false;
 		HP = 0;
+		_foldInNextUpdate = false;
 		if (HPRing) {
 			HPRing.gameObject.SetActive(false);
 		}
