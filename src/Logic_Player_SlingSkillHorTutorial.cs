@@ -41,9 +41,11 @@ public class Logic_Player_SlingSkillHorTutorial : Logic_Character_Base {
 		} else if (Owner.Move.MoveDir.x > AttackDirection.x && !isTooLeft) {
 			isTooLeft = true;
 			isTooRight = false;
+			OnTooRight();
 		} else if (Owner.Move.MoveDir.x < AttackDirection.x && !isTooRight) {
 			isTooRight = true;
 			isTooLeft = false;
+			OnTooLeft();
 		}
 	}
 
@@ -74,6 +76,7 @@ public class Logic_Player_SlingSkillHorTutorial : Logic_Character_Base {
 		}
 
 		//必要なくなったので、消してOK
+		enabled = false;
 		Destroy (this);
 	}
 }
