@@ -172,8 +172,8 @@ public class Logic_Player_Status : Logic_Character_Status, ITurnStartHandler
             return 1.0f + rate;
         }
 
-        // Without a ComboCounter this returns 0, not 1, so the combo multiplier becomes zero.
-        return 0;
+        // Without a ComboCounter this returns 1, so the combo multiplier stays neutral.
+        return 1.0f;
     }
     protected override void Die()
     {
