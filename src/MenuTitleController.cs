@@ -41,11 +41,11 @@ public class MenuTitleController : Singleton<MenuTitleController>
 
 	public void DismissTitle(bool animate)
     {
-        if (m_TextTitle.gameObject.activeInHierarchy)
-            DismissAnimation(m_TextTitle.gameObject);
+        if (m_TitleBg.gameObject.activeInHierarchy)
+            DismissAnimation(m_TitleBg.gameObject);
 
-        if (m_TextTitleWithFace.gameObject.activeInHierarchy)
-            DismissAnimation(m_TextTitleWithFace.gameObject);
+        if (m_TitleBgWithFace.gameObject.activeInHierarchy)
+            DismissAnimation(m_TitleBgWithFace.gameObject);
     }
 
     void Activate(PositionOrientationHandler active, PositionOrientationHandler deactive)
@@ -79,8 +79,8 @@ public class MenuTitleController : Singleton<MenuTitleController>
     }
 
     /// <summary>
-    /// Slides 300 units left and stays there; the next ShowTitle moves it a further 300 left before
-    /// sliding back.
+    /// Slides 300 units left and stays there; the next ShowTitle puts the frame back in place before
+    /// sliding it in.
     /// </summary>
     void DismissAnimation(GameObject title)
     {
