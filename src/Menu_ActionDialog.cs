@@ -34,6 +34,7 @@ public class Menu_ActionDialog : EX2D_GUIController
     private System.Action   onForward;
     private System.Action   onBack;
     private System.Action   onClose;
+    private bool            isClosing;
 
     public override void OnButtonPressed(EX2D_Button iButton)
     {
@@ -61,6 +62,7 @@ public class Menu_ActionDialog : EX2D_GUIController
     {
         // A dialog with neither action closes on any tap or touch.
         if ((this.GetState() == State.Opened)
+        &&  (!this.isClosing)
         &&  (this.onForward == null)
         &&  (this.onBack    == null)
         &&  ((Input.GetMouseButtonUp(0))
@@ -115,6 +117,7 @@ public class Menu_ActionDialog : EX2D_GUIController
 
         this.onForward      = onForward;
         this.onBack         = onBack;
+        this.isClosing      = false;
         this.descText.text  = GameString.InsertNewLineAuto(description, maxLetterLengthParLine);
 
         this.titleText.text = title;
@@ -177,6 +180,8 @@ public class Menu_ActionDialog : EX2D_GUIController
      */
     public override void Close(string animationName = "None")
     {
+        this.isClosing = true;
+
         // 背景非表示
         if (this.bg)
         {
@@ -191,6 +196,7 @@ public class Menu_ActionDialog : EX2D_GUIController
                 // Clears the state only after the scale-out, before the chosen action runs, so
                 // that action can open the dialog again.
                 this.ResetButtonPosition();
+                this.isClosing = false;
                 base.OnClosed();
 
                 if (onClose != null)
