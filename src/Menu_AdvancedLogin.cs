@@ -710,7 +710,7 @@ public class Menu_AdvancedLogin : EX2D_GUIController
 
 	/// <summary>
 	/// A null response counts as failure without a dialog. A non-OK code shows the error dialog and
-	/// never calls onFailed, so input stays disabled unless the dialog result is ERR_UNKNOWN, which
+	/// calls onFailed after it closes, unless the dialog result is ERR_UNKNOWN, which
 	/// goes back to the title.
 	/// </summary>
 	private void OperateRegisterResponse(ResponseModel response, Action onSuccess, Action onFailed)
@@ -735,6 +735,10 @@ public class Menu_AdvancedLogin : EX2D_GUIController
 				if (resultCode == ErrorCode.ERR_UNKNOWN)
 				{
 					ReturnTitle();
+				}
+				else if (onFailed != null)
+				{
+					onFailed();
 				}
 			});
 		}
