@@ -29,6 +29,7 @@ public class Menu_ChangeCharacterDialog : EX2D_GUIController
 	Action onBack;
 	Action onClose;
     bool auto_forward;
+    int open_no;
 
 	#region Event Handler
 	//ソフトウェアボタンが押された
@@ -72,7 +73,9 @@ public class Menu_ChangeCharacterDialog : EX2D_GUIController
             // the timer.
             if(Input.touchCount  > 0 || Input.GetMouseButtonDown(0))
             {
-                onForward();
+                auto_forward = false;
+                if(onForward != null)
+                    onForward();
                 Close();
             }
         }
@@ -83,6 +86,7 @@ public class Menu_ChangeCharacterDialog : EX2D_GUIController
 	public void OnOpenWithAction(Action onForward = null, Action onBack = null, string title = null, string description = null, bool autoforward = false)
 	{
         auto_forward = autoforward;
+        open_no++;
 		// The original layout is captured only once; OnOpened shifts button positions and
 		// ResetButtonPosition restores them.
 		if(originForwardPos == Vector3.zero && originBackPos == Vector3.zero)
@@ -142,12 +146,15 @@ public class Menu_ChangeCharacterDialog : EX2D_GUIController
 
         if(auto_forward)
         {
+            int opened_no = open_no;
 			AIUtil.InvokeAfterSeconds(this, () => {
                 // The delayed call checks the state so a dialog already closed by tap or turn end
                 // does not run the action twice.
-                if(CurrentState != State.Closed)
+                if(CurrentState != State.Closed && auto_forward && opened_no == open_no)
                 {
-	                onForward();
+	                auto_forward = false;
+	                if(onForward != null)
+	                    onForward();
 	                Close();
                 }}, 2.0f);
 			// Auto-forward hides the forward button even when a forward action exists.
