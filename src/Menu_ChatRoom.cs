@@ -409,7 +409,7 @@ public class Menu_ChatRoom : EX2D_GUIController
 	}
 
 	/// <summary>
-	/// Busy state is cleared only on success; on error the screen leaves for home or title.
+	/// Busy state is cleared when the request finishes; on error the screen leaves for home or title.
 	/// </summary>
 	void OnPageChanged(int page)
 	{
@@ -427,7 +427,12 @@ public class Menu_ChatRoom : EX2D_GUIController
 				//表示位置をリセットする
 				messageBalloonScrollView.ResetPosition();
 				ShowViews(true);
-			}, (errorCode) => OnRequestMessageListError(errorCode, false));
+			}, (errorCode) =>
+			{
+				GUIManager.I.DispConnecting(false, false);
+				isConnecting = false;
+				OnRequestMessageListError(errorCode, false);
+			});
 	}
 
 	void OnRequestMessageListError(ErrorCode errorCode, bool startFadeFromBlack)
