@@ -108,7 +108,7 @@ public class Menu_Config : EX2D_GUIController
 	private void UpdateSetting(Action onSucceeded = null, Action onFailed = null) {
 		
 		m_ConnectCount++;
-		// Input stays off until success; on failure ControllerEnabled is not restored here.
+		// Input stays off until the request completes, on success or on failure.
 		ControllerEnabled = false;
 
 		var parameters = new Dictionary<string, string> ();
@@ -136,6 +136,7 @@ public class Menu_Config : EX2D_GUIController
 				
 			}, () => {
 				
+				ControllerEnabled = true;
 				if( onFailed != null )
 				{
 					onFailed();
