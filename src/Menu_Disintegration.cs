@@ -890,7 +890,7 @@ public class Menu_Disintegration : EX2D_GUIController
                         }                    
 
                         // 対象の装備を消す。
-                        m_EquipmentsModel.equipments.Remove(m_EquipmentsModel.equipments.Where(c => c.model.Equals(BaseEquipment.model)&& c.currentExperience == BaseEquipment.currentExperience).FirstOrDefault());
+                        m_EquipmentsModel.equipments.Remove(m_EquipmentsModel.equipments.Where(c => c.id == BaseEquipment.id).FirstOrDefault());
                         // The scroll view entry and the cached equipment list must both be updated
                         // here, because the server has already destroyed the item and the next
                         // screen reads from the local cache.
