@@ -204,6 +204,10 @@ public class Menu_Equipment : EX2D_GUIController
 										}
 									});
 									m_LoadFailedCount++;
+									if (!initCharaId) 
+									{
+										ControllerEnabled = true;
+									}
 									return;
 								}
 								
