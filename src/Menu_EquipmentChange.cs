@@ -331,6 +331,7 @@ public class Menu_EquipmentChange : EX2D_GUIController
 				                                                        {
 					if (changeAvaterModel.IsError())
 					{
+						Singleton<GUIManager>.I.DispConnecting(false, false, LayerMaskDef.Default);
 						Dialog.ErrorDialog(changeAvaterModel, delegate(ErrorCode errorCode)
 						                   {
 							// The failure count is raised inside the dialog callback, so it
@@ -347,8 +348,8 @@ public class Menu_EquipmentChange : EX2D_GUIController
 						                  );
 						return;
 					}
-					// The connecting indicator is hidden only on success; the error branch returns
-					// without hiding it here.
+					// The connecting indicator is hidden here on success; the error branch hides
+					// it before showing its dialog.
 					Singleton<GUIManager>.I.DispConnecting(false, false, LayerMaskDef.Default);
 					
 					// キャッシュ用のトークンをリフレッシュする
