@@ -149,6 +149,8 @@ public class Menu_EquipmentChangeList : EX2D_GUIController {
 		// callback never runs.
 		if (this.m_CharaModels.CalculateTotalCost(this.currentSelectedEquipment, this.currentCharacter.charaId) > this.m_MyModel.maxCost){
 			Dialog.ErrorDialog(global::Message.error_msg.ERR_CHARA_EQUIPMENT_COST_OVER);
+			this.ControllerEnabled = true;
+			Singleton<GUIManager>.I.DispConnecting(false);
 			return;
 		}
 
@@ -219,6 +221,8 @@ public class Menu_EquipmentChangeList : EX2D_GUIController {
 			}
 			else
 			{
+				this.ControllerEnabled = true;
+				Singleton<GUIManager>.I.DispConnecting(false);
 				Dialog.ErrorDialog(changeEquipment, errorCode => {
 
 					if (errorCode == ErrorCode.ERR_UNKNOWN)
@@ -499,11 +503,13 @@ public class Menu_EquipmentChangeList : EX2D_GUIController {
 		int charaId = currentCharacter.charaId;
 		// equipCharaId above -1 means another character already holds the item; -1 is written back
 		// here when an item is taken off, so the check treats it as free. The connecting overlay
-		// and ControllerEnabled = false are set before this branch, and only the success callback
-		// of RequestChangeEquipment turns them back on.
+		// and ControllerEnabled = false are set before this branch, and every path that ends the
+		// change, whether it succeeds or stops early, turns them back on.
 		if(currentSelectedEquipment.equipCharaId > -1){
 			if(charaId == currentSelectedEquipment.equipCharaId){
 				Dialog.OKDialog(Message.Common_msg.EQUIPMENT_EQUIPED_ALREADY);
+				this.ControllerEnabled = true;
+				Singleton<GUIManager>.I.DispConnecting(false);
 				return;
 			}
 			var chara = m_CharaModels.GetCharaForId(currentSelectedEquipment.equipCharaId);
@@ -517,6 +523,9 @@ public class Menu_EquipmentChangeList : EX2D_GUIController {
 					    	this.EquipmentChanged();
 					    }
 				    });
+				}else{
+					this.ControllerEnabled = true;
+					Singleton<GUIManager>.I.DispConnecting(false);
 				}
 			});
 		}else{
