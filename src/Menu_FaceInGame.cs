@@ -184,8 +184,8 @@ public class Menu_FaceInGame : EX2D_GUIController
     /// </summary>
     public void SwitchRing(int fromId, int toId)
     {
-        var temp = StatusRings.Where(s => s.Player.Id == fromId).FirstOrDefault();
-        StatusRings[fromId] = StatusRings.Where(s => s.Player.Id == toId).First();
+        var temp = StatusRings.Where(s => s.Player != null && s.Player.Id == fromId).FirstOrDefault();
+        StatusRings[fromId] = StatusRings.Where(s => s.Player != null && s.Player.Id == toId).First();
         StatusRings[toId] = temp;
         InitializeStatusRings();
     }
@@ -470,6 +470,10 @@ public class Menu_FaceInGame : EX2D_GUIController
     {
         foreach(var r in StatusRings)
         {
+            if (r.Player == null)
+            {
+                continue;
+            }
             r.SetActiveAttention(r.Player.CanReserve);
         }
     }
