@@ -162,6 +162,7 @@ public class Menu_Friend : EX2D_GUIController {
 						    // Clearing the flag on failure lets the user page again; on success it
 						    // is cleared only after the character load ends.
 						    m_IsDownloadingPage = false;
+						    Singleton<GUIManager>.I.DispConnecting(false);
                         }
 					);
 				}
