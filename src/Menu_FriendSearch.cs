@@ -59,11 +59,12 @@ public class Menu_FriendSearch : Menu_FriendListBase
 	}
 
 	/// <summary>
-	/// Open is overridden without calling the base, so only the flag is set here.
+	/// Open sets the flag, then runs the base opening.
 	/// </summary>
 	public override void Open(string animationName)
 	{
 		this.m_BackToPub = true;
+		base.Open(animationName);
 	}
 
 	/// <summary>
