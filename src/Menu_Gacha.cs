@@ -100,6 +100,13 @@ public class Menu_Gacha : EX2D_GUIController
 							{
 								m_LoadSuccessCount++;
 							});
+						}, () =>
+						{
+							Debug.LogError("Failed RequestInitialEventSounds"); // For QA.
+							LoadingErrorOccured(HTTPRequest2.CreateClientErrorResponse<ResponseModel>(
+								ErrorCode.ERR_ASSET_DOWNLOAD_CONNECTION_TIMEOUT,
+								Message.Client_error_msg.ERR_CONNECTION_TIMEOUT
+								));
 						});
 
 						// This starts alongside the sound and model requests rather than after
@@ -215,7 +222,8 @@ public class Menu_Gacha : EX2D_GUIController
 			{
 				if (shopWatchModel.IsError())
 				{
-					LoadingErrorOccured(shopWatchModel);
+					Debug.LogWarning("[Gacha] /shop/watch returned an error.");
+					onCompleted();
 					return;
 				}
 
@@ -373,6 +381,10 @@ public class Menu_Gacha : EX2D_GUIController
 						{
 							BGMClips.BGM_GachaOp_DL
 						}, onCompleted);
+				}
+				else if (onFailed != null)
+				{
+					onFailed();
 				}
 			});
 	}
