@@ -416,15 +416,15 @@ public class Menu_GouseiShaker : EX2D_GUIController {
 		this.elapsedTime = 0.0f;
 
 		// The interval argument is not used; the coroutine always starts at 0.2 seconds.
-		this.StartCoroutine(AutoShakeCoroutine(0.2f));
+		this.StartCoroutine("AutoShakeCoroutine", 0.2f);
 	}
 
 	/// <summary>
 	/// Stops the auto shake.
 	/// </summary>
 	private void StopAutoShake() {
-		// Stopping by name only affects coroutines started by name, and this one was started from
-		// an IEnumerator.
+		// Stopping by name only affects coroutines started by name, and this one was started by
+		// name.
 		this.StopCoroutine("AutoShakeCoroutine");
 		this.elapsedTime = 0.0f;
 	}
