@@ -49,8 +49,8 @@ public class Menu_Help : EX2D_GUIController
 	private void LoadContents()
 	{
 		Scroll.ResetScrollPos();
-		// Content is instantiated on every Open and mContentList is never cleared here.
-		for( int page = 0 ; page < MAX_PAGES ; page++ )
+		// Content is instantiated on the first Open and kept in mContentList for later opens.
+		for( int page = mContentList.Count ; page < MAX_PAGES ; page++ )
 		{
 			GameObject Help = Instantiate(Resources.Load(string.Format("Help/Help{0}", page.ToString()))) as GameObject;
 			Help.transform.parent = Scroll.gameObject.transform;
