@@ -506,7 +506,7 @@ public class Menu_Home : EX2D_GUIController
 	{
 		// While this menu is the current tutorial step, ring dragging is ignored but the touch is
 		// still consumed.
-		if( Singleton<UITutorialManager>.I.IsMatchMenu( GetType() ) ){return true;}
+		if( Singleton<UITutorialManager>.I != null && Singleton<UITutorialManager>.I.IsMatchMenu( GetType() ) ){return true;}
 
 		// Moves of 2 units or less are ignored, so small jitter on a tap does not rotate the ring.
 		if( Mathf.Abs( deltaPosition.x ) > 2.0f )
