@@ -86,7 +86,7 @@ public class Menu_ItemDetail : EX2D_GUIController
 		bgMaskTween.Init();
 		buttonCloseTween.Init();
 		itemModelTween.Init();
-		buttonCloseTween.Init();
+		mainTween.Init();
 
 		windowTween.Init();
 		sellPanelTween.Init();
