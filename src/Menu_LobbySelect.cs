@@ -912,8 +912,8 @@ public class Menu_LobbySelect : EX2D_GUIController
 			UserLobby userLobby = lobby[i];
 			var item = Instantiate(m_listItemLobbyPrefab) as GameObject;
 			item.gameObject.name = "ButtonLobby";
-			// Presses on room items are routed to the Menu_Quest object, not to this controller.
-			item.GetComponent<EX2D_Button>().CallBackClass = GUIManager.GetMenu<Menu_Quest>().gameObject;
+			// Presses on room items are routed to this controller.
+			item.GetComponent<EX2D_Button>().CallBackClass = gameObject;
 			// The button id is the owner's userId, not a list index. ShowLobbyApplyConfirmDialog
 			// looks the room up again by that id.
 			item.GetComponent<EX2D_Button>().id            = lobby[i].userId;
