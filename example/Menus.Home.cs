@@ -13,10 +13,10 @@ public static partial class Scenes
 		foreach (var name in new[] { "BonusLogo", "BonusBase", "BonusMotions" })
 			Asset("Prefabs/UI/" + name, () => Obj(name));
 		var rewards = new List<string> { "ItemGold", "ItemMate", "ItemJem" };
-		// An item's model is named by its kind and the material the kind's tens digit gives, as the code names it.
+		// An item's model is named by its kind and the material the kind's ones digit gives, as the code names it.
 		foreach (BONUS_KIND kind in Enum.GetValues(typeof(BONUS_KIND)))
-			if (kind >= BONUS_KIND.ITEM_MAT_ICE_S)
-				rewards.Add(string.Format("ItemMat_{0:D3}_{1}", (int)kind, (BONUS_MATERIAL)((int)kind / 10 % 10)));
+			if (kind >= BONUS_KIND.ITEM_MAT_ICE_L)
+				rewards.Add(string.Format("ItemMat_{0:D3}_{1}", (int)kind, (BONUS_MATERIAL)((int)kind % 10)));
 		foreach (var name in rewards)
 			Asset("Prefabs/UI/" + name, () => Add<BonusItem>(Obj(name)).gameObject);
 		Asset("Effects/UI_Eff/BonusGet", () => Obj("BonusGet"));

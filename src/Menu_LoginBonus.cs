@@ -286,7 +286,7 @@ public class Menu_LoginBonus : EX2D_GUIController {
 				itemName = ITEM_NAMES[itemId];
 			}
 			if(string.IsNullOrEmpty(itemName)) {
-				if( (int)BONUS_KIND.ITEM_MAT_ICE_S > itemId ) {
+				if( (int)BONUS_KIND.ITEM_MAT_ICE_L > itemId ) {
 					continue;
 				}else if( 181 <= itemId ) {
 					break;
@@ -294,9 +294,9 @@ public class Menu_LoginBonus : EX2D_GUIController {
 
 				int id = itemId;
 				itemName = string.Format(MAT_NAME_FORMAT, id);
-				// The tens digit picks the BONUS_MATERIAL suffix. For example, 111 gives (111 /
-				// 10) % 10 = 1, which is EQUIP, so the path ends "ItemMat_111_EQUIP".
-				string tail = ((BONUS_MATERIAL)((id / 10) % 10)).ToString();
+				// The ones digit picks the BONUS_MATERIAL suffix. For example, 111 gives 111 % 10
+				// = 1, which is EQUIP, so the path ends "ItemMat_111_EQUIP".
+				string tail = ((BONUS_MATERIAL)(id % 10)).ToString();
 				if(string.IsNullOrEmpty(tail) || tail.Equals("NONE")) {
 					continue;
 				}
