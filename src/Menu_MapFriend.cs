@@ -710,6 +710,10 @@ public class Menu_MapFriend : EX2D_GUIController
 					{
 						ReturnTitle();
 					}
+					else
+					{
+						ControllerEnabled = true;
+					}
 				} );
 				break;
 		}
@@ -862,7 +866,7 @@ public class Menu_MapFriend : EX2D_GUIController
 	private void OnSendMessageRequested( FriendModel friendModel )
 	{
 		// フォロー中、またはフォローしていなければ、処理を行わない
-		if ( friendModel.followStatus == 1 )
+		if ( friendModel.followStatus == 0 || friendModel.followStatus == 1 )
 		{
 			return;
 		}
