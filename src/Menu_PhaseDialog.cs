@@ -23,10 +23,12 @@ public class Menu_PhaseDialog : EX2D_GUIController
 		questTitle.text = battleData.QuestName;
 		
 		// With four phases the gaps are 336 / 3 = 112, so icons sit at -168, -56, 56 and 168.
-		float unitWidth = indicatorWidth / maxPhaseCount;
+		float lineWidth = indicatorWidth;
+		float unitWidth = lineWidth / maxPhaseCount;
+		phaeIconLine.SetActive(true);
 		// One phase means a division by zero above; collapse the width so the lone icon sits at 0.
 		if (maxPhaseCount == 0) {
-			indicatorWidth = 0;
+			lineWidth = 0;
 			unitWidth = 0;
 			phaeIconLine.SetActive(false);
 		}
@@ -40,7 +42,7 @@ public class Menu_PhaseDialog : EX2D_GUIController
 				continue;
 			}
 			phaseIcon.gameObject.SetActive(true);
-			phaseIcon.transform.localPosition = new Vector3(indicatorWidth / -2f + count * unitWidth, 0, -1f);
+			phaseIcon.transform.localPosition = new Vector3(lineWidth / -2f + count * unitWidth, 0, -1f);
 			
 			// The phase just finished gets the cleared effect instead of a plain clear icon.
 			if (count == currentPhase - 1) {
