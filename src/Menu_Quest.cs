@@ -604,7 +604,7 @@ public class Menu_Quest : EX2D_GUIController
                     if (m_WorldAssetHold.Contains(townData.m_TextureName))
                     {
                         var texture = m_WorldAssetHold.Load(townData.m_TextureName) as Texture2D;
-                        if (texture && !m_TownTextureDict.ContainsKey(key+townData.m_TextureName))
+                        if (texture && !m_WorldTextureDict.ContainsKey(key+townData.m_TextureName))
                         {
                             m_WorldTextureDict.Add(key +  townData.m_TextureName, texture);
                         }
@@ -1955,9 +1955,9 @@ public class Menu_Quest : EX2D_GUIController
 			// マップ再表示
 			if( m_MapCtrl != null )
 			{
-				// The map locator's parent is checked to see whether the player came from inside a
+				// The map model's parent is checked to see whether the player came from inside a
 				// town, so back returns to the balloon page and not the globe.
-				if( m_PlayersLocator_Map.parent == PlayersLocator_Town )
+				if( m_MapPlayer.transform.parent == PlayersLocator_Town )
 				{
 			        m_CurrentPage = Page.BALLOON_SELECT;
 					m_Balloon.SetActiveBalloons( true );
