@@ -587,6 +587,11 @@ public class Menu_RecipeDetail :EX2D_GUIController
 			
 			yield return new WaitForSeconds(1.0f);
 			
+			while (m_EquipModel == null)
+			{
+				yield return null;
+			}
+			
 			m_BaseModel.SetActive(false);
 			m_EquipModel.SetActive(true);
 			
