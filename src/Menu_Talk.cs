@@ -340,6 +340,7 @@ public class Menu_Talk : EX2D_GUIController
 
 		// m_TextureSize stays parallel to m_TextureList; a missing texture yields a zero size,
 		// which later scales that portrait to nothing in EventTalk.
+		m_TextureSize.Clear();
 		foreach (var texture in m_TextureList)
 		{
 			if (texture == null)
@@ -379,8 +380,8 @@ public class Menu_Talk : EX2D_GUIController
 		{
 			for (int index = 0; index < m_EventParam.Header.Characters.Count; index++)
 			{
-				m_EventCharacter[index].renderer.material = null;
 				m_EventCharacter[index].renderer.material.mainTexture = null;
+				m_EventCharacter[index].renderer.material = null;
 			  	Destroy(m_EventCharacter[index]);
 				m_EventCharacter[index] = null;
 			}
@@ -743,9 +744,11 @@ public class Menu_Talk : EX2D_GUIController
 			else
 			{
 				int characterId = currentTalkEvent.Talk.Character.CharacterId;
+				bool hasPortrait = characterId < m_EventCharacter.Length;
 				switch (currentTalkEvent.Talk.Character.ChangePageAct)
 				{
 				case TALK_CHARACTER_ACT.FADE_IN:
+					if (!hasPortrait) break;
 					// フェードインを挟む
 					m_IsDoingEndEvent = true;
 					isDoedEvent = true;
@@ -768,6 +771,7 @@ public class Menu_Talk : EX2D_GUIController
 							})));
 					break;
 				case TALK_CHARACTER_ACT.FADE_OUT:
+					if (!hasPortrait) break;
 					// フェードアウトを挟む
 					m_IsDoingEndEvent = true;
 					isDoedEvent = true;
@@ -830,7 +834,7 @@ public class Menu_Talk : EX2D_GUIController
 
 				default:
                     // 色を戻す
-                    m_EventCharacter[characterId].renderer.material.color = Color.white;
+                    if (hasPortrait) m_EventCharacter[characterId].renderer.material.color = Color.white;
 					isDoedEvent = CheckAndDoCommonActionEvent(currentTalkEvent.Talk.Character.ChangePageAct);
 					break;
 				}
@@ -967,6 +971,10 @@ public class Menu_Talk : EX2D_GUIController
 	/// </summary>
 	private void ForceFinish()
 	{
+		if (m_IsFinished)
+		{
+			return;
+		}
 		
 		// Setting progress to Count makes the increment in DoNextEvent exceed the array length,
 		// which takes the end-of-talk branch regardless of where the scene was.
