@@ -46,11 +46,12 @@ public class Menu_TurnList : EX2D_GUIController
         }
         else
         {
-            // Dead or inactive members are skipped; if none are left, the index below would fail
-            // on an empty array.
+            // Dead or inactive members are skipped; if none are left, there is nothing to pan to.
             var reachableChars = group.Members
                 .Where(c => !c.Owner.IsDead && c.gameObject.activeSelf)
                 .ToArray();
+            if (reachableChars.Length == 0) return;
+            if (lookCount >= reachableChars.Length) lookCount = 0;
 
             var chara = reachableChars[lookCount].Owner.CacheTrans.position;
 
@@ -297,8 +298,8 @@ public class Menu_TurnList : EX2D_GUIController
 
         foreach (var item in items)
         {
-            // The last item is skipped here; its place was already set when it was hidden.
-            if (item == lastItem) continue;
+            // The first item is skipped here; its place was already set when it was hidden.
+            if (item == firstItem) continue;
 
             if (!item.Atb.Immobile)
             {
