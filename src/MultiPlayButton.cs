@@ -33,7 +33,7 @@ public class MultiPlayButton : MonoBehaviour
 						++defferedCount;
 					})
 				));
-		while (defferedCount == defferedMax)
+		while (defferedCount < defferedMax)
 		{
 			yield return null;
 		}
@@ -54,7 +54,7 @@ public class MultiPlayButton : MonoBehaviour
 						++defferedCount;
 					})
 				));
-		while (defferedCount == defferedMax)
+		while (defferedCount < defferedMax)
 		{
 			yield return null;
 		}
