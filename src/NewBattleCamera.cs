@@ -113,6 +113,7 @@ public class NewBattleCamera : MonoBehaviour
     {
         ComponentCache.GetComponent<ChaseCameraController>().ChasingTarget = null;
         ComponentCache.GetComponent<InputCameraController>().InputLocker.Lock(TWEEN_USER_OPERATION_LOCKER);
+        _dollyInputLocked = true;
         var initialTargetPoint = TargetPoint;
         var initialDistance = Distance;
         var initialRot = CachedTransform.rotation;
@@ -123,7 +124,7 @@ public class NewBattleCamera : MonoBehaviour
             // Only yaw is taken from the slerp; pitch stays the same.
             Yaw = rot.eulerAngles.y;
 			UpdateTransform();
-        }), "oncomplete", (Action)(() => { ComponentCache.GetComponent<InputCameraController>().InputLocker.Unlock(TWEEN_USER_OPERATION_LOCKER); }), "time", time, "easetype", iTween.EaseType.easeInOutQuad);
+        }), "oncomplete", (Action)(() => { _dollyInputLocked = false; ComponentCache.GetComponent<InputCameraController>().InputLocker.Unlock(TWEEN_USER_OPERATION_LOCKER); }), "time", time, "easetype", iTween.EaseType.easeInOutQuad);
 		iTween.StopByName(gameObject, "dolly");
         iTween.ValueTo(gameObject, tween);
 		return new WaitForSeconds(time);
@@ -133,6 +134,8 @@ public class NewBattleCamera : MonoBehaviour
 	/// Shared lock token, so every tween that locks input also releases it under the same key.
 	/// </summary>
 	static readonly object TWEEN_USER_OPERATION_LOCKER = new object();
+
+	bool _dollyInputLocked;
 
     /// <summary>
     /// Adds the attacker to the targets if it is missing. If it is already present, the extra slot
@@ -196,6 +199,11 @@ public class NewBattleCamera : MonoBehaviour
         }
 
         iTween.StopByName(gameObject, "dolly");
+        if (_dollyInputLocked)
+        {
+            _dollyInputLocked = false;
+            ComponentCache.GetComponent<InputCameraController>().InputLocker.Unlock(TWEEN_USER_OPERATION_LOCKER);
+        }
         ComponentCache.GetComponent<ChaseCameraController>().ChasingTarget = null;
 
         // The velocity starts from zero on every call, so each call moves by one damped step
