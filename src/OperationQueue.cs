@@ -53,9 +53,11 @@ public class OperationQueue : MonoBehaviour {
 					Debug.LogError(e.ToString(), this);
 				}
 			}
-			// Except uses value equality of the struct and also drops duplicates, so two equal
-			// entries both disappear.
-			_waitingOperations = _waitingOperations.Except(executableOperations).ToList();
+			// Remove each executed entry once, so equal entries that are not yet due stay queued.
+			foreach (var operation in executableOperations)
+			{
+				_waitingOperations.Remove(operation);
+			}
 		}
 	}
 }
