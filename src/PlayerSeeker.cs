@@ -14,8 +14,9 @@ public class PlayerSeeker : MonoBehaviour
 
 	private static float GetAbsoluteAngle(Vector3 direction)
 	{
-		// Returns yaw in degrees, 0 to 360, clockwise from +Z; direction must be normalized, or
-		// Acos gets values outside -1..1.
+		// Returns yaw in degrees, 0 to 360, clockwise from +Z; direction is flattened to the
+		// horizontal plane and normalized so that pitch does not affect the yaw.
+		direction = new Vector3(direction.x, 0, direction.z).normalized;
 		var goingRight = Vector3.Dot(direction, Vector3.right) >= 0;
 		var angle = Mathf.Acos(Vector3.Dot(direction, Vector3.forward)) * Mathf.Rad2Deg;
 		return goingRight ? angle : 360 - angle;
