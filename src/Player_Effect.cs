@@ -334,6 +334,7 @@ public class Logic_Player_Effect : Logic_Character_Effect
     }
 
     _sphereShield = ActivateEffect(Parameter.Player_SphereShield, false);
+    _sphereShieldOriginalScale = _sphereShield.transform.localScale;
 
     // The shield prefab must carry a Chaser component. It follows the hip with a chase factor of
     // 0.3 instead of being parented to it.
@@ -354,13 +355,12 @@ public class Logic_Player_Effect : Logic_Character_Effect
       return;
     }
 
-    // The tween runs on the shield object, but this stops by name on this component's object, so
-    // an earlier close tween on the shield is not stopped by this call.
-    iTween.StopByName(gameObject, "endSphereShield");
+    // The tween runs on the shield object, so an earlier close tween on the shield is stopped here.
+    iTween.StopByName(_sphereShield.gameObject, "endSphereShield");
 
     // Scale is captured before shrinking so it can be restored after deactivation; the pooled
     // instance would otherwise come back at zero scale on next use.
-    var originalScale = _sphereShield.transform.localScale;
+    var originalScale = _sphereShieldOriginalScale;
 
     var param = new Hashtable();
     param["name"] = "endSphereShield";
@@ -763,6 +763,7 @@ public class Logic_Player_Effect : Logic_Character_Effect
   // private :
 
   EffectBase _sphereShield;
+  Vector3 _sphereShieldOriginalScale;
   
 }
 
