@@ -57,6 +57,10 @@ public class PrefabLocator : MonoBehaviour
         if (instance == null)
         {
             Init();
+            if (instance == null)
+            {
+                return null;
+            }
         }
 
         // Caches one component; asking for a different type replaces the cache, so alternating
