@@ -26,6 +26,8 @@ public class RankingContents : MonoBehaviour
 
         if (0 < elem.userRanking && elem.userRanking <= 3)
             CreateIcon(elem.userRanking);
+        else
+            ReleaseIcon();
 
         // The number is still written for ranks 1 to 3, only hidden.
         Rank.enabled = (elem.userRanking > 3);
