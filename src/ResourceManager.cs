@@ -239,6 +239,7 @@ public class ResourceManager : Singleton<ResourceManager> {
 			}
 
 			// 次のフレームまで待機
+			timer += Time.deltaTime;
 			yield return null;
 		}
 
@@ -381,6 +382,7 @@ public class ResourceManager : Singleton<ResourceManager> {
 	
 	IEnumerator LoadAssetBundle( WWW www )
 	{
+		try{
 		ReferenceCountingAsset counting_asset = new ReferenceCountingAsset();
 		// The version is recorded so a later request for a higher version can tell the memory copy
 		// is stale.
@@ -466,6 +468,17 @@ public class ResourceManager : Singleton<ResourceManager> {
 							
 			downloading_command.Complete();
 			downloading_command = null;
+		}
+		}
+		finally
+		{
+			// 途中で失敗した場合もキューを進める
+			if( downloading_command != null )
+			{
+				downloading_command.errorMessage = "LoadAssetBundle failed";
+				downloading_command.Complete();
+				downloading_command = null;
+			}
 		}
 	}
 
