@@ -322,11 +322,10 @@ void _Cache(string path) {
 		AudioClip clip = Sounds.GetClip( combinedPath );
 
 		// On a cache miss, loads the clip from Resources and caches it. A clip that could not be
-		// loaded is cached as null, so the next call finds null again and Add throws on the
-		// existing key.
+		// loaded is cached as null, so the next call finds null again and loads it again.
 		if ( clip == null ) {
 			clip = Resources.Load( combinedPath ) as AudioClip;
-			Sounds.ClipDict.Add( combinedPath, clip );
+			Sounds.ClipDict[ combinedPath ] = clip;
 		}
 
 		return clip;
