@@ -37,10 +37,16 @@ public abstract class ScrollViewListItemCreatorBase<T> : MonoBehaviour {
     void Awake() {
 
         GameObject gameObj = new GameObject(COROUTINE_GAME_OBJECT_NAME);
-        scrollViewCoroutine = gameObj.AddComponent<MonoBehaviour>();
+        scrollViewCoroutine = gameObj.AddComponent<ScrollViewCoroutineHost>();
         scrollViewCoroutine.transform.parent = Singleton<GUIManager>.I.transform;
         scrollViewCoroutine.transform.ClearLocal();
         scrollViewCoroutine.gameObject.SetActive(true);
+    }
+
+    void OnDestroy() {
+        if (scrollViewCoroutine != null) {
+            Destroy(scrollViewCoroutine.gameObject);
+        }
     }
 
     void Update() {
@@ -310,9 +316,11 @@ public abstract class ScrollViewListItemCreatorBase<T> : MonoBehaviour {
                 _cullingCandidateRowList.Add(i);
             }
         } else {
-            // If no row was visible, only the first and last rows are watched, so a later scroll
-            // can still be picked up.
-            _cullingCandidateRowList = new List<int>() { 0, maxRow };
+            // If no row was visible, every row is watched again, so the visible rows can be found
+            // on the next check.
+            for (var i = 0; i <= maxRow; i++) {
+                _cullingCandidateRowList.Add(i);
+            }
         }
     }
 
@@ -346,4 +354,10 @@ public abstract class ScrollViewListItemCreatorBase<T> : MonoBehaviour {
             }
         );
     }
+}
+
+/// <summary>
+/// Plain component that only hosts the creation coroutines.
+/// </summary>
+internal sealed class ScrollViewCoroutineHost : MonoBehaviour {
 }
