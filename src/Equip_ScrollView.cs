@@ -332,8 +332,7 @@ public class Equip_ScrollView : MonoBehaviour
 			backgroundBorder.Commit();
 			
 			var startPos = backgroundBorder.transform.localPosition;
-			// The background's y is half the scroll view's local y, not the full value.
-			backgroundBorder.transform.localPosition = new Vector3(startPos.x, scrollView.transform.localPosition.y / 2, startPos.z);
+			backgroundBorder.transform.localPosition = new Vector3(startPos.x, scrollView.transform.localPosition.y, startPos.z);
 		}
 
 		foreach (var bgObj in backgroundSprites)

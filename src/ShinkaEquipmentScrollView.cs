@@ -187,7 +187,7 @@ public class ShinkaEquipmentScrollView : MonoBehaviour {
 			Vector3 localPosition = backgroundBorder.transform.localPosition;
 			backgroundBorder.transform.localPosition = new Vector3(
 				localPosition.x,
-				scrollView.transform.localPosition.y / 2.0f,
+				scrollView.transform.localPosition.y,
 				localPosition.z
 			);
 		}
