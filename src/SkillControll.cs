@@ -63,10 +63,11 @@ public class SkillControll : MonoBehaviour
         // The type argument is not read, so camera A always runs.
         yield return StartCoroutine(UpdateStartCameraA());
 
-        // Loops forever, so UpdateEvent never reaches the return to the battle camera.
+        // Waits one frame, then UpdateEvent returns to the battle camera.
         while (true)
         {
             yield return null;
+            break;
         }
     }
 
