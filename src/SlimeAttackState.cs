@@ -78,7 +78,10 @@ public class SlimeAttackState : StateWithSession
     public override void OnExit()
     {
         // ダメージを与える
-        DealDamage(_attackTarget);
+        if(_attackTarget != null)
+        {
+            DealDamage(_attackTarget);
+        }
 
         // 音と攻撃終了
         Owner.Sound.AttackSE();
