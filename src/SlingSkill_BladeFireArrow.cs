@@ -55,8 +55,8 @@ public class SlingSkill_BladeFireArrow : SlingSkill_Blade{
     }
 
     /// <summary>
-    /// Only the latest effect is kept in the field, so a newer hit replaces the reference that
-    /// ObserveEffect later reads.
+    /// Only the latest effect is kept in the field, so a newer hit replaces the reference;
+    /// ObserveEffect keeps the one that was current when it started.
     /// </summary>
     protected override void CreateHitGroundEffect(Vector3 hit_pos) {
         effect = Singleton<EffectManager>.I.CreateEffect(EFFECT_PATH,hit_pos);
@@ -76,10 +76,11 @@ public class SlingSkill_BladeFireArrow : SlingSkill_Blade{
 
     IEnumerator ObserveEffect() {
         //Destroy Effect procedure
+        var target = effect;
         yield return new WaitForSeconds(1.22f);
-        effect.transform.FindChild("bladeRain").gameObject.SendMessage("DestroyAllObject", SendMessageOptions.DontRequireReceiver);
-        effect.Stop();
-        Singleton<EffectManager>.I.DestroyEffect(effect);
+        target.transform.FindChild("bladeRain").gameObject.SendMessage("DestroyAllObject", SendMessageOptions.DontRequireReceiver);
+        target.Stop();
+        Singleton<EffectManager>.I.DestroyEffect(target);
     }
 
     IEnumerator DamageImpl(StageObjectBase enemy) {
