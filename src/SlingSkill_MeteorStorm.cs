@@ -9,8 +9,8 @@ public class SlingSkill_MeteorStorm : SlingSkill_Blade
 {
 	readonly string EFFECT_PATH = "Effects/Sling_Skill/prefab/fire_Meteor_big";		// エフェクトのパス :Assets/Resources/以下
 	/// <summary>
-	/// One shared field: a later ground hit overwrites it, so each finishing coroutine stops
-	/// whichever effect is newest.
+	/// Ground effect waiting to be claimed by the next damage coroutine; an unclaimed one is
+	/// destroyed when a later ground hit replaces it.
 	/// </summary>
 	EffectBase effect;
 
@@ -24,6 +24,10 @@ public class SlingSkill_MeteorStorm : SlingSkill_Blade
 
     protected override void CreateHitGroundEffect(Vector3 hit_pos)
     {
+		if (effect != null) {
+			effect.Stop();
+			Singleton<EffectManager>.I.DestroyEffect(effect);
+		}
 		effect = Singleton<EffectManager>.I.CreateEffect(EFFECT_PATH, hit_pos);
     }
 
@@ -36,10 +40,12 @@ public class SlingSkill_MeteorStorm : SlingSkill_Blade
 
     /// <summary>
     /// Eight hits 0.15 seconds apart after a 0.02 second delay, stopping once the enemy dies; every
-    /// enemy's coroutine then destroys the shared effect.
+    /// enemy's coroutine then destroys the effect it claimed, if any.
     /// </summary>
     IEnumerator DamageImpl(StageObjectBase enemy)
     {
+		var ownEffect = effect;
+		effect = null;
 		Singleton<Sounds>.I.PlayBattleSE(Singleton<Sounds>.I.SEParameter.Skill_Metor);
     	_shootingBullets += 1;
 
@@ -56,8 +62,10 @@ public class SlingSkill_MeteorStorm : SlingSkill_Blade
 		}
 
 		// エフェクト非表示
-		effect.Stop();
-		Singleton<EffectManager>.I.DestroyEffect(effect);
+		if (ownEffect != null) {
+			ownEffect.Stop();
+			Singleton<EffectManager>.I.DestroyEffect(ownEffect);
+		}
 
     	_shootingBullets -= 1;
     }
@@ -66,6 +74,11 @@ public class SlingSkill_MeteorStorm : SlingSkill_Blade
 	{
 		if (Singleton<EffectManager>.I != null)
 	    {
+	        if (effect != null) {
+	            effect.Stop();
+	            Singleton<EffectManager>.I.DestroyEffect(effect);
+	            effect = null;
+	        }
 	        Singleton<EffectManager>.I.UnloadEffect(EFFECT_PATH, false);
 	    }
     }
