@@ -349,9 +349,10 @@ public class Sounds : Singleton<Sounds>
         // Cancels a pending fade-out first, so a re-request for the current track keeps it playing
         // instead of letting the fade stop it.
         iTween.StopByName(m_BGMPlayer.gameObject, "FadeOut");
-        // Asking for the track already playing does nothing and does not reset its volume.
+        // Asking for the track already playing restores its volume and does not restart it.
         if ( m_CurrentBGMId == clipIndex )
         {
+            m_BGMPlayer.audio.volume = m_IsBGMEnabled ? 1f : 0f;
             return;
         }
 
@@ -390,9 +391,8 @@ public class Sounds : Singleton<Sounds>
             {
                 return;
             }
-            // Loads the fallback entry of the fallback id, not of clipIndex itself, while
-            // m_CurrentBGMId is set to clipIndex.
-            clip = Resources.Load( "BGM/" + BGMClipPair.TABLE[(int)clipIndex].fall_back.ToString() ) as AudioClip;
+            // Loads the fallback id itself, which m_CurrentBGMId is then set to.
+            clip = Resources.Load( "BGM/" + clipIndex.ToString() ) as AudioClip;
         }
 
         m_BGMPlayer.Stop();
