@@ -303,9 +303,9 @@ public class SpeechText : MonoBehaviour
     //入力した色をHTMLカラーコードとして出力する
     public string HTMLColorCode(Color color)
     {
-        // Gives "#RRGGBBAA". Each channel is written in hex without zero padding, so values under
-        // 16 come out as one digit; gray (0.5) gives "#7F7F7FFF".
-        return "#" + ((int)(color.r * 255)).ToString("X") + ((int)(color.g * 255)).ToString("X") + ((int)(color.b * 255)).ToString("X") + ((int)(color.a * 255)).ToString("X");
+        // Gives "#RRGGBBAA". Each channel is written as two hex digits, so values under
+        // 16 get a leading zero; gray (0.5) gives "#7F7F7FFF".
+        return "#" + ((int)(color.r * 255)).ToString("X2") + ((int)(color.g * 255)).ToString("X2") + ((int)(color.b * 255)).ToString("X2") + ((int)(color.a * 255)).ToString("X2");
     }
     
 }
