@@ -29,7 +29,7 @@ public class SplashController : MonoBehaviour
 		}
 		AsyncOperation async = Application.LoadLevelAsync("UIScene");
 		async.allowSceneActivation=false;
-		while(async.progress>=0.8f)
+		while(async.progress<0.8f)
 			yield return null;
 
 		// Activation stays off until the fade to white finishes, so the menu scene appears only
