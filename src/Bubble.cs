@@ -32,7 +32,7 @@ public class Bubble : StageGimmickBase
 
     protected override bool ShowHPRing { get { return false; } }
     protected override bool ShowDamageNumber { get { return false; } }
-    protected override bool CanKnockBack { get { return true; } }
+    public override bool CanKnockBack { get { return true; } }
     protected override bool IsDestroyable { get { return true; } }
 
     public BubbleThrowable Throwable { get; private set; }

@@ -24,7 +24,7 @@ public class DragonStone : StageGimmickBase {
 		get { return true; }
 	}
 
-	protected override bool CanKnockBack
+	public override bool CanKnockBack
 	{
 		get { return false; }
 	}

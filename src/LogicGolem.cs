@@ -111,7 +111,7 @@ public class GolemStone : StageGimmickBase
     }
 
     protected override bool ShowHPRing { get { return true; } }
-    protected override bool CanKnockBack { get { return false; } }
+    public override bool CanKnockBack { get { return false; } }
     protected override bool IsDestroyable { get { return true; } }
 
     /// <summary>

@@ -35,7 +35,7 @@ public class SmallMushroom : StageGimmickBase
 		return stats;
 	}
 	protected override bool ShowHPRing { get { return true; } }
-	protected override bool CanKnockBack { get { return true; } }
+	public override bool CanKnockBack { get { return true; } }
 	protected override bool IsDestroyable { get { return true; } }
 
 	/// <summary>

@@ -53,7 +53,7 @@ public abstract class StageGimmickBase : StageObjectBase, ILived {
         get { return true; }
     }
 
-    protected virtual bool CanKnockBack {
+    public override bool CanKnockBack {
         get { return false; }
     }
 
