@@ -145,8 +145,8 @@ public abstract class StageObjectBase : MonoBehaviour, IBattleCharacter
 	{
 		get
 		{
-			// Reads _cacheTrans directly, so CacheTrans must have been read once before.
-			var localScale = _cacheTrans.localScale;
+			// Reads the transform through CacheTrans, which fills the cache on first use.
+			var localScale = CacheTrans.localScale;
 			var renderers = GetComponentsInChildren<SkinnedMeshRenderer>().Cast<Renderer>();
 			// Mesh bounds are measured only when UpdateBound is set; they are then stored in local
 			// units by dividing out the scale.
@@ -173,7 +173,7 @@ public abstract class StageObjectBase : MonoBehaviour, IBattleCharacter
 			var m = new Vector3[8];
 			for (var i = 0; i < m.Length; i++)
 			{
-				m[i] = _cacheTrans.TransformPoint(localCubeVerticies[i]);
+				m[i] = CacheTrans.TransformPoint(localCubeVerticies[i]);
 			}
 			return m;
 		} //Vertice on y axie = maxBounds.y
