@@ -75,9 +75,9 @@ public class StageObjectManager : MonoBehaviour
         if (_rawStageObjects.ContainsKey(id)) throw new System.InvalidOperationException();
         stageObject.Id = id;
         _rawStageObjects.Add(id, stageObject);
-        // Later generated ids continue from id + 1. After adding id 40, the next generated id is
-        // 41, whatever the counter held before.
-        _nextStageObjectId = id + 1;
+        // Later generated ids continue from id + 1 unless the counter is already higher. After
+        // adding id 40, the next generated id is at least 41.
+        _nextStageObjectId = System.Math.Max(_nextStageObjectId, id + 1);
         _logger.LogDebug("The new stage object `{0}' added.", stageObject);
     }
 
