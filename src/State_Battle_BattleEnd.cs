@@ -229,6 +229,7 @@ public class State_Battle_BattleEnd : State_Battle_Base {
         );
         if (Singleton<CoopManager>.I.IsCoop) {
             // Started after the dialog is shown, so the countdown runs while the host decides.
+            base.StopCoroutine("CheckHostContinueTimeForMulti");
             base.StartCoroutine("CheckHostContinueTimeForMulti");
         }
     }
