@@ -133,8 +133,10 @@ public class State_Battle_ParamSetup : State<BattleManager> {
             phase.AllowEnemyFirstAttack = battleModelPhase.enemyFirstAttack;
 
             //報酬（アイテム重複しないように）
-            phase.Money = battleModelPhase.reward.money;
-            phase.Exp = battleModelPhase.reward.experience;
+            if (battleModelPhase.reward != null) {
+                phase.Money = battleModelPhase.reward.money;
+                phase.Exp = battleModelPhase.reward.experience;
+            }
             phase.Items = new List<ItemModel>();
             if (battleModelPhase.reward != null && battleModelPhase.reward.items != null) {
                 foreach (ItemModel item in battleModelPhase.reward.items) {
@@ -149,7 +151,9 @@ public class State_Battle_ParamSetup : State<BattleManager> {
             else {
                 Debug.LogWarning("Reward item is not set!");
             }
-            phase.Equipment = battleModelPhase.reward.equipment;
+            if (battleModelPhase.reward != null) {
+                phase.Equipment = battleModelPhase.reward.equipment;
+            }
 
             battleData.Phases.Add(phase);
             Debug.Log("Loop");
