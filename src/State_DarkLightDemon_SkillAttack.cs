@@ -86,7 +86,7 @@ public class State_DarkLightDemon_SkillAttack : State_Character_SubStateManager<
             case SUB_STATE.EXHAUSTED:
                 return Exhausted();
             default:
-                return null;
+                return Enumerable.Empty<object>().GetEnumerator();
         }
     }
 
