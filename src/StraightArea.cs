@@ -46,15 +46,19 @@ public class StraightArea : TargetArea
 	/** 球と衝突を調べる */
     public override bool IntersectsWith(Sphere sphere)
     {
-        // Only the signed distance along the right axis is tested, so a sphere far to the left or
-        // past either end still passes.
-        return Vector3.Dot(sphere.center - TargetTransform.position, TargetTransform.right) <= Width / 2.0f + sphere.radius;
+        // The distance from the centre along the right and forward axes is compared with the
+        // half width and half length, each widened by the sphere radius.
+        var offset = sphere.center - TargetTransform.position;
+        return Mathf.Abs(Vector3.Dot(offset, TargetTransform.right)) <= Width / 2.0f + sphere.radius
+            && Mathf.Abs(Vector3.Dot(offset, TargetTransform.forward)) <= TargetTransform.localScale.z / 2.0f + sphere.radius;
     }
 
     public bool ContainsPoint(Vector3 point)
     {
-        // Same one-sided test as IntersectsWith, with no sphere radius added.
-        return Vector3.Dot(point - TargetTransform.position, TargetTransform.right) <= Width / 2.0f;
+        // Same test as IntersectsWith, with no sphere radius added.
+        var offset = point - TargetTransform.position;
+        return Mathf.Abs(Vector3.Dot(offset, TargetTransform.right)) <= Width / 2.0f
+            && Mathf.Abs(Vector3.Dot(offset, TargetTransform.forward)) <= TargetTransform.localScale.z / 2.0f;
     }
 
 	/** 表示開始 */
