@@ -82,7 +82,7 @@ public abstract class TargetArea : MonoBehaviour, IRestorable, IRestorationHandl
         }
         else
         {
-		    Hide();
+		    TargetRenderer.enabled = false;
 		}
     }
 
