@@ -366,7 +366,7 @@ public class TextMeshScroller : MonoBehaviour
 
 
         // Waits until the renderer has laid out the text; bounds read as empty before then.
-        while( m_Text.renderer.bounds.max.x <= 0f )
+        while( m_Text.renderer.bounds.size.x <= 0f )
 
         {
 
