@@ -86,7 +86,11 @@ public class ThumbnailCreator : MonoBehaviour
         image.ReadPixels(new Rect(0, 0, rt.width, rt.height), 0, 0);
         image.Apply();
 
-        // Restores the original layer; the RenderTexture stays active and is not released.
+        camera.targetTexture = null;
+        RenderTexture.active = null;
+        Destroy(rt);
+
+        // Restores the original layer; the RenderTexture has been detached and released.
         target.SetLayer(recoveryLayer);
 
         return image;
