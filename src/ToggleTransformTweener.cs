@@ -236,7 +236,7 @@ public class ToggleTransformTweener : MonoBehaviour
 				"name", name + "ScaleTo" + nextTransformObject.name,
 				"scale", nextTransformObject.transform,
 				"time", t,
-				"delay", nextTransformObject.delay,
+				"delay", delay,
 				"easetype", easetype,
 				"looptype", iTween.LoopType.none
 			));
@@ -248,7 +248,7 @@ public class ToggleTransformTweener : MonoBehaviour
 				"name", name + "RotateTo" + nextTransformObject.name,
 				"rotation", nextTransformObject.transform,
 				"time", t,
-				"delay", nextTransformObject.delay,
+				"delay", delay,
 				"easetype", easetype,
 				"islocal", isLocal,
 				"looptype", iTween.LoopType.none
