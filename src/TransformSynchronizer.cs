@@ -33,12 +33,12 @@ public class TransformSynchronizer : MonoBehaviour
 	private void Sync()
 	{
 		Vector3 posGap = syncTarget.position - defaultTargetPosition;
-		// Euler differences can wrap; a turn from 350 to 10 degrees gives -340, which is the same
-		// rotation as +20.
-		Vector3 eulerGap = syncTarget.rotation.eulerAngles - defaultTargetRotation.eulerAngles;
+		// The target's turn since Awake, as a world-space rotation, is applied on top of this
+		// object's starting rotation.
+		Quaternion rotGap = syncTarget.rotation * Quaternion.Inverse(defaultTargetRotation);
 
 		transform.position = defaultPosition + posGap;
-		transform.rotation = Quaternion.Euler(defaultRotation.eulerAngles + eulerGap);
+		transform.rotation = rotGap * defaultRotation;
 	}
 
 	private void OnDrawGizmoz()
