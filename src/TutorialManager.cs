@@ -171,7 +171,7 @@ public class TutorialManager : Singleton<TutorialManager>
 		// Only steps bound to a phase are skipped; a step with a negative phase stops the loop
 		// once it reaches the head.
 		if( CurrentQueue.targetPhaseID >= 0 ) {
-			while( battleManager.CurrentPhaseId > CurrentQueue.targetPhaseID ) {
+			while( CurrentQueue.targetPhaseID >= 0 && battleManager.CurrentPhaseId > CurrentQueue.targetPhaseID ) {
 				tutorialParams.Dequeue();
 				if(CurrentQueue == null) break;
 			}
