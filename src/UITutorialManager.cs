@@ -512,7 +512,7 @@ public class UITutorialManager : Singleton<UITutorialManager> {
 
 			return tt;
 		}
-		else if(is_open && !string.IsNullOrEmpty(Current.targetMenuName))
+		else if(is_open && Current != null && !string.IsNullOrEmpty(Current.targetMenuName))
 		{
 			StartCoroutine(OpenTutObjects(GUIManager.GetMenu(Current.targetMenuName),nextA.nextOpenWaitSec));
 
