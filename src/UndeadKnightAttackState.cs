@@ -61,18 +61,23 @@ public class UndeadKnightAttackState : StateWithSession
     }
 
     /// <summary>
-    /// Deals damage and plays effects at the target's position, so the target must not be null
-    /// here.
+    /// Deals damage and plays effects at the target's position when a target is set.
     /// </summary>
     public override void OnExit()
     {
         // ダメージを与える
-        DealDamage(_attackTarget);
+        if (_attackTarget != null)
+        {
+            DealDamage(_attackTarget);
+        }
 
         // 音と攻撃終了
         Singleton<Sounds>.I.PlayBattleSE(Singleton<Sounds>.I.SEParameter.Player_AttackCut);
         
-        Owner.Effect.AttackEffect(_attackTarget.CacheTrans.position);
+        if (_attackTarget != null)
+        {
+            Owner.Effect.AttackEffect(_attackTarget.CacheTrans.position);
+        }
         Owner.CacheAnimator.SetBool(AnimatorHashes.GetHash("Attack"), false);
         
         // ターゲットを削除
