@@ -23,7 +23,9 @@ public static class UnityUtils {
 			}
 
 			// set child transform to clean state
-			prtl.transform.localScale = Vector3.one;
+			if (prtl.transform != parent_transform) {
+				prtl.transform.localScale = Vector3.one;
+			}
 
 			// resize according to object scale
 			var prtl_lossy_scl = prtl.transform.lossyScale;
