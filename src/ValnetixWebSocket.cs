@@ -401,6 +401,10 @@ public class ValnetixWebSocket : Singleton<ValnetixWebSocket>
         // subscribe to the closed event to clear up a broken connection.
         m_Sock.OnClosed += (WebSocket ws, UInt16 code, String message) =>
                            {
+                               // A socket that has already been replaced by a newer connection is ignored.
+                               if (ws != m_Sock)
+                                   return;
+
                                TearDown(true);
 
                                CurrentConnectionStatus = CONNECTION_STATUS.CLOSED;
@@ -412,6 +416,9 @@ public class ValnetixWebSocket : Singleton<ValnetixWebSocket>
         // subscribe to the error event to clear up error
         m_Sock.OnError += (WebSocket ws, Exception ex) =>
                           {
+                              if (ws != m_Sock)
+                                  return;
+
                               // If the closed callback also fires afterwards, m_faultDetected
                               // keeps listeners from being notified a second time.
                               CurrentConnectionStatus = CONNECTION_STATUS.ERROR;
