@@ -143,7 +143,7 @@ public abstract class WeaponAttackState : State<CharacterBase>, ICollisionDetect
         {
             var first = result.First();
             // The distance is measured along the normalized direction from InitialPosition.
-            position = Owner.Move.InitialPosition + dir * first.distance;
+            position = Owner.Move.InitialPosition + dir.normalized * first.distance;
             normal = first.normal;
 
             return true;
@@ -474,8 +474,11 @@ public abstract class WeaponAttackState : State<CharacterBase>, ICollisionDetect
         float timer = 0.0f;
 
         // カメラズームイン演出
-        this.EffectPlayer.PlayEffectOneShot(WeaponAttackEffectID.ComboLink_Hand, Vector3.zero);
-        this.EffectPlayer.PlayEffectOneShot(WeaponAttackEffectID.ComboLink_Floor, Vector3.zero);
+        if (this.EffectPlayer)
+        {
+            this.EffectPlayer.PlayEffectOneShot(WeaponAttackEffectID.ComboLink_Hand, Vector3.zero);
+            this.EffectPlayer.PlayEffectOneShot(WeaponAttackEffectID.ComboLink_Floor, Vector3.zero);
+        }
         // Zoom in: the camera distance shrinks by up to 6 units over about 0.15 s. With an
         // original distance of 20, it ends near 14.
         while (timer <= 0.15f)
