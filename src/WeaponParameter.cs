@@ -156,8 +156,8 @@ public class WeaponParameter
                 .Select(skill=>new{skill, type = TypeHelper.GetType(skill.classname, false)})
                 .Where(a=>a.type!=null)
                 .Where(a=>a.type.IsSubclassOf(typeof(SlingSkillBase)))
-                .Select(a=>a.skill)
-                .ToDictionary(skill=>skill.GetType());
+                .GroupBy(a=>a.type, a=>a.skill)
+                .ToDictionary(g=>g.Key, g=>g.First());
     }
     
 }
