@@ -226,8 +226,9 @@ public class WipeEffector : MonoBehaviour
 
     private float GetHighestHeight()
     {
-        // Because this starts at 0, a model lying entirely below world y 0 reports a height of 0.
-        float height = 0f;
+        // Because this starts at the transform's height, a model lying entirely below the transform
+        // reports a height of 0.
+        float height = transform.position.y;
         if (modelMeshRenderers != null)
         {
             foreach (var mc in modelMeshRenderers)
@@ -246,7 +247,7 @@ public class WipeEffector : MonoBehaviour
             }
         }
 
-        return height;
+        return height - transform.position.y;
     }
 
     /// <summary>
@@ -285,7 +286,11 @@ public class WipeEffector : MonoBehaviour
         SetShaderParam();
 
         if (onComplete != null)
-            onComplete();
+        {
+            System.Action callback = onComplete;
+            onComplete = null;
+            callback();
+        }
     }
 
     /// <summary>
