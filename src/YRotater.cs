@@ -11,9 +11,9 @@ public class YRotater : MonoBehaviour
   public float z_rot;
   public float rot_velocity = 720.0f;
 	void Start () {
-    x_rot =transform.eulerAngles.x;
-    y_rot =transform.eulerAngles.y;
-    z_rot =transform.eulerAngles.z;
+    x_rot =transform.localEulerAngles.x;
+    y_rot =transform.localEulerAngles.y;
+    z_rot =transform.localEulerAngles.z;
 	}
 	
 	// Update is called once per frame
