@@ -136,8 +136,8 @@ public class ComboUI : MonoBehaviour
 		inheritCount = Mathf.Clamp(inheritCount, 0, 6);
 		Transform bulletEmitTrans = Owner.GetComponent<HumanBones>().RightHand.transform;
 		for (int i = 0; i < inheritCount; i++) {
-			// The trails fly toward the receiver's counter; the parameter named from is that
-			// counter, and to is the hand.
+			// The trails fly from the giving player's counter to the hand of this player, who
+			// takes the combo.
 			ComboBullet(otherPlayer.UI.ComboUI.CacheTrans, bulletEmitTrans);
 		}
 
