@@ -136,6 +136,7 @@ public class State_Battle_ParamSetup : State<BattleManager> {
             if (battleModelPhase.reward != null) {
                 phase.Money = battleModelPhase.reward.money;
                 phase.Exp = battleModelPhase.reward.experience;
+                phase.Equipment = battleModelPhase.reward.equipment;
             }
             phase.Items = new List<ItemModel>();
             if (battleModelPhase.reward != null && battleModelPhase.reward.items != null) {
@@ -150,9 +151,6 @@ public class State_Battle_ParamSetup : State<BattleManager> {
             }
             else {
                 Debug.LogWarning("Reward item is not set!");
-            }
-            if (battleModelPhase.reward != null) {
-                phase.Equipment = battleModelPhase.reward.equipment;
             }
 
             battleData.Phases.Add(phase);
