@@ -24,12 +24,20 @@ public class SlingSkill_MeteorStorm : SlingSkill_Blade
 
     protected override void CreateHitGroundEffect(Vector3 hit_pos)
     {
-		if (effect != null) {
-			effect.Stop();
-			Singleton<EffectManager>.I.DestroyEffect(effect);
-		}
+		StopAndDestroy(effect);
 		effect = Singleton<EffectManager>.I.CreateEffect(EFFECT_PATH, hit_pos);
     }
+
+	/// <summary>
+	/// Stops an effect and returns it to the pool; none does nothing.
+	/// </summary>
+	static void StopAndDestroy(EffectBase target)
+	{
+		if (target != null) {
+			target.Stop();
+			Singleton<EffectManager>.I.DestroyEffect(target);
+		}
+	}
 
     protected override void GiveDamage(IEnumerable<StageObjectBase> hitEnemies)
     {
@@ -62,10 +70,7 @@ public class SlingSkill_MeteorStorm : SlingSkill_Blade
 		}
 
 		// エフェクト非表示
-		if (ownEffect != null) {
-			ownEffect.Stop();
-			Singleton<EffectManager>.I.DestroyEffect(ownEffect);
-		}
+		StopAndDestroy(ownEffect);
 
     	_shootingBullets -= 1;
     }
@@ -74,11 +79,8 @@ public class SlingSkill_MeteorStorm : SlingSkill_Blade
 	{
 		if (Singleton<EffectManager>.I != null)
 	    {
-	        if (effect != null) {
-	            effect.Stop();
-	            Singleton<EffectManager>.I.DestroyEffect(effect);
-	            effect = null;
-	        }
+	        StopAndDestroy(effect);
+	        effect = null;
 	        Singleton<EffectManager>.I.UnloadEffect(EFFECT_PATH, false);
 	    }
     }
