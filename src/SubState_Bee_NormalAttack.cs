@@ -61,6 +61,14 @@ public class SubState_Bee_NormalAttack : State<CharacterBase>
 			
 			m_SubState = SUB_STATE.WAIT;
 			break;
+			
+		case SUB_STATE.FINAL:
+			// 動作終了
+			Owner.State.Change( Logic_Character_State.STATE.WAIT );
+			Owner.Operator.ExecuteOperations( new FinishTurnOperation() );
+			
+			m_SubState = SUB_STATE.WAIT;
+			break;
 		}
 	}
 	
@@ -157,7 +165,6 @@ public class SubState_Bee_NormalAttack : State<CharacterBase>
 		// Reparented so the queen again follows the bee.
 		bee.QueenBee.CacheTrans.parent = Owner.CacheTrans;
 		
-		// Sets FINAL, which this sub-state's Update does not handle.
 		m_SubState = SUB_STATE.FINAL;
 	}
 	
