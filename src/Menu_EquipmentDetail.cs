@@ -340,12 +340,9 @@ public class Menu_EquipmentDetail : EX2D_GUIController
 
                 ++m_LoadSuccessCount;
                 this.cachedCharaModels = chara_models;
+                LoadDetailModel();
             }
         );
-
-        // This runs right after the request is sent, not inside its callback, so cachedCharaModels
-        // may still be unset or left from an earlier open when the model loads.
-        LoadDetailModel();
     }
 
     protected override void OnLoadedData()
