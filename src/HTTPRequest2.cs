@@ -332,7 +332,7 @@ public class HTTPRequest2 : Singleton<HTTPRequest2>
 
 	void ReqesutAPISuccess<T>(WWW www, APISuccess<T> oncomplete) where T : BaseModel<T>, new ()
 	{
-		String text = Regex.Unescape(www.text);
+		String text = www.text;
 		T model;
 
 		// response が空の場合
@@ -356,7 +356,7 @@ public class HTTPRequest2 : Singleton<HTTPRequest2>
 					return;
 				}
 				try {
-					text = Regex.Unescape(AES.Decrypt(text, m_UserKey, true));
+					text = AES.Decrypt(text, m_UserKey, true);
 				} catch (Exception e) {
 					Debug.LogError(e);
 					model = CreateClientErrorResponse<T> (ErrorCode.ERR_UNKNOWN, Client_error_msg.ERR_UNKNOWN);

@@ -210,7 +210,7 @@ namespace Ajax
 					if (wwwResponce != null) {
 						wwwResponce.Invoke(www, www.bytes);
 					} else if (wwwJsonResponce != null) {
-						string text = Regex.Unescape(www.text);
+						string text = www.text;
 						Debug.LogWarning("JSONResponce:" + text);
                         if(text == "[]"){
 							T responceData = default(T) == null ? System.Activator.CreateInstance<T>() : default(T);
