@@ -21,8 +21,7 @@ public class Stageeditor_Root : MonoBehaviour
 		isRun = true;
 	}
 
-	// Update is called once per frame	
-	public void Update()
+	public void Clear()
 	{
 		for( int i = 0; i < m_Character.Count; ++i )
 		{
