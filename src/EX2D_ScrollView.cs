@@ -386,9 +386,6 @@ public class EX2D_ScrollView : MonoBehaviour
 			var moveSpeed_Average = mDeltaPositionList.Average(c => c.magnitude);
 			if (moveSpeed_Average > VelocityTouchEnabled)
 			{
-				// A fast enough average clears the samples, so the next check needs fresh movement
-				// to report scrolling again.
-				mDeltaPositionList.Clear();
 				return true;
 			}
 		}
