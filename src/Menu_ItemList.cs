@@ -22,14 +22,15 @@ public class Menu_ItemList : EX2D_GUIController
 		// my
 		var ro = Singleton<HTTPRequest2>.I;
 		// Requests are chained: the item list is fetched only after the user data succeeds, and
-		// the finished callback runs only when both succeed. On error LoadingErrorOccured is
-		// called and the finished callback is skipped.
+		// the finished callback runs only when both succeed. On error LoadingErrorOccured and the
+		// failed callback are called and the finished callback is skipped.
 		ro.RequestAPI<UserMyModel>("/user/my",
 		                           (UserMyModel mymodel) =>
 		                           {
 										if (mymodel.IsError())
 										{
 											LoadingErrorOccured(mymodel);
+											if (onReqestAPIFailed != null) onReqestAPIFailed(mymodel.GetErrorCode());
 											return;
 										}
 
@@ -46,6 +47,7 @@ public class Menu_ItemList : EX2D_GUIController
 																	if (items.IsError())
 																	{
 																		LoadingErrorOccured(items);
+																		if (onReqestAPIFailed != null) onReqestAPIFailed(items.GetErrorCode());
 																		return;
 																	}
 
@@ -120,6 +122,7 @@ public class Menu_ItemList : EX2D_GUIController
 					Dialog.ErrorDialog(result,
 					                   errorCode =>
 					                   {
+						GUIManager.GetMenu<Menu_ItemDetail>().SoldButtonLock = false;
 						// UNKNOWNエラーの時は最初に戻る
 						if (errorCode == ErrorCode.ERR_UNKNOWN)
 						{
@@ -142,13 +145,10 @@ public class Menu_ItemList : EX2D_GUIController
 	protected override void LoadAPIData()
 	{
 		++m_ConnectCount;
+		// A failure is shown and handled by the load itself (LoadingErrorOccured, OnLoadDataFailed).
 		RequestAndCacheModels(() =>
 		{
 			++m_LoadSuccessCount;
-		},
-		(ErrorCode errorCode) =>
-		{
-			OnAPIErrorOccured(errorCode, true);
 		});
 	}
 
@@ -267,8 +267,8 @@ public class Menu_ItemList : EX2D_GUIController
 	{
 		var itemDetail = GUIManager.GetMenu<Menu_ItemDetail>();
 
-		// Locked before the request; it is unlocked only when the result dialog is dismissed or
-		// the reload fails. If the sale itself fails, this method does not unlock it.
+		// Locked before the request; it is unlocked when the result dialog is dismissed, when the
+		// reload fails, or when the sale's error dialog is dismissed.
 		itemDetail.SoldButtonLock = true;
 
 		RequestItemSell(soldItemModel, soldCount, () =>	// API datas reloads.
