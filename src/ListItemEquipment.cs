@@ -186,14 +186,12 @@ public class ListItemEquipment : MonoBehaviour
 			EX2D_Button component = base.GetComponent<EX2D_Button>();
 			component.CallBackClass = callback;
 		}
-		// Returns before this.equipment is assigned, so it keeps whatever value it had before this
-		// call.
+		this.equipment = equipment;
 		if (equipment == null)
 		{
 			this.SetBorder(RARITY_TYPE.UNKNOWN);
 			return;
 		}
-		this.equipment = equipment;
 		if (equipment.equipmentId == -1)
 		{
 			this.SetUnequipButton();
@@ -291,15 +289,15 @@ public class ListItemEquipment : MonoBehaviour
 	private void SetBorder(RARITY_TYPE rarity)
 	{
 		int num = Mathf.Max(0, (int)rarity / 10);
-		this.Background.SetSprite(this.BackgroundPattern.frameInfos[num].atlas, this.BackgroundPattern.frameInfos[num].index, false);
-		this.Background.Commit();
+		this.Border.SetSprite(this.BorderPattern.frameInfos[num].atlas, this.BorderPattern.frameInfos[num].index, false);
+		this.Border.Commit();
 	}
 
 	private void SetBackground(RARITY_TYPE rarity)
 	{
 		int num = Mathf.Max(0, (int)rarity / 10);
-		this.Border.SetSprite(this.BorderPattern.frameInfos[num].atlas, this.BorderPattern.frameInfos[num].index, false);
-		this.Border.Commit();
+		this.Background.SetSprite(this.BackgroundPattern.frameInfos[num].atlas, this.BackgroundPattern.frameInfos[num].index, false);
+		this.Background.Commit();
 	}
 
 	/// <summary>
