@@ -87,6 +87,8 @@ public class ListItemEquipment : MonoBehaviour
 
 	private EQUIPMENT_FILTER_TYPE m_Position = EQUIPMENT_FILTER_TYPE.MAX;
 
+	private string m_ImageName;
+
 	public ListItemEquipment()
 	{
 	}
@@ -99,6 +101,7 @@ public class ListItemEquipment : MonoBehaviour
 	{
 		this.m_IsEquiped = false;
 		this.m_SelectCount = 0;
+		this.m_ImageName = null;
 		((Component)this.texture).renderer.enabled = false;
 		((Component)this.texture).renderer.material.mainTexture = null;
 		((Component)this.texture).gameObject.SetActive(true);
@@ -386,14 +389,15 @@ public class ListItemEquipment : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The callback may arrive after the cell was destroyed. Unity's overloaded == makes the
-	/// texture check catch that case. On failure the loading animation stays on.
+	/// The callback may arrive after the cell was destroyed or given other data. Unity's overloaded
+	/// == makes the texture check catch the first case. On failure the loading animation stays on.
 	/// </summary>
 	public void LoadImage(string modelName)
 	{
 		this.m_LoadingAnimation.SetActive(true);
+		this.m_ImageName = modelName;
 		Singleton<HTTPRequest2>.I.LoadImage(modelName, (Texture2D image, string image_path) => {
-			if (this.texture == null)
+			if (this.texture == null || this.m_ImageName != modelName)
 			{
 				return;
 			}
@@ -468,6 +472,7 @@ public class ListItemEquipment : MonoBehaviour
 
 	public void SetEmptyEquipment()
 	{
+		this.m_ImageName = null;
 		this.SetBorder(RARITY_TYPE.UNKNOWN);
 		this.SetBackground(RARITY_TYPE.UNKNOWN);
 		((Component)this.texture).gameObject.SetActive(false);
