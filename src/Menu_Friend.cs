@@ -269,7 +269,12 @@ public class Menu_Friend : EX2D_GUIController {
         if (item_character == null || item_character.CharaModel == null)
             return;
 
-        GUIManager.GetMenu<Menu_FriendDetail>();
+        // A row of the following list is followed by the user, one of the follower list follows
+        // the user; followStatus 2 is mutual.
+        Menu_FriendDetail menu = GUIManager.GetMenu<Menu_FriendDetail>();
+        FriendModel friend = item_character.FriendModel;
+        menu.SetFriendInfo(friend, itemType == FriendType.FOLLOW || friend.followStatus == 2, itemType == FriendType.FOLLOWER || friend.followStatus == 2);
+        menu.OpenPanel();
     }
 
 	private void SetListActive(bool active) {
