@@ -48,7 +48,7 @@ public class GouseiMagicalPowderSpawner : MonoBehaviour {
 
     /// <summary>
     /// Pool capped at 50 instances: below the cap each Add instantiates a new one, at the cap it
-    /// reconfigures an existing one in round-robin order.
+    /// replaces an existing one with a new one in round-robin order.
     /// </summary>
     public class GouseiMagicalPowderRingList {
         private const int maxListCount = 50;
@@ -75,8 +75,10 @@ public class GouseiMagicalPowderSpawner : MonoBehaviour {
                 list.Add(instance);
             } else {
                 // currentIndex keeps counting past the cap, and the modulo wraps it, e.g. the 53rd
-                // Add reuses slot 52 % 50 = 2.
-                GouseiMagicalPowder instance = list[currentIndex % maxListCount];
+                // Add replaces slot 52 % 50 = 2 with a fresh puff.
+                Destroy(list[currentIndex % maxListCount].gameObject);
+                GouseiMagicalPowder instance = Object.Instantiate(prefab) as GouseiMagicalPowder;
+                list[currentIndex % maxListCount] = instance;
                 applyToInstance(instance);
             }
 
@@ -160,8 +162,6 @@ public class GouseiMagicalPowderSpawner : MonoBehaviour {
                 instance.endSize *= Random.Range(1.0f, 2.0f);
                 instance.scaleDuration = averageScaleDuration;
                 instance.blackhole = blackhole;
-                // Reused instances get the handler added again on every reuse, so it can be
-                // subscribed more than once.
                 instance.PowderDisappeared += OnPowderDisappeared;
 
                 var batHandler = instance.GetComponentInChildren<exSprite>();
