@@ -187,13 +187,13 @@ public class UICharaFace : MonoBehaviour
 			case exPlane.Anchor.MiddleLeft:
 			case exPlane.Anchor.LowerLeft:
 				// Shifts by half the width so the chosen edge sits on the locator: width 256 gives
-				// x = -128.
-				pos.x = m_FaceIconTrans.localScale.x / -2;
+				// x = 128.
+				pos.x = m_FaceIconTrans.localScale.x / 2;
 				break;
 			case exPlane.Anchor.UpperRight:
 			case exPlane.Anchor.MiddleRight:
 			case exPlane.Anchor.LowerRight:
-				pos.x = m_FaceIconTrans.localScale.x / 2;
+				pos.x = m_FaceIconTrans.localScale.x / -2;
 				break;
 			default:
 				break;
