@@ -25,14 +25,12 @@ public abstract class ColorTweenBase : MonoBehaviour {
 
 	private void Start()
 	{
+		if (string.IsNullOrEmpty (name)) {
+			name = "ColorTween";
+		}
 		if (playAutomatically)
 		{
 			Play();
-		}
-		// Runs after Play, so an automatic play on an empty name starts with that empty name and
-		// Stop cannot find it later.
-		if (string.IsNullOrEmpty (name)) {
-			name = "ColorTween";
 		}
 	}
 
