@@ -142,12 +142,37 @@ public class EquipmentTests
 		Assert.True(UnityHost.RunUntil(() => Play.IsOpen<Menu_EquipmentList>() && Listed().Length == 5, 10f), Play.Screen());
 		Assert.Equal(new[] { 6, 5, 1, 2, 3 }, Listed());
 
+		// The caches emptied (as a missing image does): the mannequin waits for the character list from the server.
+		LocalCacheManager.I.ClearAllCaches();
 		Play.Press("ListItemEquipment(Clone)", b => b.transform.parent.name == "ScrollViewContent" && b.GetComponent<ListItemEquipment>().equipment.id == 5);
 		Assert.True(UnityHost.RunUntil(() => Play.IsOpen<Menu_EquipmentDetail>(), 10f), Play.Screen());
 		var detail = GUIManager.GetMenu<Menu_EquipmentDetail>();
 		Assert.Equal("Star Sling", detail.GetComponentInChildren<EquipmentDetailWindowCaption>().GetComponentInChildren<TextMesh>().text);
 		Assert.True(Play.Field<EX2D_Button>(detail, "buttonKyoka").collider.enabled);
 		Assert.False(Play.Field<EX2D_Button>(detail, "buttonShinka").collider.enabled);
+		Assert.Contains(Play.Lines, l => l.Contains("api   /chara/list: 0"));
+	}
+
+	[Fact]
+	public void AFlickedListStillScrollsJustAfterTheFingerLeaves()
+	{
+		Hub();
+		Play.Press("ButtonEquipmentList");
+		Assert.True(UnityHost.RunUntil(() => Play.IsOpen<Menu_EquipmentList>() && Listed().Length == 5, 10f), Play.Screen());
+		var view = GUIManager.GetMenu<Menu_EquipmentList>().GetComponentInChildren<EX2D_ScrollView>();
+		var finger = new Vector2(320f, 850f);
+		UnityHost.TouchDown(finger);
+		for (int i = 0; i < 4; i++) {
+			UnityHost.RunFrame();
+			finger.y += 30f;
+			UnityHost.TouchMove(finger);
+		}
+		UnityHost.RunFrame();
+		UnityHost.TouchUp();
+		UnityHost.RunFrames(2);
+
+		// Its momentum lasts a few frames, in which a tap on a piece is taken as the end of the scroll.
+		Assert.True(view.IsScrolling());
 	}
 
 	[Fact]

@@ -74,6 +74,24 @@ public class ItemTests
 		Play.Shown("already sold");
 		Assert.Equal(5, LocalCacheManager.I.Items.GetClone().items.First(i => i.id == 501).count);
 		Assert.Equal(money, LocalCacheManager.I.My.GetClone().my.money);
+
+		// Once the reason is read, the item can be sold again.
+		Play.Reply("already sold", "ButtonOK");
+		Play.Press("ButtonSell");
+		Play.Until(() => Play.Requests().Count(r => r.StartsWith("item/sell")) == 2, 10f, "no second sale");
+	}
+
+	[Fact]
+	public void AReloadThatFailsAfterTheSaleReturnsToTheTitle()
+	{
+		Play.Server();
+		OpenItem(501);
+		Play.Answer("item/list", "{\"error\": [\"8003\", \"busy\"]}");
+		Play.Press("ButtonItemCountPlus");
+		Play.Press("ButtonSell");
+
+		// An item list's error is unknown to the game, so it starts again from the title.
+		Play.Wait<Menu_Opening>();
 	}
 
 	[Fact]
