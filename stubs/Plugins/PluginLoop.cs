@@ -11,6 +11,9 @@ internal class PluginLoop : MonoBehaviour
 	/// <summary>Raised once a frame on the main thread, before the queued work.</summary>
 	internal static event Action Frame;
 
+	/// <summary>Counts the hidden objects made; a new one means the host destroyed everything and started again.</summary>
+	internal static int Generation;
+
 	/// <summary>Creates the hidden object if there is none (again after the host destroyed everything). Main thread only.</summary>
 	internal static void Ensure()
 	{
@@ -19,6 +22,7 @@ internal class PluginLoop : MonoBehaviour
 		go.hideFlags = HideFlags.HideAndDontSave;
 		DontDestroyOnLoad(go);
 		current = go.AddComponent<PluginLoop>();
+		Generation++;
 	}
 
 	/// <summary>Queues work for the main thread; any thread may call it.</summary>

@@ -30,7 +30,8 @@ namespace BestHTTP.WebSocket
 	/// A WebSocket connection whose callbacks run on the main thread, from the player loop: OnOpen once connected,
 	/// OnMessage per text message, OnClosed with the close code and reason, or OnError (and nothing after it; also when
 	/// the server does not answer the opening handshake within 20 seconds).
-	/// Sends go out in order; a Send before the connection is open or after it closed is dropped.
+	/// Sends go out in order; a Send before the connection is open or after it closed is dropped. Once the host started
+	/// again (UnityHost.Reset), nothing more is delivered for a connection made before.
 	/// Create, Open, Send and Close on the main thread.
 	/// </summary>
 	public sealed class WebSocket
@@ -48,11 +49,13 @@ namespace BestHTTP.WebSocket
 		readonly object sync = new object();
 		Task sending = Task.FromResult(0);
 		bool finished;
+		readonly int generation;
 
 		public WebSocket(Uri uri)
 		{
 			this.uri = uri;
 			PluginLoop.Ensure();
+			generation = PluginLoop.Generation;
 		}
 
 		bool IsOpen { get { return socket.State == WebSocketState.Open; } }
@@ -134,11 +137,12 @@ namespace BestHTTP.WebSocket
 			cancel.Cancel();
 		}
 
-		/// <summary>Runs a callback on the main thread unless the connection already ended: nothing follows OnClosed or OnError.</summary>
+		/// <summary>Runs a callback on the main thread unless the connection already ended (nothing follows OnClosed or
+		/// OnError) or belongs to a run before the host started again.</summary>
 		void Deliver(Action callback, bool last = false)
 		{
 			PluginLoop.Post(() => {
-				if (finished) return;
+				if (finished || generation != PluginLoop.Generation) return;
 				if (last) finished = true;
 				callback();
 			});
