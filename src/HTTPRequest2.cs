@@ -4,7 +4,6 @@ using System.IO;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Text.RegularExpressions;
 using Message;
 
 public class HTTPRequest2 : Singleton<HTTPRequest2>
