@@ -76,9 +76,10 @@ public class GouseiMagicalPowderSpawner : MonoBehaviour {
             } else {
                 // currentIndex keeps counting past the cap, and the modulo wraps it, e.g. the 53rd
                 // Add replaces slot 52 % 50 = 2 with a fresh puff.
-                Destroy(list[currentIndex % maxListCount].gameObject);
+                int slot = currentIndex % maxListCount;
+                Destroy(list[slot].gameObject);
                 GouseiMagicalPowder instance = Object.Instantiate(prefab) as GouseiMagicalPowder;
-                list[currentIndex % maxListCount] = instance;
+                list[slot] = instance;
                 applyToInstance(instance);
             }
 
